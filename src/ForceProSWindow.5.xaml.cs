@@ -1,0 +1,517 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using ScottPlot;
+using WifiConnect;
+using System.Configuration;
+using Microsoft.Win32;
+using System.IO;
+using NPOI.SS.UserModel;
+using ScottPlot.Plottable;
+using System.Windows.Threading;
+using System.Windows.Markup;
+
+namespace DaltaRen
+{
+    public partial class ForceProSWindow : Page
+    {
+        private void funType_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // SelectionChanged can fire while XAML is still being built, before these named
+            // elements exist. This check skips that first call.
+            if (dataGrid != null && XHLPanel != null && JSQPanel != null)
+            {
+                ComboBox cb = sender as ComboBox;
+                // preRunMode still holds the mode being left, so the prompt to save data applies
+                // to the previous run. It must be read before preRunMode is overwritten at the end
+                // of this handler.
+                if (preRunMode == 1) // 保存循环力数据
+                {
+                    MessageBoxResult result = MessageBox.Show("是否保存循环力数据？", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question);
+                    if (result == MessageBoxResult.OK)
+                    {
+                        recordGridDatas(0);
+                        isDataRecord[0] = true;
+                        // 保存图像
+                        plot.Plot.SaveFig($"{Environment.CurrentDirectory}{ExportXlsHelper.ForceProSJianTemplateRoot}xhl_test.png");
+                    }
+                }
+                else if (preRunMode == 2)
+                {
+                    MessageBoxResult result = MessageBox.Show("是否保存循环力变动性数据？", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question);
+                    if (result == MessageBoxResult.OK)
+                    {
+                        recordGridDatas(1);
+                        isDataRecord[1] = true;
+                    }
+                }
+
+                curRunMode = cb.SelectedIndex;
+                if (curRunMode == 0) // 疲劳
+                {
+                    dataGrid.Visibility = Visibility.Hidden;
+                    XHLPanel.Visibility = Visibility.Hidden;
+                    BDXPanel.Visibility = Visibility.Hidden;
+                    JSQPanel.Visibility = Visibility.Hidden;
+                    Val1Small.Visibility = Visibility.Collapsed;
+                    Val1Panel.Visibility = Visibility.Visible;
+                    XHLCalcPanel.Visibility = Visibility.Hidden;
+                }
+                else if (curRunMode == 1) //循环力
+                {
+                    dataGrid.Visibility = Visibility.Visible;
+                    XHLPanel.Visibility = Visibility.Visible;
+                    BDXPanel.Visibility = Visibility.Hidden;
+                    JSQPanel.Visibility = Visibility.Hidden;
+                    Val1Small.Visibility = Visibility.Visible;
+                    Val1Panel.Visibility = Visibility.Collapsed;
+                    XHLCalcPanel.Visibility = Visibility.Visible;
+                }
+                else if (curRunMode == 2) //变动性
+                {
+                    dataGrid.Visibility = Visibility.Visible;
+                    XHLPanel.Visibility = Visibility.Hidden;
+                    BDXPanel.Visibility = Visibility.Visible;
+                    JSQPanel.Visibility = Visibility.Hidden;
+                    Val1Small.Visibility = Visibility.Visible;
+                    Val1Panel.Visibility = Visibility.Collapsed;
+                    XHLCalcPanel.Visibility = Visibility.Hidden;
+                }
+                else if (curRunMode == 3) //计数器试验
+                {
+                    dataGrid.Visibility = Visibility.Hidden;
+                    XHLPanel.Visibility = Visibility.Hidden;
+                    BDXPanel.Visibility = Visibility.Hidden;
+                    JSQPanel.Visibility = Visibility.Visible;
+                    Val1Small.Visibility = Visibility.Visible;
+                    Val1Panel.Visibility = Visibility.Collapsed;
+                    XHLCalcPanel.Visibility = Visibility.Hidden;
+                }
+                preRunMode = curRunMode;
+            }
+        }
+
+        private void tbCJZQ_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            // Clearing the field restores the last good value. Setting Text here fires this
+            // handler again, and that second call then parses the restored value.
+            if (tbCJZQ.Text.Length == 0)
+            {
+                tbCJZQ.Text = collectCycle.ToString();
+                showMsg("数据不能为空！");
+            }
+            collectCycle = StringHelper.toInt(tbCJZQ.Text);
+        }
+
+        private void tbCJSJ_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (tbCJSJ.Text.Length == 0)
+            {
+                tbCJSJ.Text = collectTime.ToString();
+                showMsg("数据不能为空！");
+            }
+            collectTime = StringHelper.toInt(tbCJSJ.Text);
+        }
+
+        private void tbPDYZ_LostFocus(object sender, RoutedEventArgs e)
+        {
+            if(tbPDYZ.Text.Length == 0)
+            {
+                tbPDYZ.Text = cycleThreshold.ToString();
+                showMsg("判断阈值不能为空！");
+            }
+        }
+
+        private void tbPDYZ_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            // An empty field is allowed while typing. The check on LostFocus restores the value
+            // once the user leaves the field.
+            if (tbPDYZ.Text.Length == 0) return;
+            if (!StringHelper.IsNumeric(tbPDYZ.Text))
+            {
+                // A rejected entry puts back the last accepted threshold, so cycleThreshold only
+                // ever holds a number that parsed.
+                tbPDYZ.Text = cycleThreshold.ToString();
+                showMsg("判断阈值只能是数字！");
+            }
+            else
+            {
+                cycleThreshold = StringHelper.toDouble(tbPDYZ.Text);
+            }
+        }
+
+        private void SampleRate_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ComboBox cb = sender as ComboBox;
+            cbSampleRate.SelectedIndex = cb.SelectedIndex;
+            cbSampleRate1.SelectedIndex = cb.SelectedIndex;
+
+            // Both rate combo boxes share this handler and are kept on the same index, so either
+            // one can be read here.
+            sampleRate = transSampleRateFromStr(((KeyValuePair<string, int>)cbSampleRate.SelectedValue).Key);
+            if(collectionMode == 1)
+            {
+                // Only collection mode 1 interpolates, and only at 250000 or more, where it
+                // inserts 4 extra points. Every other case turns interpolation off.
+                if (sampleRate < 250000)
+                    insertNum = 0;
+                else
+                    insertNum = 4;
+            }
+            else
+            {
+                insertNum = 0;
+            }
+        }
+
+        private void PlotMouseMove(object sender, System.Windows.Input.MouseEventArgs e)
+        {
+            if (isJian || isPreview) return;
+            // markPoints[0] is reserved as the hover marker that follows the mouse. Clicked marks
+            // go at index 1 and after, so it has to exist before any click adds one.
+            if (markPoints.Count == 0)
+                addMarkPoint(0,0,false);
+            var (x, y) = plot.GetMouseCoordinates();
+            var (xReal, yReal, pointIndex) = Chart.GetPointNearest(x, y);
+            // Leaving early when the nearest point has not changed avoids redrawing the chart on
+            // every mouse move.
+            if(markPoints[0].HighlightedIndex == pointIndex)
+            {
+                return;
+            }
+            markPoints[0].HighlightedPoint.X = xReal;
+            markPoints[0].HighlightedPoint.Y = yReal;
+            markPoints[0].HighlightedIndex = pointIndex;
+
+            string yStr = StringHelper.toStringByDouble(yReal, senorXSW[0]);
+            // X values are OLE Automation dates, so they are shown as minutes, seconds and
+            // milliseconds.
+            string xStr = DateTime.FromOADate(xReal).ToString("mm:ss.fff");
+            markPoints[0].Tip.Label = $"{xStr}\n{yStr}";
+            markPoints[0].Tip.X = xReal;
+            markPoints[0].Tip.Y = yReal;
+            markPoints[0].Tip.IsVisible = true;
+            markPoints[0].HighlightedPoint.IsVisible = true;
+            plot.Refresh();
+        }
+
+        private void PlotMouseLDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            if (isJian || isPreview) return;
+            var (x, y) = plot.GetMouseCoordinates();
+            var (xReal, yReal, pointIndex) = Chart.GetPointNearest(x, y);
+            addMarkPoint(xReal, yReal, true);
+            plot.Refresh();
+        }
+
+        private void PlotMouseRDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+        }
+
+        private void PlotPrivewRDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            if (isJian || isPreview) return;
+            var (x, y) = plot.GetMouseCoordinates();
+            var (xReal, yReal, pointIndex) = Chart.GetPointNearest(x, y);
+            double minXValue = double.MaxValue;
+            double minYValue = double.MaxValue;
+            int minIndex = -1;
+            // 从第2个开始，第1个有泰德读取弹出窗口的作用
+            for (int i =1; i< markPoints.Count; i++)
+            {
+                double newMinX = Math.Abs(markPoints[i].HighlightedPoint.X - xReal);
+                double newMinY = Math.Abs(markPoints[i].HighlightedPoint.Y - yReal);
+                if (newMinX < minXValue)
+                {
+                    minXValue = newMinX;
+                    minIndex = i;
+                }
+            }
+            // 说明实在绿色点附近
+            if (minIndex != -1)
+            {
+                plot.Plot.Remove(markPoints[minIndex].HighlightedPoint);
+                plot.Plot.Remove(markPoints[minIndex].Tip);
+                markPoints.RemoveAt(minIndex);
+                plot.Refresh();
+            }
+            // Marking the event handled keeps the right click from reaching the chart's own
+            // handling.
+            e.Handled = true;
+        }
+
+        private void cfPV_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (cfValley != null && cfPeak != null)
+            {
+                if (StringHelper.IsNumeric(cfValley.Text) && StringHelper.IsNumeric(cfPeak.Text))
+                {
+                    int t1 = StringHelper.GetDecimalCount(cfPeak.Text);
+                    int t2 = StringHelper.GetDecimalCount(cfValley.Text);
+                    // The range is shown with the larger decimal count of the two inputs. Example:
+                    // 12.5 and 3.25 give 9.25.
+                    int t = t1 > t2 ? t1 : t2;
+                    cfRange.Content = StringHelper.toStringByDouble(StringHelper.toDouble(cfPeak.Text) - StringHelper.toDouble(cfValley.Text), t);
+                }
+            }
+        }
+
+        private void bSelectFileEvent(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            string fileName = ExportXlsHelper.SelectJianTemplate(ExportXlsHelper.ForceProSJianTemplateRoot);
+            ImportExcelDataToUI(fileName);
+
+            Configuration cfa = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            // The indexer only works if the key already exists, which GetPreSaveData makes sure of
+            // when it runs first.
+            cfa.AppSettings.Settings["SelectForceProSExcelFile"].Value = fileName;
+            cfa.Save(ConfigurationSaveMode.Modified);
+            ConfigurationManager.RefreshSection("appSettings");
+        }
+
+        private void GetPreSaveData()
+        {
+            string defaultName = ConfigurationManager.AppSettings["SelectForceProSExcelFile"];
+            // The first run adds the key with the default template and loads nothing. An empty
+            // stored name also skips loading.
+            if(defaultName == null)
+            {
+                Configuration cfa = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+                cfa.AppSettings.Settings.Add("SelectForceProSExcelFile", ExportXlsHelper.ForceProSJianTemplateFile);
+                cfa.Save(ConfigurationSaveMode.Modified);
+                ConfigurationManager.RefreshSection("appSettings");
+            }
+            else
+            {
+                if(defaultName.Length > 0)
+                {
+                    ImportExcelDataToUI(defaultName);
+                    ExportXlsHelper.SetForceProSJianTemplate(defaultName);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The file is read as an .xls (HSSF) workbook. Parameters come from the second sheet,
+        /// where each cell of the form {key}value sets the control registered under that key in
+        /// parameterDic. Other cells and unknown keys are ignored.
+        /// </summary>
+        private void ImportExcelDataToUI(string fileName)
+        {
+            if (!File.Exists(fileName)) return;
+            IWorkbook wk = null;
+            using (FileStream stm = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+            {
+                wk = new NPOI.HSSF.UserModel.HSSFWorkbook(stm);
+                stm.Close();
+            }
+            if (wk.NumberOfSheets > 1)
+            {
+                ISheet sheet = wk.GetSheetAt(1);
+                for (int i = 0; i < sheet.PhysicalNumberOfRows; i++)
+                {
+                    for (int j = 0; j < sheet.GetRow(i).PhysicalNumberOfCells; j++)
+                    {
+                        // This reads every physical cell by index, so a null row or cell inside
+                        // that range is not skipped.
+                        if (sheet.GetRow(i).GetCell(j).ToString().IndexOf('{') == 0)
+                        {
+                            string value = sheet.GetRow(i).GetCell(j).ToString();
+                            int nextIndex = value.IndexOf('}');
+                            if (nextIndex != -1)
+                            {
+                                bool isContain = false;
+                                string key = value.Substring(1, nextIndex - 1);
+                                string vv = value.Substring(nextIndex + 1);
+                                foreach (KeyValuePair<string, Control> item in parameterDic)
+                                {
+                                    if (item.Key.Equals(key))
+                                    {
+                                        isContain = true;
+                                        if (item.Value.GetType() == typeof(ComboBox))
+                                        {
+                                            ComboBox template = item.Value as ComboBox;
+                                            ObservableCollection<string> dBZQList = template.ItemsSource as ObservableCollection<string>;
+                                            // A combo value not yet in its list is added. For
+                                            // CBCGCCYJ the enlarged list is saved back to its list
+                                            // file so it persists.
+                                            if (!dBZQList.Contains(vv))
+                                            {
+                                                dBZQList.Add(vv);
+                                                if (template == CBCGCCYJ)
+                                                    ExportXlsHelper.SaveBZList(ExportXlsHelper.ForceProSBZListFile, dBZQList.ToList());
+                                            }
+                                            template.Text = vv;
+                                        }
+                                        else if (item.Value.GetType() == typeof(TextBox))
+                                        {
+                                            TextBox template = item.Value as TextBox;
+                                            template.Text = vv;
+                                        }
+                                        // The keys are matched one to one, so the search stops at
+                                        // the first match.
+                                        break;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Piecewise-linear conversion over FreqBDData, where each segment i covers the input range
+        /// from B[i-1] (or 0 for i == 0) up to B[i] and has slope K. The sign is stripped first and
+        /// restored at the end, so the table only needs non-negative breakpoints. With an empty
+        /// table the reading is returned unchanged.
+        /// </summary>
+        private double calFreqByBDData(double realVal)
+        {
+            if (FreqBDData.Count > 0)
+            {
+                double value = Math.Abs(realVal);
+                double realFreq = 0;
+                int biaodingDataCount = FreqBDData.Count;
+                // Full segments below the value are added in whole. The first segment whose B
+                // exceeds the value adds only the part up to the value and stops. Example with B =
+                // {0, 10, 20}, K = {0, 2, 3} and value 15: segment 0 adds 0, segment 1 adds 10*2 =
+                // 20, and segment 2 adds (15-10)*3 = 15, giving 35.
+                for (int i = 0; i < biaodingDataCount; i++)
+                {
+                    if (FreqBDData[i].B > value)
+                    {
+                        if (i == 0)
+                            realFreq = value * FreqBDData[i].K;
+                        else
+                            realFreq += (value - FreqBDData[i - 1].B) * FreqBDData[i].K;
+                        break;
+                    }
+                    else
+                    {
+                        if (i == 0)
+                            realFreq += FreqBDData[i].B * FreqBDData[i].K;
+                        else
+                            realFreq += (FreqBDData[i].B - FreqBDData[i - 1].B) * FreqBDData[i].K;
+                    }
+                }
+                // Values beyond the last breakpoint are extended with the last segment's slope.
+                // Example: B ends at 20 with K 3, so 25 gains (25-20)*3 = 15 on top of the sum
+                // over the whole table.
+                if (value > FreqBDData[biaodingDataCount - 1].B)
+                {
+                    realFreq += (value - FreqBDData[biaodingDataCount - 1].B) * FreqBDData[biaodingDataCount - 1].K;
+                }
+
+                if (realVal < 0)
+                    realFreq = -realFreq;
+                return realFreq;
+            }
+            else
+                return realVal;
+        }
+
+        private void ImportFreqBDFile(object sender, MouseButtonEventArgs e)
+        {
+            OpenFileDialog dialog = new OpenFileDialog();
+            dialog.InitialDirectory = $"{Environment.CurrentDirectory}{ExportXlsHelper.ForceProSFreqBiaoPath}";
+            dialog.Title = "请选择频率标定文件";
+            dialog.Filter = "Excel(*.xls)|*.xls|Excel(*.xlsx)|*.xlsx";
+
+            if (dialog.ShowDialog() == true)
+            {
+                IWorkbook wk = null;
+                // The workbook created here is replaced at once by the HSSF one read from the
+                // file, so an .xlsx chosen through the filter is still parsed as .xls.
+                wk = new NPOI.XSSF.UserModel.XSSFWorkbook();
+                using (FileStream stm = new FileStream(dialog.FileName, FileMode.Open, FileAccess.Read))
+                {
+                    wk = new NPOI.HSSF.UserModel.HSSFWorkbook(stm);
+                    stm.Close();
+                }
+                ISheet sheet = wk.GetSheetAt(0);
+
+                // Row 0 of the sheet is a header, so the data rows start at i + 1. The loop stops
+                // at the first row with an empty A or B cell.
+                FreqBDData.Clear();
+                double preL = 0;
+                for (int i = 0; i < sheet.PhysicalNumberOfRows - 1; i++)
+                {
+                    string valueA = sheet.GetRow(i + 1).GetCell(0).ToString();
+                    string valueB = sheet.GetRow(i + 1).GetCell(1).ToString();
+                    if (valueA.Length == 0 || valueB.Length == 0)
+                        break;
+                    BiaoDingData currentBiaoDingData = default(BiaoDingData);
+                    currentBiaoDingData.A = StringHelper.toDouble(valueA);
+                    currentBiaoDingData.L = StringHelper.toDouble(valueB);
+                    // The first row only anchors the table, with K = 0 and B left at its default.
+                    // Each later row takes its slope from the step in A divided by the step in L
+                    // from the previous row, and stores its own L as the breakpoint B. A later row
+                    // with the same L as the one before it divides by zero.
+                    if(i == 0)
+                    {
+                        currentBiaoDingData.K = 0;
+                    }
+                    else
+                    {
+                        preL = currentBiaoDingData.L;
+                        double LL = FreqBDData[i - 1].L;
+                        currentBiaoDingData.K = (currentBiaoDingData.A - FreqBDData[i - 1].A) / (preL - LL);
+                        currentBiaoDingData.B = preL;
+                    }
+                    FreqBDData.Add(currentBiaoDingData);
+                }
+            }
+        }
+
+        private void FirstRate_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+        }
+
+        private void PeakRate_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+        }
+
+        private void Border_MouseDown_2(object sender, MouseButtonEventArgs e)
+        {
+            requestDataUpload(true);
+            sensorChoose.Visibility = Visibility.Hidden;
+        }
+
+        private void btnReSearchSenorEvent(object sender, MouseButtonEventArgs e)
+        {
+            // The list is cleared before the search command is sent, so the replies fill a fresh
+            // list.
+            sensors.Clear();
+            tcpClient.SendData(new byte[] { 0xA5, 0x5A, 0x01, 0x00, 0x05 });
+        }
+
+        private void btnExportSenorEvent(object sender, MouseButtonEventArgs e)
+        {
+            if(sensors.Count == 0)
+            {
+                lbExportPrompt.Content = "没有传感器数据可导出，请先刷新传感器！";
+            }
+            else
+            {
+                // Export goes one sensor at a time, driven by the timer from index 0.
+                curExportSensorIndex = 0;
+                exportSensorTimer.Start();
+            }
+        }
+
+        private void bDeviceDisConnect_Event(object sender, MouseButtonEventArgs e)
+        {
+            
+        }
+
+        private void Border_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            loadCellChoose.Visibility = Visibility.Visible;
+        }
+    }
+}
