@@ -1,5 +1,6 @@
 using System;
-using Windows.UI.Xaml.Data;
+using System.Globalization;
+using System.Windows.Data;
 
 namespace DaltaRen
 {
@@ -8,11 +9,11 @@ namespace DaltaRen
         /// <summary>
         /// Both directions negate, so a two-way binding round-trips. The value must be a bool.
         /// </summary>
-        public object Convert(object value, Type targetType, object parameter, string language)
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             return !(bool)value;
         }
-        public object ConvertBack(object value, Type targetType, object parameter, string language)
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             return !(bool)value;
         }

@@ -428,7 +428,7 @@ namespace DaltaRen.Model
             str = str + this.JDRQ + "+";
             str = str + this.ZLXS + "+";
             str = str + this.LC + "+";
-            str += this.DW;
+            str = str + this.DW + "+";
             str = str + this.SCCJ + "+";
             str = str + this.JSZB + "+";
             str = str + this.BDXSAY + "+";
@@ -480,7 +480,7 @@ namespace DaltaRen.Model
             str = str + this.BH + "+";
             str = str + this.ZLXS + "+";
             str = str + this.LC + "+";
-            str += this.DW;
+            str = str + this.DW + "+";
             str = str + this.SCCJ + "+";
             str = str + this.JSZB + "+";
             str = str + this.BDXSAY + "+";
