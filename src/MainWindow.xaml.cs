@@ -1362,10 +1362,10 @@ namespace DaltaRen
             tbMainSenorLC.Text = senorMDL.LC;
             tbMainSenorBH.Text = senorMDL.BH;
             tbMainSenorXH.Text = senorMDL.XH;
-            tbSenorBDXSAY.Text = senorMDL.BDXSAY;
-            tbSenorBDXSBY.Text = senorMDL.BDXSBY;
-            tbSenorBDXSAL.Text = senorMDL.BDXSAL;
-            tbSenorBDXSBL.Text = senorMDL.BDXSBL;
+            tbMainSenorBDXSAY.Text = senorMDL.BDXSAY;
+            tbMainSenorBDXSBY.Text = senorMDL.BDXSBY;
+            tbMainSenorBDXSAL.Text = senorMDL.BDXSAL;
+            tbMainSenorBDXSBL.Text = senorMDL.BDXSBL;
             UnitHelper.checkUnitButton(bdMainUnitPanel, senorMDL.DW);
             if (senorMDL.XSW == "1")
             {
@@ -1656,7 +1656,7 @@ namespace DaltaRen
         /// </summary>
         private void LvDevices_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            lvSerials.SelectedItems.Clear();
+            if (lvDevices.SelectedItem != null) lvSerials.SelectedItem = null;
             foreach (DeviceMDL mdl in bluetoothLeService.Devices)
             {
                 mdl.IsCheck = false;
@@ -1670,14 +1670,15 @@ namespace DaltaRen
         }
         private void LvSerials_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            lvDevices.SelectedItems.Clear();
+            if (lvSerials.SelectedItem != null) lvDevices.SelectedItem = null;
             deviceSelPanel.Visibility = Visibility.Visible;
         }
 
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            initBluetoothService();
+            this.Loaded -= MainWindow_Loaded;
             initSerialService();
+            initBluetoothService();
             initView();
             loadCellChoose.Visibility = Visibility.Visible;
         }
@@ -1846,7 +1847,7 @@ namespace DaltaRen
             if (resType == DeviceCMDType.GET_SEN)
             {
                 SenorMDL s = SenorMDLGenerator.GenerateMaxSensor(data);
-                if (selectSenor != null && s.Id == selectSenor.Id)
+                if (s != null && selectSenor != null && s.Id == selectSenor.Id)
                 {
                     ChooseSenor(s);
                 }
@@ -2949,7 +2950,7 @@ namespace DaltaRen
                     ds[i].BDD = ((ds[i].B - ds[i - 1].B) * ds[i].K+StringHelper.toDecimal(ds[i-1].BDD,-1)).ToString();
                 }
             }
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < 11; i++)
             {
                 var bdXz = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + (i + 1));
                 if (bdXz != null)
