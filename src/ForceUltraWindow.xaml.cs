@@ -156,6 +156,7 @@ namespace DaltaRen
         
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
 		{ 
+            this.Loaded -= MainWindow_Loaded;
             initView();
             initSerialService();
             initSerialList();
@@ -282,7 +283,7 @@ namespace DaltaRen
                             {
                                 if (!s.Equals(string.Empty))
                                 {
-                                    if (!SerialData.StartsWith("10:")) StringHelper.TraceLine("Comm data:" + s, true);
+                                    if (!s.StartsWith("10:")) StringHelper.TraceLine("Comm data:" + s, true);
                                     HandleReceiveData(s);
                                 }
                             }
@@ -344,7 +345,7 @@ namespace DaltaRen
                     {
                         // The live value frame carries the channel values in datas[1..12].
                         // datas[0] is not read here.
-                        if (datas.Length < 13)
+                        if (datas.Length < 14)
                         {
                             StringHelper.TraceLine("Data length error,ignore:" + str, true);
                             return;
@@ -977,7 +978,7 @@ namespace DaltaRen
                 else param += "-1,";
             }
             //去掉末尾逗号 
-            param.Substring(0, param.Length - 1); 
+            param = param.Substring(0, param.Length - 1);
             Configuration configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
             configuration.AppSettings.Settings["ForceUltraSel"].Value = param;
             configuration.Save(ConfigurationSaveMode.Modified);
@@ -1477,8 +1478,7 @@ namespace DaltaRen
         private void bReadBiaoFileEvent(object sender, MouseButtonEventArgs e){
             Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
             openFileDialog.Multiselect = true;
-            // Several files can be picked, but only FileName, the first one, is read, and it is
-            // parsed as .xls.
+            // Several files can be picked, but only FileName, the first one, is read.
             openFileDialog.Title = "请选择文件";
             openFileDialog.Filter = "Excel(*.xls)|*.xls|Excel(*.xlsx)|*.xlsx";
 
@@ -1487,7 +1487,8 @@ namespace DaltaRen
                 IWorkbook workbook = new XSSFWorkbook();
                 using (FileStream fs = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read))
                 {
-                    workbook = new HSSFWorkbook(fs);
+                    if (Path.GetExtension(openFileDialog.FileName).ToLower() == ".xlsx") workbook = new XSSFWorkbook(fs);
+                    else workbook = new HSSFWorkbook(fs);
                     fs.Close();
                 }
                 // 传感器基础数据
@@ -1724,9 +1725,8 @@ namespace DaltaRen
                       for(int i = 0; i < idList.Length; i++){
                           ComboBox cmb = UIHelper.FindChild<ComboBox>(SensorSelPanel, "S" + (i + 1).ToString()) as ComboBox;
                           int xlh = StringHelper.toInt(idList[i]);
-                          // The bound checked here is the number of channel lists, not the number
-                          // of files in the folder.
-                          if(cmb!=null && xlh>=0 && biaoFileList.Length>xlh){
+                          // The bound is the number of files in this channel's list.
+                          if(cmb!=null && xlh>=0 && biaoFileList[i].Count>xlh){
                               cmb.SelectedIndex = xlh;
                           }
                       }
