@@ -345,7 +345,7 @@ namespace DaltaRen
 
         public void setAxisYRange(double min,double max)
         {
-      
+            setInnerViewLimit(yMin: min, yMax: max);
         }
 
         public void saveImage()
