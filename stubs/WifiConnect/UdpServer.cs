@@ -25,14 +25,22 @@ namespace WifiConnect
         }
 
         /// <summary>
-        /// Starts listening on the port set last; a running listener is stopped first.
+        /// Starts listening on the port set last; a running listener is stopped first. A port that
+        /// cannot be bound ends in ServerStopped.
         /// </summary>
         public void Start()
         {
             Stop();
-            var u = new UdpClient(new IPEndPoint(IPAddress.Any, port));
-            udpClient = u;
-            Task.Run(() => Receive(u));
+            try
+            {
+                var u = new UdpClient(new IPEndPoint(IPAddress.Any, port));
+                udpClient = u;
+                Task.Run(() => Receive(u));
+            }
+            catch (SocketException)
+            {
+                ServerStopped?.Invoke();
+            }
         }
 
         private async Task Receive(UdpClient u)
