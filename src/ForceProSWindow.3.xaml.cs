@@ -27,7 +27,7 @@ namespace DaltaRen
             bool res = false;
             IWorkbook workbook = null;
             // SXSSFWorkbook streams rows so large chunks do not hold every row in memory; the
-            // result is XLSX content whatever extension the chosen file name has.
+            // result is XLSX content.
             workbook = new NPOI.XSSF.Streaming.SXSSFWorkbook();
 
             ISheet sheet1 = workbook.CreateSheet("Usb数据");
@@ -232,7 +232,7 @@ namespace DaltaRen
             }
 
             SaveFileDialog sfd = new SaveFileDialog();
-            sfd.Filter = "Excel(*.xls)|*.xls|Excel(*.csv)|*.csv";
+            sfd.Filter = "Excel(*.xlsx)|*.xlsx|Excel(*.csv)|*.csv";
             sfd.FileName = "UsbData" + DateTime.Now.ToString("yyyyMMdd");
             if (sfd.ShowDialog() == false)
                 return;
@@ -598,18 +598,6 @@ namespace DaltaRen
             }
             return val;
         }
-
-        class AnalysisP
-        {
-            public int pType;
-            public double data;
-
-            public AnalysisP(int pType_, double data_)
-            {
-                pType = pType_;
-                data = data_;
-            }
-        };
 
         /// <summary>
         /// Finds peaks and valleys per channel from the pack averages, then shows the extremes and

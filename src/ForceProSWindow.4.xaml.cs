@@ -107,7 +107,7 @@ namespace DaltaRen
             xhldata[0] = StringHelper.toDouble(tbXHZQ.Text, -1) ;
             xhldata[1] = StringHelper.toDouble(tbXHPL.Text, -1);
             xhldata[2] = StringHelper.toDouble(tbXHJS.Text, -1);
-            xhldata[3] = StringHelper.toDouble(tbJSWC.Text, -1);
+            xhldata[3] = StringHelper.toDouble(tbJSWC.Text.TrimEnd('%'), -1);
 
             ExportXlsHelper.ExportUsbJianData(exportMDL, usbJDDataList, recordGridData, isDataRecord, xhldata);
         }

@@ -14,6 +14,7 @@ using NPOI.SS.UserModel;
 using ScottPlot.Plottable;
 using System.Windows.Threading;
 using System.Windows.Markup;
+using DaltaRen.Model;
 
 namespace DaltaRen
 {
@@ -513,5 +514,224 @@ namespace DaltaRen
         {
             loadCellChoose.Visibility = Visibility.Visible;
         }
+
+        #region 网络连接与数据接收
+        private ForceProSFrame frameReader = new ForceProSFrame();
+
+        /// <summary>
+        /// 连接设备列表中选中的网络设备（未选中时取第一个）
+        /// </summary>
+        private void Border_MouseDown_1(object sender, MouseButtonEventArgs e)
+        {
+            NetMDL net = netDevices.SelectedItem as NetMDL;
+            if (net == null && NetDevices.Count > 0) net = NetDevices[0];
+            if (net == null) return;
+            ConnectDeviceName.Content = net.Name;
+            MainDeviceStatus.Content = "连接中";
+            tcpClient.Connect(net.IP, StringHelper.toInt(net.Port));
+        }
+
+        private void TcpClient_Connected()
+        {
+            Dispatcher.InvokeAsync(() =>
+            {
+                mIsConnect = true;
+                MainDeviceStatus.Content = "已连接";
+                loadCellChoose.Visibility = Visibility.Hidden;
+            });
+        }
+
+        private void TcpClient_Disconnected()
+        {
+            Dispatcher.InvokeAsync(() =>
+            {
+                mIsConnect = false;
+                MainDeviceStatus.Content = "未连接";
+                ConnectDeviceName.Content = "未连接设备";
+            });
+        }
+
+        /// <summary>
+        /// 在接收线程上拼出完整的帧，记下接收时间，再交给界面线程处理
+        /// </summary>
+        private void TcpClient_DataReceived(byte[] block)
+        {
+            DateTime now = DateTime.Now;
+            foreach (byte[] payload in frameReader.Add(block))
+            {
+                Dispatcher.InvokeAsync(() => HandleFrame(payload, now));
+            }
+        }
+
+        private void HandleFrame(byte[] payload, DateTime now)
+        {
+            if (payload[0] == ForceProSFrame.CMD_SENSOR && payload.Length > 1)
+            {
+                // 传感器记录（SenorMDL 的 "2:" 格式）一行，其后一行为标定的 "B+K+B+K..." 串
+                string[] lines = System.Text.Encoding.UTF8.GetString(payload, 1, payload.Length - 1).Split('\n');
+                SenorMDL mdl = new SenorMDL();
+                mdl.InitSenorMDL(lines[0].Trim(), mdl.dic);
+                sensors.Add(mdl);
+                sensorKStrings.Add(lines.Length > 1 ? lines[1].Trim() : "");
+                return;
+            }
+            if (!isPreview && !isJian && !isBiao) return;
+            uint[] raw = ForceProSFrame.ReadSamples(payload, out byte bytes, out uint chanels, out uint size);
+            if (raw == null || chanels == 0 || chanels > 12 || size == 0) return;
+            if (DataBytes != bytes)
+            {
+                // 每点字节数变化时 getDevRatio 随之变化，已载入标定表的斜率按新比例重算
+                DataBytes = bytes;
+                for (int i = 0; i < JianBDData.Length; i++)
+                {
+                    for (int j = 1; j < JianBDData[i].Count; j++)
+                    {
+                        BiaoDingData b = JianBDData[i][j];
+                        double xd = b.L / getDevRatio() / ManSetRatios[i];
+                        double prexd = JianBDData[i][j - 1].L / getDevRatio() / ManSetRatios[i];
+                        b.K = (b.A - JianBDData[i][j - 1].A) / (xd - prexd);
+                        b.B = xd;
+                        JianBDData[i][j] = b;
+                    }
+                }
+            }
+            chanelNum = chanels;
+            DataSize = size;
+            preProcessData(ref raw);
+            int[] data = raw.Select(v => (int)v).ToArray();
+            int[] outdata = filterSize == 1 ? data : FilterData(data);
+            if (outdata.Length < chanelNum) return;
+            DateTime t = catchTimeBase.AddTicks((now - catchBeginTime).Ticks);
+            if (isPreview || isJian)
+            {
+                // 本包各点均匀分布在上一包与本包的时间之间
+                int n = outdata.Length / (int)chanelNum;
+                long step = Math.Max(0, (t - preDt).Ticks) / n;
+                for (int j = 0; j < chanelNum && j < 2; j++)
+                {
+                    for (int k = 0; k < n; k++)
+                    {
+                        chartBuf[j].Add(new MeasureModel
+                        {
+                            DateTime = t.AddTicks(-(n - 1 - k) * step),
+                            Value = calValByBDData(outdata[k * chanelNum + j] - MutlZeroVals[j], j)
+                        });
+                    }
+                }
+                CountCycle(0, ref outdata);
+            }
+            preDt = t;
+            if (startCatch)
+            {
+                allData.Add(new packData { data = outdata, dt = t });
+            }
+            HandleData(outdata, t);
+        }
+        #endregion
+
+        #region 频率计串口
+        private void initSerialService()
+        {
+            serialService = SerialService.GetInstance();
+            serialService.receiveDataEvent += SerialService_receiveDataEvent;
+            SerialDevices.Clear();
+            foreach (string port in System.IO.Ports.SerialPort.GetPortNames())
+            {
+                SerialDevices.Add(new SerialMDL(port));
+            }
+            seriesList.ItemsSource = SerialDevices;
+            if (SerialDevices.Count > 0) seriesList.SelectedIndex = 0;
+        }
+
+        private async void ConnectSerialEvent(object sender, MouseButtonEventArgs e)
+        {
+            if (serialService.GetConnectStatus() == DeviceConnStatus.Connected)
+            {
+                serialService.DisConnect();
+                SerialConBtn.Content = "连接";
+                isSerialConnected = false;
+            }
+            else
+            {
+                SerialMDL s = seriesList.SelectedItem as SerialMDL;
+                if (s != null)
+                {
+                    // 频率计固定为 115200 波特率
+                    s.Baud = "115200";
+                    if (await serialService.Connect(s.Port + ":" + s.Baud))
+                    {
+                        SerialConBtn.Content = "断开";
+                        isSerialConnected = true;
+                    }
+                    else
+                    {
+                        MessageBox.Show("连接失败");
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// 串口文本累积到换行后逐行处理
+        /// </summary>
+        private void SerialService_receiveDataEvent(string data)
+        {
+            if (DeviceConnStatus.Connected != serialService.GetConnectStatus()) return;
+            SerialData += data;
+            if (!SerialData.EndsWith("\n")) return;
+            Dispatcher.InvokeAsync(() =>
+            {
+                foreach (string line in SerialData.Split('\n'))
+                {
+                    if (line.Trim().Length > 0) HandleReceiveData(line.Trim());
+                }
+                SerialData = string.Empty;
+            });
+        }
+
+        /// <summary>
+        /// 频率计的 "12.340Hz" 行经频率标定后按收到的小数位显示
+        /// </summary>
+        private void HandleReceiveData(string str)
+        {
+            if (!str.Contains("Hz")) return;
+            str = str.Replace("Hz", string.Empty).Trim();
+            if (!StringHelper.IsNumeric(str)) return;
+            string[] sps = str.Split('.');
+            int bit = sps.Length == 2 ? sps[1].Length : 0;
+            lbFHz1.Content = StringHelper.toStringByDouble(calFreqByBDData(StringHelper.toDouble(str)), bit);
+            lbSFHz1.Content = lbFHz1.Content;
+        }
+        #endregion
+
+        #region 设备传感器导出
+        /// <summary>
+        /// 每次导出一个传感器：把它的信息与标定串填入标定表，再按标定导出保存为标定文件
+        /// </summary>
+        private void onExportSensorTimer(object sender, EventArgs e)
+        {
+            if (curExportSensorIndex >= sensors.Count)
+            {
+                exportSensorTimer.Stop();
+                lbExportPrompt.Content = "导出完成";
+                freshBiaoFileList(0);
+                freshBiaoFileList(1);
+                return;
+            }
+            SenorMDL s = sensors[curExportSensorIndex];
+            tbMainSenorXH.Text = s.XH;
+            tbMainSenorBH.Text = s.BH;
+            tbMainSenorZLXS.Text = s.ZLXS;
+            tbMainSenorLC.Text = s.LC;
+            RadioButton dw = UIHelper.FindChild<RadioButton>(lableShow, "rbBiaoMainSenorDW_" + s.DW);
+            if (dw != null) dw.IsChecked = true;
+            RadioButton xsw = UIHelper.FindChild<RadioButton>(lableShow, "rbgSenorXSW_" + s.XSW);
+            if (xsw != null) xsw.IsChecked = true;
+            KstringToData(sensorKStrings[curExportSensorIndex]);
+            ExportBiaoXlsEvent(null, null);
+            curExportSensorIndex++;
+            lbExportPrompt.Content = "已导出 " + curExportSensorIndex + "/" + sensors.Count;
+        }
+        #endregion
     }
 }

@@ -1,5 +1,8 @@
+using System.Reflection;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
 
 namespace DaltaRen {
     public partial class ForceProSWindow : Page {
@@ -310,6 +313,305 @@ namespace DaltaRen {
         internal PasswordBox txtPassword = new PasswordBox();
         internal Border passwordOkBorder = new Border();
         internal Border passwordCancelBorder = new Border();
+
+        /// <summary>
+        /// 把上面的控件放进页面：每个控件以字段名命名，表格单元格（Border）内放 TextBox，
+        /// 各选项卡内容叠放在同一格内由可见性切换，设备、传感器和密码窗口浮在页面上。
+        /// </summary>
+        private void BuildLayout() {
+            // 名称即字段名：处理函数与表格按名称查找控件
+            foreach (FieldInfo f in GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance)) {
+                if (f.GetValue(this) is FrameworkElement fe && !(fe is Window)) {
+                    fe.Name = f.Name;
+                }
+            }
+
+            // 标题栏
+            mini.Child = Overlay(Caption("－"), normalMini, mouseOverMini);
+            close.Child = Overlay(Caption("×"), normalClose, mouseOverClose);
+            mouseOverMini.Visibility = mouseOverClose.Visibility = System.Windows.Visibility.Hidden;
+            mini.Width = close.Width = 30;
+            MainDeviceStatus.Content = "未连接";
+            ConnectDeviceName.Content = "未连接设备";
+            titleBorder.Background = Brush("#4D6077");
+            titleBorder.Child = Row(Caption("ForceProS  (点击标题栏选择设备)"), MainDeviceStatus, ConnectDeviceName, lbPower, mini, close);
+
+            // 左栏：传感器信息、模式、频率计、选项卡与设备选择
+            comboxFunType.ItemsSource = new[] { "疲劳试验", "循环力试验", "变动性试验", "计数器试验" };
+            comboxDataType.ItemsSource = new[] { "瞬时值", "平均值" };
+            seriesList.DisplayMemberPath = "Port";
+            normalButton.Content = "测量";
+            labelButton.Content = "标定";
+            settingButton.Content = "设置";
+            radioButtonSp.Children.Add(normalButton);
+            radioButtonSp.Children.Add(labelButton);
+            radioButtonSp.Children.Add(settingButton);
+            netDevices.DisplayMemberPath = "Name";
+            loadCellChoose.Children.Add(Col(Caption("选择设备"), lvSerials, netDevices,
+                Row(Btn(bDeviceConnect, "连接", "#3AD450"), Btn(bDeviceDisConnect, "断开", "#4D6077"))));
+            StackPanel left = Col(Cap("通道1编号", MainSenorBH1), Cap("通道1型号", MainSenorXH1), Cap("通道1量程", MainSenorLC1),
+                Cap("通道1计算", MainSenorJSZB1), Cap("通道2编号", MainSenorBH2), Cap("通道2型号", MainSenorXH2),
+                Cap("通道2量程", MainSenorLC2), Cap("通道2计算", MainSenorJSZB2), Cap("试验类型", comboxFunType),
+                Cap("显示方式", comboxDataType), Cap("频率计串口", seriesList), Btn(SerialConBorder, SerialConBtn, "#3AD450"),
+                Btn(importFreqBDBorder, "导入频率标定", "#3AD450"), radioButtonSp, loadCellChoose);
+            SerialConBtn.Content = "连接";
+            left.Width = 220;
+
+            // 实时值：通道1（大/小显示）、通道2、灵敏度、小参数
+            Val1.Children.Add(Row(lbRealVal1, lbRealUnit1));
+            Val1Panel.Children.Add(Val1);
+            AddStats(Val1Panel, lbFPmax1, lbFPmin1, lbFVmax1, lbFVmin1, lbFPVmax1, lbFPVmin1, lbFPr1, lbFHz1);
+            AddChildren(Val1Panel, Btn(setZeroBorder1, "置零", "#4D6077"), Cap("标定文件", SensorCombo1), Cap("单位", UnitCombo1),
+                Cap("小数位", DecCombo1));
+            AddChildren(Val1Small, lbRealValSmall1, lbRealUnitSmall1, Cap("标定文件", SensorComboSmall1), Cap("单位", UnitComboSmall1),
+                Cap("小数位", DecComboSmall1), Cap("频率(Hz)", lbSFHz1), Btn(setZeroSmallBorder1, "置零", "#4D6077"));
+            Val1Small.Orientation = Orientation.Horizontal;
+            Val2.Children.Add(Row(lbRealVal2, lbRealUnit2));
+            Val2Panel.Children.Add(Val2);
+            AddStats(Val2Panel, lbFPmax2, lbFPmin2, lbFVmax2, lbFVmin2, lbFPVmax2, lbFPVmin2, lbFPr2, lbFHz2);
+            AddChildren(Val2Panel, Btn(setZeroBorder2, "置零", "#4D6077"), Cap("标定文件", SensorCombo2), Cap("单位", UnitCombo2),
+                Cap("小数位", DecCombo2));
+            foreach (Label l in new[] { lbRealVal1, lbRealValSmall1, lbRealVal2, lbRealLMD }) {
+                l.FontSize = 28;
+                l.Content = "--";
+            }
+            AddChildren(spLMD, Cap("灵敏度(mV/V)", lbRealLMD), Cap("标定通道", BiaoChanelCombo), Btn(setBiaoZeroBorder, "置零", "#4D6077"));
+            spLMD.Visibility = System.Windows.Visibility.Collapsed;
+            tbPDYZ.Text = "0";
+            AddChildren(littleParamerPanel, Cap("判断阈值", tbPDYZ), Cap("滤波点数", FilterSel), Cap("采样率", cbSampleRate1),
+                Btn(littleParamSendBorder, "发送", "#3AD450"));
+
+            // 试验结果：周期表、循环力误差、各试验的输入
+            dataGrid.AutoGenerateColumns = false;
+            foreach (string[] c in new[] { new[] { "序号", "Index1" }, new[] { "最大", "Max1" }, new[] { "最小", "Min1" }, new[] { "幅值", "Amp1" },
+                new[] { "序号", "Index2" }, new[] { "最大", "Max2" }, new[] { "最小", "Min2" }, new[] { "幅值", "Amp2" } }) {
+                dataGrid.Columns.Add(new DataGridTextColumn { Header = c[0], Binding = new System.Windows.Data.Binding(c[1]) });
+            }
+            AddChildren(XHLCalcPanel, Cap("峰谷值误差", lbFWWC), Cap("峰谷值重复性", lbFWCFX), Cap("峰值误差", lbFZWC), Cap("峰值重复性", lbFZCFX));
+            tbCJZQ.Text = "10";
+            tbCJSJ.Text = "60";
+            AddChildren(XHLPanel, Cap("采集周期", tbCJZQ), Cap("采集时间(s)", tbCJSJ));
+            AddChildren(BDXPanel, Cap("峰值变动性", lbFZBDX), Cap("峰谷值变动性", lbFWBDX));
+            AddChildren(JSQPanel, Cap("设定次数", tbXHZQ), Cap("循环频率", tbXHPL), Cap("计数次数", tbXHJS), Cap("计数误差", tbJSWC));
+            StackPanel tests = Row(dataGrid, XHLCalcPanel, Overlay(XHLPanel, BDXPanel, JSQPanel));
+            AddChildren(normalPanel, Val1Panel, Val1Small, Val2Panel, spLMD, littleParamerPanel, tests);
+
+            // 测量选项卡：检定信息、曲线与检定表
+            CBCGCCYJ.IsEditable = true;
+            rbMainInfoJDXZ_JD.Content = "检定";
+            rbMainInfoJDXZ_XZ.Content = "校准";
+            lbStartJianDing.Content = "启动采集";
+            btnPreview.Content = "启动预览";
+            btnSelectFile.Content = "选择模板";
+            lbClearJianDingData.Content = "清空表格";
+            lbCaijiTime.Content = "采集时间：0:00";
+            rgbCurv.Content = "曲线";
+            rgbRec.Content = "记录表";
+            WrapPanel info = new WrapPanel();
+            AddChildren(info, Cap("送检单位", tbCGKHMC), Cap("仪器名称", tbCGYQMC), Cap("检定日期", tbCGJDRQ), Cap("型号规格", tbCGXH),
+                Cap("量程", tbCGLC), Cap("出厂编号", tbCGCCBH), Cap("制造厂", tbCGSCCJ), Cap("检定依据", CBCGCCYJ), Cap("地点", tbCGCCDD),
+                Cap("温度", tbCGWD), Cap("湿度", tbCGSD), Row(rbMainInfoJDXZ_JD, rbMainInfoJDXZ_XZ), Cap("采集次数", tbCollectNum),
+                Cap("峰值", cfPeak), Cap("谷值", cfValley), Cap("峰谷差", cfRange));
+            WrapPanel buttons = new WrapPanel();
+            AddChildren(buttons, Btn(bdPreview, btnPreview, "#3AD450"), Btn(bBeginJianDing, lbStartJianDing, "#4D6077"),
+                Btn(bJianReord, "记录", "#3AD450"), Btn(bClearJianDingData, lbClearJianDingData, "#4D6077"),
+                Btn(bExportData, "导出数据", "#4D6077"), Btn(bJianDingBack, "返回", "#4D6077"), Btn(bdSelectFile, btnSelectFile, "#3AD450"),
+                Btn(jianRecordExportBorder, "导出检定记录", "#3AD450"), Btn(jianSelectExportBorder, "选择检定模板", "#3AD450"),
+                Btn(zhengRecordExportBorder, "导出证书", "#3AD450"), Btn(zhengSelectExportBorder, "选择证书模板", "#3AD450"),
+                lbCaijiTime, rgbCurv, rgbRec);
+            plot.Width = 900;
+            plot.Height = 320;
+            AddChildren(curveBottom, plot, Cap("量程下限", tbManSetLCL), Cap("量程上限", tbManSetLCH), Btn(chartLCSetBorder, "设置量程", "#3F53F3"),
+                Btn(clearChartBorder, "清空曲线", "#4D6077"), Btn(saveChartBorder, "保存图片", "#3F53F3"), Btn(allChartBorder, "全部数据", "#3F53F3"),
+                Cap("开始(s)", tbStartTime), Cap("结束(s)", tbEndTime), Btn(zoomChartBorder, "缩放", "#3F53F3"));
+            lbTbUnit.Content = "检定/校准点";
+            string[] jianHeads = { "峰值最大", "峰值最小", "谷值最大", "谷值最小", "峰谷差最大", "峰谷差最小", "平均", "频率(Hz)" };
+            TextBox[] jianPoints = { tbBiaoJD1, tbBiaoJD2, tbBiaoJD3, tbBiaoJD4, tbBiaoJD5, tbBiaoJD6, tbBiaoJD7, tbBiaoJD8, tbBiaoJD9, tbBiaoJD10 };
+            Cell(normalRecord, lbTbUnit, 0, 0);
+            for (int c = 1; c <= 8; c++) {
+                Cell(normalRecord, Caption(jianHeads[c - 1]), 0, c);
+            }
+            for (int r = 1; r <= 10; r++) {
+                Cell(normalRecord, jianPoints[r - 1], r, 0);
+                for (int c = 1; c <= 8; c++) {
+                    Border b = (Border)GetType().GetField("bJian" + r + "_" + c, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this);
+                    b.Child = new TextBox { Width = 90 };
+                    Cell(normalRecord, b, r, c);
+                }
+            }
+            bJian11_1.Child = Caption("相对误差");
+            bJian11_2.Child = Caption("偏移");
+            Cell(normalRecord, bJian11_1, 11, 0);
+            Cell(normalRecord, tbJianLDXDWC, 11, 1);
+            Cell(normalRecord, bJian11_2, 11, 2);
+            Cell(normalRecord, tbJianLDPY, 11, 3);
+            Cell(normalRecord, bJian11_3, 11, 4);
+            normalBottom.Children.Add(normalRecord);
+            normalBottom.Visibility = System.Windows.Visibility.Hidden;
+            rgbCurv.IsChecked = true;
+            AddChildren(normalShow, info, buttons, Overlay(curveBottom, normalBottom));
+
+            // 标定选项卡
+            lbStartBiaoDing.Content = "开始标定";
+            foreach (RadioButton rb in new[] { rbBiaoMainSenorDW_N, rbBiaoMainSenorDW_kN, rbBiaoMainSenorDW_MN, rbBiaoMainSenorDW_Nm,
+                rbBiaoMainSenorDW_kNm, rbBiaoMainSenorDW_Nmm, rbgSenorXSW_1, rbgSenorXSW_2, rbgSenorXSW_3, rbgSenorXSW_4 }) {
+                rb.Content = rb.Name.Substring(rb.Name.LastIndexOf('_') + 1);
+            }
+            rbBiaooFX_Y.Content = "压向";
+            rbBiaooFX_L.Content = "拉向";
+            rbgMainSenorBDDS_5.Content = "5点";
+            rbgMainSenorBDDS_8.Content = "8点";
+            rbgMainSenorBDDS_0.Content = "自定义";
+            lbMainSenorBDDS.Content = "点";
+            tbMainSenorBDDS_0.Visibility = lbMainSenorBDDS.Visibility = System.Windows.Visibility.Hidden;
+            tbMainSenorZLXS.Text = "9.8";
+            WrapPanel biaoInfo = new WrapPanel();
+            AddChildren(biaoInfo, Cap("型号", tbMainSenorXH), Cap("量程", tbMainSenorLC), Cap("编号", tbMainSenorBH), Cap("重力加速度", tbMainSenorZLXS),
+                Cap("单位", Row(rbBiaoMainSenorDW_N, rbBiaoMainSenorDW_kN, rbBiaoMainSenorDW_MN, rbBiaoMainSenorDW_Nm, rbBiaoMainSenorDW_kNm, rbBiaoMainSenorDW_Nmm)),
+                Cap("方向", Row(rbBiaooFX_Y, rbBiaooFX_L)),
+                Cap("标定点数", Row(rbgMainSenorBDDS_5, rbgMainSenorBDDS_8, rbgMainSenorBDDS_0, tbMainSenorBDDS_0, lbMainSenorBDDS)),
+                Cap("小数位", Row(rbgSenorXSW_1, rbgSenorXSW_2, rbgSenorXSW_3, rbgSenorXSW_4)),
+                Cap("系数AY", tbMainSenorBDXSAY), Cap("系数BY", tbMainSenorBDXSBY), Cap("系数AL", tbMainSenorBDXSAL), Cap("系数BL", tbMainSenorBDXSBL));
+            WrapPanel biaoButtons = new WrapPanel();
+            AddChildren(biaoButtons, Btn(bBeginBiao, lbStartBiaoDing, "#4D6077"), Btn(bBiaoSetRecord, "记录", "#3AD450"),
+                Btn(bBiaoSave, "保存标定", "#3F53F3"), Btn(bExportBiaoXls, "导出标定", "#3AD450"), Btn(readBiaoFileBorder, "读取标定文件", "#3F53F3"),
+                Btn(exportDeviceBiaoBorder, "导出设备传感器", "#3F53F3"), Btn(bBiaoBack, "返回", "#4D6077"));
+            TextBox[] biaoPoints = { tbMainBiaoBDD1, tbMainBiaoBDD2, tbMainBiaoBDD3, tbMainBiaoBDD4, tbMainBiaoBDD5, tbMainBiaoBDD6,
+                tbMainBiaoBDD7, tbMainBiaoBDD8, tbMainBiaoBDD9, tbMainBiaoBDD10, tbMainBiaoBDD11 };
+            string[] biaoHeads = { "标定点", "仪器示值1", "仪器示值2", "仪器示值3", "平均值" };
+            for (int c = 0; c <= 4; c++) {
+                Cell(tableBiao, Caption(biaoHeads[c]), 0, c);
+            }
+            for (int r = 1; r <= 11; r++) {
+                Cell(tableBiao, biaoPoints[r - 1], r, 0);
+                for (int c = 1; c <= 4; c++) {
+                    Border b = (Border)GetType().GetField("bBiao" + r + "_" + c, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this);
+                    b.Child = (TextBox)GetType().GetField("tbBiaoVal" + r + "_" + c, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this);
+                    ((TextBox)b.Child).Width = 110;
+                    Cell(tableBiao, b, r, c);
+                }
+            }
+            AddChildren(lableShow, biaoInfo, biaoButtons, tableBiao);
+
+            // 设置选项卡
+            foreach (ComboBox cb in new[] { cbSampleRate, cbFirstPeakRate, cbPeakRate }) {
+                cb.Width = 100;
+            }
+            AddChildren(ControlParmPanel, Cap("采样率", cbSampleRate), Cap("首峰采样率", cbFirstPeakRate), Cap("峰值采样率", cbPeakRate),
+                Btn(ParmSend, "发送参数", "#3F53F3"));
+            AddChildren(Ratio1, Cap("系数", tbRatio), Btn(ratioSendBorder, "发送", "#3F53F3"));
+            TextBox[] ratios = { tbRatio1, tbRatio2, tbRatio3, tbRatio4, tbRatio5, tbRatio6, tbRatio7, tbRatio8, tbRatio9, tbRatio10, tbRatio11, tbRatio12 };
+            StackPanel ratio12Panel = new StackPanel();
+            for (int i = 0; i < 12; i++) {
+                ratio12Panel.Children.Add(Cap("通道" + (i + 1) + "系数", ratios[i]));
+            }
+            Ratio12.Content = ratio12Panel;
+            Ratio12.Height = 300;
+            AddChildren(RatioPanel, Ratio1, Ratio12);
+            ControlParmPanel.Visibility = RatioPanel.Visibility = System.Windows.Visibility.Hidden;
+            Cell(settingShow, Row(Btn(ParmSetting, "参数设置", "#3F53F3"), Btn(RatioSetting, "系数设置", "#3F53F3")), 0, 0);
+            Cell(settingShow, ControlParmPanel, 1, 0);
+            Cell(settingShow, RatioPanel, 2, 0);
+
+            lableShow.Visibility = settingShow.Visibility = System.Windows.Visibility.Hidden;
+            Grid tabs = Overlay(normalShow, lableShow, settingShow);
+            normal.Child = Col(normalPanel, tabs);
+
+            // 浮动窗口：传感器选择与密码
+            lvSenor.DisplayMemberPath = "Name";
+            lvSenor.Height = 200;
+            sensorChoose.Children.Add(Dialog(Caption("设备传感器"), lvSenor, lbExportPrompt,
+                Row(Btn(reSearchSenorBorder, "刷新", "#3AD450"), Btn(exportSenorBorder, "导出", "#3AD450"), Btn(sensorChooseCloseBorder, "关闭", "#4D6077"))));
+            txtPassword.Width = 160;
+            checkedPassword.Children.Add(Dialog(Caption("请输入密码"), txtPassword,
+                Row(Btn(passwordOkBorder, "确定", "#3AD450"), Btn(passwordCancelBorder, "取消", "#4D6077"))));
+            sensorChoose.Visibility = checkedPassword.Visibility = System.Windows.Visibility.Hidden;
+
+            Grid root = new Grid();
+            root.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            root.RowDefinitions.Add(new RowDefinition());
+            Cell(root, titleBorder, 0, 0);
+            DockPanel body = new DockPanel();
+            DockPanel.SetDock(left, Dock.Left);
+            body.Children.Add(left);
+            body.Children.Add(new ScrollViewer { Content = normal, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto });
+            Cell(root, body, 1, 0);
+            foreach (Grid g in new[] { sensorChoose, checkedPassword }) {
+                Cell(root, g, 0, 0);
+                Grid.SetRowSpan(g, 2);
+            }
+            Content = root;
+        }
+
+        private static SolidColorBrush Brush(string color) {
+            return (SolidColorBrush)new BrushConverter().ConvertFromString(color);
+        }
+
+        private static TextBlock Caption(string text) {
+            return new TextBlock { Text = text, Margin = new Thickness(4), VerticalAlignment = VerticalAlignment.Center };
+        }
+
+        private static void AddChildren(Panel panel, params UIElement[] children) {
+            foreach (UIElement c in children) panel.Children.Add(c);
+        }
+
+        private static StackPanel Row(params UIElement[] children) {
+            StackPanel p = new StackPanel { Orientation = Orientation.Horizontal };
+            AddChildren(p, children);
+            return p;
+        }
+
+        private static StackPanel Col(params UIElement[] children) {
+            StackPanel p = new StackPanel();
+            AddChildren(p, children);
+            return p;
+        }
+
+        // 叠放在同一格内，由可见性决定显示哪一个
+        private static Grid Overlay(params UIElement[] children) {
+            Grid g = new Grid();
+            AddChildren(g, children);
+            return g;
+        }
+
+        private static StackPanel Cap(string caption, FrameworkElement e) {
+            if (e is TextBox || e is ComboBox) e.MinWidth = 90;
+            return Row(Caption(caption), e);
+        }
+
+        private static void AddStats(Panel panel, params Label[] stats) {
+            string[] caps = { "峰值最大", "峰值最小", "谷值最大", "谷值最小", "峰谷差最大", "峰谷差最小", "峰值比", "频率(Hz)" };
+            for (int i = 0; i < stats.Length; i++) {
+                stats[i].Content = "--";
+                panel.Children.Add(Cap(caps[i], stats[i]));
+            }
+        }
+
+        private static Border Btn(Border b, object content, string color) {
+            b.Child = content is string s ? Caption(s) : (UIElement)content;
+            b.Background = Brush(color);
+            b.Margin = new Thickness(4);
+            b.Padding = new Thickness(6, 2, 6, 2);
+            b.Cursor = Cursors.Hand;
+            if (content is Label l) l.Foreground = Brushes.White;
+            else ((TextBlock)b.Child).Foreground = Brushes.White;
+            return b;
+        }
+
+        private static void Cell(Grid g, UIElement e, int row, int col) {
+            while (g.RowDefinitions.Count <= row) g.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            while (g.ColumnDefinitions.Count <= col) g.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            Grid.SetRow(e, row);
+            Grid.SetColumn(e, col);
+            g.Children.Add(e);
+        }
+
+        private static Border Dialog(params UIElement[] children) {
+            return new Border {
+                Child = Col(children), Background = Brushes.White, BorderBrush = Brushes.Gray, BorderThickness = new Thickness(1),
+                Padding = new Thickness(10), HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center
+            };
+        }
 
         /// <summary>
         /// Only attaches event handlers to the controls created above and sets no values. It must

@@ -1,4 +1,3 @@
-using DaltaRen.Models;
 using ScottPlot.Plottable;
 using System;
 using System.Windows.Controls;
@@ -8,6 +7,13 @@ namespace DaltaRen
     //定标
     public partial class ForceProSWindow : Page
     {
+        // 页面状态，与 formState 的整数值比较
+        static class FormState
+        {
+            public const int NORMAL = 1;
+            public const int LITTLE_PARAMEN = 3;
+        }
+
         private struct BiaoDingData
         {
             public double A;//A为直线斜率

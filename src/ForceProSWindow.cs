@@ -142,6 +142,41 @@ namespace DaltaRen
         }
 
         /// <summary>
+        /// 每个 AD 计数对应的电压，随每点字节数 DataBytes 变化
+        /// </summary>
+        double getDevRatio()
+        {
+            double per = 2.956e-6;
+            if (DataBytes == 3)
+                per = 1.138e-6;
+            else if (DataBytes == 2)
+                per = 0.000152588;
+            return per;
+        }
+
+        /// <summary>
+        /// 由 CountCycle 在 msDuration 内数到的周期数计算通道1的循环频率，经频率标定表换算后取最近
+        /// avgNum 次的平均显示；计数器试验时同时显示次数与频率。
+        /// </summary>
+        void CountFFT(double msDuration)
+        {
+            double freq = calFreqByBDData((cycleCount[0] - oldCycleCount[0]) * 1000.0 / msDuration);
+            oldCycleCount[0] = cycleCount[0];
+            FFTBufs[0].Add(freq);
+            if (FFTBufs[0].Count > avgNum) FFTBufs[0].RemoveAt(0);
+            double avg = 0;
+            foreach (double f in FFTBufs[0]) avg += f;
+            lbFHz1.Content = StringHelper.toStringByDouble(avg / FFTBufs[0].Count, 2);
+            lbSFHz1.Content = lbFHz1.Content;
+            lbFHz2.Content = lbFHz1.Content;
+            if (curRunMode == 3 && isJian)
+            {
+                tbXHJS.Text = cycleCount[0].ToString();
+                tbXHPL.Text = lbFHz1.Content.ToString();
+            }
+        }
+
+        /// <summary>
         /// Data is interleaved by channel, so sample i of channel j sits at i * chanelNum + j; the
         /// array must hold DataSize * chanelNum values.
         /// </summary>
@@ -373,7 +408,7 @@ namespace DaltaRen
                 // calibration table sets a real limit.
                 defaultMaxVal[i] = double.MaxValue;
                 preVal[i] = 0;
-                chartBuf[i] = new List<DaltaRen.Model.MeasureModel>();
+                chartBuf[i] = new List<MeasureModel>();
             }
 
             FilterSel.ItemsSource = filterList;
@@ -843,10 +878,12 @@ namespace DaltaRen
                     isLoadBiao[index - 1] = true;
                 }
             }
-            // Both channel 1 combos are kept on the same selection, whichever channel raised the
-            // event.
-            SensorComboSmall1.SelectedIndex = cb.SelectedIndex;
-            SensorCombo1.SelectedIndex = cb.SelectedIndex;
+            // The two channel 1 combos are kept on the same selection.
+            if (index == 1)
+            {
+                SensorComboSmall1.SelectedIndex = cb.SelectedIndex;
+                SensorCombo1.SelectedIndex = cb.SelectedIndex;
+            }
         }
 
         void UnitSel1_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -5,8 +5,10 @@ using NPOI.SS.UserModel;
 using ScottPlot.Plottable;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -37,6 +39,141 @@ namespace DaltaRen
         private List<PVData>[] PVMarkPointList = { new List<PVData>(), new List<PVData>() };
 
         private string exportDataFileName = "";
+
+        // 采集数据
+        List<packData> allData = new List<packData>();
+        uint chanelNum = 2;         // 通道数，由数据包更新
+        uint DataSize = 0;          // 每包每通道的点数
+        byte DataBytes = 3;         // 每点的字节数
+        int DataBit = 6;            // 灵敏度显示的小数位
+        int[] realDeviceVals = new int[12];
+        // 峰谷值从整型极值开始，第一个采样即替换
+        int[] Fpmax = Enumerable.Repeat(int.MinValue, 12).ToArray(), Fvmax = Enumerable.Repeat(int.MinValue, 12).ToArray(),
+            Fpvmax = Enumerable.Repeat(int.MinValue, 12).ToArray();
+        int[] Fpmin = Enumerable.Repeat(int.MaxValue, 12).ToArray(), Fvmin = Enumerable.Repeat(int.MaxValue, 12).ToArray(),
+            Fpvmin = Enumerable.Repeat(int.MaxValue, 12).ToArray();
+        double[] MutlZeroVals = new double[12];
+        double[] ManSetRatios = { 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 };
+        double[] zeroADs = new double[12];
+        double[] defaultMaxVal = new double[12];
+        uint[] preVal = new uint[12];
+        List<BiaoDingData>[] JianBDData = new List<BiaoDingData>[12];
+        List<BiaoDingData> FreqBDData = new List<BiaoDingData>();
+        List<double>[] FFTBufs = new List<double>[12];
+        List<double>[] FFTAvgs = new List<double>[12];
+        List<MeasureModel>[] chartBuf = new List<MeasureModel>[12];
+        List<double> realBufs1 = new List<double>(), realBufs2 = new List<double>(), lmdBufs = new List<double>();
+        int avgNum = 10;
+
+        // 运行状态
+        int formState = FormState.NORMAL;
+        int curRunMode = 0, preRunMode = 0;
+        int datashowType = 0;
+        int curBiaoChanel = 0;
+        int passwordState = 0;
+        int insertNum = 0;
+        int filterSize = 1;
+        int collectionMode = 0;
+        int sampleRate = 250000;
+        int catchTime = 300;
+        int collectTime = 60;
+        int collectCycle = 10;
+        int catchCount = 0;
+        double cycleThreshold = 0;
+        int[] cycleCount = new int[12], oldCycleCount = new int[12];
+        int bFindSmallCount = 0, bFindBigCount = 0;
+        bool cycleRecalc = false;
+        int cycleRecordTime = 0;
+        bool isPreview = false, isJian = false, isBiao = false, startCatch = false;
+        bool mIsConnect = false, isSerialConnected = false;
+        bool[] isLoadBiao = new bool[12];
+        DateTime catchTimeBase = new DateTime(2000, 1, 1);
+        DispatcherTimer catchTimer = new DispatcherTimer(), delayTimer = new DispatcherTimer(), exportSensorTimer = new DispatcherTimer();
+        System.ComponentModel.BackgroundWorker worker = new System.ComponentModel.BackgroundWorker();
+        System.ComponentModel.BackgroundWorker drawWorker = new System.ComponentModel.BackgroundWorker();
+        ProcessDlg processDlg = new ProcessDlg();
+
+        // 单位、小数位与采样率
+        List<KeyValuePair<string, int>> sampleRateList = new List<KeyValuePair<string, int>>
+        {
+            new KeyValuePair<string, int>("1k", 0), new KeyValuePair<string, int>("2k", 1), new KeyValuePair<string, int>("5k", 2),
+            new KeyValuePair<string, int>("10k", 3), new KeyValuePair<string, int>("50k", 4), new KeyValuePair<string, int>("100k", 5),
+            new KeyValuePair<string, int>("200k", 6), new KeyValuePair<string, int>("250k", 7), new KeyValuePair<string, int>("500k", 8),
+            new KeyValuePair<string, int>("1M", 9)
+        };
+        List<int> filterList = new List<int> { 1, 2, 4, 8, 16 };
+        List<int> xswList = new List<int> { 1, 2, 3, 4, 5, 6 };
+        // 索引+1 即 GetUnitVal 的单位编号：力 1-6，扭矩 11-16
+        List<string>[] unitLists = { new List<string> { "N", "kN", "MN", "kgf", "tf", "mV/V" },
+            new List<string> { "Nm", "kNm", "Nmm", "kgm", "kgcm", "lbin" } };
+        string[] senorDW = { "N", "N", "N", "N", "N", "N", "N", "N", "N", "N", "N", "N" };
+        int[] senorXSW = { 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2 };
+        int[] unitState = { 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 };
+        int[] curUnitList = new int[12];
+        decimal defaultZLJSD = 9.8M;
+
+        // 标定与检定表格
+        ObservableCollection<string>[] biaoFileList = new ObservableCollection<string>[12];
+        Dictionary<string, FrameworkElement> biaoControls = new Dictionary<string, FrameworkElement>();
+        Border selectBorder = null;
+        int currPoint = 0;
+        List<SenorBDData> senorDataList = new List<SenorBDData>();
+        List<double> BDDZList = new List<double>();
+        ObservableCollection<GridData> gridDatas = new ObservableCollection<GridData>();
+        double[,,] recordGridData = new double[2, 11, 3];
+        double[] xhldata = new double[8];
+        bool[] isDataRecord = new bool[2];
+        Dictionary<string, Control> parameterDic = new Dictionary<string, Control>();
+        ObservableCollection<string> YJFileList = new ObservableCollection<string>();
+        List<MarkPoint> markPoints = new List<MarkPoint>();
+
+        // 设备与传感器
+        string mDeviceIP = System.Configuration.ConfigurationManager.AppSettings["ForceProSIP"] ?? "127.0.0.1";
+        ObservableCollection<NetMDL> NetDevices = new ObservableCollection<NetMDL>();
+        ObservableCollection<SerialMDL> SerialDevices = new ObservableCollection<SerialMDL>();
+        string SerialData = string.Empty;
+        ObservableCollection<SenorMDL> sensors = new ObservableCollection<SenorMDL>();
+        List<string> sensorKStrings = new List<string>();
+        int curExportSensorIndex = 0;
+
+        public ForceProSWindow()
+        {
+            BuildLayout();
+            // 只连接一次事件，重复调用会使每个事件触发两次
+            InitializeLayout();
+            Chart = new ScottChart(plot.Plot);
+            tcpClient = new TcpClientByte();
+            tcpClient.Connected += TcpClient_Connected;
+            tcpClient.Disconnected += TcpClient_Disconnected;
+            tcpClient.DataReceived += TcpClient_DataReceived;
+            catchTimer.Interval = TimeSpan.FromSeconds(1);
+            catchTimer.Tick += onCatchTimer;
+            delayTimer.Interval = TimeSpan.FromMilliseconds(500);
+            delayTimer.Tick += onDelayTimer;
+            exportSensorTimer.Interval = TimeSpan.FromMilliseconds(300);
+            exportSensorTimer.Tick += onExportSensorTimer;
+            this.Loaded += ForceProSWindow_Loaded;
+        }
+
+        private void ForceProSWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            // 页面每次导航回来都会触发 Loaded，初始化只做一次
+            this.Loaded -= ForceProSWindow_Loaded;
+            initSerialService();
+            initView();
+            addIsChecked();
+            comboxFunType.SelectedIndex = 0;
+            comboxDataType.SelectedIndex = 0;
+            normalButton.IsChecked = true;
+            loadCellChoose.Visibility = Visibility.Visible;
+        }
+
+        // 预览停止后再启动检定
+        private void onDelayTimer(object sender, EventArgs e)
+        {
+            delayTimer.Stop();
+            bBeginJianDing_MouseDown(null, null);
+        }
 
 
 
