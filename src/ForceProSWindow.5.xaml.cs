@@ -572,7 +572,7 @@ namespace DaltaRen
                 SenorMDL mdl = new SenorMDL();
                 mdl.InitSenorMDL(lines[0].Trim(), mdl.dic);
                 sensors.Add(mdl);
-                sensorKStrings.Add(lines.Length > 1 ? lines[1].Trim() : "");
+                sensorKStrings[mdl] = lines.Length > 1 ? lines[1].Trim() : "";
                 return;
             }
             if (!isPreview && !isJian && !isBiao) return;
@@ -609,6 +609,8 @@ namespace DaltaRen
                 long step = Math.Max(0, (t - preDt).Ticks) / n;
                 for (int j = 0; j < chanelNum && j < 2; j++)
                 {
+                    // 与 HandleData 一致：只有载入标定表的通道上曲线
+                    if (!isLoadBiao[j]) continue;
                     for (int k = 0; k < n; k++)
                     {
                         chartBuf[j].Add(new MeasureModel
@@ -710,9 +712,10 @@ namespace DaltaRen
         /// </summary>
         private void onExportSensorTimer(object sender, EventArgs e)
         {
+            // 导出时会弹出保存对话框，计时器先停，避免对话框打开期间再次触发
+            exportSensorTimer.Stop();
             if (curExportSensorIndex >= sensors.Count)
             {
-                exportSensorTimer.Stop();
                 lbExportPrompt.Content = "导出完成";
                 freshBiaoFileList(0);
                 freshBiaoFileList(1);
@@ -727,10 +730,11 @@ namespace DaltaRen
             if (dw != null) dw.IsChecked = true;
             RadioButton xsw = UIHelper.FindChild<RadioButton>(lableShow, "rbgSenorXSW_" + s.XSW);
             if (xsw != null) xsw.IsChecked = true;
-            KstringToData(sensorKStrings[curExportSensorIndex]);
+            KstringToData(sensorKStrings[s]);
             ExportBiaoXlsEvent(null, null);
             curExportSensorIndex++;
             lbExportPrompt.Content = "已导出 " + curExportSensorIndex + "/" + sensors.Count;
+            exportSensorTimer.Start();
         }
         #endregion
     }

@@ -133,7 +133,7 @@ namespace DaltaRen
         ObservableCollection<SerialMDL> SerialDevices = new ObservableCollection<SerialMDL>();
         string SerialData = string.Empty;
         ObservableCollection<SenorMDL> sensors = new ObservableCollection<SenorMDL>();
-        List<string> sensorKStrings = new List<string>();
+        Dictionary<SenorMDL, string> sensorKStrings = new Dictionary<SenorMDL, string>();   // 传感器的标定串
         int curExportSensorIndex = 0;
 
         public ForceProSWindow()
