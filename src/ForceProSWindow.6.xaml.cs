@@ -331,6 +331,7 @@ namespace DaltaRen {
             close.Child = Overlay(Caption("×"), normalClose, mouseOverClose);
             mouseOverMini.Visibility = mouseOverClose.Visibility = System.Windows.Visibility.Hidden;
             mini.Width = close.Width = 30;
+            mini.Background = close.Background = Brushes.Transparent;
             MainDeviceStatus.Content = "未连接";
             ConnectDeviceName.Content = "未连接设备";
             titleBorder.Background = Brush("#4D6077");
@@ -526,6 +527,8 @@ namespace DaltaRen {
             checkedPassword.Children.Add(Dialog(Caption("请输入密码"), txtPassword,
                 Row(Btn(passwordOkBorder, "确定", "#3AD450"), Btn(passwordCancelBorder, "取消", "#4D6077"))));
             sensorChoose.Visibility = checkedPassword.Visibility = System.Windows.Visibility.Hidden;
+            // 半透明底色挡住下面的页面，窗口关闭前不能操作其它控件
+            sensorChoose.Background = checkedPassword.Background = Brush("#80000000");
 
             Grid root = new Grid();
             root.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
