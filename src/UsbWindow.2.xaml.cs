@@ -1,7 +1,4 @@
 using DaltaRen.Model;
-using LiveCharts;
-using LiveCharts.Configurations;
-using LiveCharts.Wpf;
 using NPOI.HSSF.UserModel;
 using System;
 using System.Collections.Generic;
@@ -148,6 +145,7 @@ namespace DaltaRen
             {
                 if (CH375DLL.CH375OpenDevice(i) != new IntPtr(-1))
                 {
+                    mIndex = i;
                     this.OnOpenCH375Device();
                     break;
                 }
@@ -317,9 +315,9 @@ namespace DaltaRen
                 #region 实时数据显示
                 if (formState == 1)//页面1单显
                 {
-                    lbFPmax1.Content = GetUnitVal(calValByBDData(Fpmax[0] - MutlZeroVals[0]), 0);
-                    lbFVmin1.Content = GetUnitVal(calValByBDData(Fvmin[0] - MutlZeroVals[0]), 0);
-                    double v = calValByBDData(data[0] - MutlZeroVals[0]);
+                    lbFPmax1.Content = GetUnitVal(calValByBDData(Fpmax[0] - MutlZeroVals[0], 0), 0);
+                    lbFVmin1.Content = GetUnitVal(calValByBDData(Fvmin[0] - MutlZeroVals[0], 0), 0);
+                    double v = calValByBDData(data[0] - MutlZeroVals[0], 0);
                     realBufs1.Add(v);
                     // The buffer is trimmed once it reaches avgNum, so the rolling average covers
                     // at most avgNum-1 samples.
@@ -344,13 +342,13 @@ namespace DaltaRen
                         if (realBufs2.Count >= avgNum)
                             realBufs2.RemoveAt(0);
                         if (datashowType == 0)
-                            lbRealVal2.Content = GetUnitVal(v2, 0);
+                            lbRealVal2.Content = GetUnitVal(v2, 1);
                         else
                         {
                             double tmpval = 0;
                             foreach (double dou in realBufs2)
                                 tmpval += dou;
-                            lbRealVal2.Content = GetUnitVal(tmpval / realBufs2.Count, 0);
+                            lbRealVal2.Content = GetUnitVal(tmpval / realBufs2.Count, 1);
                         }
                     }
                     #region 采样数据插入存储
@@ -480,7 +478,7 @@ namespace DaltaRen
         /// sample. preVal carries over between calls, so the first outlier of a packet takes the
         /// last value of the previous one.
         /// </summary>
-        private void preProcessData(ref uint[] data)
+        private void preProcessData(ref int[] data)
         {
             for (int i = 0; i < chanelNum; i++)
             {
@@ -618,6 +616,7 @@ namespace DaltaRen
                         if (isReverseSignal)
                             data[m] = -data[m];
                     }
+                    preProcessData(ref data);
                     #endregion
                     #region 数据入队
                     // The timestamp is catchTimeBase plus the wall-clock time elapsed since
@@ -860,11 +859,6 @@ namespace DaltaRen
                 PVMarkPointList[i] = new List<PVData>();
             }
         }
-        struct PVData
-        {
-            public DateTime dt;
-            public int index;
-        };
         private void freshYJFileList()
         {
             YJFileList.Clear();

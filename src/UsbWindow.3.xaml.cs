@@ -19,7 +19,6 @@ using System.Windows.Resources;
 using System.Security.Cryptography;
 using System.Windows.Threading;
 using NPOI.SS.Util;
-using LiveCharts.Wpf;
 using NPOI.SS.Formula;
 using NPOI.HSSF.UserModel;
 using System.Security.Policy;
@@ -155,7 +154,7 @@ namespace DaltaRen
                 mSendBuf[5] = (byte)(packSize >> 8);
                 mSendBuf[6] = (byte)(packSize);
                 mSendBuf[7] = (byte)(((KeyValuePair<string, int>)cbSampleRate.SelectedValue).Value);
-                mSendBuf[8] = (byte)(chanelNum);
+                mSendBuf[8] = (byte)(chanelSel);
                 mSendBuf[9] = (byte)byte.Parse(cbFormat.SelectedValue.ToString());
                 // Ratios are always sent as 3 bytes each. That caps the scaled value at 0xFFFFFF,
                 // so a ratio above about 16.777215 loses its high byte.
@@ -524,10 +523,13 @@ namespace DaltaRen
                 // The combo name's digits pick the sensor slot, so SensorCombo1 maps to slot 0.
                 isLoadBiao[index1 - 1] = true;
             }
-            //改变小窗口combo
-            SensorComboSmall1.SelectedIndex = cb.SelectedIndex;
-            //同步大窗口combo
-            SensorCombo1.SelectedIndex = cb.SelectedIndex;
+            if (index1 == 1)
+            {
+                //改变小窗口combo
+                SensorComboSmall1.SelectedIndex = cb.SelectedIndex;
+                //同步大窗口combo
+                SensorCombo1.SelectedIndex = cb.SelectedIndex;
+            }
         }
         //选择单位
         private void UnitSel1_SelectionChanged(object sender, SelectionChangedEventArgs e)

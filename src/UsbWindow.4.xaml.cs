@@ -23,11 +23,7 @@ using NPOI.XSSF.UserModel;
 using System.Windows.Controls.Primitives;
 
 using SeriesPoint = System.Collections.Generic.KeyValuePair<double, double>;
-using LiveCharts;
-using LiveCharts.Defaults;
-using LiveCharts.Wpf;
 using System.Diagnostics.Eventing.Reader;
-using LiveCharts.Helpers;
 using ScottPlot;
 using ScottPlot.Plottables;
 using System.Windows.Media.Effects;

@@ -1,9 +1,6 @@
 namespace DaltaRen
 {
-    using DaltaRen.DB;
     using DaltaRen.Model;
-    using Beetle;
-    using Log4NetLib;
     using NPOI.Util;
     using ScottPlot;
     using ScottPlot.WPF;
@@ -16,7 +13,6 @@ namespace DaltaRen
     using System.Windows.Input;
 
     using System.Windows.Media.Effects;
-    using DaltaRen.USB;
     /// <summary>
     /// Interaction logic for UsbWindow.xaml
     /// </summary>
@@ -955,7 +951,7 @@ namespace DaltaRen
             xhldata[0] = StringHelper.toDouble(tbXHZQ.Text,-1);
             xhldata[1] = StringHelper.toDouble(tbXHPL.Text, -1);
             xhldata[2] = StringHelper.toDouble(tbXHJS.Text, -1);
-            xhldata[3] = StringHelper.toDouble(tbJSWC.Text, -1);
+            xhldata[3] = StringHelper.toDouble(tbJSWC.Text.TrimEnd('%'), -1);
             ExportXlsHelper.ExportUsbJianData(usb, datas, recordGridData, isDataRecord,xhldata);
         }
 

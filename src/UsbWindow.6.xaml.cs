@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using log4net;
-using LiveCharts;
-using LiveCharts.Wpf;
 using Microsoft.Win32;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
@@ -742,6 +740,7 @@ namespace DaltaRen
             // Both sample-rate boxes are kept on the same index, whichever one was changed.
             cbSampleRate.SelectedIndex = cb.SelectedIndex;
             cbSampleRate1.SelectedIndex = cb.SelectedIndex;
+            setCatchTime(cb.SelectedIndex);
         }
 
         private void PlotMouseMove(Object sender, MouseEventArgs e)

@@ -1,10 +1,4 @@
 using DaltaRen.Model;
-using ForceCalibrationAssistant;
-using ForceCalibrationAssistant.Model;
-using ForceCalibrationAssistant.Pages;
-using ForceCalibrationAssistant.Service;
-using LiveCharts;
-using LiveCharts.Wpf;
 using Microsoft.Win32;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;

@@ -76,5 +76,44 @@ namespace DaltaRen
             public int[] data;
             public DateTime dt;
         }
+
+        /// <summary>
+        /// Turning-point types of AnalysisP.pType and the analysis lists.
+        /// </summary>
+        static class pValleyFlag
+        {
+            public const int peak = 0;
+            public const int valley = 1;
+        }
+
+        /// <summary>
+        /// Collection runs, by the index of comboxFunType: 1 collects automatically until
+        /// collectTime or collectCycle is reached, 2 until it is stopped.
+        /// </summary>
+        enum TestType
+        {
+            AUTO_COLLECT = 1,
+            MANUAL_COLLECT = 2
+        }
+
+        /// <summary>
+        /// Analysis after a capture, by the index of comboxFunType: 0 dynamic measurement, 1 cyclic
+        /// force, 2 its variability, 3 the cycle counter.
+        /// </summary>
+        enum RunModeState
+        {
+            RUN_DONGTAI = 0,
+            RUN_SLOW = 1,
+            RUN_PINLV = 2,
+            RUN_WEICHUAN = 3
+        }
+
+        /// <summary>
+        /// Value shown, by the index of comboxDataType: 0 the instant value, 1 the rolling average.
+        /// </summary>
+        enum DataShowType
+        {
+            DATASHOW_HMI = 1
+        }
     }
 }
