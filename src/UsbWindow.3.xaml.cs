@@ -12,7 +12,6 @@ using ScottPlot;
 using ScottPlot.Renderable;
 using ScottPlot.Plottable;
 using System.Data;
-using Forms = System.Windows.Forms;
 using System.Windows.Shell;
 using System.Text.RegularExpressions;
 using System.Windows.Resources;

@@ -1,3 +1,4 @@
+using DaltaRen.Model;
 using Microsoft.Win32;
 using NPOI.HPSF;
 using NPOI.HSSF.UserModel;
