@@ -157,14 +157,19 @@ namespace DaltaRen
 
         public void CH375NOTIFYROUTINE(uint iEventStatus)
         {
-            if (CH375DLL.CH375_DEVICE_ARRIVAL == iEventStatus)
+            // The driver calls this from its own thread, and opening and closing touch the page's
+            // controls, so the work runs on the UI thread.
+            Dispatcher.InvokeAsync(new Action(() =>
             {
-                this.OnOpenCH375Device();
-            }
-            else if (CH375DLL.CH375_DEVICE_REMOVE == iEventStatus)
-            {
-                this.OnCloseCH375Device();
-            }
+                if (CH375DLL.CH375_DEVICE_ARRIVAL == iEventStatus)
+                {
+                    this.OnOpenCH375Device();
+                }
+                else if (CH375DLL.CH375_DEVICE_REMOVE == iEventStatus)
+                {
+                    this.OnCloseCH375Device();
+                }
+            }));
         }
 
         /// <summary>
@@ -852,9 +857,9 @@ namespace DaltaRen
             }
             initParameterDic();
             GetPreSaveData();
-            // Sized by chanelNum at this moment, so channels added later by packets have no list.
-            PVMarkPointList = new List<PVData>[chanelNum];
-            for (int i = 0; i < chanelNum; i++)
+            // One list for each of the 12 channel slots, as the device may report more channels later.
+            PVMarkPointList = new List<PVData>[12];
+            for (int i = 0; i < 12; i++)
             {
                 PVMarkPointList[i] = new List<PVData>();
             }
