@@ -158,18 +158,20 @@ namespace DaltaRen
         public void CH375NOTIFYROUTINE(uint iEventStatus)
         {
             // The driver calls this from its own thread, and opening and closing touch the page's
-            // controls, so the work runs on the UI thread.
-            Dispatcher.InvokeAsync(new Action(() =>
+            // controls, so the work is passed to the UI thread.
+            if (!Dispatcher.CheckAccess())
             {
-                if (CH375DLL.CH375_DEVICE_ARRIVAL == iEventStatus)
-                {
-                    this.OnOpenCH375Device();
-                }
-                else if (CH375DLL.CH375_DEVICE_REMOVE == iEventStatus)
-                {
-                    this.OnCloseCH375Device();
-                }
-            }));
+                Dispatcher.InvokeAsync(new Action(() => CH375NOTIFYROUTINE(iEventStatus)));
+                return;
+            }
+            if (CH375DLL.CH375_DEVICE_ARRIVAL == iEventStatus)
+            {
+                this.OnOpenCH375Device();
+            }
+            else if (CH375DLL.CH375_DEVICE_REMOVE == iEventStatus)
+            {
+                this.OnCloseCH375Device();
+            }
         }
 
         /// <summary>
