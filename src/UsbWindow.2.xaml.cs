@@ -1,7 +1,4 @@
 using DaltaRen.Model;
-using LiveCharts;
-using LiveCharts.Configurations;
-using LiveCharts.Wpf;
 using NPOI.HSSF.UserModel;
 using System;
 using System.Collections.Generic;
@@ -148,6 +145,7 @@ namespace DaltaRen
             {
                 if (CH375DLL.CH375OpenDevice(i) != new IntPtr(-1))
                 {
+                    mIndex = i;
                     this.OnOpenCH375Device();
                     break;
                 }
@@ -159,6 +157,13 @@ namespace DaltaRen
 
         public void CH375NOTIFYROUTINE(uint iEventStatus)
         {
+            // The driver calls this from its own thread, and opening and closing touch the page's
+            // controls, so the work is passed to the UI thread.
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.InvokeAsync(new Action(() => CH375NOTIFYROUTINE(iEventStatus)));
+                return;
+            }
             if (CH375DLL.CH375_DEVICE_ARRIVAL == iEventStatus)
             {
                 this.OnOpenCH375Device();
@@ -317,9 +322,9 @@ namespace DaltaRen
                 #region 实时数据显示
                 if (formState == 1)//页面1单显
                 {
-                    lbFPmax1.Content = GetUnitVal(calValByBDData(Fpmax[0] - MutlZeroVals[0]), 0);
-                    lbFVmin1.Content = GetUnitVal(calValByBDData(Fvmin[0] - MutlZeroVals[0]), 0);
-                    double v = calValByBDData(data[0] - MutlZeroVals[0]);
+                    lbFPmax1.Content = GetUnitVal(calValByBDData(Fpmax[0] - MutlZeroVals[0], 0), 0);
+                    lbFVmin1.Content = GetUnitVal(calValByBDData(Fvmin[0] - MutlZeroVals[0], 0), 0);
+                    double v = calValByBDData(data[0] - MutlZeroVals[0], 0);
                     realBufs1.Add(v);
                     // The buffer is trimmed once it reaches avgNum, so the rolling average covers
                     // at most avgNum-1 samples.
@@ -344,13 +349,13 @@ namespace DaltaRen
                         if (realBufs2.Count >= avgNum)
                             realBufs2.RemoveAt(0);
                         if (datashowType == 0)
-                            lbRealVal2.Content = GetUnitVal(v2, 0);
+                            lbRealVal2.Content = GetUnitVal(v2, 1);
                         else
                         {
                             double tmpval = 0;
                             foreach (double dou in realBufs2)
                                 tmpval += dou;
-                            lbRealVal2.Content = GetUnitVal(tmpval / realBufs2.Count, 0);
+                            lbRealVal2.Content = GetUnitVal(tmpval / realBufs2.Count, 1);
                         }
                     }
                     #region 采样数据插入存储
@@ -480,7 +485,7 @@ namespace DaltaRen
         /// sample. preVal carries over between calls, so the first outlier of a packet takes the
         /// last value of the previous one.
         /// </summary>
-        private void preProcessData(ref uint[] data)
+        private void preProcessData(ref int[] data)
         {
             for (int i = 0; i < chanelNum; i++)
             {
@@ -618,6 +623,7 @@ namespace DaltaRen
                         if (isReverseSignal)
                             data[m] = -data[m];
                     }
+                    preProcessData(ref data);
                     #endregion
                     #region 数据入队
                     // The timestamp is catchTimeBase plus the wall-clock time elapsed since
@@ -853,18 +859,13 @@ namespace DaltaRen
             }
             initParameterDic();
             GetPreSaveData();
-            // Sized by chanelNum at this moment, so channels added later by packets have no list.
-            PVMarkPointList = new List<PVData>[chanelNum];
-            for (int i = 0; i < chanelNum; i++)
+            // One list for each of the 12 channel slots, as the device may report more channels later.
+            PVMarkPointList = new List<PVData>[12];
+            for (int i = 0; i < 12; i++)
             {
                 PVMarkPointList[i] = new List<PVData>();
             }
         }
-        struct PVData
-        {
-            public DateTime dt;
-            public int index;
-        };
         private void freshYJFileList()
         {
             YJFileList.Clear();
