@@ -1692,6 +1692,7 @@ namespace DaltaRen
 
         private void disConnect()
         {
+            serialService.DisConnect();
             if (bluetoothLeService != null)
             {
                 bluetoothLeService.DisConnect();
@@ -2797,6 +2798,7 @@ namespace DaltaRen
             isConnectStatus = 0;
             connectDevice = null;
             disConnect();
+            CleanConnectStatus();
             initBluetoothService();
         }
 
@@ -2824,6 +2826,7 @@ namespace DaltaRen
         private void ClearChartDataEvent(object sender, MouseButtonEventArgs e)
         {
             Chart.clearData();
+            plot.Refresh();
         }
         private void SaveChartPNGEvent(object sender, MouseButtonEventArgs e)
         {
@@ -2848,8 +2851,8 @@ namespace DaltaRen
                         wk = new HSSFWorkbook(stream);
                     stream.Close();
                 }
-                // Fixed layout: model at B2, range at B3, serial number at E2, unit and decimal
-                // digits at B4, and points in rows 7 to 16 with point, three readings and average
+                // Fixed layout: model at B2, range at B3, serial number at E2, unit at B4, decimal
+                // digits at E4, and points in rows 7 to 16 with point, three readings and average
                 // in columns A to E.
                 var v = wk.GetSheetAt(0);
                 tbMainSenorXH.Text = v.GetRow(1).GetCell(1).ToString();
@@ -2857,6 +2860,7 @@ namespace DaltaRen
                 tbMainSenorBH.Text = v.GetRow(1).GetCell(4).ToString();
                 string val1 = v.GetRow(3).GetCell(1).ToString();
                 UnitHelper.checkUnitButton(bdMainUnitPanel, val1);
+                val1 = v.GetRow(3).GetCell(4).ToString();
                 if (val1 == "1")
                 {
                     rbgSenorXSW_1.IsChecked = true;
