@@ -8,7 +8,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using DaltaRen.Model;
-using DaltaRen.BlueToothHelper;
 using System.Windows.Markup;
 using System.Windows;
 using System.Windows.Threading;
@@ -336,6 +335,10 @@ namespace DaltaRen
                     this.senorXSW[i] = StringHelper.toInt(this.selectSenors[i].XSW);
                     this.realDeviceVal[i] = 0;
                 }
+                // The total (index 3) is in the first sensor's unit, as its unit label is.
+                this.DefaultSenorXSW[3] = this.senorXSW[3] = this.DefaultSenorXSW[0];
+                this.DefaultZLJSD[3] = this.DefaultZLJSD[0];
+                this.DefaultSenorDW[3] = this.DefaultSenorDW[0];
                 this.lbStartJianDing.Content = "停止检定";
 
                 Border border = this.biaoControls["bJian1_1"] as Border;
@@ -934,7 +937,6 @@ namespace DaltaRen
 
         private async void delSenor()
         {
-            SenorMDL selectSenor = this.lvSenor.SelectedItem as SenorMDL;
             bool status = await this.deviceControlHelper.DelSensorCmd(this.selectSenor.Id);
             if (status)
             {

@@ -443,9 +443,9 @@ namespace DaltaRen
         /// </summary>
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            initBluetoothService();
-
+            // The serial service comes first: initBluetoothService binds the control helper to it.
             initSerialService();
+            initBluetoothService();
             initView();
             loadCellChoose.Visibility = Visibility.Visible;
             wifiHelper.initial();

@@ -6,8 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using WifiConnect;
-using LiveCharts;
-using LiveCharts.Wpf;
 using System.Linq;
 using ScottPlot;
 using DaltaRen.Model;
@@ -498,7 +496,7 @@ namespace DaltaRen
                 // id and today's date then overwrite the corresponding fields.
                 getMainSenorInfo(this.selectSenor);
                 selectSenor.Id = id;
-                selectSenor.JDRQ = DateTime.Now.ToString("yyyy年MM月dd日");
+                selectSenor.BCBDRQ = DateTime.Now.ToString("yyyy年MM月dd日");
 
                 bool status = await deviceControlHelper.SaveSensorBaseCmd(selectSenor);
             }

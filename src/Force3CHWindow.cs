@@ -278,9 +278,10 @@ namespace DaltaRen
         /// <param name="kstring"></param>
         private void KstringToData(string kstring)
         {
-            // The string is split only on '+', and the fields are then taken in pairs: the first
-            // of a pair is B and the second is K. A trailing odd field is dropped.
-            string[] kstrarr = kstring.Split(new char[] { '+' });
+            // The string is split on each '+' that is not an exponent sign ("E+01"), and the fields
+            // are then taken in pairs: the first of a pair is B and the second is K. A trailing odd
+            // field is dropped.
+            string[] kstrarr = System.Text.RegularExpressions.Regex.Split(kstring, "(?<![Ee])\\+");
             int k = 0;
             List<BDData> datalist = new List<BDData>();
             // Row 0 is a fixed zero point with B = 0 and K = 0, so the first parsed pair fills

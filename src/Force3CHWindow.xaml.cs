@@ -7,17 +7,13 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using DaltaRen.Model;
-using DaltaRen.Utils;
 using WifiConnect;
-using LiveCharts;
-using LiveCharts.Wpf;
 using NPOI;
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
 using NPOI.SS.Util;
 using log4net;
 using System.Windows.Threading;
-using WPFDateTimePicker.Controls;
 using System.Drawing;
 using Microsoft.Win32;
 using System.Collections.ObjectModel;
@@ -104,7 +100,7 @@ namespace DaltaRen
         private System.Windows.Threading.DispatcherTimer delayPressTimer = new System.Windows.Threading.DispatcherTimer();
         private System.Windows.Threading.DispatcherTimer delayStopTimer = new System.Windows.Threading.DispatcherTimer();
         private int delayPressType = 1;
-        private int realPress = 0;
+        private double realPress = 0;
         private bool autoRun = false;
         /// <summary>
         /// The order of these entries is the index shown in the run-mode selector; switchTableTab
