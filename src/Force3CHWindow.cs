@@ -214,22 +214,22 @@ namespace DaltaRen
                 var zlxs = sheet.GetRow(3).GetCell(4).ToString();
 
 
-                // The same unit cell also selects the decimal-places radio button. Values other
-                // than "1" to "4" leave the current selection unchanged.
-                if (unitstr == "1")
+                // Cell (3,4), beside the unit, holds the decimal places and selects the radio
+                // button. Values other than "1" to "4" leave the current selection unchanged.
+                if (zlxs == "1")
                 {
                     rbgSenorXSW_1.IsChecked = true;
 
                 }
-                else if (unitstr == "2")
+                else if (zlxs == "2")
                 {
                     rbgSenorXSW_2.IsChecked = true;
                 }
-                else if (unitstr == "3")
+                else if (zlxs == "3")
                 {
                     rbgSenorXSW_3.IsChecked = true;
                 }
-                else if (unitstr == "4")
+                else if (zlxs == "4")
                 {
                     rbgSenorXSW_4.IsChecked = true;
                 }
