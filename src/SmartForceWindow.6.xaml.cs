@@ -1,10 +1,14 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Numerics;
+using System.Reflection;
 using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using System.Windows.Input;
+using System.Windows.Media;
 using NPOI.HPSF;
 using NPOI.HSSF.UserModel;
 using NPOI.OpenXml4Net.OPC;
@@ -12,6 +16,9 @@ using NPOI.POIFS.FileSystem;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
 using ScottPlot;
+using Brush = System.Windows.Media.Brush;
+using Brushes = System.Windows.Media.Brushes;
+using Label = System.Windows.Controls.Label;
 
 namespace DaltaRen
 {
@@ -249,10 +256,9 @@ namespace DaltaRen
         internal System.Windows.Controls.Label msgText;
 
         /// <summary>
-        /// Creates every named control and hooks its event handlers in code. It does not set
-        /// layout, text or parents, so nothing here places a control on screen or sets its starting
-        /// state. Handlers attached here run for the life of the page, because none are ever
-        /// removed.
+        /// Creates every named control, hooks its event handlers in code, then names the controls
+        /// after their fields and places them with their captions and starting state. Handlers
+        /// attached here run for the life of the page, because none are ever removed.
         /// </summary>
         private void InitializeComponent()
         {
@@ -752,6 +758,358 @@ namespace DaltaRen
             msgText = new System.Windows.Controls.Label();
             var msgBoxOkBorder = new System.Windows.Controls.Border();
             msgBoxOkBorder.MouseDown += MsgBoxOk;
+
+            // The view. Each control takes the Name of its field, since UIHelper.FindChild, the
+            // record table handlers and the tab handlers look controls up by name; then each is
+            // placed in a plain layout that follows MainWindow.xaml.
+            foreach (FieldInfo field in typeof(SmartForceWindow).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (field.GetValue(this) is FrameworkElement element) element.Name = field.Name;
+            }
+
+            // Title bar: connection state, battery, minimise and close.
+            MainDeviceStatus.Content = "未连接";
+            MainDeviceStatus.Foreground = lbPower.Foreground = Brushes.White;
+            mouseOverMini.Visibility = mouseOverClose.Visibility = Visibility.Hidden;
+            mini.Width = mini.Height = close.Width = close.Height = 30;
+            mini.Background = close.Background = Brushes.Transparent;
+            mini.Child = Put(new Grid(), White(Cap("—")), normalMini, mouseOverMini);
+            close.Child = Put(new Grid(), White(Cap("×")), normalClose, mouseOverClose);
+            var titleRight = Line(mini, close);
+            titleRight.HorizontalAlignment = HorizontalAlignment.Right;
+            var titleBar = Put(new DockPanel { Background = Paint(Dark) }, Docked(Line(MainDeviceStatus, lbPower), Dock.Left), titleRight);
+
+            var deviceBar = Line(Cap("", ConnectDeviceName), Btn(connectDeviceBorder, Blue, "连接设备"),
+                Cap("编号:"), Cap("", MainSenorBH), Cap("型号:"), Cap("", MainSenorXH), Cap("量程:"), Cap("", MainSenorLC),
+                Cap("技术指标:"), Cap("", MainSenorJSZB), Btn(sensorInfoBorder, Blue, "选择传感器"));
+
+            // The tabs: addIsChecked casts every child of radioButtonSp to RadioButton.
+            Put(radioButtonSp, Opt(normalButton, "menu", "测量"), Opt(curveButton, "menu", "曲线"),
+                Opt(labelButton, "menu", "标定"), Opt(settingButton, "menu", "设置"));
+            normalButton.IsChecked = true;
+
+            // Live values.
+            foreach (StackPanel panel in new[] { spShiShi, spFengZhi, spLMD, SUnit, spLRate, spEnv }) panel.Orientation = Orientation.Horizontal;
+            lbRealVal.FontSize = lbRealMaxVal.FontSize = lbRealLMD.FontSize = lbRealLRate.FontSize = 24;
+            Put(spShiShi, Cap("实时值", lbMainSSZ), Cap("---", lbRealVal), Cap("N", lbRealUnit));
+            Put(spFengZhi, Cap("峰值"), Cap("---", lbRealMaxVal), Cap("N", lbRealMaxValUnit));
+            Put(spLMD, Cap("灵敏度"), Cap("---", lbRealLMD));
+            spLMD.Visibility = Visibility.Collapsed;
+            tbMainZLXS.IsReadOnly = true;
+            bZLJSD.Child = Line(Cap("重力加速度"), Box(tbMainZLXS, 60));
+            Put(SUnit, Cap("单位"), UnitPanel);
+            Put(spLRate, Cap("加荷速率"), Cap("---", lbRealLRate), Cap("N/s", lbRealLRateUnit));
+            Put(spEnv, Cap("温度"), Cap("--", lbTemperature), Cap("湿度"), Cap("--", lbHumidity));
+            normal.Background = Brushes.White;
+            normal.Margin = new Thickness(4);
+            normal.Child = Wrap(spShiShi, spFengZhi, spLMD, bZLJSD, Btn(changeUnitBorder, Blue, "切换单位"), SUnit, spLRate,
+                Btn(setZeroBorder, Dark, "清零"), spEnv);
+
+            // Measuring tab: certificate data, standard, buttons and the verification record.
+            CBCGCCYJ.IsEditable = true;
+            CBCGCCYJ.Width = 160;
+            CBCGCCYJ.Items.Add("JJG 455-2000 工作测力仪");
+            CBCGCCYJ.Items.Add("JJG 144-2007 标准测力仪");
+            CBCGCCYJ.Items.Add("JJG 707-2014 扭矩扳子");
+            tbMainInfoBDDS_0.Visibility = lbMainInfoBDDS.Visibility = Visibility.Hidden;
+            var certificate = Wrap(Cap("委托单位"), Box(tbCGKHMC, 120), Cap("仪器名称"), Box(tbCGYQMC, 120), Cap("登记号"), Box(tbCGDJH, 80),
+                Cap("型号规格"), Box(tbCGXH, 80), Cap("量程"), Box(tbCGLC, 60), Cap("出厂编号"), Box(tbCGCCBH, 80), Cap("制造厂"), Box(tbCGSCCJ, 120),
+                Cap("检定依据"), CBCGCCYJ, Cap("地点"), Box(tbCGCCDD, 80), Cap("温度"), Box(tbCGWD, 50), Cap("湿度"), Box(tbCGSD, 50),
+                Opt(rbMainInfoJDXZ_JD, "JDXZ", "检定"), Opt(rbMainInfoJDXZ_XZ, "JDXZ", "校准"), Cap("检定点数"),
+                Opt(rbgMainInfoBDDS_5, "MainInfoBDDS", "5"), Opt(rbgMainInfoBDDS_8, "MainInfoBDDS", "8"), Opt(rbgMainInfoBDDS_10, "MainInfoBDDS", "10"),
+                Opt(rbgMainInfoBDDS_0, "MainInfoBDDS", "自定义"), Box(tbMainInfoBDDS_0, 40), Cap("点", lbMainInfoBDDS), Cap("检定日期"), Box(tbCGJDRQ, 90));
+            var standard = Wrap(Cap("标准器:"), Cap("", lbMainSenorName), Cap("量程:"), Cap("", lbMainSenorLC), Cap("编号:"), Cap("", lbMainSenorBH),
+                Cap("型号:"), Cap("", lbMainSenorXH), Cap("有效期:"), Cap("", lbMainSenorZSYXRQ), Cap("技术指标:"), Cap("", lbMainSenorJSZB),
+                Cap("检定员"), Box(tbMainSenorJDY, 80), Cap("核验员"), Box(tbMainSenorHYY, 80));
+            normalBottom.Orientation = Orientation.Horizontal;
+            Put(normalBottom, Btn(bBeginJianDing, Dark, "开始检定", lbStartJianDing), Btn(bJianDingBack, Dark, "返回"), Btn(bJianReord, Green, "记录"),
+                Btn(jianRecordExportBorder, Green, "导出记录"), Btn(jianSelectExportBorder, Green, "选择记录表"),
+                Btn(zhengRecordExportBorder, Green, "导出证书"), Btn(zhengSelectExportBorder, Green, "选择证书模板"),
+                Cap("小数位"), Opt(rbJianXSW_1, "JianXSW", "1"), Opt(rbJianXSW_2, "JianXSW", "2"),
+                Opt(rbMainSenorFX_Y, "MainSenorFX", "压向"), Opt(rbMainSenorFX_L, "MainSenorFX", "拉向"),
+                Btn(bClearJianDingData, Dark, "清空表格", lbClearJianDingData), Btn(hoverBorder, Blue, "帮助"));
+            rbJianXSW_1.IsChecked = rbMainSenorFX_Y.IsChecked = true;
+
+            // Verification record: row r holds point tbBiaoJD<r> and cells bJian<r>_1..6 (three
+            // readings, average, error, repeatability), each Border with its TextBox as Child.
+            Table(normalRecord, 11, Cap("检定/校准点(N)", lbTbUnit), Cap("示值1"), Cap("示值2"), Cap("示值3"), Cap("平均值"), Cap("示值误差"), Cap("重复性"));
+            var jianPoints = new[] { tbBiaoJD1, tbBiaoJD2, tbBiaoJD3, tbBiaoJD4, tbBiaoJD5, tbBiaoJD6, tbBiaoJD7, tbBiaoJD8, tbBiaoJD9, tbBiaoJD10 };
+            var jianCells = new[,] {
+                { bJian1_1, bJian1_2, bJian1_3, bJian1_4, bJian1_5, bJian1_6 }, { bJian2_1, bJian2_2, bJian2_3, bJian2_4, bJian2_5, bJian2_6 },
+                { bJian3_1, bJian3_2, bJian3_3, bJian3_4, bJian3_5, bJian3_6 }, { bJian4_1, bJian4_2, bJian4_3, bJian4_4, bJian4_5, bJian4_6 },
+                { bJian5_1, bJian5_2, bJian5_3, bJian5_4, bJian5_5, bJian5_6 }, { bJian6_1, bJian6_2, bJian6_3, bJian6_4, bJian6_5, bJian6_6 },
+                { bJian7_1, bJian7_2, bJian7_3, bJian7_4, bJian7_5, bJian7_6 }, { bJian8_1, bJian8_2, bJian8_3, bJian8_4, bJian8_5, bJian8_6 },
+                { bJian9_1, bJian9_2, bJian9_3, bJian9_4, bJian9_5, bJian9_6 }, { bJian10_1, bJian10_2, bJian10_3, bJian10_4, bJian10_5, bJian10_6 } };
+            for (int row = 0; row < 10; row++)
+            {
+                normalRecord.Children.Add(At(Flat(jianPoints[row]), row + 1, 0));
+                for (int column = 0; column < 6; column++) normalRecord.Children.Add(At(Cell(jianCells[row, column], new TextBox()), row + 1, column + 1));
+            }
+            Put(normalRecord, At(Cell(bJian11_1, Line(Cap("零点相对误差"), Box(tbJianLDXDWC, 80))), 11, 0, 3),
+                At(Cell(bJian11_2, Line(Cap("零点偏移"), Box(tbJianLDPY, 80))), 11, 3, 2), At(Cell(bJian11_3, null), 11, 5, 2));
+            Put(normalShow, certificate, standard, normalBottom, normalRecord);
+
+            // Curve tab: capture, loading-rate points (tbForcePer/pv/Val<i> side by side) and the chart.
+            lbStartCaiji.Content = "启动采集";
+            cbCollectMode.Width = 90;
+            foreach (TextBox box in new[] { tbForcepv0, tbForcepv1, tbForcepv2, tbForcepv3, tbForcepv4, tbForcepv5,
+                tbForceVal0, tbForceVal1, tbForceVal2, tbForceVal3, tbForceVal4, tbForceVal5 }) box.IsReadOnly = true;
+            loadingRateGroup.Orientation = Orientation.Horizontal;
+            Put(loadingRateGroup,
+                Put(new StackPanel(), Cap("比例点(%)"), Box(tbForcePer0, 80), Box(tbForcePer1, 80), Box(tbForcePer2, 80), Box(tbForcePer3, 80), Box(tbForcePer4, 80), Box(tbForcePer5, 80)),
+                Put(new StackPanel(), Cap("力值"), Box(tbForcepv0, 80), Box(tbForcepv1, 80), Box(tbForcepv2, 80), Box(tbForcepv3, 80), Box(tbForcepv4, 80), Box(tbForcepv5, 80)),
+                Put(new StackPanel(), Cap("加荷速率(/s)"), Box(tbForceVal0, 80), Box(tbForceVal1, 80), Box(tbForceVal2, 80), Box(tbForceVal3, 80), Box(tbForceVal4, 80), Box(tbForceVal5, 80)));
+            plot.Height = 320;
+            Put(curveBottom,
+                Wrap(Btn(bBeginCaiji, Dark, "启动采集", lbStartCaiji), Cap("采集模式"), cbCollectMode, Cap("启动力值"), Box(tbAutoStartForce, 70),
+                    Cap("结束力值"), Box(tbAutoEndForce, 70), Btn(bExportData, Dark, "导出数据")),
+                Wrap(Btn(clearChartBorder, Dark, "清除曲线"), Btn(saveChartBorder, Blue, "保存图片"), Btn(allChartBorder, Blue, "全部曲线"),
+                    Btn(zoomChartBorder, Blue, "区间曲线"), Cap("开始(s)"), Box(tbStartTime, 50), Cap("结束(s)"), Box(tbEndTime, 50)),
+                Put(new DockPanel(), Docked(loadingRateGroup, Dock.Left), plot));
+            curveBottom.Visibility = Visibility.Hidden;
+
+            // Calibration tab: buttons, sensor data and the calibration table, where row r holds
+            // point tbMainBiaoBDD<r> and cells bBiao<r>_1..4 (three readings and the average).
+            tbMainSenorBDDS_0.Visibility = lbMainSenorBDDS.Visibility = Visibility.Hidden;
+            Table(tableBiao, 11, Cap("标定点"), Cap("灵敏度1"), Cap("灵敏度2"), Cap("灵敏度3"), Cap("平均值"));
+            var biaoPoints = new[] { tbMainBiaoBDD1, tbMainBiaoBDD2, tbMainBiaoBDD3, tbMainBiaoBDD4, tbMainBiaoBDD5, tbMainBiaoBDD6,
+                tbMainBiaoBDD7, tbMainBiaoBDD8, tbMainBiaoBDD9, tbMainBiaoBDD10, tbMainBiaoBDD11 };
+            var biaoCells = new[,] {
+                { bBiao1_1, bBiao1_2, bBiao1_3, bBiao1_4 }, { bBiao2_1, bBiao2_2, bBiao2_3, bBiao2_4 }, { bBiao3_1, bBiao3_2, bBiao3_3, bBiao3_4 },
+                { bBiao4_1, bBiao4_2, bBiao4_3, bBiao4_4 }, { bBiao5_1, bBiao5_2, bBiao5_3, bBiao5_4 }, { bBiao6_1, bBiao6_2, bBiao6_3, bBiao6_4 },
+                { bBiao7_1, bBiao7_2, bBiao7_3, bBiao7_4 }, { bBiao8_1, bBiao8_2, bBiao8_3, bBiao8_4 }, { bBiao9_1, bBiao9_2, bBiao9_3, bBiao9_4 },
+                { bBiao10_1, bBiao10_2, bBiao10_3, bBiao10_4 }, { bBiao11_1, bBiao11_2, bBiao11_3, bBiao11_4 } };
+            var biaoValues = new[,] {
+                { tbBiaoVal1_1, tbBiaoVal1_2, tbBiaoVal1_3, tbBiaoVal1_4 }, { tbBiaoVal2_1, tbBiaoVal2_2, tbBiaoVal2_3, tbBiaoVal2_4 },
+                { tbBiaoVal3_1, tbBiaoVal3_2, tbBiaoVal3_3, tbBiaoVal3_4 }, { tbBiaoVal4_1, tbBiaoVal4_2, tbBiaoVal4_3, tbBiaoVal4_4 },
+                { tbBiaoVal5_1, tbBiaoVal5_2, tbBiaoVal5_3, tbBiaoVal5_4 }, { tbBiaoVal6_1, tbBiaoVal6_2, tbBiaoVal6_3, tbBiaoVal6_4 },
+                { tbBiaoVal7_1, tbBiaoVal7_2, tbBiaoVal7_3, tbBiaoVal7_4 }, { tbBiaoVal8_1, tbBiaoVal8_2, tbBiaoVal8_3, tbBiaoVal8_4 },
+                { tbBiaoVal9_1, tbBiaoVal9_2, tbBiaoVal9_3, tbBiaoVal9_4 }, { tbBiaoVal10_1, tbBiaoVal10_2, tbBiaoVal10_3, tbBiaoVal10_4 },
+                { tbBiaoVal11_1, tbBiaoVal11_2, tbBiaoVal11_3, tbBiaoVal11_4 } };
+            for (int row = 0; row < 11; row++)
+            {
+                tableBiao.Children.Add(At(Flat(biaoPoints[row]), row + 1, 0));
+                for (int column = 0; column < 4; column++) tableBiao.Children.Add(At(Cell(biaoCells[row, column], biaoValues[row, column]), row + 1, column + 1));
+            }
+            Put(lableShow,
+                Line(Btn(bBeginBiao, Dark, "开始标定", lbStartBiaoDing), Btn(bBiaoBack, Dark, "返回"), Btn(bBiaoSave, Blue, "保存标定"),
+                    Btn(bBiaoSetRecord, Green, "记录"), Btn(bExportBiaoXls, Green, "导出标定数据"), Btn(readBiaoFileBorder, Blue, "读取标定文件"),
+                    Btn(readDeviceBiaoBorder, Blue, "读取设备标定")),
+                Wrap(Cap("型号"), Box(tbMainSenorXH, 100), Cap("量程"), Box(tbMainSenorLC, 80), Cap("出厂编号"), Box(tbMainSenorBH, 100),
+                    Cap("重力加速度"), Box(tbMainSenorZLXS, 70), Cap("单位"), bdMainUnitPanel, Opt(rbBiaooFX_Y, "BiaoFX", "压向"), Opt(rbBiaooFX_L, "BiaoFX", "拉向"),
+                    Cap("标定点数"), Opt(rbgMainSenorBDDS_5, "MainSenorBDDS", "5"), Opt(rbgMainSenorBDDS_8, "MainSenorBDDS", "8"),
+                    Opt(rbgMainSenorBDDS_0, "MainSenorBDDS", "自定义"), Box(tbMainSenorBDDS_0, 40), Cap("点", lbMainSenorBDDS), Cap("小数位"),
+                    Opt(rbgSenorXSW_1, "MainSenorXSW", "1"), Opt(rbgSenorXSW_2, "MainSenorXSW", "2"), Opt(rbgSenorXSW_3, "MainSenorXSW", "3"), Opt(rbgSenorXSW_4, "MainSenorXSW", "4")),
+                Wrap(Cap("压向系数A"), Box(tbMainSenorBDXSAY, 90), Cap("压向系数B"), Box(tbMainSenorBDXSBY, 90),
+                    Cap("拉向系数A"), Box(tbMainSenorBDXSAL, 90), Cap("拉向系数B"), Box(tbMainSenorBDXSBL, 90)),
+                tableBiao);
+            rbBiaooFX_Y.IsChecked = true;
+            lableShow.Background = Paint("#F5F7FA");
+            lableShow.Visibility = Visibility.Hidden;
+
+            // Settings tab: sample rate, filter and baud sent as "89:", read with "87:"; the stopwatch.
+            baudSelCombox.Width = 100;
+            timeCounter.IsReadOnly = true;
+            timeCounter.Text = "请连接仪表";
+            settingShow.Children.Add(Put(new StackPanel { Margin = new Thickness(8) },
+                Line(Cap("采样率"), Opt(sampleHigh, "Sample", "高"), Opt(sampleMiddle, "Sample", "中"), Opt(sampleLow, "Sample", "低")),
+                Line(Cap("滤波"), Opt(filter1, "Filter", "1"), Opt(filter2, "Filter", "2")),
+                Line(Cap("波特率"), baudSelCombox, Btn(readSettingBorder, Green, "读取设置"), Btn(sendSettingBorder, Green, "发送设置")),
+                Line(Cap("计时"), Box(timeCounter, 100), Btn(timerStartBorder, Green, "开始"), Btn(timerStopBorder, Green, "停止"), Btn(timerResetBorder, Green, "复位"))));
+            sampleMiddle.IsChecked = filter1.IsChecked = true;
+            settingShow.Background = Paint("#F5F7FA");
+            settingShow.Visibility = Visibility.Hidden;
+
+            // The tabs share the area under the live values; the label and setting tabs cover it.
+            var tabs = new Grid();
+            tabs.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            tabs.RowDefinitions.Add(new RowDefinition());
+            Grid.SetRow(curveBottom, 1);
+            Grid.SetRowSpan(lableShow, 2);
+            Grid.SetRowSpan(settingShow, 2);
+            Put(tabs, normalShow, curveBottom, lableShow, settingShow);
+
+            // Device chooser: serial ports, Bluetooth devices (each a CheckBox, as in MainWindow.xaml),
+            // baud and model for a serial connection.
+            reSearchDeviceLabel.Content = "刷新设备";
+            reSearchDeviceLabel.Foreground = Paint(Blue);
+            reSearchDeviceLabel.Cursor = Cursors.Hand;
+            lvSerials.DisplayMemberPath = "Port";
+            var deviceCheck = new FrameworkElementFactory(typeof(CheckBox));
+            deviceCheck.SetBinding(ContentControl.ContentProperty, new Binding("Name"));
+            deviceCheck.SetBinding(TagProperty, new Binding("Id"));
+            deviceCheck.SetBinding(ToggleButton.IsCheckedProperty, new Binding("IsCheck"));
+            deviceCheck.AddHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(lbDeviceCheck_Event));
+            lvDevices.ItemTemplate = new DataTemplate { VisualTree = deviceCheck };
+            foreach (string baud in new[] { "9600", "19200", "115200", "256000" }) baudSel.Items.Add(baud);
+            baudSel.SelectedItem = "115200";
+            baudSel.Width = 90;
+            var models = Wrap(Cap("波特率"), baudSel);
+            foreach (RadioButton model in new[] { rbgDeviceSel_Force, rbgDeviceSel_ForceA, rbgDeviceSel_ForceC, rbgDeviceSel_ForceSE, rbgDeviceSel_Force6,
+                rbgDeviceSel_Force8, rbgDeviceSel_ForceE, rbgDeviceSel_ForceG, rbgDeviceSel_ForceK, rbgDeviceSel_ForceM, rbgDeviceSel_ForceP, rbgDeviceSel_ForceR,
+                rbgDeviceSel_ForceAC, rbgDeviceSel_ForceT, rbgDeviceSel_ForceX, rbgDeviceSel_ForceV, rbgDeviceSel_SmartForce })
+            {
+                models.Children.Add(Opt(model, "DeviceSel", model.Name.Substring("rbgDeviceSel_".Length)));
+            }
+            rbgDeviceSel_SmartForce.IsChecked = true;
+            deviceSelPanel.Child = models;
+            var deviceLists = new Grid();
+            deviceLists.ColumnDefinitions.Add(new ColumnDefinition());
+            deviceLists.ColumnDefinitions.Add(new ColumnDefinition());
+            deviceLists.RowDefinitions.Add(new RowDefinition());
+            deviceLists.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            Put(deviceLists, At(lvSerials, 0, 0), At(lvDevices, 0, 1), At(deviceSelPanel, 1, 0, 2));
+            Overlay(loadCellChoose, 520, 420, Put(new DockPanel { Margin = new Thickness(8) }, Docked(reSearchDeviceLabel, Dock.Top),
+                Docked(Line(Btn(bDeviceConnect, Blue, "连接"), Btn(bDeviceDisConnect, Dark, "断开")), Dock.Bottom), deviceLists));
+
+            // Sensor chooser and editor.
+            lvSenor.DisplayMemberPath = "Name";
+            lvSenor.Width = 200;
+            Overlay(sensorChoose, 720, 460, Put(new DockPanel { Margin = new Thickness(8) },
+                Docked(Line(Btn(addSenorBorder, Blue, "新增传感器"), Btn(delSenorBorder, Dark, "删除传感器"), Btn(reSearchSenorBorder, Dark, "重新获取")), Dock.Top),
+                Docked(lvSenor, Dock.Left),
+                Put(new StackPanel { Margin = new Thickness(8, 0, 0, 0) },
+                    Line(Btn(biaoSenorBorder, Blue, "标定传感器"), Btn(btnEditSenor, Dark, "编辑"), Btn(btnSaveSenor, Green, "保存")),
+                    Wrap(Cap("型号"), Box(tbSenorXH, 150), Cap("量程"), Box(tbSenorLC, 150), Cap("出厂编号"), Box(tbSenorBH, 150),
+                        Cap("生产厂家"), Box(tbSenorSCCJ, 150), Cap("证书号"), Box(tbSenorZSH, 150), Cap("技术指标"), Box(tbSenorJSZB, 150),
+                        Cap("重力加速度"), Box(tbSenorZLXS, 150), Cap("证书有效日期"), Box(tbSenorZSYXRQ, 150)),
+                    Line(Cap("小数位"), Opt(rbSenorXSW_1, "SenorXSW", "1"), Opt(rbSenorXSW_2, "SenorXSW", "2"), Opt(rbSenorXSW_3, "SenorXSW", "3"), Opt(rbSenorXSW_4, "SenorXSW", "4")),
+                    Line(Cap("单位"), bdUnitPanel),
+                    Wrap(Cap("压向系数A"), Box(tbSenorBDXSAY, 150), Cap("压向系数B"), Box(tbSenorBDXSBY, 150),
+                        Cap("拉向系数A"), Box(tbSenorBDXSAL, 150), Cap("拉向系数B"), Box(tbSenorBDXSBL, 150)),
+                    Btn(sensorChooseBorder, Blue, "确定"))));
+
+            // Password and message boxes.
+            txtPassword.Height = 26;
+            var passwordButtons = Line(Btn(passwordOkBorder, Blue, "确定"), Btn(passwordCancelBorder, Dark, "取消"));
+            passwordButtons.HorizontalAlignment = HorizontalAlignment.Right;
+            Overlay(checkedPassword, 300, 150, Put(new StackPanel { Margin = new Thickness(10) }, Cap("请输入密码"), txtPassword, passwordButtons));
+            msgText.HorizontalAlignment = HorizontalAlignment.Center;
+            var msgOk = Btn(msgBoxOkBorder, Blue, "确定");
+            msgOk.HorizontalAlignment = HorizontalAlignment.Center;
+            Overlay(msgBox, 300, 140, Put(new StackPanel { Margin = new Thickness(10) }, msgText, msgOk));
+
+            // The page: title bar, device bar, tab buttons, live values over the tabs, and the overlays.
+            var page = new Grid { Background = Paint("#F5F7FA") };
+            page.RowDefinitions.Add(new RowDefinition { Height = new GridLength(40) });
+            page.RowDefinitions.Add(new RowDefinition { Height = new GridLength(40) });
+            page.RowDefinitions.Add(new RowDefinition());
+            page.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(100) });
+            page.ColumnDefinitions.Add(new ColumnDefinition());
+            Put(page, At(titleBar, 0, 0, 2), At(deviceBar, 1, 0, 2), At(radioButtonSp, 2, 0),
+                At(new ScrollViewer { Content = Put(new DockPanel(), Docked(normal, Dock.Top), tabs) }, 2, 1),
+                loadCellChoose, sensorChoose, checkedPassword, msgBox);
+            Content = page;
+        }
+
+        private const string Dark = "#4D6077", Green = "#3AD450", Blue = "#3F53F3";
+
+        private static Brush Paint(string color) => (Brush)new BrushConverter().ConvertFromString(color);
+
+        /// <summary>A caption, or the given named label with this text as its starting Content.</summary>
+        private static Label Cap(string text, Label label = null)
+        {
+            label = label ?? new Label();
+            label.Content = text;
+            label.VerticalAlignment = VerticalAlignment.Center;
+            return label;
+        }
+
+        private static Label White(Label label)
+        {
+            label.Foreground = Brushes.White;
+            return label;
+        }
+
+        /// <summary>A bordered button in the colour its MouseLeave handler restores, with a white caption.</summary>
+        private static Border Btn(Border border, string color, string text, Label label = null)
+        {
+            border.Background = Paint(color);
+            border.Margin = new Thickness(4);
+            border.Cursor = Cursors.Hand;
+            border.Child = White(Cap(text, label));
+            return border;
+        }
+
+        private static RadioButton Opt(RadioButton button, string group, string text)
+        {
+            button.GroupName = group;
+            button.Content = text;
+            button.Margin = new Thickness(4);
+            button.VerticalAlignment = VerticalAlignment.Center;
+            return button;
+        }
+
+        private static TextBox Box(TextBox box, double width)
+        {
+            box.Width = width;
+            box.VerticalContentAlignment = VerticalAlignment.Center;
+            return box;
+        }
+
+        private static TextBox Flat(TextBox box)
+        {
+            box.BorderThickness = new Thickness(0);
+            box.VerticalContentAlignment = VerticalAlignment.Center;
+            box.HorizontalContentAlignment = HorizontalAlignment.Center;
+            return box;
+        }
+
+        private static T Put<T>(T panel, params UIElement[] items) where T : Panel
+        {
+            foreach (UIElement item in items) panel.Children.Add(item);
+            return panel;
+        }
+
+        private static StackPanel Line(params UIElement[] items) => Put(new StackPanel { Orientation = Orientation.Horizontal }, items);
+
+        private static WrapPanel Wrap(params UIElement[] items) => Put(new WrapPanel(), items);
+
+        private static T Docked<T>(T element, Dock side) where T : UIElement
+        {
+            DockPanel.SetDock(element, side);
+            return element;
+        }
+
+        private static T At<T>(T element, int row, int column, int columnSpan = 1) where T : UIElement
+        {
+            Grid.SetRow(element, row);
+            Grid.SetColumn(element, column);
+            Grid.SetColumnSpan(element, columnSpan);
+            return element;
+        }
+
+        /// <summary>A record table: a header row of 28 px over rows of 26 px, one equal column per header.</summary>
+        private static void Table(Grid grid, int rows, params Label[] headers)
+        {
+            grid.Background = Brushes.White;
+            grid.Margin = new Thickness(4);
+            grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(28) });
+            for (int i = 0; i < rows; i++) grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(26) });
+            for (int i = 0; i < headers.Length; i++)
+            {
+                grid.ColumnDefinitions.Add(new ColumnDefinition());
+                grid.Children.Add(At(headers[i], 0, i));
+            }
+        }
+
+        /// <summary>A table cell: a thin Border whose Child is the cell's TextBox (or its content).</summary>
+        private static Border Cell(Border border, UIElement content)
+        {
+            border.BorderBrush = Paint("#CCCCCC");
+            border.BorderThickness = new Thickness(0.5);
+            border.Child = content is TextBox box ? Flat(box) : content;
+            return border;
+        }
+
+        /// <summary>An overlay over the whole page: a dimmed grid, hidden at first, with a white box in its middle.</summary>
+        private static void Overlay(Grid grid, double width, double height, UIElement content)
+        {
+            grid.Background = Paint("#80000000");
+            grid.Visibility = Visibility.Hidden;
+            Grid.SetRowSpan(grid, 3);
+            Grid.SetColumnSpan(grid, 2);
+            grid.Children.Add(new Border { Background = Brushes.White, Width = width, Height = height, CornerRadius = new CornerRadius(4), Child = content });
         }
     }
 }
