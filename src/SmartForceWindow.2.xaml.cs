@@ -1,6 +1,5 @@
 #pragma warning disable CS4014
 using DaltaRen.Model;
-using DaltaRen.ModelManager;
 using System;
 using System.Collections.Generic;
 using System.IO.Ports;
@@ -623,9 +622,9 @@ namespace DaltaRen
                     TextBox currentTextBox = GetBiaoTextBox(currentBorder);
                     if (currentTextBox != null)
                     {
-                        // The average cell holds "avg;temp", and that whole text is what gets
-                        // parsed here.
-                        double avgVal = StringHelper.toDouble(currentTextBox.Text, DefaultSenorXSW);
+                        // The average cell holds "avg;temp", so only the part before ';' is the
+                        // average.
+                        double avgVal = StringHelper.toDouble(currentTextBox.Text.Split(';')[0], DefaultSenorXSW);
                         double cflVal = 0;
                         if (avgVal == 0)
                         {

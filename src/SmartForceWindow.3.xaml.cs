@@ -7,11 +7,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using log4net;
-using DaltaRen.Bean;
 using DaltaRen.Model;
-using DaltaRen.Service;
 using ScottPlot;
-using static DaltaRen.Service.DeviceControlHelper;
+using static DaltaRen.DeviceControlHelper;
 using Brushes = System.Windows.Media.Brushes;
 using CheckBox = System.Windows.Controls.CheckBox;
 using Timer = System.Timers.Timer;
@@ -560,8 +558,8 @@ namespace DaltaRen
 
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            initBluetoothService();
             initSerialService();
+            initBluetoothService();
             initView();
             loadCellChoose.Visibility = Visibility.Visible;
 
@@ -592,9 +590,8 @@ namespace DaltaRen
         void initBluetoothService()
         {
             this.bluetoothLeService = BluetoothLeService.GetInstance();
-            // DeviceControlHelper is given serialService, which initSerialService sets up.
-            // MainWindow_Loaded calls initBluetoothService first, so at this point the field is
-            // whatever it held before that call.
+            // DeviceControlHelper is given serialService, which initSerialService sets up first
+            // in MainWindow_Loaded; a connect later points it at the connected service.
             this.deviceControlHelper = new DeviceControlHelper(serialService);
             if (this.bluetoothLeService != null)
             {

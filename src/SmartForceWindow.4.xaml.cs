@@ -447,10 +447,10 @@ namespace DaltaRen
             if (selectSenor != null)
             {
                 getMainSenorInfo(selectSenor);
-                // The selected sensor takes the id returned by the device, and the verification
-                // date is set to today in yyyy年MM月dd日 form, before it is saved.
+                // The selected sensor takes the id returned by the device, and the calibration
+                // date, which the save command sends, is set to today in yyyy年MM月dd日 form.
                 selectSenor.Id = id;
-                selectSenor.JDRQ = DateTime.Now.ToString("yyyy年MM月dd日");
+                selectSenor.BCBDRQ = DateTime.Now.ToString("yyyy年MM月dd日");
 
                 bool status = await deviceControlHelper.SaveSensorBaseCmd(selectSenor);
             }

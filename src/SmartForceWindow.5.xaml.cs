@@ -27,7 +27,6 @@ using NPOI.XSSF.UserModel;
 using NPOI.XSSF.Streaming;
 using Cell = NPOI.HSSF.UserModel.HSSFCell;
 using Grid = System.Windows.Controls.Grid;
-using DaltaRen.Helper;
 using ScottPlot;
 using ScottPlot.Plottables;
 using System.Linq;

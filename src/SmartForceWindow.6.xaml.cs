@@ -354,7 +354,7 @@ namespace DaltaRen
             rbgMainInfoBDDS_0.Checked += rbgMainInfoBDDS_Checked;
             tbMainInfoBDDS_0 = new System.Windows.Controls.TextBox();
             tbMainInfoBDDS_0.TextChanged += tbMainInfoBDDS_0_TextChanged;
-            tbMainInfoBDDS_0.TextInput += tb_PreviewTextInput;
+            tbMainInfoBDDS_0.PreviewTextInput += tb_PreviewTextInput;
             lbMainInfoBDDS = new System.Windows.Controls.Label();
             tbCGJDRQ = new System.Windows.Controls.TextBox();
 
@@ -564,7 +564,7 @@ namespace DaltaRen
             rbgMainSenorBDDS_0.Checked += rbgMainSenorBDDS_Checked;
             tbMainSenorBDDS_0 = new System.Windows.Controls.TextBox();
             tbMainSenorBDDS_0.TextChanged += tbMainSenorBDDS_0_TextChanged;
-            tbMainSenorBDDS_0.TextInput += tb_PreviewTextInput;
+            tbMainSenorBDDS_0.PreviewTextInput += tb_PreviewTextInput;
             lbMainSenorBDDS = new System.Windows.Controls.Label();
             rbgSenorXSW_1 = new System.Windows.Controls.RadioButton();
             rbgSenorXSW_2 = new System.Windows.Controls.RadioButton();
