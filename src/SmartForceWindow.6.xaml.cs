@@ -18,7 +18,9 @@ using NPOI.XSSF.UserModel;
 using ScottPlot;
 using Brush = System.Windows.Media.Brush;
 using Brushes = System.Windows.Media.Brushes;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using Label = System.Windows.Controls.Label;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 
 namespace DaltaRen
 {
