@@ -286,6 +286,7 @@ namespace DaltaRen
                 this.checkPressTimer.Stop();
                 socketHelper.startPump(false);
             }
+            await this.deviceControlHelper.StopCalMessage();
         }
 
         private async Task<bool> sendStartCalCmd()

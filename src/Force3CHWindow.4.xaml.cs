@@ -43,11 +43,12 @@ namespace DaltaRen
         }
 
         /// <summary>
-        /// Only the Bluetooth service is disconnected and unsubscribed here. The serial
+        /// Both links are closed; only the Bluetooth service is unsubscribed here. The serial
         /// subscriptions are left in place.
         /// </summary>
         private void disConnect()
         {
+            serialService.DisConnect();
             if (bluetoothLeService != null)
             {
                 bluetoothLeService.DisConnect();

@@ -137,6 +137,7 @@ namespace DaltaRen
             isConnectStatus = 0;
             connectDevice = null;
             disConnect();
+            CleanConnectStatus();
             initBluetoothService();
         }
         private void reSearchDeviceEvent(object sender, MouseButtonEventArgs e)
@@ -173,6 +174,7 @@ namespace DaltaRen
         private void ClearChartDataEvent(object sender, MouseButtonEventArgs e)
         {
             Chart.clearData();
+            plot.Refresh();
         }
         private void SaveChartPNGEvent(object sender, MouseButtonEventArgs e)
         {
