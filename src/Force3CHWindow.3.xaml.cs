@@ -443,6 +443,8 @@ namespace DaltaRen
         /// </summary>
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
+            // Set up once: SelectPage going forward to this page again loads it again.
+            this.Loaded -= MainWindow_Loaded;
             // The serial service comes first: initBluetoothService binds the control helper to it.
             initSerialService();
             initBluetoothService();
