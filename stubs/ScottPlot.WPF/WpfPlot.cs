@@ -1,5 +1,6 @@
 // Stands in for ScottPlot 4's WPF control; it is not that library. It draws the Plot's visible series as
-// lines, its markers as dots and its texts, over its whole area, and maps the mouse to axis units.
+// lines, its markers as dots, its texts, the axis labels and the tick labels at the axis ends, over its
+// whole area, and maps the mouse to axis units.
 using System.Globalization;
 using System.Linq;
 using System.Windows;
@@ -41,15 +42,40 @@ namespace ScottPlot
                 else if (item is MarkerPlot marker)
                     dc.DrawEllipse(ToBrush(marker.Color), null, Pixel(marker.X, marker.Y), marker.MarkerSize / 2, marker.MarkerSize / 2);
                 else if (item is Text text)
-                    dc.DrawText(new FormattedText(text.Label ?? "", CultureInfo.CurrentCulture, FlowDirection.LeftToRight,
-                        new Typeface("Segoe UI"), text.FontSize, ToBrush(text.Color),
-                        VisualTreeHelper.GetDpi(this).PixelsPerDip), Pixel(text.X, text.Y));
+                {
+                    Point p = Pixel(text.X, text.Y);
+                    Put(text.Label, text.Color, text.FontSize, p.X, p.Y, 0, 0);
+                }
             }
+
+            var xAxis = Plot.XAxis;
+            var yAxis = Plot.YAxis;
+            if (xAxis.TicksVisible)
+            {
+                Put(xAxis.TickLabel(Plot.XMin), System.Drawing.Color.Gray, 10, 0, h, 0, 1);
+                Put(xAxis.TickLabel(Plot.XMax), System.Drawing.Color.Gray, 10, w, h, 1, 1);
+            }
+            if (yAxis.TicksVisible)
+            {
+                Put(yAxis.TickLabel(Plot.YMax), System.Drawing.Color.Gray, 10, 0, 0, 0, 0);
+                Put(yAxis.TickLabel(Plot.YMin), System.Drawing.Color.Gray, 10, 0, h - 14, 0, 1);
+            }
+            Put(xAxis.LabelText, xAxis.LabelColor, xAxis.LabelFontSize, w / 2, h, 0.5, 1);
+            Put(yAxis.LabelText, yAxis.LabelColor, yAxis.LabelFontSize, 0, h / 2, 0, 0.5);
 
             Point Pixel(double x, double y)
             {
                 var (px, py) = Plot.GetPixel(x, y, w, h);
                 return new Point(px, py);
+            }
+
+            // Draws s with its box's point (alignX, alignY), in fractions of its size, at (px, py).
+            void Put(string s, System.Drawing.Color color, double size, double px, double py, double alignX, double alignY)
+            {
+                if (string.IsNullOrEmpty(s)) return;
+                var ft = new FormattedText(s, CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface("Segoe UI"),
+                    size, ToBrush(color), VisualTreeHelper.GetDpi(this).PixelsPerDip);
+                dc.DrawText(ft, new Point(px - ft.Width * alignX, py - ft.Height * alignY));
             }
         }
 

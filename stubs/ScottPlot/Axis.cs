@@ -1,4 +1,6 @@
-// Stands in for ScottPlot 4's axis; it is not that library. It keeps the settings; the stand-in draws no ticks.
+// Stands in for ScottPlot 4's axis; it is not that library. It keeps the label and tick settings that
+// the WPF control draws: the label, and the tick labels at the two ends of the axis.
+using System;
 using System.Drawing;
 
 namespace ScottPlot.Renderable
@@ -9,8 +11,8 @@ namespace ScottPlot.Renderable
         public Color LabelColor { get; private set; } = Color.Black;
         public float LabelFontSize { get; private set; } = 12;
         public bool TicksVisible { get; private set; } = true;
-        public string TickFormat { get; private set; }
-        public bool TickDateTimeFormat { get; private set; }
+        string tickFormat;
+        bool tickDateTimeFormat;
 
         public void Label(string label, Color? color = null, float? fontSize = null)
         {
@@ -23,8 +25,12 @@ namespace ScottPlot.Renderable
 
         public void TickLabelFormat(string format, bool dateTimeFormat = false)
         {
-            TickFormat = format;
-            TickDateTimeFormat = dateTimeFormat;
+            tickFormat = format;
+            tickDateTimeFormat = dateTimeFormat;
         }
+
+        /// <summary>The tick label of axis value v: an OLE date in the date format, else the number.</summary>
+        public string TickLabel(double v) =>
+            tickDateTimeFormat ? DateTime.FromOADate(v).ToString(tickFormat) : v.ToString(tickFormat);
     }
 }

@@ -25,7 +25,7 @@ namespace ScottPlot.Plottable
         public float MarkerSize { get; set; } = 5;
         public Color Color { get; set; }
 
-        public SignalPlotXY(double[] xs, double[] ys, Color color)
+        internal SignalPlotXY(double[] xs, double[] ys, Color color)
         {
             Xs = xs;
             Ys = ys;

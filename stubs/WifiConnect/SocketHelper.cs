@@ -34,7 +34,7 @@ namespace WifiConnect
             HSpeedForce
         }
 
-        public const string AddressSetting = "Force3CHPumpIP";
+        private const string AddressSetting = "Force3CHPumpIP";
         private const byte Slave = 1;
         private const ushort PressureRegister = 100;
         private const ushort MaxForceRegister = 101;

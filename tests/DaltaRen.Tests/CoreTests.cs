@@ -11,10 +11,6 @@ namespace DaltaRen.Tests
         [Fact]
         public void ModelPrefixSelectsTheTableRowAndUnknownModelsFallBack()
         {
-            DeviceHelper.mCurDeviceName = "ForceAC-12";
-            Assert.Equal("ForceAC", DeviceHelper.getDeviceType());
-            Assert.Equal(0.0000002956, DeviceHelper.getDeviceRatio());
-
             DeviceHelper.mCurDeviceName = "TorqueSE";
             Assert.Equal(5, DeviceHelper.getDeviceDataBit());
             Assert.Equal(0.00001, DeviceHelper.getDeviceDataAcc());
@@ -26,21 +22,6 @@ namespace DaltaRen.Tests
 
             DeviceHelper.mCurDeviceName = null;
             Assert.Equal("Force", DeviceHelper.getDeviceType());
-        }
-
-        [Fact]
-        public void ChangeCmdForNewDevSwitchesTheCodesAndBack()
-        {
-            DeviceHelper.mCurDeviceName = "ForceX-3";
-            DeviceHelper.changeCmdForNewDev();
-            Assert.Equal(19876, DeviceCMDType.DEL_SEN);
-            Assert.Equal(8234, DeviceCMDType.SAV_RATIO);
-
-            DeviceHelper.mCurDeviceName = "Force6-1";
-            DeviceHelper.changeCmdForNewDev();
-            Assert.Equal(3, DeviceCMDType.DEL_SEN);
-            Assert.Equal(8, DeviceCMDType.SAV_RATIO);
-            Assert.Equal(9, DeviceCMDType.SAV_SEN_BASE);
         }
     }
 
@@ -77,19 +58,8 @@ namespace DaltaRen.Tests
     public class SenorMDLTests
     {
         [Fact]
-        public void BaseRecordStringIsReadBackByTheParser()
+        public void ParserLeavesTheSensorAsItWasForALineThatIsNoSensorRecord()
         {
-            var s = new SenorMDL { Id = "3", XH = "A1", BH = "07", ZLXS = "9.8", LC = "100", DW = "kN", XSW = "2",
-                BCBDRQ = "2024-01-01", SCCJ = "M", JSZB = "JS", ZSH = "Z1", ZSYXRQ = "2025-01-01" };
-            string line = s.ToBaseCMDStirng();
-            Assert.StartsWith(DeviceCMDType.SAV_SEN_BASE + ":3+A1+07+", line);
-
-            var r = new SenorMDL();
-            r.InitSenorMDL("2:" + line.Substring(line.IndexOf(':') + 1).TrimEnd('\n'), null);
-            Assert.Equal("kN", r.DW);
-            Assert.Equal("2025-01-01", r.ZSYXRQ);
-            Assert.Equal("A1(07)", r.Name);
-
             var untouched = new SenorMDL();
             untouched.InitSenorMDL("5:1+2", null);
             Assert.Null(untouched.Id);

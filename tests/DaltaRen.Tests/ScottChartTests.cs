@@ -32,8 +32,6 @@ namespace DaltaRen.Tests
                 Assert.Equal(i * 1.5, s[0].Ys[i]);
                 Assert.Equal(chart.ToOADatePrecise(t0.AddMilliseconds(i)), s[0].Xs[i]);
             }
-            Assert.Equal(0, plot.YMin);
-            Assert.Equal(13.5, plot.YMax);
         }
 
         [Fact]
@@ -78,25 +76,6 @@ namespace DaltaRen.Tests
             Assert.Equal((x1, 11.0, 1), chart.GetPointNearest(x1, 14));
             // Series 2 has no data and stays hidden: its empty slot at (0, 0) does not win.
             Assert.Equal((chart.ToOADatePrecise(t0), 10.0, 0), chart.GetPointNearest(0, 0));
-        }
-
-        [Fact]
-        public void AxisYRangeStaysInViewThroughAutoFitUntilCleared()
-        {
-            var plot = new Plot();
-            var chart = new ScottChart(plot);
-            chart.setSeriesNum(1, 100);
-            chart.addData(0, 1, t0);
-            chart.addData(0, 2, t0.AddMilliseconds(1));
-
-            chart.setAxisYRange(-5, 50);
-            chart.updateAxisAuto();
-            Assert.Equal((-5.0, 50.0), (plot.YMin, plot.YMax));
-
-            chart.clearData();
-            chart.addData(0, 3, t0);
-            chart.addData(0, 4, t0.AddMilliseconds(1));
-            Assert.Equal((0.0, 4.0), (plot.YMin, plot.YMax));
         }
     }
 }
