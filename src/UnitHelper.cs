@@ -15,215 +15,52 @@ namespace DaltaRen
         private static readonly string[] TorqueUnits = { "Nm", "kNm", "Nmm", "kgm", "kgcm", "lbin", "lbft" };
         // The sensor's own units: those GetUnitVal converts from (ForceUltraWindow.xaml's unit buttons).
         private static readonly string[] BaseUnits = { "N", "kN", "MN", "Nm", "kNm", "Nmm" };
+        // Per unit of ForceUnits / TorqueUnits: how many of it make one N or Nm (before the division by
+        // gravity of the units from kgf and kgm on), and the power of ten of its size, which moves the
+        // decimals. 86.7962 (lbin) and 7.2330 (lbft) count as powers -2 and -1.
+        private static readonly decimal[] ForcePer = { 1m, 0.001m, 0.000001m, 1m, 0.001m, 1000m };
+        private static readonly int[] ForceExp = { 0, 3, 6, 0, 3, -3 };
+        private static readonly decimal[] TorquePer = { 1m, 0.001m, 1000m, 1m, 100m, 86.7962m, 7.2330m };
+        private static readonly int[] TorqueExp = { 0, 3, -3, 0, -2, -2, -1 };
+        private const int FirstGravityUnit = 3;
 
         /// <summary>
         /// Formats v, held in the sensor unit baseUnit with xsw decimals, in the unit of code
         /// unitState. Dividing by a power of ten adds decimals and multiplying removes them, never
-        /// below 0; g is the gravity used for the kgf-based units (0 means 9.8). An unknown base
-        /// unit or code gives v.ToString().
+        /// below 0, and dividing by gravity adds one: 12.34 N with 2 digits shows as 0.01234 kN, and
+        /// in gf with max(2+1-3, 0) = 0 digits. g is the gravity used for the kgf-based units (0 means
+        /// 9.8). A base unit other than N, kN, MN, Nm, kNm and Nmm, or a code outside its family,
+        /// gives v.ToString().
         /// </summary>
         public static string GetUnitVal(int xsw, string baseUnit, int unitState, double gravity, double vv)
         {
             decimal g = gravity == 0 ? 9.8m : Convert.ToDecimal(gravity);
-            int digits = xsw;
             decimal decVal;
             if (vv > (double)decimal.MaxValue) decVal = decimal.MaxValue;
             else if (vv < (double)decimal.MinValue) decVal = decimal.MinValue;
             else decVal = Convert.ToDecimal(vv);
-            string result = vv.ToString();
-            string dw = baseUnit.ToUpper();
-            if (dw == "N")
+
+            decimal[] per = ForcePer;
+            int[] exp = ForceExp;
+            int from = IndexOf(ForceUnits, baseUnit), to = unitState - 1;
+            if (from < 0)
             {
-                switch (unitState)
-                {
-                    case 1:
-                        result = StringHelper.toStringByDecimal(decVal, digits);
-                        break;
-                    case 2:
-                        // Dividing by 1000 adds three decimals so that precision is kept. For
-                        // example, 12.34 N with 2 digits shows as 0.01234.
-                        digits += 3;
-                        result = StringHelper.toStringByDecimal(decVal / 1000m, digits);
-                        break;
-                    case 3:
-                        digits += 6;
-                        result = StringHelper.toStringByDecimal(decVal / 1000m / 1000m, digits);
-                        break;
-                    case 4:
-                        digits++;
-                        result = StringHelper.toStringByDecimal(decVal / g, digits);
-                        break;
-                    case 5:
-                        digits += 4;
-                        result = StringHelper.toStringByDecimal(decVal / g / 1000m, digits);
-                        break;
-                    case 6:
-                        // Multiplying by 1000 removes three decimals, clamped at 0. Dividing by g
-                        // adds one. For example, 2 digits becomes max(2+1-3, 0) = 0.
-                        digits = Math.Max(digits + 1 - 3, 0);
-                        result = StringHelper.toStringByDecimal(decVal / g * 1000m, digits);
-                        break;
-                }
+                per = TorquePer;
+                exp = TorqueExp;
+                from = IndexOf(TorqueUnits, baseUnit);
+                to = unitState - 11;
             }
-            else if (dw == "KN")
+            if (from < 0 || from >= FirstGravityUnit || to < 0 || to >= per.Length)
+                return vv.ToString();
+
+            decimal val = decVal / per[from] * per[to];
+            int digits = xsw + exp[to] - exp[from];
+            if (to >= FirstGravityUnit)
             {
-                switch (unitState)
-                {
-                    case 1:
-                        digits = Math.Max(digits - 3, 0);
-                        result = StringHelper.toStringByDecimal(decVal * 1000m, digits);
-                        break;
-                    case 2:
-                        result = StringHelper.toStringByDecimal(decVal, digits);
-                        break;
-                    case 3:
-                        digits += 3;
-                        result = StringHelper.toStringByDecimal(decVal / 1000m, digits);
-                        break;
-                    case 4:
-                        digits = Math.Max(digits - 3 + 1, 0);
-                        result = StringHelper.toStringByDecimal(decVal * 1000m / g, digits);
-                        break;
-                    case 5:
-                        digits++;
-                        result = StringHelper.toStringByDecimal(decVal * 1000m / g / 1000m, digits);
-                        break;
-                    case 6:
-                        digits = Math.Max(digits + 1 - 3 - 3, 0);
-                        result = StringHelper.toStringByDecimal(decVal * 1000m * 1000m / g, digits);
-                        break;
-                }
+                val /= g;
+                digits++;
             }
-            else if (dw == "MN")
-            {
-                switch (unitState)
-                {
-                    case 1:
-                        digits = Math.Max(digits - 6, 0);
-                        result = StringHelper.toStringByDecimal(decVal * 1000m * 1000m, digits);
-                        break;
-                    case 2:
-                        digits = Math.Max(digits - 3, 0);
-                        result = StringHelper.toStringByDecimal(decVal * 1000m, digits);
-                        break;
-                    case 3:
-                        result = StringHelper.toStringByDecimal(decVal, digits);
-                        break;
-                    case 4:
-                        digits = Math.Max(digits - 6 + 1, 0);
-                        result = StringHelper.toStringByDecimal(decVal * 1000m * 1000m / g, digits);
-                        break;
-                    case 5:
-                        digits = Math.Max(digits - 3 + 1, 0);
-                        result = StringHelper.toStringByDecimal(decVal * 1000m * 1000m / g / 1000m, digits);
-                        break;
-                    case 6:
-                        digits = Math.Max(digits - 6 + 1 - 3, 0);
-                        result = StringHelper.toStringByDecimal(decVal * 1000m * 1000m * 1000m / g, digits);
-                        break;
-                }
-            }
-            else if (dw == "NM")
-            {
-                switch (unitState)
-                {
-                    case 11:
-                        result = StringHelper.toStringByDecimal(decVal, digits);
-                        break;
-                    case 12:
-                        digits += 3;
-                        result = StringHelper.toStringByDecimal(decVal / 1000m, digits);
-                        break;
-                    case 13:
-                        digits = Math.Max(digits - 3, 0);
-                        result = StringHelper.toStringByDecimal(decVal * 1000m, digits);
-                        break;
-                    case 14:
-                        digits++;
-                        result = StringHelper.toStringByDecimal(decVal / g, digits);
-                        break;
-                    case 15:
-                        digits = Math.Max(digits - 2 + 1, 0);
-                        result = StringHelper.toStringByDecimal(decVal * 100m / g, digits);
-                        break;
-                    case 16:
-                        digits = Math.Max(digits - 2 + 1, 0);
-                        // 86.7962 and 7.2330 are fixed multipliers applied before dividing by g.
-                        // Each keeps its own decimal adjustment.
-                        result = StringHelper.toStringByDecimal(decVal * 86.7962m / g, digits);
-                        break;
-                    case 17:
-                        result = StringHelper.toStringByDecimal(decVal * 7.2330m / g, digits);
-                        break;
-                }
-            }
-            else if (dw == "KNM")
-            {
-                switch (unitState)
-                {
-                    case 11:
-                        digits = Math.Max(digits - 3, 0);
-                        result = StringHelper.toStringByDecimal(decVal * 1000m, digits);
-                        break;
-                    case 12:
-                        result = StringHelper.toStringByDecimal(decVal, digits);
-                        break;
-                    case 13:
-                        digits = Math.Max(digits - 6, 0);
-                        result = StringHelper.toStringByDecimal(decVal * 1000m * 1000m, digits);
-                        break;
-                    case 14:
-                        digits = Math.Max(digits - 3 + 1, 0);
-                        result = StringHelper.toStringByDecimal(decVal * 1000m / g, digits);
-                        break;
-                    case 15:
-                        digits = Math.Max(digits - 5 + 1, 0);
-                        result = StringHelper.toStringByDecimal(decVal * 100m * 1000m / g, digits);
-                        break;
-                    case 16:
-                        digits = Math.Max(digits - 5 + 1, 0);
-                        result = StringHelper.toStringByDecimal(decVal * 86.7962m * 1000m / g, digits);
-                        break;
-                    case 17:
-                        digits = Math.Max(digits - 3, 0);
-                        result = StringHelper.toStringByDecimal(decVal * 7.2330m * 1000m / g, digits);
-                        break;
-                }
-            }
-            else if (dw == "NMM")
-            {
-                switch (unitState)
-                {
-                    case 11:
-                        digits += 3;
-                        result = StringHelper.toStringByDecimal(decVal / 1000m, digits);
-                        break;
-                    case 12:
-                        digits += 6;
-                        result = StringHelper.toStringByDecimal(decVal / 1000m / 1000m, digits);
-                        break;
-                    case 13:
-                        result = StringHelper.toStringByDecimal(decVal, digits);
-                        break;
-                    case 14:
-                        digits = digits + 1 + 3;
-                        result = StringHelper.toStringByDecimal(decVal / g / 1000m, digits);
-                        break;
-                    case 15:
-                        digits = Math.Max(digits - 2 + 1 + 3, 0);
-                        result = StringHelper.toStringByDecimal(decVal * 100m / g / 1000m, digits);
-                        break;
-                    case 16:
-                        digits = Math.Max(digits - 2 + 1 + 3, 0);
-                        result = StringHelper.toStringByDecimal(decVal * 86.7962m / g / 1000m, digits);
-                        break;
-                    case 17:
-                        digits += 3;
-                        result = StringHelper.toStringByDecimal(decVal * 7.2330m / g / 1000m, digits);
-                        break;
-                }
-            }
-            return result;
+            return StringHelper.toStringByDecimal(val, Math.Max(digits, 0));
         }
 
         /// <summary>
