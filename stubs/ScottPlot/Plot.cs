@@ -93,9 +93,10 @@ namespace ScottPlot
         public (double x, double y) GetCoordinate(double px, double py, double width, double height) =>
             (XMin + px / width * (XMax - XMin), YMin + (height - py) / height * (YMax - YMin));
 
-        /// <summary>Writes the visible series as lines on white to a PNG file.</summary>
-        public void SaveFig(string path, int width = 800, int height = 600)
+        /// <summary>Writes the visible series as lines on white to an 800 by 600 PNG file.</summary>
+        public void SaveFig(string path)
         {
+            const int width = 800, height = 600;
             var image = new PngImage(width, height);
             foreach (var sig in plottables.OfType<SignalPlotXY>().Where(s => s.IsVisible && s.PointCount > 0))
             {

@@ -11,7 +11,7 @@ namespace DaltaRen.Tests
         [Fact]
         public void ModelPrefixSelectsTheTableRowAndUnknownModelsFallBack()
         {
-            DeviceHelper.mCurDeviceName = "TorqueSE";
+            DeviceHelper.mCurDeviceName = "TorqueSE-2";
             Assert.Equal(5, DeviceHelper.getDeviceDataBit());
             Assert.Equal(0.00001, DeviceHelper.getDeviceDataAcc());
 
