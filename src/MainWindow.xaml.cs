@@ -2117,7 +2117,7 @@ namespace DaltaRen
             {
                 getMainSenorInfo(selectSenor);
                 selectSenor.Id = id;
-                selectSenor.JDRQ = DateTime.Now.ToString("yyyy年MM月dd日");
+                selectSenor.BCBDRQ = DateTime.Now.ToString("yyyy年MM月dd日");
                 bool status = await deviceControlHelper.SaveSensorBaseCmd(selectSenor);
             }
         }
