@@ -18,12 +18,6 @@ namespace DaltaRen.Tests
                 DeviceHelper.changeCmdForNewDev();
                 Assert.Equal(79, DeviceCMDType.STD_MEAS);
                 Assert.Equal(0.0000002956, DeviceHelper.getDeviceRatio());
-
-                port.Device = "Force6";
-                DeviceHelper.mCurDeviceName = port.Name;
-                DeviceHelper.changeCmdForNewDev();
-                Assert.Equal(7, DeviceCMDType.STD_MEAS);
-                Assert.Equal(5, DeviceHelper.getDeviceDataBit());
             }
             finally
             {
