@@ -507,7 +507,7 @@ namespace DaltaRen
 
         private void bDeviceDisConnect_Event(object sender, MouseButtonEventArgs e)
         {
-            
+            tcpClient.Disconnect();
         }
 
         private void Border_MouseDown(object sender, MouseButtonEventArgs e)
@@ -516,7 +516,8 @@ namespace DaltaRen
         }
 
         #region 网络连接与数据接收
-        private ForceProSFrame frameReader = new ForceProSFrame();
+        // 接收线程上尚未收完的帧
+        private List<byte> recBuf = new List<byte>();
 
         /// <summary>
         /// 连接设备列表中选中的网络设备（未选中时取第一个）
@@ -528,6 +529,7 @@ namespace DaltaRen
             if (net == null) return;
             ConnectDeviceName.Content = net.Name;
             MainDeviceStatus.Content = "连接中";
+            recBuf.Clear();
             tcpClient.Connect(net.IP, StringHelper.toInt(net.Port));
         }
 
@@ -552,20 +554,28 @@ namespace DaltaRen
         }
 
         /// <summary>
-        /// 在接收线程上拼出完整的帧，记下接收时间，再交给界面线程处理
+        /// 帧为 A5 5A、2 字节小端的负载长度、以命令字节开头的负载。在接收线程上拼出完整的帧（帧头前的字节跳过，
+        /// 未收完的留给下一块），记下接收时间，再交给界面线程处理
         /// </summary>
         private void TcpClient_DataReceived(byte[] block)
         {
             DateTime now = DateTime.Now;
-            foreach (byte[] payload in frameReader.Add(block))
+            recBuf.AddRange(block);
+            while (true)
             {
-                Dispatcher.InvokeAsync(() => HandleFrame(payload, now));
+                int head = 0;
+                while (head + 1 < recBuf.Count && !(recBuf[head] == 0xA5 && recBuf[head + 1] == 0x5A)) head++;
+                recBuf.RemoveRange(0, head);
+                if (recBuf.Count < 4 || recBuf.Count < 4 + (recBuf[2] | (recBuf[3] << 8))) break;
+                byte[] payload = recBuf.GetRange(4, recBuf[2] | (recBuf[3] << 8)).ToArray();
+                recBuf.RemoveRange(0, 4 + payload.Length);
+                if (payload.Length > 0) Dispatcher.InvokeAsync(() => HandleFrame(payload, now));
             }
         }
 
         private void HandleFrame(byte[] payload, DateTime now)
         {
-            if (payload[0] == ForceProSFrame.CMD_SENSOR && payload.Length > 1)
+            if (payload[0] == 0x05 && payload.Length > 1)
             {
                 // 传感器记录（SenorMDL 的 "2:" 格式）一行，其后一行为标定的 "B+K+B+K..." 串
                 string[] lines = System.Text.Encoding.UTF8.GetString(payload, 1, payload.Length - 1).Split('\n');
@@ -576,8 +586,17 @@ namespace DaltaRen
                 return;
             }
             if (!isPreview && !isJian && !isBiao) return;
-            uint[] raw = ForceProSFrame.ReadSamples(payload, out byte bytes, out uint chanels, out uint size);
-            if (raw == null || chanels == 0 || chanels > 12 || size == 0) return;
+            // 上传数据：02、每点字节数、通道数、每通道点数、包计数，其后为无符号大端的各点，按通道交错（通道 j 的
+            // 第 i 点在 i * 通道数 + j）；启动/停止的应答等短负载不含数据
+            if (payload[0] != 0x02 || payload.Length < 5 || payload[1] == 0 || payload[1] > 4 || payload[2] == 0 || payload[2] > 12
+                || payload[3] == 0) return;
+            byte bytes = payload[1];
+            uint[] raw = new uint[payload[2] * payload[3]];
+            if (payload.Length < 5 + raw.Length * bytes) return;
+            for (int m = 0; m < raw.Length; m++)
+            {
+                for (int b = 0; b < bytes; b++) raw[m] = (raw[m] << 8) | payload[5 + m * bytes + b];
+            }
             if (DataBytes != bytes)
             {
                 // 每点字节数变化时 getDevRatio 随之变化，已载入标定表的斜率按新比例重算
@@ -595,8 +614,8 @@ namespace DaltaRen
                     }
                 }
             }
-            chanelNum = chanels;
-            DataSize = size;
+            chanelNum = payload[2];
+            DataSize = payload[3];
             preProcessData(ref raw);
             int[] data = raw.Select(v => (int)v).ToArray();
             int[] outdata = filterSize == 1 ? data : FilterData(data);
@@ -606,7 +625,7 @@ namespace DaltaRen
             {
                 // 本包各点均匀分布在上一包与本包的时间之间
                 int n = outdata.Length / (int)chanelNum;
-                long step = Math.Max(0, (t - preDt).Ticks) / n;
+                long step = Math.Max(0, (t - preFlashTime).Ticks) / n;
                 for (int j = 0; j < chanelNum && j < 2; j++)
                 {
                     // 与 HandleData 一致：只有载入标定表的通道上曲线
@@ -622,7 +641,7 @@ namespace DaltaRen
                 }
                 CountCycle(0, ref outdata);
             }
-            preDt = t;
+            preFlashTime = t;
             if (startCatch)
             {
                 allData.Add(new packData { data = outdata, dt = t });

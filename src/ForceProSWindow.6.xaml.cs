@@ -721,7 +721,7 @@ namespace DaltaRen {
             rbgMainSenorBDDS_8.Checked += rbgMainSenorBDDS_Checked;
             rbgMainSenorBDDS_0.Checked += rbgMainSenorBDDS_Checked;
             tbMainSenorBDDS_0.TextChanged += tbMainSenorBDDS_0_TextChanged;
-            tbMainSenorBDDS_0.TextInput += tb_PreviewTextInput;
+            tbMainSenorBDDS_0.PreviewTextInput += tb_PreviewTextInput;
 
             cbSampleRate.SelectionChanged += SampleRate_SelectionChanged;
             cbFirstPeakRate.SelectionChanged += FirstRate_SelectionChanged;

@@ -20,8 +20,6 @@ namespace WifiConnect
         private NetworkStream stream;
         private readonly object locker = new object();
 
-        public bool IsConnected => stream != null;
-
         public void Connect(string ip, int port)
         {
             Disconnect();
