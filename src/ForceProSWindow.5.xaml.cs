@@ -529,12 +529,13 @@ namespace DaltaRen
             if (net == null) return;
             ConnectDeviceName.Content = net.Name;
             MainDeviceStatus.Content = "连接中";
-            recBuf.Clear();
             tcpClient.Connect(net.IP, StringHelper.toInt(net.Port));
         }
 
         private void TcpClient_Connected()
         {
+            // 在接收线程上，新连接的第一块数据之前
+            recBuf.Clear();
             Dispatcher.InvokeAsync(() =>
             {
                 mIsConnect = true;
@@ -700,13 +701,14 @@ namespace DaltaRen
             if (DeviceConnStatus.Connected != serialService.GetConnectStatus()) return;
             SerialData += data;
             if (!SerialData.EndsWith("\n")) return;
+            string text = SerialData;
+            SerialData = string.Empty;
             Dispatcher.InvokeAsync(() =>
             {
-                foreach (string line in SerialData.Split('\n'))
+                foreach (string line in text.Split('\n'))
                 {
                     if (line.Trim().Length > 0) HandleReceiveData(line.Trim());
                 }
-                SerialData = string.Empty;
             });
         }
 

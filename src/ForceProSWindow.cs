@@ -631,6 +631,8 @@ namespace DaltaRen
 
         void tbRatio_TextChanged(object sender, TextChangedEventArgs e)
         {
+            // 单个系数框即通道1的系数（RatioSetEvent 以 ManSetRatios[0] 填入）
+            if (StringHelper.IsNumeric(tbRatio.Text)) ManSetRatios[0] = StringHelper.toDouble(tbRatio.Text, -1);
         }
 
         void PasswordKeyEvent(object sender, System.Windows.Input.KeyEventArgs e)
