@@ -183,10 +183,10 @@ namespace DaltaRen
             tbMainSenorLC.Text = senorMDL.LC;
             tbMainSenorBH.Text = senorMDL.BH;
             tbMainSenorXH.Text = senorMDL.XH;
-            tbSenorBDXSAY.Text = senorMDL.BDXSAY;
-            tbSenorBDXSBY.Text = senorMDL.BDXSBY;
-            tbSenorBDXSAL.Text = senorMDL.BDXSAL;
-            tbSenorBDXSBL.Text = senorMDL.BDXSBL;
+            tbMainSenorBDXSAY.Text = senorMDL.BDXSAY;
+            tbMainSenorBDXSBY.Text = senorMDL.BDXSBY;
+            tbMainSenorBDXSAL.Text = senorMDL.BDXSAL;
+            tbMainSenorBDXSBL.Text = senorMDL.BDXSBL;
 
             UnitHelper.checkUnitButton(bdMainUnitPanel, senorMDL.DW);
 
@@ -530,7 +530,7 @@ namespace DaltaRen
 
             // Picking from one list clears the other, so a Bluetooth device and a serial port are
             // never both selected.
-            lvSerials.SelectedItems.Clear();
+            if (lvDevices.SelectedItem != null) lvSerials.SelectedItems.Clear();
 
 
             // Exactly one Bluetooth device is marked as checked, which mirrors the list selection.
@@ -550,7 +550,7 @@ namespace DaltaRen
 
         private void LvSerials_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            lvDevices.SelectedItems.Clear();
+            if (lvSerials.SelectedItem != null) lvDevices.SelectedItems.Clear();
 
             deviceSelPanel.Visibility = Visibility.Visible;
 
@@ -558,6 +558,7 @@ namespace DaltaRen
 
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
+            this.Loaded -= MainWindow_Loaded;
             initSerialService();
             initBluetoothService();
             initView();
@@ -577,6 +578,7 @@ namespace DaltaRen
 
         private void disConnect()
         {
+            serialService.DisConnect();
             if (this.bluetoothLeService != null)
             {
                 this.bluetoothLeService.DisConnect();

@@ -124,6 +124,7 @@ namespace DaltaRen
             isConnectStatus = 0;
             connectDevice = null;
             disConnect();
+            CleanConnectStatus();
             initBluetoothService();
         }
         private void reSearchDeviceEvent(object sender, MouseButtonEventArgs e)
@@ -155,6 +156,7 @@ namespace DaltaRen
         private void ClearChartDataEvent(object sender, MouseButtonEventArgs e)
         {
             Chart.clearData();
+            plot.Refresh();
         }
         private void SaveChartPNGEvent(object sender, MouseButtonEventArgs e)
         {
@@ -288,7 +290,7 @@ namespace DaltaRen
                 }
             }
             // 清空表格
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < 11; i++)
             {
                 int index = i + 1;
                 TextBox tbBDD = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + index);

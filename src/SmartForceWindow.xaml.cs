@@ -150,8 +150,7 @@ namespace DaltaRen
             }
             // 选择传感器
             lvSenor.ItemsSource = senors;
-            // Handlers are added with +=, so calling initView more than once would attach each
-            // handler again and fire it repeatedly.
+            // Handlers are added with +=; initView runs once, from the page's first Loaded.
             lvSenor.SelectionChanged += LvSenor_SelectionChanged;
             // 自动模式和手动模式选择
             cbCollectMode.ItemsSource = CollectModeList;
