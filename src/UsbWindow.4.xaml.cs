@@ -446,6 +446,8 @@ namespace DaltaRen
                         else if (curRunMode == (int)RunModeState.RUN_WEICHUAN)
                             AnalysisWC();
                     }
+                    // The capture is drawn with one series for each of its channels.
+                    Chart.setSeriesNum(chanelNum, 10000);
                     Chart.SetXAxisVisible(true);
                     if (!(curRunMode == (int)RunModeState.RUN_PINLV))
                     {

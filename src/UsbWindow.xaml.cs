@@ -249,13 +249,17 @@ namespace DaltaRen
                         allData.Add(pack);
                         for (int i = 0; i < chanelNum; i++)
                             CountCycle(i, ref data);
+                        // The counter run shows channel 1's cycle count, which AnalysisWC compares
+                        // with the set number of cycles.
+                        if (curRunMode == (int)RunModeState.RUN_WEICHUAN)
+                            tbXHJS.Text = cycleCount[0].ToString();
                     }
                     UsbService_receiveData(data, pack.dt);
                     if (isPreview || isJian)
                     {
                         for (int i = 0; i < chanelNum; i++)
                         {
-                            // The chart holds two series, one for each of the first two channels.
+                            // Only the first two channels are charted live.
                             if (i < 2 && isLoadBiao[i])
                                 Chart.addRangeData(i, chartCurvData[i], true, true);
                             chartCurvData[i].Clear();
