@@ -417,7 +417,7 @@ namespace DaltaRen
         /// </summary>
         private void LvDevices_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            lvSerials.SelectedItems.Clear();
+            if (lvDevices.SelectedItem != null) lvSerials.SelectedItems.Clear();
             foreach(DeviceMDL deviceMDL in bluetoothLeService.Devices)
             {
                 deviceMDL.IsCheck = false;
@@ -432,7 +432,7 @@ namespace DaltaRen
 
         private void LvSerials_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            lvDevices.SelectedItems.Clear();
+            if (lvSerials.SelectedItem != null) lvDevices.SelectedItems.Clear();
             deviceSelPanel.Visibility = Visibility.Visible;
         }
 
