@@ -169,10 +169,10 @@ namespace DaltaRen
             tbMainSenorLC.Text = senorMDL.LC;
             tbMainSenorBH.Text = senorMDL.BH;
             tbMainSenorXH.Text = senorMDL.XH;
-            tbSenorBDXSAY.Text = senorMDL.BDXSAY;
-            tbSenorBDXSBY.Text = senorMDL.BDXSBY;
-            tbSenorBDXSAL.Text = senorMDL.BDXSAL;
-            tbSenorBDXSBL.Text = senorMDL.BDXSBL;
+            tbMainSenorBDXSAY.Text = senorMDL.BDXSAY;
+            tbMainSenorBDXSBY.Text = senorMDL.BDXSBY;
+            tbMainSenorBDXSAL.Text = senorMDL.BDXSAL;
+            tbMainSenorBDXSBL.Text = senorMDL.BDXSBL;
             UnitHelper.checkUnitButton(bdMainUnitPanel, senorMDL.DW);
             if (senorMDL.XSW == "1") rbgSenorXSW_1.IsChecked = true;
             else if (senorMDL.XSW == "2") rbgSenorXSW_2.IsChecked = true;

@@ -323,9 +323,9 @@ namespace DaltaRen
                     datalist[i].BDD = ((datalist[i].B - datalist[i - 1].B) * datalist[i].K + StringHelper.toDecimal(datalist[i - 1].BDD)).ToString();
                 }
             }
-            // All ten rows are blanked first, so rows left over from an earlier, longer load do
+            // All eleven rows are blanked first, so rows left over from an earlier, longer load do
             // not mix with a shorter new set.
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < 11; i++)
             {
                 var j = i + 1;
                 TextBox tbBDD = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + j);
