@@ -225,38 +225,13 @@ namespace DaltaRen
         // 添加标定点到图表上
         private void addMarkPoint(double x, double y, bool visible)
         {
-            //动态添加点
-            MarkPoint mp = new MarkPoint();
-            mp.HighlightedPoint = plot.Plot.AddPoint(x, y);
-            mp.HighlightedPoint.Color = System.Drawing.Color.Black;
-            mp.HighlightedPoint.MarkerSize = 4;
-            mp.HighlightedPoint.MarkerShape = ScottPlot.MarkerShape.filledCircle;
-            mp.HighlightedPoint.IsVisible = visible;
-
-            //图表上的文字
-            string valStr = StringHelper.toStringByDouble(y, senorXSW[0]);
-            // x is an OLE Automation date, so the label shows minutes, seconds and milliseconds of
-            // the point's time.
-            string dataStr = DateTime.FromOADate(x).ToString("mm:ss.fff");
-            mp.Tip = plot.Plot.AddText(dataStr + "\n" + valStr, x, y, 10, System.Drawing.Color.Blue);
-
-            //添加一个标签
-            markPoints.Add(mp);
-
+            markPoints.Add(MarkPoint.Add(plot.Plot, x, y, visible, senorXSW[0]));
         }
 
         //清楚所有标定点
         private void ClearAllMarkPoints()
         {
-
-            // Both the marker and its text must be removed from the plot before the list is
-            // cleared, or they would stay drawn with no reference left to remove them.
-            for (int i = 0; i < markPoints.Count; i++)
-            {
-                plot.Plot.Remove(markPoints[i].HighlightedPoint);
-                plot.Plot.Remove(markPoints[i].Tip);
-            }
-            markPoints.Clear();
+            MarkPoint.RemoveAll(plot.Plot, markPoints);
         }
 
 

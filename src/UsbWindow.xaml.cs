@@ -317,28 +317,13 @@ namespace DaltaRen
         // 添加标定点到图表上
         private void addMarkPoint(double x, double y, bool visible = true)
         {
-            MarkPoint mp = new MarkPoint();
-            mp.HighlightedPoint = plot.Plot.AddPoint(x, y);
-            mp.HighlightedPoint.Color = System.Drawing.Color.Black;
-            mp.HighlightedPoint.MarkerSize = 4;
-            mp.HighlightedPoint.MarkerShape = ScottPlot.MarkerShape.filledCircle;
-            mp.HighlightedPoint.IsVisible = visible;
-            // x is an OLE Automation date, so the label shows minutes, seconds and milliseconds.
-            string valStr = StringHelper.toStringByDouble(y, senorXSW[0]);
-            string dataStr = DateTime.FromOADate(x).ToString("mm:ss.fff");
-            mp.Tip = plot.Plot.AddText(dataStr + "\n" + valStr, x, y, 10, System.Drawing.Color.Blue);
-            markPoints.Add(mp);
+            markPoints.Add(MarkPoint.Add(plot.Plot, x, y, visible, senorXSW[0]));
         }
 
         //清除所有标定点
         private void ClearAllMarkPoints()
         {
-            for (int i = 0; i < markPoints.Count; i++)
-            {
-                plot.Plot.Remove(markPoints[i].HighlightedPoint);
-                plot.Plot.Remove(markPoints[i].Tip);
-            }
-            markPoints.Clear();
+            MarkPoint.RemoveAll(plot.Plot, markPoints);
         }
 
         //初始化参数字典表
