@@ -226,6 +226,7 @@ namespace DaltaRen
                 }
                 MainDeviceStatus.Content = "已连接";
                 threadUSBRead = new Thread(U2ThreadRead);
+                threadUSBRead.IsBackground = true;
                 threadUSBRead.Start();
             }
         }
