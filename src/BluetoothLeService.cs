@@ -162,7 +162,6 @@ namespace DaltaRen
                             c.CharacteristicProperties.HasFlag(GattCharacteristicProperties.WriteWithoutResponse));
                         if (notify != null && write != null)
                         {
-                            StringHelper.TraceLine("BLE service " + Utilities.ConvertUuidToShortId(service.Uuid).ToString("X4"));
                             notifyCharacteristic = notify;
                             writeCharacteristic = write;
                             break;

@@ -796,7 +796,6 @@ namespace DaltaRen
             Put(spShiShi, Cap("实时值", lbMainSSZ), Cap("---", lbRealVal), Cap("N", lbRealUnit));
             Put(spFengZhi, Cap("峰值"), Cap("---", lbRealMaxVal), Cap("N", lbRealMaxValUnit));
             Put(spLMD, Cap("灵敏度"), Cap("---", lbRealLMD));
-            spLMD.Visibility = Visibility.Collapsed;
             tbMainZLXS.IsReadOnly = true;
             bZLJSD.Child = Line(Cap("重力加速度"), Box(tbMainZLXS, 60));
             Put(SUnit, Cap("单位"), UnitPanel);
@@ -810,9 +809,6 @@ namespace DaltaRen
             // Measuring tab: certificate data, standard, buttons and the verification record.
             CBCGCCYJ.IsEditable = true;
             CBCGCCYJ.Width = 160;
-            CBCGCCYJ.Items.Add("JJG 455-2000 工作测力仪");
-            CBCGCCYJ.Items.Add("JJG 144-2007 标准测力仪");
-            CBCGCCYJ.Items.Add("JJG 707-2014 扭矩扳子");
             tbMainInfoBDDS_0.Visibility = lbMainInfoBDDS.Visibility = Visibility.Hidden;
             var certificate = Wrap(Cap("委托单位"), Box(tbCGKHMC, 120), Cap("仪器名称"), Box(tbCGYQMC, 120), Cap("登记号"), Box(tbCGDJH, 80),
                 Cap("型号规格"), Box(tbCGXH, 80), Cap("量程"), Box(tbCGLC, 60), Cap("出厂编号"), Box(tbCGCCBH, 80), Cap("制造厂"), Box(tbCGSCCJ, 120),
@@ -852,7 +848,6 @@ namespace DaltaRen
             Put(normalShow, certificate, standard, normalBottom, normalRecord);
 
             // Curve tab: capture, loading-rate points (tbForcePer/pv/Val<i> side by side) and the chart.
-            lbStartCaiji.Content = "启动采集";
             cbCollectMode.Width = 90;
             foreach (TextBox box in new[] { tbForcepv0, tbForcepv1, tbForcepv2, tbForcepv3, tbForcepv4, tbForcepv5,
                 tbForceVal0, tbForceVal1, tbForceVal2, tbForceVal3, tbForceVal4, tbForceVal5 }) box.IsReadOnly = true;
@@ -918,7 +913,6 @@ namespace DaltaRen
                 Line(Cap("滤波"), Opt(filter1, "Filter", "1"), Opt(filter2, "Filter", "2")),
                 Line(Cap("波特率"), baudSelCombox, Btn(readSettingBorder, Green, "读取设置"), Btn(sendSettingBorder, Green, "发送设置")),
                 Line(Cap("计时"), Box(timeCounter, 100), Btn(timerStartBorder, Green, "开始"), Btn(timerStopBorder, Green, "停止"), Btn(timerResetBorder, Green, "复位"))));
-            sampleMiddle.IsChecked = filter1.IsChecked = true;
             settingShow.Background = Paint("#F5F7FA");
             settingShow.Visibility = Visibility.Hidden;
 
@@ -953,7 +947,6 @@ namespace DaltaRen
             {
                 models.Children.Add(Opt(model, "DeviceSel", model.Name.Substring("rbgDeviceSel_".Length)));
             }
-            rbgDeviceSel_SmartForce.IsChecked = true;
             deviceSelPanel.Child = models;
             var deviceLists = new Grid();
             deviceLists.ColumnDefinitions.Add(new ColumnDefinition());

@@ -46,8 +46,9 @@ namespace DaltaRen
         private IntPtr DevHandle = new IntPtr(-1);
         private byte[] mRecBuf = new byte[32768];//接收数据
         private byte[] mSendBuf = new byte[200];//发送参数
-        // Frame markers of the device's parameter and data packets: a 5-byte head and a 4-byte
-        // end (see ReadParamAndUpdate, ParmSendEvent, isParamDataOK and isRecDataOK).
+        // Frame markers of the parameter and data packets: a 5-byte head and a 4-byte end (see
+        // ReadParamAndUpdate, ParmSendEvent, isParamDataOK and isRecDataOK). The first commit's code
+        // doesn't hold them: these bytes are chosen and must match the instrument's firmware.
         private byte[] ParaReqHead = { 0xA5, 0x5A, 0x01, 0x00, 0x00 };
         private byte[] ParaReqEnd = { 0x5A, 0xA5, 0x01, 0x0D };
         private byte[] ParaHead = { 0xA5, 0x5A, 0x02, 0x00, 0x00 };

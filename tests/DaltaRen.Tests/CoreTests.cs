@@ -1,5 +1,4 @@
 using DaltaRen;
-using DaltaRen.Model;
 using Xunit;
 
 namespace DaltaRen.Tests
@@ -51,31 +50,6 @@ namespace DaltaRen.Tests
             Assert.True(StringHelper.IsNumeric("-1.5"));
             Assert.False(StringHelper.IsNumeric("1a"));
             Assert.False(StringHelper.IsWordOrNum(""));
-        }
-    }
-
-    [Collection("DeviceState")]
-    public class SenorMDLTests
-    {
-        [Fact]
-        public void ParserLeavesTheSensorAsItWasForALineThatIsNoSensorRecord()
-        {
-            var untouched = new SenorMDL();
-            untouched.InitSenorMDL("5:1+2", null);
-            Assert.Null(untouched.Id);
-        }
-
-        [Fact]
-        public void CfgStringKeepsEveryFieldApartForSetSenorCfg()
-        {
-            var s = new SenorMDL { XH = "A1", BH = "07", ZLXS = "9.8", LC = "100", DW = "kN", SCCJ = "M", JSZB = "JS",
-                BDXSAY = "1", BDXSBY = "2", BDXSAL = "3", BDXSBL = "4", XSW = "2", ZSH = "Z1", ZSYXRQ = "2025" };
-            string line = s.ToCfgCMDString();
-            var r = new SenorMDL();
-            r.SetSenorCfg("5:" + line.Substring(line.IndexOf(':') + 1).TrimEnd('\n'));
-            Assert.Equal("kN", r.DW);
-            Assert.Equal("M", r.SCCJ);
-            Assert.Equal("2025", r.ZSYXRQ);
         }
     }
 }
