@@ -235,9 +235,9 @@ namespace DaltaRen
                 {
                     rbgSenorXSW_4.IsChecked = true;
                 }
-                // Rows 6 to 15 hold exactly ten calibration points, one per table row. Columns 0
+                // Rows 6 to 16 hold the eleven calibration points, one per table row. Columns 0
                 // to 4 are the point, three readings and the average.
-                for (int i = 6; i < 16; i++)
+                for (int i = 6; i < 17; i++)
                 {
                     BDData myData = new BDData();
                     myData.BDD = sheet.GetRow(i).GetCell(0).ToString();

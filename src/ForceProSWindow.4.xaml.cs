@@ -593,7 +593,7 @@ namespace DaltaRen
                     fsSource.Close();
                 }
                 // Cell positions follow the calibration export template: model, range, unit and
-                // decimal places sit in the header rows, and points are on rows 6 to 15. A missing
+                // decimal places sit in the header rows, and points are on rows 6 to 16. A missing
                 // row or cell there throws, except for row 18, which is checked.
                 ISheet sheet = hssfworkbook.GetSheetAt(0);
 
@@ -646,8 +646,8 @@ namespace DaltaRen
                 }
                 
 
-                // Only ten point rows are read, so an 11th row in the table is not imported.
-                for (int i = 6; i < 16; i++)
+                // The eleven point rows fill the eleven table rows.
+                for (int i = 6; i < 17; i++)
                 {
                     BDData bdData = new BDData();
 

@@ -812,9 +812,9 @@ namespace DaltaRen
             }
             JianBDData[index].Clear();
             double maxVal = 0;
-            // Points come from rows 6 to 15: column 0 is the applied value and column 4 the
-            // reading. Reading stops at the first blank cell, so at most 10 points are loaded.
-            for (int i = 0; i < 10; i++)
+            // Points come from rows 6 to 16: column 0 is the applied value and column 4 the
+            // reading. Reading stops at the first blank cell, so at most 11 points are loaded.
+            for (int i = 0; i < 11; i++)
             {
                 string a = ((NPOI.SS.UserModel.ICell)sheet.GetRow(i + 6).GetCell(0)).ToString();
                 string l = ((NPOI.SS.UserModel.ICell)sheet.GetRow(i + 6).GetCell(4)).ToString();

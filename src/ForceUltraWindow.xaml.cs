@@ -911,7 +911,7 @@ namespace DaltaRen
             }
             JianBDData[index].Clear();
             double maxWC = 0;
-            for (int i = 0; i < 10; i++){ 
+            for (int i = 0; i < 11; i++){ 
                 string a = sheetINSpection.GetRow(i+6).GetCell(0).ToString();
                 string b = sheetINSpection.GetRow(i + 6).GetCell(4).ToString();
                 // The points end at the first row whose standard or average cell is empty.
@@ -1525,8 +1525,8 @@ namespace DaltaRen
                 else if (jiewzd == "4"){
                     rbgSenorXSW_4.IsChecked = true;
                 }
-                // Rows 6–15 fill table rows 1–10. Row 11 is never written by an import.
-                for (int i = 6; i < 16; i++){
+                // Rows 6–16 fill table rows 1–11.
+                for (int i = 6; i < 17; i++){
                     BDData t = new BDData();
                     t.BDD = sheetINSpection.GetRow(i).GetCell(0).ToString();
                     t.YQSZ1 = sheetINSpection.GetRow(i).GetCell(1).ToString();

@@ -2852,7 +2852,7 @@ namespace DaltaRen
                     stream.Close();
                 }
                 // Fixed layout: model at B2, range at B3, serial number at E2, unit at B4, decimal
-                // digits at E4, and points in rows 7 to 16 with point, three readings and average
+                // digits at E4, and points in rows 7 to 17 with point, three readings and average
                 // in columns A to E.
                 var v = wk.GetSheetAt(0);
                 tbMainSenorXH.Text = v.GetRow(1).GetCell(1).ToString();
@@ -2877,7 +2877,7 @@ namespace DaltaRen
                 {
                     rbgSenorXSW_4.IsChecked = true;
                 }
-                for (int i = 6; i < 16; i++)
+                for (int i = 6; i < 17; i++)
                 {
                     Model.BDData dd = new Model.BDData();
                     dd.BDD = v.GetRow(i).GetCell(0).ToString();

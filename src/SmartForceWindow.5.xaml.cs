@@ -188,7 +188,7 @@ namespace DaltaRen
                     }
                 }
                 // The fixed layout is: model at (1,1), capacity at (2,1), serial at (1,4), unit at
-                // (3,1), decimal places at (3,4), and table rows 6–15. A missing row or cell
+                // (3,1), decimal places at (3,4), and table rows 6–16. A missing row or cell
                 // throws.
                 ISheet sheet = workbook.GetSheetAt(0);
                 tbMainSenorXH.Text = sheet.GetRow(1).GetCell(1).ToString();
@@ -214,8 +214,8 @@ namespace DaltaRen
                 {
                     rbgSenorXSW_4.IsChecked = true;
                 }
-                // Exactly ten rows are read, matching the ten table rows in the window.
-                for (int i = 6; i < 16; i++)
+                // The eleven rows are read, matching the eleven table rows in the window.
+                for (int i = 6; i < 17; i++)
                 {
                     BDData data = new BDData();
                     data.BDD = sheet.GetRow(i).GetCell(0).ToString();

@@ -448,9 +448,9 @@ namespace DaltaRen
             //保存列表数据
             JianBDData[index].Clear();
             double lastUkbBDData = 0;
-            // At most 10 calibration rows are read, from spreadsheet rows 6 to 15. The first row
+            // At most 11 calibration rows are read, from spreadsheet rows 6 to 16. The first row
             // whose column 0 or column 4 is blank ends the table, so rows after a gap are ignored.
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < 11; i++)
             {
                 //计算理论电压
                 String A = st.GetRow(i + 6).GetCell(0).ToString();

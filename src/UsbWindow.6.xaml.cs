@@ -336,7 +336,7 @@ namespace DaltaRen
 
                 // The sheet uses a fixed layout: model in B2, range in B3, serial number in E2,
                 // unit in B4, decimal places in E4, the factor in B19 when present, and
-                // calibration rows in rows 7 to 16.
+                // calibration rows in rows 7 to 17.
                 ISheet sheet = wk.GetSheetAt(0);
                 tbMainSenorXH.Text = sheet.GetRow(1).GetCell(1).ToString();
                 tbMainSenorLC.Text = sheet.GetRow(2).GetCell(1).ToString();
@@ -388,9 +388,8 @@ namespace DaltaRen
                     rbgSenorXSW_4.IsChecked = true;
                 }
 
-                // Only 10 rows (sheet rows 7 to 16) are read, so table row 11 keeps its earlier
-                // contents after a load.
-                for (int i = 6; i < 16; i++)
+                // The 11 rows (sheet rows 7 to 17) fill the 11 table rows.
+                for (int i = 6; i < 17; i++)
                 {
                     BDData bDDatacs = new BDData();
                     bDDatacs.BDD = sheet.GetRow(i).GetCell(0).ToString();
