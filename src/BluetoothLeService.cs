@@ -1,5 +1,6 @@
 using DaltaRen.Model;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -32,6 +33,7 @@ namespace DaltaRen
         private DeviceWatcher deviceWatcher;
         private BluetoothLEDevice bluetoothLeDevice;
         private GattSession gattSession;
+        private IReadOnlyList<GattDeviceService> gattServices;
         private GattCharacteristic notifyCharacteristic;
         private GattCharacteristic writeCharacteristic;
 
@@ -150,6 +152,7 @@ namespace DaltaRen
                 GattDeviceServicesResult services = await bluetoothLeDevice.GetGattServicesAsync(BluetoothCacheMode.Uncached);
                 if (services.Status == GattCommunicationStatus.Success)
                 {
+                    gattServices = services.Services;
                     foreach (GattDeviceService service in services.Services)
                     {
                         GattCharacteristicsResult result = await service.GetCharacteristicsAsync(BluetoothCacheMode.Uncached);
@@ -215,7 +218,11 @@ namespace DaltaRen
             writeCharacteristic = null;
             gattSession?.Dispose();
             gattSession = null;
-            // Releasing the last reference to the device is what closes the link in Windows.
+            if (gattServices != null)
+                foreach (GattDeviceService service in gattServices)
+                    service.Dispose();
+            gattServices = null;
+            // Windows closes the link once the device and all its GATT services are released.
             bluetoothLeDevice?.Dispose();
             bluetoothLeDevice = null;
         }

@@ -398,6 +398,7 @@ namespace DaltaRen
                 if(serialService.GetConnectStatus() == DeviceConnStatus.Connected)
                 {
                     CleanConnectStatus();
+                    serialService.DisConnect();
                 }
                 // 再进行蓝牙连接
                 MainDeviceStatus.Content = "正在连接...";
