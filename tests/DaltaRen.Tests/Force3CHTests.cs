@@ -24,9 +24,11 @@ namespace DaltaRen.Tests
             byte[] shipped = File.ReadAllBytes(template);
             try
             {
-                // The shipped template leaves the values empty: no points, no area.
+                // The shipped template leaves the values empty: no points, no area; it lists the
+                // standards of the page's 检定依据 box.
                 Assert.Empty(ExportXlsHelper.Get3CHJianJCDList());
                 Assert.Equal(0, ExportXlsHelper.Get3CHJianMJ());
+                Assert.Equal(new List<string> { "JJG 455-2000 工作测力仪", "JJG 144-2007 标准测力仪" }, ExportXlsHelper.Get3CHJianYJLList());
 
                 // The user fills them in: an empty point is skipped, the order is kept.
                 HSSFWorkbook wk;
