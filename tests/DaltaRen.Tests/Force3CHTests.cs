@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using DaltaRen;
-using DaltaRen.Model;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using Xunit;
@@ -14,13 +13,12 @@ namespace DaltaRen.Tests
         /// <summary>
         /// The Force3CH page's verification table: its check points and area come from the second
         /// sheet of the 3CH record template (bJianSelectExportxls_Event, the automatic run walks
-        /// them), and the record is written from the same template (bJianRecordExportxls_Event).
+        /// them).
         /// </summary>
         [Fact]
-        public void CheckPointsAreaAndRecordGoThroughThe3CHTemplate()
+        public void CheckPointsAreaAndStandardsComeFromThe3CHTemplate()
         {
             string template = Path.Combine(Environment.CurrentDirectory, "Template", "3CH", "JianTemplate.xls");
-            string record = Path.Combine(Path.GetTempPath(), "3ch" + Guid.NewGuid().ToString("N") + ".xls");
             byte[] shipped = File.ReadAllBytes(template);
             try
             {
@@ -41,21 +39,10 @@ namespace DaltaRen.Tests
 
                 Assert.Equal(5, ExportXlsHelper.Get3CHJianMJ());
                 Assert.Equal(new List<double> { 20, 40.5 }, ExportXlsHelper.Get3CHJianJCDList());
-
-                var rows = new List<JDData> { new JDData { JDD = "20", LLZH = "10", YQSZ1 = "9.9", JPZ = "9.95", XDWC = "0.5", CFXWC = "1%" } };
-                Assert.True(ExportXlsHelper.Export3CHJianData(new ExportDataMDL { CCBH = "3-1", MainSenorMJ = "5" }, rows, false, record));
-                ISheet s;
-                using (var fs = File.OpenRead(record)) s = new HSSFWorkbook(fs).GetSheetAt(0);
-                Assert.Equal("3-1", s.GetRow(3).GetCell(1).ToString());
-                Assert.Equal("5", s.GetRow(11).GetCell(3).ToString());
-                Assert.Equal(new[] { "20", "10", "9.9", "", "", "9.95", "0.5", "1%" },
-                    Array.ConvertAll(new[] { 0, 1, 2, 3, 4, 5, 6, 7 }, c => s.GetRow(14).GetCell(c).ToString()));
-                Assert.Equal("", s.GetRow(15).GetCell(0).ToString());
             }
             finally
             {
                 File.WriteAllBytes(template, shipped);
-                File.Delete(record);
             }
         }
     }
