@@ -485,7 +485,7 @@ namespace DaltaRen
         /// sample. preVal carries over between calls, so the first outlier of a packet takes the
         /// last value of the previous one.
         /// </summary>
-        private void preProcessData(ref int[] data)
+        private void preProcessData(ref uint[] data)
         {
             for (int i = 0; i < chanelNum; i++)
             {
@@ -623,7 +623,6 @@ namespace DaltaRen
                         if (isReverseSignal)
                             data[m] = -data[m];
                     }
-                    preProcessData(ref data);
                     #endregion
                     #region 数据入队
                     // The timestamp is catchTimeBase plus the wall-clock time elapsed since

@@ -694,9 +694,8 @@ namespace DaltaRen
             for (int i = stPack; i < endPack; i++)
             {
                 // index walks the flat packet buffer in strides of chanelNum, so data[index + j]
-                // is channel j of one data unit. This assumes DataSize / filterSize is a multiple
-                // of chanelNum.
-                for (uint index = 0; index < DataSize / filterSize; index += chanelNum)   //遍历一个数据包里面的各个数据单元
+                // is channel j of one data unit, over all DataSize / filterSize units of the packet.
+                for (uint index = 0; index < DataSize / filterSize * chanelNum; index += chanelNum)   //遍历一个数据包里面的各个数据单元
                 {
                     uint curPosi = index / chanelNum;   //数据单元的序号
                     // Inserted rows go between the previous real unit and this one. The first unit
@@ -826,7 +825,7 @@ namespace DaltaRen
             int rowIndex = 1;  //数据行序号
             for (int i = stPack; i < endPack; i++)
             {
-                for (uint index = 0; index < DataSize / filterSize; index += chanelNum)   //遍历一个数据包里面的各个数据单元
+                for (uint index = 0; index < DataSize / filterSize * chanelNum; index += chanelNum)   //遍历一个数据包里面的各个数据单元
                 {
                     uint curPosi = index / chanelNum;   //数据单元的序号
                     if (insertNum > 0 && preTime != null)  //做数据插值

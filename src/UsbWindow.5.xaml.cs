@@ -997,6 +997,9 @@ namespace DaltaRen
                 string mp = msg.Replace("btnClrZ", "");
                 int index = int.Parse(mp);
                 StringHelper.TraceLine("click " + index,true);
+                MutlZeroVals[index - 1] = realDeviceVals[index - 1];
+                Fpmax[index - 1] = Int32.MinValue;
+                Fvmin[index - 1] = Int32.MaxValue;
             }
 
         }

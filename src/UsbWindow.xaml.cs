@@ -113,7 +113,7 @@ namespace DaltaRen
         private int[] Fvmin = new int[12];
         private int[] Fpvmax = new int[12];
         private int[] Fpvmin = new int[12];
-        private int[] preVal = new int[12];
+        private uint[] preVal = new uint[12];
         private double[] defaultMaxVal = new double[12];
         private double[] ManSetRatios = { 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 };
         private List<double> realBufs1 = new List<double>();
