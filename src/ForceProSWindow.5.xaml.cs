@@ -646,6 +646,18 @@ namespace DaltaRen
             if (startCatch)
             {
                 allData.Add(new packData { data = outdata, dt = t });
+                // 变动性运行：通道1本分钟标定后的峰谷值记入表格第 cycleRecordTime 行，cycleRecalc 时新一分钟重新取
+                if (curRunMode == 2)
+                {
+                    for (int k = 0; k < outdata.Length / chanelNum; k++)
+                    {
+                        double v = calValByBDData(outdata[k * chanelNum] - MutlZeroVals[0], 0);
+                        cycleMax = cycleRecalc ? v : Math.Max(cycleMax, v);
+                        cycleMin = cycleRecalc ? v : Math.Min(cycleMin, v);
+                        cycleRecalc = false;
+                    }
+                    setDataGrid(cycleRecordTime, cycleMin, cycleMax);
+                }
             }
             HandleData(outdata, t);
         }

@@ -84,6 +84,7 @@ namespace DaltaRen
         int bFindSmallCount = 0, bFindBigCount = 0;
         bool cycleRecalc = false;
         int cycleRecordTime = 0;
+        double cycleMax = 0, cycleMin = 0;
         bool isPreview = false, isJian = false, isBiao = false, startCatch = false;
         bool mIsConnect = false, isSerialConnected = false;
         bool[] isLoadBiao = new bool[12];

@@ -158,6 +158,7 @@ namespace DaltaRen
         private bool[] cycleFindSmall = new bool[12];
         private bool cycleRecalc = false;
         private int cycleRecordTime = 0;
+        private double cycleMax = 0, cycleMin = 0;
         private List<MarkPoint> markPoints = new List<MarkPoint>();
 
         private DispatcherTimer catchTimer = new DispatcherTimer();
@@ -253,6 +254,19 @@ namespace DaltaRen
                         // with the set number of cycles.
                         if (curRunMode == (int)RunModeState.RUN_WEICHUAN)
                             tbXHJS.Text = cycleCount[0].ToString();
+                        // The variability run keeps channel 1's calibrated peak and valley of each
+                        // minute in grid row cycleRecordTime; cycleRecalc starts a new minute's.
+                        if (curRunMode == (int)RunModeState.RUN_PINLV)
+                        {
+                            for (int k = 0; k < DataSize / filterSize; k++)
+                            {
+                                double v = calValByBDData(data[k * chanelNum] - MutlZeroVals[0], 0);
+                                cycleMax = cycleRecalc ? v : Math.Max(cycleMax, v);
+                                cycleMin = cycleRecalc ? v : Math.Min(cycleMin, v);
+                                cycleRecalc = false;
+                            }
+                            setDataGrid(cycleRecordTime, cycleMin, cycleMax);
+                        }
                     }
                     UsbService_receiveData(data, pack.dt);
                     if (isPreview || isJian)
