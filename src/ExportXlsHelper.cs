@@ -53,10 +53,10 @@ namespace DaltaRen
         private static string zhengTemplate = ZhengTemplateFile;
         private static string chJianTemplate = BaseDir + CHJianTemplateRoot + "JianTemplate.xls";
         private static string chZhengTemplate = BaseDir + CHJianTemplateRoot + "ZhengTemplate.xls";
-        // The USB and ForceProS pages share ExportUsbJianData; the last one to set its template wins,
-        // and its folder holds the chart image xhl_test.png.
+        // The USB and ForceProS pages share ExportUsbJianData, each with its own record template; the
+        // page's folder holds its chart image xhl_test.png.
         private static string usbJianTemplate = UsbJianTemplateFile;
-        private static string usbJianRoot = UsbJianTemplateRoot;
+        private static string forceProSJianTemplate = ForceProSJianTemplateFile;
 
         private static readonly Regex Field = new Regex(@"\{(\w+)\}");
 
@@ -75,13 +75,11 @@ namespace DaltaRen
         public static void SetUSBJianTemplate(string file)
         {
             usbJianTemplate = file;
-            usbJianRoot = UsbJianTemplateRoot;
         }
 
         public static void SetForceProSJianTemplate(string file)
         {
-            usbJianTemplate = file;
-            usbJianRoot = ForceProSJianTemplateRoot;
+            forceProSJianTemplate = file;
         }
 
         /// <summary>
@@ -95,12 +93,12 @@ namespace DaltaRen
             if (root == UsbJianTemplateRoot)
             {
                 if (file != null) SetUSBJianTemplate(file);
-                return usbJianRoot == root ? usbJianTemplate : UsbJianTemplateFile;
+                return usbJianTemplate;
             }
             if (root == ForceProSJianTemplateRoot)
             {
                 if (file != null) SetForceProSJianTemplate(file);
-                return usbJianRoot == root ? usbJianTemplate : ForceProSJianTemplateFile;
+                return forceProSJianTemplate;
             }
             if (file != null) SetJianTemplate(file);
             return jianTemplate;
@@ -227,19 +225,20 @@ namespace DaltaRen
         /// <summary>
         /// Besides the header and row fields, "{GRID_r_i_j}" takes recordGridData[r, i, j] of a recorded
         /// run r, "{XHL_k}" xhldata[k], and the cell "{IMG}" anchors the chart image of the first run.
+        /// forceProS takes the ForceProS page's template and folder instead of the USB page's.
         /// </summary>
         public static void ExportUsbJianData(ExportUsbDataMDL mdl, List<USBJDData> datas, double[,,] recordGridData,
-            bool[] isDataRecord, double[] xhldata)
+            bool[] isDataRecord, double[] xhldata, bool forceProS = false)
         {
-            string file = AskSaveFile(BaseDir + usbJianRoot, mdl.CCBH + ".xls");
-            if (file != null) Done(ExportUsbJianData(mdl, datas, recordGridData, isDataRecord, xhldata, file), true);
+            string file = AskSaveFile(BaseDir + (forceProS ? ForceProSJianTemplateRoot : UsbJianTemplateRoot), mdl.CCBH + ".xls");
+            if (file != null) Done(ExportUsbJianData(mdl, datas, recordGridData, isDataRecord, xhldata, file, forceProS), true);
         }
 
         internal static bool ExportUsbJianData(ExportUsbDataMDL mdl, List<USBJDData> datas, double[,,] recordGridData,
-            bool[] isDataRecord, double[] xhldata, string file)
+            bool[] isDataRecord, double[] xhldata, string file, bool forceProS = false)
         {
-            string image = BaseDir + usbJianRoot + "xhl_test.png";
-            return FillTemplate(usbJianTemplate, file, name =>
+            string image = BaseDir + (forceProS ? ForceProSJianTemplateRoot : UsbJianTemplateRoot) + "xhl_test.png";
+            return FillTemplate(forceProS ? forceProSJianTemplate : usbJianTemplate, file, name =>
             {
                 string[] parts = name.Split('_');
                 if (parts[0] == "GRID" && parts.Length == 4)

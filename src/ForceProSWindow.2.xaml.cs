@@ -162,7 +162,7 @@ namespace DaltaRen
                 lableShow.Visibility = Visibility.Hidden;
                 settingShow.Visibility = Visibility.Visible;
                 RatioSetting.Visibility = Visibility.Visible;
-                RatioPanel.Visibility = Visibility.Hidden;
+                RatioPanel.Visibility = Ratio12.Visibility = Visibility.Hidden;
                 ControlParmPanel.Visibility = Visibility.Hidden;
                 ParmSetting.Visibility = Visibility.Visible;
                 littleParamerPanel.Visibility = Visibility.Hidden;
@@ -579,6 +579,7 @@ namespace DaltaRen
         private void ClearChartDataEvent(object sender, MouseButtonEventArgs e)
         {
             Chart.clearData();
+            plot.Refresh();
         }
 
         private void ChartLCSetEvent(object sender, MouseButtonEventArgs e)
@@ -702,6 +703,8 @@ namespace DaltaRen
                     else if (curRunMode == 3) //静态要计算稳差
                         AnalysisWC();
 
+                    // The capture is drawn with one series for each of its channels.
+                    Chart.setSeriesNum(chanelNum, 10000);
                     if (curRunMode != 2) //常规和静态显示曲线
                         drawAllData(0, allData.Count);
                     else

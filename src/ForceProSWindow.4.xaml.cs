@@ -109,7 +109,7 @@ namespace DaltaRen
             xhldata[2] = StringHelper.toDouble(tbXHJS.Text, -1);
             xhldata[3] = StringHelper.toDouble(tbJSWC.Text.TrimEnd('%'), -1);
 
-            ExportXlsHelper.ExportUsbJianData(exportMDL, usbJDDataList, recordGridData, isDataRecord, xhldata);
+            ExportXlsHelper.ExportUsbJianData(exportMDL, usbJDDataList, recordGridData, isDataRecord, xhldata, forceProS: true);
         }
 
         /// <summary>

@@ -551,6 +551,9 @@ namespace DaltaRen
                 mIsConnect = false;
                 MainDeviceStatus.Content = "未连接";
                 ConnectDeviceName.Content = "未连接设备";
+                // 预览随链路结束，如同预览自己的停止（停止命令已无链路可发）
+                btnPreview.Content = "启动预览";
+                isPreview = false;
             });
         }
 

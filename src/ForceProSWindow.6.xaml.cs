@@ -508,11 +508,13 @@ namespace DaltaRen {
             }
             Ratio12.Content = ratio12Panel;
             Ratio12.Height = 300;
-            AddChildren(RatioPanel, Ratio1, Ratio12);
-            ControlParmPanel.Visibility = RatioPanel.Visibility = System.Windows.Visibility.Hidden;
+            AddChildren(RatioPanel, Ratio1);
+            ControlParmPanel.Visibility = RatioPanel.Visibility = Ratio12.Visibility = System.Windows.Visibility.Hidden;
             Cell(settingShow, Row(Btn(ParmSetting, "参数设置", "#3F53F3"), Btn(RatioSetting, "系数设置", "#3F53F3")), 0, 0);
             Cell(settingShow, ControlParmPanel, 1, 0);
             Cell(settingShow, RatioPanel, 2, 0);
+            // 12 通道的系数框不经密码显示（RatioSetEvent），所以不放在隐藏着的 RatioPanel 里
+            Cell(settingShow, Ratio12, 2, 0);
 
             lableShow.Visibility = settingShow.Visibility = System.Windows.Visibility.Hidden;
             Grid tabs = Overlay(normalShow, lableShow, settingShow);

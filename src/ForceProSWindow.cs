@@ -486,10 +486,9 @@ namespace DaltaRen
             initParameterDic();
             GetPreSaveData();
 
-            // Sized from chanelNum at this point, so it has to run after the saved settings have
-            // been read.
-            PVMarkPointList = new List<PVData>[chanelNum];
-            for(int i = 0; i < chanelNum; ++i)
+            // One list for each of the 12 channel slots, as the device may report more channels later.
+            PVMarkPointList = new List<PVData>[12];
+            for(int i = 0; i < 12; ++i)
             {
                 PVMarkPointList[i] = new List<PVData>();
             }

@@ -19,6 +19,7 @@ namespace DaltaRen.Tests
         public void Dispose()
         {
             ExportXlsHelper.SetJianTemplate(ExportXlsHelper.JianTemplateFile);
+            ExportXlsHelper.SetUSBJianTemplate(ExportXlsHelper.UsbJianTemplateFile);
             Directory.Delete(dir, true);
         }
 
@@ -108,6 +109,25 @@ namespace DaltaRen.Tests
             Assert.Equal(12.5.ToString(), After(s, "总值"));
             Assert.Equal("", Cell(s, 23, 5));
             Assert.Equal("-1", After(s, "峰值误差"));
+        }
+
+        [Fact]
+        public void ForceProSRecordTakesItsOwnTemplateAndChartAfterTheUsbPageSetsItsTemplate()
+        {
+            ExportXlsHelper.SetUSBJianTemplate(Path.Combine(dir, "none.xls"));
+            string image = Environment.CurrentDirectory + ExportXlsHelper.ForceProSJianTemplateRoot + "xhl_test.png";
+            File.WriteAllBytes(image, Convert.FromBase64String(
+                "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
+            string file = Path.Combine(dir, "pros.xls");
+            try
+            {
+                Assert.True(ExportXlsHelper.ExportUsbJianData(new ExportUsbDataMDL { CCBH = "P-1" }, new List<USBJDData>(),
+                    new double[2, 11, 3], new[] { true, false }, new double[8], file, true));
+            }
+            finally { File.Delete(image); }
+
+            Assert.Equal("P-1", After(Sheet(file, 0), "出厂编号"));
+            using (var fs = File.OpenRead(file)) Assert.Single(new HSSFWorkbook(fs).GetAllPictures());
         }
 
         [Fact]
