@@ -703,8 +703,6 @@ namespace DaltaRen
                     else if (curRunMode == 3) //静态要计算稳差
                         AnalysisWC();
 
-                    // The capture is drawn with one series for each of its channels.
-                    Chart.setSeriesNum(chanelNum, 10000);
                     if (curRunMode != 2) //常规和静态显示曲线
                         drawAllData(0, allData.Count);
                     else

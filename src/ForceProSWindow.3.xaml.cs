@@ -313,7 +313,8 @@ namespace DaltaRen
 
         /// <summary>
         /// Entries 0 and 1 of each channel's list are skipped. Only entries from index 2 onward get
-        /// a chart mark, and only those have their data set in draw_DoWork.
+        /// a chart mark, and only those have their data set in draw_DoWork. An entry whose sample
+        /// draw_DoWork did not reach has no data and is skipped.
         /// </summary>
         private void markPeakAndValley()
         {
@@ -323,6 +324,8 @@ namespace DaltaRen
                 {
                     for (int i = 2; i < PVMarkPointList[j].Count; i++)
                     {
+                        if (PVMarkPointList[j][i].data == null)
+                            continue;
                         addMarkPoint(
                             Chart.ToOADatePrecise(PVMarkPointList[j][i].data.DateTime),
                             PVMarkPointList[j][i].data.Value, true);
@@ -415,14 +418,12 @@ namespace DaltaRen
                                 vals[j] = val;
                             }
                         }
-                        // indexIndicator is shared by all channels yet grows inside the channel
-                        // loop. Each channel after the first therefore begins with an offset of
-                        // the earlier channels' sample counts in this pack.
-                        indexIndicator += this.allData[i].data.Length / this.chanelNum;
                     }
                     drawWorker.ReportProgress(i * 100 / (int)this.chanelNum / (endPack - startPack));
                 }
                 prevTimes += this.allData[i].data.Length / this.chanelNum * spaceTimes;
+                // Every channel counts its samples from startPack, so the index grows once a pack.
+                indexIndicator += this.allData[i].data.Length / this.chanelNum;
             }
 
             //刷新图形
@@ -556,6 +557,10 @@ namespace DaltaRen
 
         private void drawAllData(int stPack, int endPack)
         {
+            // The capture is drawn with one series for each of its channels. This clears the plot,
+            // so the marks leave the list too; the draw adds the hover mark and peaks again.
+            Chart.setSeriesNum(chanelNum, 10000);
+            ClearAllMarkPoints();
             this.drawWorker.WorkerReportsProgress = true;
             this.drawWorker.RunWorkerAsync(new int[2] { stPack, endPack });
 
@@ -860,11 +865,11 @@ namespace DaltaRen
             this.clearDataGrid();
             List<double>[] maxs = new List<double>[this.chanelNum];
             List<double>[] mins = new List<double>[this.chanelNum];
-            // max, min, indexer and the threshold counters are not reset between channels. Later
-            // channels carry over the previous channel's state and continue its sample index.
+            // max, min and the threshold counters are not reset between channels. Later channels
+            // carry over the previous channel's state. indexer counts each channel's samples from
+            // 0, as draw_DoWork numbers them.
             double max = Double.MinValue;
             double min = Double.MaxValue;
-            int indexer = 0;
             int minIndex = 0;
             int maxIndex = 0;
             int lessThreshold = 0;
@@ -876,6 +881,7 @@ namespace DaltaRen
             for (int kk = 0; kk < this.chanelNum; kk++)
             {
                 double val1 = this.allData[stPack].data[kk];
+                int indexer = 0;
                 PVMarkPointList[kk].Clear();
                 maxs[kk] = new List<double>();
                 mins[kk] = new List<double>();

@@ -336,6 +336,7 @@ namespace DaltaRen
         private void ClearChartDataEvent(object sender, MouseButtonEventArgs e)
         {
             Chart.clearData();
+            plot.Refresh();
         }
         private void ChartLCSetEvent(object sender, MouseButtonEventArgs e)
         {
@@ -446,8 +447,6 @@ namespace DaltaRen
                         else if (curRunMode == (int)RunModeState.RUN_WEICHUAN)
                             AnalysisWC();
                     }
-                    // The capture is drawn with one series for each of its channels.
-                    Chart.setSeriesNum(chanelNum, 10000);
                     Chart.SetXAxisVisible(true);
                     if (!(curRunMode == (int)RunModeState.RUN_PINLV))
                     {

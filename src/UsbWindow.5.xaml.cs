@@ -317,6 +317,10 @@ namespace DaltaRen
 
         private void drawAllData(int stPack, int endPack)
         {
+            // The capture is drawn with one series for each of its channels. This clears the plot,
+            // so the marks leave the list too; the draw adds the hover mark and peaks again.
+            Chart.setSeriesNum(chanelNum, 10000);
+            ClearAllMarkPoints();
             drawWorker.WorkerReportsProgress = true;
             // The worker starts before the modal progress dialog opens. ShowDialog blocks this
             // handler until the dialog is closed.
