@@ -871,7 +871,7 @@ namespace DaltaRen {
             #line hidden
             
             #line 1100 "..\..\Force3CH.xaml"
-            this.tbMainInfoBDDS_0.TextInput += new System.Windows.Input.TextCompositionEventHandler(this.tb_PreviewTextInput);
+            this.tbMainInfoBDDS_0.PreviewTextInput += new System.Windows.Input.TextCompositionEventHandler(this.tb_PreviewTextInput);
             
             #line default
             #line hidden
@@ -1732,7 +1732,7 @@ namespace DaltaRen {
             #line hidden
             
             #line 2219 "..\..\Force3CH.xaml"
-            this.tbMainSenorBDDS_0.TextInput += new System.Windows.Input.TextCompositionEventHandler(this.tb_PreviewTextInput);
+            this.tbMainSenorBDDS_0.PreviewTextInput += new System.Windows.Input.TextCompositionEventHandler(this.tb_PreviewTextInput);
             
             #line default
             #line hidden
