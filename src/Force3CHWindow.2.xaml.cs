@@ -318,6 +318,11 @@ namespace DaltaRen
                 }
             }
             bool status = await this.sendSelSensorCmd();
+            if (!status)
+            {
+                this.showMsg("选择传感器失败");
+                return;
+            }
             // This pause blocks the UI thread for 200 ms between the sensor-select command and the
             // start command.
             System.Threading.Thread.Sleep(200);
@@ -376,7 +381,8 @@ namespace DaltaRen
             {
                 if (!this.isJian)
                 {
-                    this.startSenorJianDing();
+                    if (this.selectSenors.Count > 0)
+                        this.startSenorJianDing();
                 }
                 else
                 {
@@ -521,15 +527,16 @@ namespace DaltaRen
                 decimal sum = 0;
                 int num = 0;
                 // Only the three reading columns are averaged, and empty cells are skipped. For
-                // example, 10 and 12 with the third cell blank give 11. Non-numeric text makes
-                // Convert.ToDecimal throw.
+                // example, 10 and 12 with the third cell blank give 11. Non-numeric text is
+                // skipped like an empty cell.
                 for (int i = 1; i <= 3; i++)
                 {
                     Border border1 = this.biaoControls["bBiao" + row + "_"+i] as Border;
                     TextBox textBox1 = GetBiaoTextBox(border1);
-                    if (textBox1 != null && textBox1.Text.ToString()!="")
+                    decimal cellVal;
+                    if (textBox1 != null && textBox1.Text.ToString()!="" && decimal.TryParse(textBox1.Text, out cellVal))
                     {
-                        sum += Convert.ToDecimal(textBox1.Text);
+                        sum += cellVal;
                         num++;
                     }
                 }
