@@ -534,7 +534,11 @@ namespace DaltaRen
             // trackers restart at the int extremes, so the next sample replaces them.
             MutlZeroVals[0] = realDeviceVals[0];
             Fpmax[0] = int.MinValue;
+            Fpmin[0] = int.MaxValue;
+            Fvmax[0] = int.MinValue;
             Fvmin[0] = int.MaxValue;
+            Fpvmax[0] = int.MinValue;
+            Fpvmin[0] = int.MaxValue;
             lbRealVal1.Content = "--";
             lbRealValSmall1.Content = "--";
             lbFPmax1.Content = "--";
@@ -555,7 +559,11 @@ namespace DaltaRen
         {
             MutlZeroVals[1] = realDeviceVals[1];
             Fpmax[1] = int.MinValue;
+            Fpmin[1] = int.MaxValue;
+            Fvmax[1] = int.MinValue;
             Fvmin[1] = int.MaxValue;
+            Fpvmax[1] = int.MinValue;
+            Fpvmin[1] = int.MaxValue;
             lbRealVal2.Content = "--";
             lbFPmax2.Content = "--";
             lbFPmin2.Content = "--";
