@@ -315,11 +315,12 @@ namespace DaltaRen
                 ISheet sheet = wk.GetSheetAt(1);
                 for (int i = 0; i < sheet.PhysicalNumberOfRows; i++)
                 {
+                    if (sheet.GetRow(i) == null) continue;
                     for (int j = 0; j < sheet.GetRow(i).PhysicalNumberOfCells; j++)
                     {
-                        // This reads every physical cell by index, so a null row or cell inside
-                        // that range is not skipped.
-                        if (sheet.GetRow(i).GetCell(j).ToString().IndexOf('{') == 0)
+                        // This reads every physical cell by index, and a null row or cell inside
+                        // that range is skipped.
+                        if (sheet.GetRow(i).GetCell(j) != null && sheet.GetRow(i).GetCell(j).ToString().IndexOf('{') == 0)
                         {
                             string value = sheet.GetRow(i).GetCell(j).ToString();
                             int nextIndex = value.IndexOf('}');
@@ -426,12 +427,15 @@ namespace DaltaRen
             if (dialog.ShowDialog() == true)
             {
                 IWorkbook wk = null;
-                // The workbook created here is replaced at once by the HSSF one read from the
-                // file, so an .xlsx chosen through the filter is still parsed as .xls.
+                // The workbook created here is replaced at once by the one read from the file,
+                // parsed as .xlsx or .xls according to the file extension.
                 wk = new NPOI.XSSF.UserModel.XSSFWorkbook();
                 using (FileStream stm = new FileStream(dialog.FileName, FileMode.Open, FileAccess.Read))
                 {
-                    wk = new NPOI.HSSF.UserModel.HSSFWorkbook(stm);
+                    if (Path.GetExtension(dialog.FileName).Equals(".xlsx", StringComparison.OrdinalIgnoreCase))
+                        wk = new NPOI.XSSF.UserModel.XSSFWorkbook(stm);
+                    else
+                        wk = new NPOI.HSSF.UserModel.HSSFWorkbook(stm);
                     stm.Close();
                 }
                 ISheet sheet = wk.GetSheetAt(0);
@@ -442,6 +446,8 @@ namespace DaltaRen
                 double preL = 0;
                 for (int i = 0; i < sheet.PhysicalNumberOfRows - 1; i++)
                 {
+                    if (sheet.GetRow(i + 1) == null || sheet.GetRow(i + 1).GetCell(0) == null || sheet.GetRow(i + 1).GetCell(1) == null)
+                        break;
                     string valueA = sheet.GetRow(i + 1).GetCell(0).ToString();
                     string valueB = sheet.GetRow(i + 1).GetCell(1).ToString();
                     if (valueA.Length == 0 || valueB.Length == 0)
