@@ -815,8 +815,13 @@ namespace DaltaRen
             // reading. Reading stops at the first blank cell, so at most 11 points are loaded.
             for (int i = 0; i < 11; i++)
             {
-                string a = ((NPOI.SS.UserModel.ICell)sheet.GetRow(i + 6).GetCell(0)).ToString();
-                string l = ((NPOI.SS.UserModel.ICell)sheet.GetRow(i + 6).GetCell(4)).ToString();
+                NPOI.SS.UserModel.IRow row = sheet.GetRow(i + 6);
+                if (row == null || row.GetCell(0) == null || row.GetCell(4) == null)
+                {
+                    break;
+                }
+                string a = ((NPOI.SS.UserModel.ICell)row.GetCell(0)).ToString();
+                string l = ((NPOI.SS.UserModel.ICell)row.GetCell(4)).ToString();
                 if (a.Length == 0 || l.Length == 0)
                 {
                     break;
