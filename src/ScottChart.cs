@@ -106,6 +106,7 @@ namespace DaltaRen
             oldys = datays;
 
             int[] olds = nowIndex;
+            SignalPlotXY[] oldPlots = signalPlot;
 
             #region resize
             // The new length is never smaller than the current one, and only the shorter of the
@@ -114,7 +115,7 @@ namespace DaltaRen
             int olderLen = len > curLength ? curLength : len;
             // setSeriesNum replaces every array and clears the plot, so the old references must be
             // held before this call for the copy to work. Series visibility and render limits are
-            // reset here and come back only on the next add.
+            // reset here and restored from the old series when copying.
             setSeriesNum(seriesNum, newLen);
             if(bCopy)
             {
@@ -125,6 +126,8 @@ namespace DaltaRen
                     // The copy keeps existing data only up to olderLen, which is safe while
                     // nowIndex never exceeds the old length.
                     nowIndex[i] = olds[i];
+                    signalPlot[i].MaxRenderIndex = oldPlots[i].MaxRenderIndex;
+                    signalPlot[i].IsVisible = oldPlots[i].IsVisible;
 
                 }
             }

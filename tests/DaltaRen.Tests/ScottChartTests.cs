@@ -35,6 +35,23 @@ namespace DaltaRen.Tests
         }
 
         [Fact]
+        public void GrowingOneSeriesPastTheBufferKeepsTheOtherSeriesShown()
+        {
+            var plot = new Plot();
+            var chart = new ScottChart(plot);
+            chart.setSeriesNum(2, 4);
+            chart.addData(1, 7, t0);
+            chart.addData(1, 8, t0.AddMilliseconds(1));
+            for (int i = 0; i < 5; i++)
+                chart.addData(0, i, t0.AddMilliseconds(i));
+
+            var s = Series(plot)[1];
+            Assert.True(s.IsVisible);
+            Assert.Equal(1, s.MaxRenderIndex);
+            Assert.Equal(new double[] { 7, 8 }, s.Ys.Take(2));
+        }
+
+        [Fact]
         public void ScrollingDropsTheOldestPointOnceTheWindowSpansMoreThanTwoSeconds()
         {
             var plot = new Plot();
