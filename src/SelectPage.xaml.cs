@@ -137,6 +137,7 @@ namespace DaltaRen
                 IntPtr h = CH375DLL.CH375OpenDevice(i);
                 if (h != new IntPtr(-1))
                 {
+                    mIndex = i;
                     OnOpenCH375Device();
                     return;
                 }
