@@ -109,6 +109,10 @@ namespace DaltaRen
             {
                 MessageBox.Show(ex.ToString());
             }
+            catch (Exception) when (!serialPort.IsOpen)
+            {
+                // The port was closed while reading; nothing more can be read.
+            }
         }
 
         public override DeviceConnStatus GetConnectStatus()
