@@ -902,8 +902,8 @@ namespace DaltaRen
 
         /// <summary>
         /// Serial and Bluetooth data both arrive here in chunks, and they are buffered until a
-        /// newline is seen so that a line is never split. The buffer is cleared inside the
-        /// dispatcher call, so data appended before that call runs is processed in the same batch.
+        /// newline is seen so that a line is never split. The buffer is taken and cleared before
+        /// the dispatcher call, so data appended later waits for its own newline.
         /// </summary>
         void SerialService_receiveDataEvent(string data)
         {
@@ -911,6 +911,8 @@ namespace DaltaRen
 
             if (SerialData.EndsWith("\n"))
             {
+                string buffered = SerialData;
+                SerialData = string.Empty;
                 this.Dispatcher.InvokeAsync(() =>
                 {
 
@@ -918,15 +920,15 @@ namespace DaltaRen
                     // passed on as is. When it holds several lines, they are split and empty
                     // pieces are skipped, since a trailing newline leaves an empty piece at the
                     // end.
-                    int re = SerialData.Count(f => f == '\n');
+                    int re = buffered.Count(f => f == '\n');
                     if (re == 1)
                     {
-                        string d = SerialData.Replace("\n", string.Empty);
+                        string d = buffered.Replace("\n", string.Empty);
                         BluetoothLeService_receiveDataEvent(d);
                     }
                     else
                     {
-                        string[] arr = SerialData.Split(new char[] { '\n' });
+                        string[] arr = buffered.Split(new char[] { '\n' });
 
                         foreach (string ss in arr)
                         {
@@ -936,7 +938,6 @@ namespace DaltaRen
                             }
                         }
                     }
-                    SerialData = string.Empty;
                 });
             }
         }
