@@ -732,9 +732,8 @@ namespace DaltaRen
                 return;
             }
 
-            // Indices stay -1 when no sample reaches that time. For example, an end time later
-            // than the last sample leaves iend at -1, so the loop inside drawAllData runs no
-            // times.
+            // Indices stay -1 when no sample reaches that time. An end time later than the last
+            // sample draws up to the data end instead.
             int ibegin = -1, iend = -1;
             for (int i = 0; i < allData.Count; i++)
             {
@@ -746,6 +745,7 @@ namespace DaltaRen
                 if (cost >= begin && ibegin == -1) ibegin = i;
                 if (cost >= end && iend == -1) iend = i;
             }
+            if (iend == -1 && ibegin != -1) iend = allData.Count;
             drawAllData(ibegin,iend);
         }
         #endregion
