@@ -79,9 +79,8 @@ namespace DaltaRen
         {
             if(string.IsNullOrWhiteSpace(value)) return false;
 
-            // Needs at least 3 digits and no leading zero, so "80" fails and "8080" passes. There
-            // is no upper bound.
-            return Regex.IsMatch(value, @"^[1-9]\d*$") && value.Length > 2;
+            // Needs 1 to 5 digits and no leading zero, and the value may not exceed 65535.
+            return Regex.IsMatch(value, @"^[1-9][0-9]{0,4}$") && int.Parse(value) <= 65535;
         }
 
 
@@ -244,11 +243,15 @@ namespace DaltaRen
         public static decimal ChangeDataToD(string strData)
         {
             decimal result = 0.0m;
-            // Only an upper-case "E" is parsed. Every other input, including plain "1.5", returns
-            // 0.
-            if (strData.Contains("E"))
+            // An exponent in either case is parsed as a float; other input is converted directly,
+            // and text that cannot be converted returns 0.
+            if (strData.Contains("E") || strData.Contains("e"))
             {
                 result = decimal.Parse(strData, System.Globalization.NumberStyles.Float);
+            }
+            else
+            {
+                result = toDecimal(strData);
             }
             return result;
         }

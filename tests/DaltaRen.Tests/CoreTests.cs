@@ -36,7 +36,7 @@ namespace DaltaRen.Tests
             Assert.Equal(0, StringHelper.toInt("12.x"));
             Assert.Equal(0.0, StringHelper.toDouble(null));
             Assert.Equal(0.0015m, StringHelper.toDecimalKeXue("1.5E-3"));
-            Assert.Equal(0m, StringHelper.ChangeDataToD("1.5"));
+            Assert.Equal(1.5m, StringHelper.ChangeDataToD("1.5"));
             Assert.Equal(3, StringHelper.GetDecimalCount("1.250"));
         }
 
@@ -46,7 +46,8 @@ namespace DaltaRen.Tests
             Assert.True(StringHelper.IsCorrectIP("192.168.1.10"));
             Assert.False(StringHelper.IsCorrectIP("192.168.1.256"));
             Assert.True(StringHelper.IsCorrectPort("8080"));
-            Assert.False(StringHelper.IsCorrectPort("80"));
+            Assert.True(StringHelper.IsCorrectPort("80"));
+            Assert.False(StringHelper.IsCorrectPort("65536"));
             Assert.True(StringHelper.IsNumeric("-1.5"));
             Assert.False(StringHelper.IsNumeric("1a"));
             Assert.False(StringHelper.IsWordOrNum(""));
