@@ -952,7 +952,7 @@ namespace DaltaRen
             }
 
             SaveFileDialog dialog = new SaveFileDialog();
-            dialog.Filter = "Excel(*.xls)|*.xls|Excel(*.csv)|*.csv";
+            dialog.Filter = "Excel(*.xlsx)|*.xlsx|Excel(*.csv)|*.csv";
             // Only the base name is set here. The worker adds "-n" before the extension.
             dialog.FileName = "UsbData" + System.DateTime.Now.ToString("yyyyMMdd");
             if (dialog.ShowDialog() == false)
@@ -976,6 +976,10 @@ namespace DaltaRen
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             processDlg.Hide();
+            if (e.Error != null && sender == worker)
+            {
+                MessageBox.Show("导出数据失败：" + e.Error.Message, "错误");
+            }
         }
         private void worker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
@@ -1004,7 +1008,7 @@ namespace DaltaRen
 
             for (int i = 0; i < allSheetCount; i++)
             {
-                // Any extension other than "csv" goes to the NPOI writer, including the ".xls" the
+                // Any extension other than "csv" goes to the NPOI writer, including the ".xlsx" the
                 // dialog offers. Every file name gets a "-n" suffix, even when only one file is
                 // produced.
                 if (split[1] == "csv") saveRangeData2csv(i * maxSize, (i + 1) * maxSize, split[0] + "-" + i.ToString() + "." + split[1], ref counter, allData.Count);
