@@ -135,7 +135,7 @@ namespace DaltaRen
                 {
                     if (totalPoints > overSize)
                     {
-                        Chart.addData((int)j, allData[i].data[j],
+                        Chart.addData((int)j, calValByBDData(allData[i].data[j] - MutlZeroVals[j], j),
                             allData[i].dt,
                             false, false);
                         continue;
@@ -407,14 +407,14 @@ namespace DaltaRen
                     {
                         if (avgs[i, j] > avgs[i, j - 1])
                         {
-                            // The first turning point takes its extreme from pack 0, not stPack.
-                            double minp = getMinPointInFrame(0, i);
+                            // The first turning point takes its extreme from pack stPack.
+                            double minp = getMinPointInFrame(stPack, i);
                             vlist[i].Add(new AnalysisP(pValleyFlag.valley, minp));
                             vfFlag = 1;
                         }
                         else if (avgs[i, j] < avgs[i, j - 1])
                         {
-                            double maxp = getMaxPointInFrame(0, i);
+                            double maxp = getMaxPointInFrame(stPack, i);
                             vlist[i].Add(new AnalysisP(pValleyFlag.peak, maxp));
                             vfFlag = 2;
                         }
@@ -443,14 +443,13 @@ namespace DaltaRen
 
                         if (avgs[i, j] > avgs[i, j - 1])
                         {
-                            // The last pack in the range takes its extreme from the final pack in
-                            // allData, not from endPack - 1.
-                            double maxp = getMaxPointInFrame(allData.Count - 1, i);
+                            // The last pack in the range takes its extreme from endPack - 1.
+                            double maxp = getMaxPointInFrame(endPack - 1, i);
                             vlist[i].Add(new AnalysisP(pValleyFlag.peak, maxp));
                         }
                         else if (avgs[i, j] < avgs[i, j - 1])
                         {
-                            double minp = getMinPointInFrame(allData.Count - 1, i);
+                            double minp = getMinPointInFrame(endPack - 1, i);
                             vlist[i].Add(new AnalysisP(pValleyFlag.valley, minp));
                         }
                     }
