@@ -154,8 +154,8 @@ namespace DaltaRen
                 // first row with an empty A or L cell.
                 for (int i = 0; i < sheet.PhysicalNumberOfRows - 1; i++)
                 {
-                    string strA = sheet.GetRow(i + 1).GetCell(0).ToString();
-                    string strL = sheet.GetRow(i + 1).GetCell(1).ToString();
+                    string strA = sheet.GetRow(i + 1)?.GetCell(0)?.ToString() ?? "";
+                    string strL = sheet.GetRow(i + 1)?.GetCell(1)?.ToString() ?? "";
                     if (strA.Length == 0 || strL.Length == 0)
                     {
                         break;
