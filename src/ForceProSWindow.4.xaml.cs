@@ -422,9 +422,10 @@ namespace DaltaRen
                 {
                     Border bBiao = biaoControls["bBiao" + row + "_" + i] as Border;
                     TextBox tbBiao = GetBiaoTextBox(bBiao);
-                    if (tbBiao != null && tbBiao.Text.ToString() != "")
+                    decimal cellVal;
+                    if (tbBiao != null && tbBiao.Text.ToString() != "" && decimal.TryParse(tbBiao.Text, out cellVal))
                     {
-                        sum += Convert.ToDecimal(tbBiao.Text);
+                        sum += cellVal;
                         arc++;
                     }
                 }

@@ -1336,12 +1336,13 @@ namespace DaltaRen
                    t = new decimal();
                    int kNum=0;
                    // Only non-empty reading cells count toward the average. For example, 1.0, 1.2
-                   // and an empty cell give 1.1. Non-numeric text throws in Convert.ToDecimal.
+                   // and an empty cell give 1.1. Non-numeric text is skipped like an empty cell.
                    for (int i = 1; i <= 3; i++){
                        Border n = biaoControls["bBiao" + d.ToString() + "_" + i.ToString()] as Border;
                        TextBox tb = GetBiaoTextBox(n);
-                       if (tb != null && tb.Text.ToString() !=""){
-                           t += Convert.ToDecimal(tb.Text);
+                       decimal cellVal;
+                       if (tb != null && tb.Text.ToString() !="" && decimal.TryParse(tb.Text, out cellVal)){
+                           t += cellVal;
                            kNum += 1;
                        }                       
                    }

@@ -664,9 +664,10 @@ namespace DaltaRen
                 {
                     Border b = biaoControls["bBiao" + x + "_" + i] as Border;
                     TextBox xt = GetBiaoTextBox(b);
-                    if (xt != null && xt.Text.ToString() != "")
+                    decimal cellVal;
+                    if (xt != null && xt.Text.ToString() != "" && decimal.TryParse(xt.Text, out cellVal))
                     {
-                        avgVal += Convert.ToDecimal(xt.Text);
+                        avgVal += cellVal;
                         cnt++;
                     }
                 }

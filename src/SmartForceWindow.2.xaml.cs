@@ -476,11 +476,11 @@ namespace DaltaRen
                     // Empty cells are skipped, so the average covers only the readings entered.
                     Border currentBorder = biaoControls["bBiao" + col.ToString() + "_" + i.ToString()] as Border;
                     TextBox currentTextBox = GetBiaoTextBox(currentBorder);
-                    if (currentTextBox != null && currentTextBox.Text.ToString() != "")
+                    // Text that is not numeric is skipped like an empty cell.
+                    decimal cellVal;
+                    if (currentTextBox != null && currentTextBox.Text.ToString() != "" && decimal.TryParse(currentTextBox.Text, out cellVal))
                     {
-                        // Convert.ToDecimal throws on text that is not numeric, and this is a
-                        // TextChanged handler.
-                        sum += System.Convert.ToDecimal(currentTextBox.Text);
+                        sum += cellVal;
                         count++;
                     }
                 }

@@ -168,9 +168,10 @@ namespace DaltaRen
                 {
                     Border bBiaoTop = biaoControls["bBiao" + line + "_" + i] as Border;
                     TextBox tb = GetBiaoTextBox(bBiaoTop);
-                    if (tb != null && tb.Text.ToString() != "")
+                    decimal cellVal;
+                    if (tb != null && tb.Text.ToString() != "" && decimal.TryParse(tb.Text, out cellVal))
                     {
-                        sum += Convert.ToDecimal(tb.Text);
+                        sum += cellVal;
                         count++;
                     }
 
