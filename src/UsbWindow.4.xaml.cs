@@ -297,7 +297,11 @@ namespace DaltaRen
             // reset to sentinels, so the next sample replaces them.
             MutlZeroVals[0] = realDeviceVals[0];
             Fpmax[0] = Int32.MinValue;
+            Fpmin[0] = Int32.MaxValue;
+            Fvmax[0] = Int32.MinValue;
             Fvmin[0] = Int32.MaxValue;
+            Fpvmax[0] = Int32.MinValue;
+            Fpvmin[0] = Int32.MaxValue;
             lbRealVal1.Content = "--";
             lbRealValSmall1.Content = "--";
             lbFPmax1.Content = "--";
@@ -313,7 +317,11 @@ namespace DaltaRen
         {
             MutlZeroVals[1] = realDeviceVals[1];
             Fpmax[1] = Int32.MinValue;
+            Fpmin[1] = Int32.MaxValue;
+            Fvmax[1] = Int32.MinValue;
             Fvmin[1] = Int32.MaxValue;
+            Fpvmax[1] = Int32.MinValue;
+            Fpvmin[1] = Int32.MaxValue;
             lbRealVal2.Content = "--";
             lbFPmax2.Content = "--";
             lbFPmin2.Content = "--";

@@ -1002,7 +1002,11 @@ namespace DaltaRen
                 StringHelper.TraceLine("click " + index,true);
                 MutlZeroVals[index - 1] = realDeviceVals[index - 1];
                 Fpmax[index - 1] = Int32.MinValue;
+                Fpmin[index - 1] = Int32.MaxValue;
+                Fvmax[index - 1] = Int32.MinValue;
                 Fvmin[index - 1] = Int32.MaxValue;
+                Fpvmax[index - 1] = Int32.MinValue;
+                Fpvmin[index - 1] = Int32.MaxValue;
             }
 
         }
