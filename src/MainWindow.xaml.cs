@@ -2578,8 +2578,10 @@ namespace DaltaRen
                 ISheet sheet = wk.GetSheetAt(1);
                 for (int i = 0; i < sheet.PhysicalNumberOfRows; i++)
                 {
+                    if (sheet.GetRow(i) == null) continue;
                     for (int j = 0; j < sheet.GetRow(i).PhysicalNumberOfCells; j++)
                     {
+                        if (sheet.GetRow(i).GetCell(j) == null) continue;
                         string val = sheet.GetRow(i).GetCell(j).ToString();
                         if (val.ToString().IndexOf('{') == 0)
                         {

@@ -34,11 +34,12 @@ namespace DaltaRen
                 ISheet sheet = workbook.GetSheetAt(1);
                 for (int i = 0; i < sheet.PhysicalNumberOfRows; i++)
                 {
+                    if (sheet.GetRow(i) == null) continue;
                     for (int j = 0; j < sheet.GetRow(i).PhysicalNumberOfCells; j++)
                     {
                         // Cells are read as "{control name}value". For example "{X}5" sets control
                         // X to 5. Cells without a closing brace are skipped.
-                        if (sheet.GetRow(i).GetCell(j).ToString().IndexOf('{') == 0)
+                        if (sheet.GetRow(i).GetCell(j) != null && sheet.GetRow(i).GetCell(j).ToString().IndexOf('{') == 0)
                         {
                             String str = sheet.GetRow(i).GetCell(j).ToString();
                             int lastIndex = str.IndexOf('}');
