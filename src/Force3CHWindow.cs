@@ -240,11 +240,11 @@ namespace DaltaRen
                 for (int i = 6; i < 17; i++)
                 {
                     BDData myData = new BDData();
-                    myData.BDD = sheet.GetRow(i).GetCell(0).ToString();
-                    myData.YQSZ1 = sheet.GetRow(i).GetCell(1).ToString();
-                    myData.YQSZ2 = sheet.GetRow(i).GetCell(2).ToString();
-                    myData.YQSZ3 = sheet.GetRow(i).GetCell(3).ToString();
-                    myData.JPZ = sheet.GetRow(i).GetCell(4).ToString();
+                    myData.BDD = sheet.GetRow(i)?.GetCell(0)?.ToString() ?? "";
+                    myData.YQSZ1 = sheet.GetRow(i)?.GetCell(1)?.ToString() ?? "";
+                    myData.YQSZ2 = sheet.GetRow(i)?.GetCell(2)?.ToString() ?? "";
+                    myData.YQSZ3 = sheet.GetRow(i)?.GetCell(3)?.ToString() ?? "";
+                    myData.JPZ = sheet.GetRow(i)?.GetCell(4)?.ToString() ?? "";
                     datalist.Add(myData);
                 }
                 for (int i = 0; i < datalist.Count; i++)

@@ -652,11 +652,11 @@ namespace DaltaRen
                 {
                     BDData bdData = new BDData();
 
-                    bdData.BDD = sheet.GetRow(i).GetCell(0).ToString();
-                    bdData.YQSZ1 = sheet.GetRow(i).GetCell(1).ToString();
-                    bdData.YQSZ2 = sheet.GetRow(i).GetCell(2).ToString();
-                    bdData.YQSZ3 = sheet.GetRow(i).GetCell(3).ToString();
-                    bdData.JPZ = sheet.GetRow(i).GetCell(4).ToString();
+                    bdData.BDD = sheet.GetRow(i)?.GetCell(0)?.ToString() ?? "";
+                    bdData.YQSZ1 = sheet.GetRow(i)?.GetCell(1)?.ToString() ?? "";
+                    bdData.YQSZ2 = sheet.GetRow(i)?.GetCell(2)?.ToString() ?? "";
+                    bdData.YQSZ3 = sheet.GetRow(i)?.GetCell(3)?.ToString() ?? "";
+                    bdData.JPZ = sheet.GetRow(i)?.GetCell(4)?.ToString() ?? "";
                     bdList.Add(bdData);
                 }
                 for (int i = 0; i < bdList.Count; i++)

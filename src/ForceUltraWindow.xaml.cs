@@ -912,8 +912,8 @@ namespace DaltaRen
             JianBDData[index].Clear();
             double maxWC = 0;
             for (int i = 0; i < 11; i++){ 
-                string a = sheetINSpection.GetRow(i+6).GetCell(0).ToString();
-                string b = sheetINSpection.GetRow(i + 6).GetCell(4).ToString();
+                string a = sheetINSpection.GetRow(i+6)?.GetCell(0)?.ToString() ?? "";
+                string b = sheetINSpection.GetRow(i + 6)?.GetCell(4)?.ToString() ?? "";
                 // The points end at the first row whose standard or average cell is empty.
                 if (a.Length == 0 || b.Length == 0) {
                     break;
@@ -1529,11 +1529,11 @@ namespace DaltaRen
                 // Rows 6–16 fill table rows 1–11.
                 for (int i = 6; i < 17; i++){
                     BDData t = new BDData();
-                    t.BDD = sheetINSpection.GetRow(i).GetCell(0).ToString();
-                    t.YQSZ1 = sheetINSpection.GetRow(i).GetCell(1).ToString();
-                    t.YQSZ2 = sheetINSpection.GetRow(i).GetCell(2).ToString();
-                    t.YQSZ3 = sheetINSpection.GetRow(i).GetCell(3).ToString();
-                    t.JPZ = sheetINSpection.GetRow(i).GetCell(4).ToString();
+                    t.BDD = sheetINSpection.GetRow(i)?.GetCell(0)?.ToString() ?? "";
+                    t.YQSZ1 = sheetINSpection.GetRow(i)?.GetCell(1)?.ToString() ?? "";
+                    t.YQSZ2 = sheetINSpection.GetRow(i)?.GetCell(2)?.ToString() ?? "";
+                    t.YQSZ3 = sheetINSpection.GetRow(i)?.GetCell(3)?.ToString() ?? "";
+                    t.JPZ = sheetINSpection.GetRow(i)?.GetCell(4)?.ToString() ?? "";
                     BDDL.Add(t);
                 }
                 for (int k = 0; k < BDDL.Count; k++){

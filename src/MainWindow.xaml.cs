@@ -2883,11 +2883,11 @@ namespace DaltaRen
                 for (int i = 6; i < 17; i++)
                 {
                     Model.BDData dd = new Model.BDData();
-                    dd.BDD = v.GetRow(i).GetCell(0).ToString();
-                    dd.YQSZ1 = v.GetRow(i).GetCell(1).ToString();
-                    dd.YQSZ2 = v.GetRow(i).GetCell(2).ToString();
-                    dd.YQSZ3 = v.GetRow(i).GetCell(3).ToString();
-                    dd.JPZ = v.GetRow(i).GetCell(4).ToString();
+                    dd.BDD = v.GetRow(i)?.GetCell(0)?.ToString() ?? "";
+                    dd.YQSZ1 = v.GetRow(i)?.GetCell(1)?.ToString() ?? "";
+                    dd.YQSZ2 = v.GetRow(i)?.GetCell(2)?.ToString() ?? "";
+                    dd.YQSZ3 = v.GetRow(i)?.GetCell(3)?.ToString() ?? "";
+                    dd.JPZ = v.GetRow(i)?.GetCell(4)?.ToString() ?? "";
                     ds.Add(dd);
                 }
                 for (int i = 0; i < ds.Count; i++)

@@ -218,11 +218,11 @@ namespace DaltaRen
                 for (int i = 6; i < 17; i++)
                 {
                     BDData data = new BDData();
-                    data.BDD = sheet.GetRow(i).GetCell(0).ToString();
-                    data.YQSZ1 = sheet.GetRow(i).GetCell(1).ToString();
-                    data.YQSZ2 = sheet.GetRow(i).GetCell(2).ToString();
-                    data.YQSZ3 = sheet.GetRow(i).GetCell(3).ToString();
-                    data.JPZ = sheet.GetRow(i).GetCell(4).ToString();
+                    data.BDD = sheet.GetRow(i)?.GetCell(0)?.ToString() ?? "";
+                    data.YQSZ1 = sheet.GetRow(i)?.GetCell(1)?.ToString() ?? "";
+                    data.YQSZ2 = sheet.GetRow(i)?.GetCell(2)?.ToString() ?? "";
+                    data.YQSZ3 = sheet.GetRow(i)?.GetCell(3)?.ToString() ?? "";
+                    data.JPZ = sheet.GetRow(i)?.GetCell(4)?.ToString() ?? "";
                     biaoList.Add(data);
                 }
                 for (int i = 0; i < biaoList.Count; i++)

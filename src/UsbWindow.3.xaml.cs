@@ -453,8 +453,8 @@ namespace DaltaRen
             for (int i = 0; i < 11; i++)
             {
                 //计算理论电压
-                String A = st.GetRow(i + 6).GetCell(0).ToString();
-                String L = st.GetRow(i + 6).GetCell(4).ToString();
+                String A = st.GetRow(i + 6)?.GetCell(0)?.ToString() ?? "";
+                String L = st.GetRow(i + 6)?.GetCell(4)?.ToString() ?? "";
                 if (A.Length == 0 || L.Length == 0)
                 {
                     break;

@@ -393,11 +393,11 @@ namespace DaltaRen
                 for (int i = 6; i < 17; i++)
                 {
                     BDData bDDatacs = new BDData();
-                    bDDatacs.BDD = sheet.GetRow(i).GetCell(0).ToString();
-                    bDDatacs.YQSZ1 = sheet.GetRow(i).GetCell(1).ToString();
-                    bDDatacs.YQSZ2 = sheet.GetRow(i).GetCell(2).ToString();
-                    bDDatacs.YQSZ3 = sheet.GetRow(i).GetCell(3).ToString();
-                    bDDatacs.JPZ = sheet.GetRow(i).GetCell(4).ToString();
+                    bDDatacs.BDD = sheet.GetRow(i)?.GetCell(0)?.ToString() ?? "";
+                    bDDatacs.YQSZ1 = sheet.GetRow(i)?.GetCell(1)?.ToString() ?? "";
+                    bDDatacs.YQSZ2 = sheet.GetRow(i)?.GetCell(2)?.ToString() ?? "";
+                    bDDatacs.YQSZ3 = sheet.GetRow(i)?.GetCell(3)?.ToString() ?? "";
+                    bDDatacs.JPZ = sheet.GetRow(i)?.GetCell(4)?.ToString() ?? "";
                     vs.Add(bDDatacs);
 
                 }
