@@ -112,25 +112,28 @@ namespace DaltaRen
         private void SerialService_receiveDataEvent(string data)
         {
             // Serial chunks can split a line anywhere, so text builds up here until the buffer
-            // ends with a newline. Only then is it handed to the UI thread as whole lines.
+            // ends with a newline. Only then is it taken, cleared and handed to the UI thread as
+            // whole lines, so text arriving later waits for its own newline.
             SerialData += data;
             if (SerialData.EndsWith("\n"))
             {
+                string buffered = SerialData;
+                SerialData = string.Empty;
                 this.Dispatcher.InvokeAsync(() =>
                 {
 
                     // A single newline means exactly one complete line, so it goes out with the
                     // newline stripped. When several lines arrive at once they are split and
                     // dispatched one by one.
-                    int n = SerialData.Count(f => f == '\n');
+                    int n = buffered.Count(f => f == '\n');
                     if (n == 1)
                     {
-                        string v = SerialData.Replace("\n", string.Empty);
+                        string v = buffered.Replace("\n", string.Empty);
                         BluetoothLeService_receiveDataEvent(v);
                     }
                     else
                     {
-                        string[] vs = SerialData.Split('\n');
+                        string[] vs = buffered.Split('\n');
                         foreach (string v2 in vs)
                         {
                             // Splitting on '\n' leaves an empty last piece because the buffer ends
@@ -142,10 +145,6 @@ namespace DaltaRen
                             }
                         }
                     }
-                    // The buffer is cleared only after the dispatched work has run. Data that
-                    // arrives between the InvokeAsync call and this line is appended to the same
-                    // buffer and discarded here along with it.
-                    SerialData = string.Empty;
                 });
             }
         }

@@ -262,23 +262,26 @@ namespace DaltaRen
             {
                 SerialData += data;
                 // Chunks are gathered until one ends with a newline. A chunk that stops mid-line
-                // is held until the rest arrives.
+                // is held until the rest arrives. The buffer is taken and emptied before the
+                // dispatched callback, so later text waits for its own newline.
                 if (SerialData.EndsWith("\n"))
                 {
+                    string buffered = SerialData;
+                    SerialData = string.Empty;
                     this.Dispatcher.InvokeAsync(() =>
                     {
-                        int count = SerialData.Count(f => f == '\n');
+                        int count = buffered.Count(f => f == '\n');
                         if (count == 1)
                         {
-                            SerialData = SerialData.Replace("\n", string.Empty);
-                            if(!SerialData.StartsWith("10:"))StringHelper.TraceLine("Comm data:" + SerialData,true);
-                            HandleReceiveData(SerialData);
+                            buffered = buffered.Replace("\n", string.Empty);
+                            if(!buffered.StartsWith("10:"))StringHelper.TraceLine("Comm data:" + buffered,true);
+                            HandleReceiveData(buffered);
                         }
                         else
                         {
                             // When several lines arrived together, each non-empty line is handled
                             // as its own frame.
-                            string[] tmpList = SerialData.Split('\n');
+                            string[] tmpList = buffered.Split('\n');
                             foreach (var s in tmpList)
                             {
                                 if (!s.Equals(string.Empty))
@@ -288,9 +291,6 @@ namespace DaltaRen
                                 }
                             }
                         }
-                        // The buffer is emptied only inside the dispatched callback, after every
-                        // complete line has been handled.
-                        SerialData = string.Empty;
                     });
                 }
             }

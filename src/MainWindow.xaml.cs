@@ -1745,24 +1745,26 @@ namespace DaltaRen
         /// <summary>
         /// Fragments are appended until the buffer ends with "\n", then one or more complete lines
         /// are parsed on the UI thread, and empty pieces between newlines are skipped. The buffer
-        /// is cleared inside that UI callback, not at the moment of receipt.
+        /// is taken and cleared before that UI callback, so later text waits for its own newline.
         /// </summary>
         private void SerialService_receiveDataEvent(string data)
         {
             SerialData = SerialData + data;
             if (SerialData.EndsWith("\n"))
             {
+                string buffered = SerialData;
+                SerialData = string.Empty;
                 this.Dispatcher.InvokeAsync(() =>
                 {
-                    int cnt = SerialData.Count(f => f == '\n');
+                    int cnt = buffered.Count(f => f == '\n');
                     if (cnt == 1)
                     {
-                        string d = SerialData.Replace("\n", string.Empty);
+                        string d = buffered.Replace("\n", string.Empty);
                        BluetoothLeService_receiveDataEvent(d);
                     }
                     else
                     {
-                        string[] vs = SerialData.Split('\n');
+                        string[] vs = buffered.Split('\n');
                         foreach (string ve in vs)
                         {
                             if (!ve.Equals(string.Empty))
@@ -1771,7 +1773,6 @@ namespace DaltaRen
                             }
                         }
                     }
-                    SerialData = string.Empty;
                 });
             }
         }

@@ -68,8 +68,8 @@ namespace DaltaRen
 
         /// <summary>
         /// Serial text is buffered until a chunk ends in a newline, and then every complete line is
-        /// handled on the UI thread. SerialData is cleared inside the dispatched action, so text
-        /// that arrives before it runs is appended to the same buffer.
+        /// handled on the UI thread. SerialData is taken and cleared before the dispatched action,
+        /// so text that arrives later waits for its own newline.
         /// </summary>
         private void SerialService_receiveDataEvent(string data)
         {
@@ -79,18 +79,20 @@ namespace DaltaRen
 
                 if (SerialData.EndsWith("\n"))
                 {
+                    string buffered = SerialData;
+                    SerialData = string.Empty;
                     Dispatcher.InvokeAsync(new Action(() => {
 
-                        int num = SerialData.Count(f => f == '\n');
+                        int num = buffered.Count(f => f == '\n');
                         if (num == 1)
                         {
-                            SerialData = SerialData.Replace("\n", string.Empty);
-                            StringHelper.TraceLine("Comm data:" + SerialData);
-                            HandleReceiveData(SerialData);
+                            buffered = buffered.Replace("\n", string.Empty);
+                            StringHelper.TraceLine("Comm data:" + buffered);
+                            HandleReceiveData(buffered);
                             
                         }
                         else {
-                            string[] strArray = SerialData.Split('\n');
+                            string[] strArray = buffered.Split('\n');
                             foreach (string s in strArray)
                             {
                                 if (!s.Equals(string.Empty))
@@ -100,7 +102,6 @@ namespace DaltaRen
                                 }
                             }
                         }
-                        SerialData = string.Empty;
                         
                     }));
                     
