@@ -628,13 +628,14 @@ namespace DaltaRen
 
             int stPack = -1, endPack = -1;
             // Finds the first packet at or after each requested time, measured from the first
-            // packet. If endTime is past the last packet, endPack stays -1 and is passed on as-is.
+            // packet. If endTime is past the last packet, the range ends at the last packet.
             for (int i = 0; i < allData.Count; i++)
             {
                 double tt = (allData[i].dt - allData[0].dt).TotalSeconds;
                 if (tt >= startTime && stPack == -1) stPack = i;
                 if (tt >= endTime && endPack == -1) endPack = i;
             }
+            if (endPack == -1 && stPack != -1) endPack = allData.Count;
             drawAllData(stPack, endPack);
         }
         #endregion

@@ -381,7 +381,7 @@ namespace DaltaRen
                 else
                 {
                     // The first packet at or after each time is used. If no packet is that late,
-                    // the index stays -1 and is passed on unchanged.
+                    // the index stays -1; an end time past the last packet draws up to the end.
                     int stPack = -1, endPack = -1;
                     for (int i = 0; i < allData.Count; i++)
                     {
@@ -391,6 +391,7 @@ namespace DaltaRen
                         if (sec >= stT && stPack == -1) stPack = i;
                         if (sec >= endT && endPack == -1) endPack = i;
                     }
+                    if (endPack == -1 && stPack != -1) endPack = allData.Count;
                     drawAllData(stPack, endPack);
                 }
             }
