@@ -256,6 +256,10 @@ namespace DaltaRen
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             this.processDlg.Hide();
+            if (e.Error != null && sender == worker)
+            {
+                MessageBox.Show("导出数据失败：" + e.Error.Message, "错误");
+            }
         }
 
         private void worker_ProgressChanged(object sender, ProgressChangedEventArgs e)

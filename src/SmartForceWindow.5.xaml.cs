@@ -636,7 +636,7 @@ namespace DaltaRen
         {
             Boolean flag = false;
             IWorkbook workbook = null;
-            // SXSSFWorkbook always writes the xlsx format, even when the .xls filter was chosen.
+            // SXSSFWorkbook writes the xlsx format that the save dialog offers.
             workbook = new SXSSFWorkbook();
             ISheet sheet = workbook.CreateSheet("采集数据");
             IRow rows = sheet.CreateRow((0));
@@ -704,7 +704,7 @@ namespace DaltaRen
             }
 
             SaveFileDialog dialog = new SaveFileDialog();
-            dialog.Filter = "Excel(*.xls)|*.xls|Excel(*.xlsx)|*.xlsx";
+            dialog.Filter = "Excel(*.xlsx)|*.xlsx";
             dialog.FileName = "SmartData" + System.DateTime.Now.ToString("yyyyMMdd");
             if (dialog.ShowDialog() == false)
             {
