@@ -646,19 +646,19 @@ namespace DaltaRen
                 datas[kk] = new List<AnalysisP>();
                 for (int i = stPack + 1; i < endPack; i++)
                 {
-                    // The first slope decides the starting point. Its extreme is always read from
-                    // pack 0, not from stPack.
+                    // The first slope decides the starting point. Its extreme is read from pack
+                    // stPack.
                     if (i == stPack + 1)
                     {
                         if (prts[kk, i] > prts[kk, i - 1])
                         {
-                            double minVal = getMinPointInFrame(0, kk);
+                            double minVal = getMinPointInFrame(stPack, kk);
                             datas[kk].Add(new AnalysisP(1, minVal));
                             prevType = 1;
                         }
                         else if (prts[kk, i] < prts[kk, i - 1])
                         {
-                            double maxVal = getMaxPointInFrame(0, kk);
+                            double maxVal = getMaxPointInFrame(stPack, kk);
                             datas[kk].Add(new AnalysisP(0, maxVal));
                             prevType = 2;
                         }
@@ -690,24 +690,23 @@ namespace DaltaRen
                     {
                         if (prts[kk, i] > prts[kk, i - 1])
                         {
-                            // The final slope reads its extreme from the very last recorded pack,
-                            // not from endPack - 1.
-                            double maxVal = getMaxPointInFrame(this.allData.Count - 1, kk);
+                            // The final slope reads its extreme from pack endPack - 1.
+                            double maxVal = getMaxPointInFrame(endPack - 1, kk);
                             datas[kk].Add(new AnalysisP(0, maxVal));
                         }
                         else if (prts[kk, i] < prts[kk, i - 1])
                         {
-                            double minVal = getMinPointInFrame(this.allData.Count - 1, kk);
+                            double minVal = getMinPointInFrame(endPack - 1, kk);
                             datas[kk].Add(new AnalysisP(1, minVal));
                         }
                     }
                 }
                 // A flat channel with no turning points still gets one valley and one peak, taken
-                // from pack 0.
+                // from pack stPack.
                 if (datas[kk].Count == 0)
                 {
-                    datas[kk].Add(new AnalysisP(1, getMinPointInFrame(0, kk)));
-                    datas[kk].Add(new AnalysisP(0, getMaxPointInFrame(0, kk)));
+                    datas[kk].Add(new AnalysisP(1, getMinPointInFrame(stPack, kk)));
+                    datas[kk].Add(new AnalysisP(0, getMaxPointInFrame(stPack, kk)));
                 }
             }
 

@@ -454,12 +454,12 @@ namespace DaltaRen
                         }
                     }
                 }
-                // A flat signal yields no turning points, so pack 0's min and max are used as one
-                // valley and one peak.
+                // A flat signal yields no turning points, so pack stPack's min and max are used as
+                // one valley and one peak.
                 if (vlist[i].Count == 0)//都是平底
                 {
-                    vlist[i].Add(new AnalysisP(pValleyFlag.valley, getMinPointInFrame(0, i)));
-                    vlist[i].Add(new AnalysisP(pValleyFlag.peak, getMaxPointInFrame(0, i)));
+                    vlist[i].Add(new AnalysisP(pValleyFlag.valley, getMinPointInFrame(stPack, i)));
+                    vlist[i].Add(new AnalysisP(pValleyFlag.peak, getMaxPointInFrame(stPack, i)));
                 }
             }
 
