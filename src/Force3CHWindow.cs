@@ -191,47 +191,47 @@ namespace DaltaRen
             if (openFileDialog.ShowDialog() == true)
             {
                 List<BDData> datalist = new List<BDData>();
-                IWorkbook xssWorkbook = null;
-                xssWorkbook = new XSSFWorkbook();
+                IWorkbook workbook = null;
+                workbook = new XSSFWorkbook();
                 using (FileStream fs = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read))
                 {
                     // Only the extension decides the parser. ".xlsx" in any letter case uses XSSF,
                     // and everything else is read as old-format HSSF.
                     if (string.Equals(Path.GetExtension(openFileDialog.FileName), ".xlsx", StringComparison.OrdinalIgnoreCase))
-                        xssWorkbook = new XSSFWorkbook(fs);
+                        workbook = new XSSFWorkbook(fs);
                     else
-                        xssWorkbook = new HSSFWorkbook(fs);
+                        workbook = new HSSFWorkbook(fs);
                     fs.Close();
                 }
 
                 // The first sheet is read by fixed cell positions. Row 1 holds the model (col 1)
                 // and the number (col 4), row 2 col 1 holds the range, and row 3 col 1 holds the
                 // unit. Moving any of these cells in the template breaks the import.
-                ISheet sheet = xssWorkbook.GetSheetAt(0);
+                ISheet sheet = workbook.GetSheetAt(0);
                 tbMainSenorXH.Text = sheet.GetRow(1).GetCell(1).ToString();
                 tbMainSenorLC.Text = sheet.GetRow(2).GetCell(1).ToString();
                 tbMainSenorBH.Text = sheet.GetRow(1).GetCell(4).ToString();
                 var unitstr = sheet.GetRow(3).GetCell(1).ToString();
                 UnitHelper.checkUnitButton(bdMainUnitPanel, unitstr);
-                var zlxs = sheet.GetRow(3).GetCell(4).ToString();
+                var xsw = sheet.GetRow(3).GetCell(4).ToString();
 
 
                 // Cell (3,4), beside the unit, holds the decimal places and selects the radio
                 // button. Values other than "1" to "4" leave the current selection unchanged.
-                if (zlxs == "1")
+                if (xsw == "1")
                 {
                     rbgSenorXSW_1.IsChecked = true;
 
                 }
-                else if (zlxs == "2")
+                else if (xsw == "2")
                 {
                     rbgSenorXSW_2.IsChecked = true;
                 }
-                else if (zlxs == "3")
+                else if (xsw == "3")
                 {
                     rbgSenorXSW_3.IsChecked = true;
                 }
-                else if (zlxs == "4")
+                else if (xsw == "4")
                 {
                     rbgSenorXSW_4.IsChecked = true;
                 }
@@ -255,21 +255,21 @@ namespace DaltaRen
                     {
                         tbBDD.Text = datalist[i].BDD;
                     }
-                    Border tbBiao1 = UIHelper.FindChild<Border>(tableBiao, "bBiao" + k + "_" + 1);
-                    TextBox tbBiaoBlock1 = (TextBox)tbBiao1.Child;
-                    tbBiaoBlock1.Text = datalist[i].YQSZ1;
+                    Border biaoBorder = UIHelper.FindChild<Border>(tableBiao, "bBiao" + k + "_" + 1);
+                    TextBox biaoTextBox = (TextBox)biaoBorder.Child;
+                    biaoTextBox.Text = datalist[i].YQSZ1;
 
-                    tbBiao1 = UIHelper.FindChild<Border>(tableBiao, "bBiao" + k + "_" + 2);
-                    tbBiaoBlock1 = (TextBox)tbBiao1.Child;
-                    tbBiaoBlock1.Text = datalist[i].YQSZ2;
+                    biaoBorder = UIHelper.FindChild<Border>(tableBiao, "bBiao" + k + "_" + 2);
+                    biaoTextBox = (TextBox)biaoBorder.Child;
+                    biaoTextBox.Text = datalist[i].YQSZ2;
 
-                    tbBiao1 = UIHelper.FindChild<Border>(tableBiao, "bBiao" + k + "_" + 3);
-                    tbBiaoBlock1 = (TextBox)tbBiao1.Child;
-                    tbBiaoBlock1.Text = datalist[i].YQSZ3;
+                    biaoBorder = UIHelper.FindChild<Border>(tableBiao, "bBiao" + k + "_" + 3);
+                    biaoTextBox = (TextBox)biaoBorder.Child;
+                    biaoTextBox.Text = datalist[i].YQSZ3;
 
-                    tbBiao1 = UIHelper.FindChild<Border>(tableBiao, "bBiao" + k + "_" + 4);
-                    tbBiaoBlock1 = (TextBox)tbBiao1.Child;
-                    tbBiaoBlock1.Text = datalist[i].JPZ;
+                    biaoBorder = UIHelper.FindChild<Border>(tableBiao, "bBiao" + k + "_" + 4);
+                    biaoTextBox = (TextBox)biaoBorder.Child;
+                    biaoTextBox.Text = datalist[i].JPZ;
                 }
             }
         }
@@ -333,21 +333,21 @@ namespace DaltaRen
                 {
                     tbBDD.Text = "";
                 }
-                Border tbBiao1 = UIHelper.FindChild<Border>(tableBiao, "bBiao" + j + "_" + 1);
-                TextBox tbBiaoBlock1 = (TextBox)tbBiao1.Child;
-                tbBiaoBlock1.Text = "";
+                Border biaoBorder = UIHelper.FindChild<Border>(tableBiao, "bBiao" + j + "_" + 1);
+                TextBox biaoTextBox = (TextBox)biaoBorder.Child;
+                biaoTextBox.Text = "";
 
-                tbBiao1 = UIHelper.FindChild<Border>(tableBiao, "bBiao" + j + "_" + 2);
-                tbBiaoBlock1 = (TextBox)tbBiao1.Child;
-                tbBiaoBlock1.Text = "";
+                biaoBorder = UIHelper.FindChild<Border>(tableBiao, "bBiao" + j + "_" + 2);
+                biaoTextBox = (TextBox)biaoBorder.Child;
+                biaoTextBox.Text = "";
 
-                tbBiao1 = UIHelper.FindChild<Border>(tableBiao, "bBiao" + j + "_" + 3);
-                tbBiaoBlock1 = (TextBox)tbBiao1.Child;
-                tbBiaoBlock1.Text = "";
+                biaoBorder = UIHelper.FindChild<Border>(tableBiao, "bBiao" + j + "_" + 3);
+                biaoTextBox = (TextBox)biaoBorder.Child;
+                biaoTextBox.Text = "";
 
-                tbBiao1 = UIHelper.FindChild<Border>(tableBiao, "bBiao" + j + "_" + 4);
-                tbBiaoBlock1 = (TextBox)tbBiao1.Child;
-                tbBiaoBlock1.Text = "";
+                biaoBorder = UIHelper.FindChild<Border>(tableBiao, "bBiao" + j + "_" + 4);
+                biaoTextBox = (TextBox)biaoBorder.Child;
+                biaoTextBox.Text = "";
             }
             for (int i = 0; i < datalist.Count; i++)
             {
@@ -358,11 +358,11 @@ namespace DaltaRen
                     // The cumulative value is shown rounded to 2 decimals.
                     tbBDD.Text = StringHelper.toStringByDouble(StringHelper.toDouble(datalist[i].BDD, 2));
                 }
-                Border tbBiao1 = UIHelper.FindChild<Border>(tableBiao, "bBiao" + j + "_" + 4);
-                TextBox tbBiaoBlock1 = (TextBox)tbBiao1.Child;
+                Border biaoBorder = UIHelper.FindChild<Border>(tableBiao, "bBiao" + j + "_" + 4);
+                TextBox biaoTextBox = (TextBox)biaoBorder.Child;
                 // Column 4 shows B scaled by the device ratio and rounded to the device's number
                 // of decimal places.
-                tbBiaoBlock1.Text = StringHelper.toStringByDouble(StringHelper.toDouble(datalist[i].B * Convert.ToDecimal(DeviceHelper.getDeviceRatio()), DeviceHelper.getDeviceDataBit()), DeviceHelper.getDeviceDataBit());
+                biaoTextBox.Text = StringHelper.toStringByDouble(StringHelper.toDouble(datalist[i].B * Convert.ToDecimal(DeviceHelper.getDeviceRatio()), DeviceHelper.getDeviceDataBit()), DeviceHelper.getDeviceDataBit());
             }
         }
         /// <summary>
@@ -479,10 +479,10 @@ namespace DaltaRen
             // This feeds a fabricated line through the normal receive path, so no device is
             // needed. An input of 5 gives the fields 5, 15, 0.000 and 20 after "33:".
             double curval = StringHelper.toDouble(testForceVal.Text);
-            double k1 = curval;
-            double k2 = curval + 10;
-            double k3 = k1 + k2;
-            string str = "33" + ":" + StringHelper.toStringByDouble(k1) + "+" + StringHelper.toStringByDouble(k2) + "+" + "0.000" + "+" + StringHelper.toStringByDouble(k3) + "\n";
+            double ch1Val = curval;
+            double ch2Val = curval + 10;
+            double totalVal = ch1Val + ch2Val;
+            string str = "33" + ":" + StringHelper.toStringByDouble(ch1Val) + "+" + StringHelper.toStringByDouble(ch2Val) + "+" + "0.000" + "+" + StringHelper.toStringByDouble(totalVal) + "\n";
             SerialService_receiveDataEvent(str);
         }
 
