@@ -408,8 +408,8 @@ namespace DaltaRen
                 int row = StringHelper.toInt(strs[0]);
                 int col = StringHelper.toInt(strs[1]);
 
-                Border border1 = this.biaoControls["bJian" + row + "_" + (index + 1)] as Border;
-                TextBox textBox = GetBiaoTextBox(border1);
+                Border cellBorder = this.biaoControls["bJian" + row + "_" + (index + 1)] as Border;
+                TextBox textBox = GetBiaoTextBox(cellBorder);
                 if (textBox != null)
                 {
                     textBox.Text = vals;
@@ -452,15 +452,15 @@ namespace DaltaRen
             
         }
 
-        private void setBorderSelect(Border b)
+        private void setBorderSelect(Border border)
         {
-            if (b == null) return;
+            if (border == null) return;
             if (this.selectBorder != null)
                 this.selectBorder.Background = (Brush)new BrushConverter().ConvertFromString("#FFFFFF");//白色
             // Only one border is highlighted at a time; the previous one is reset to white first.
-            b.Background = (Brush)new BrushConverter().ConvertFromString("#CEE5FF");
-            this.selectBorder = b;
-            TextBox textBox = GetBiaoTextBox(b);
+            border.Background = (Brush)new BrushConverter().ConvertFromString("#CEE5FF");
+            this.selectBorder = border;
+            TextBox textBox = GetBiaoTextBox(border);
             if(textBox != null)
             {
                 textBox.Focus();
@@ -531,23 +531,23 @@ namespace DaltaRen
                 // skipped like an empty cell.
                 for (int i = 1; i <= 3; i++)
                 {
-                    Border border1 = this.biaoControls["bBiao" + row + "_"+i] as Border;
-                    TextBox textBox1 = GetBiaoTextBox(border1);
+                    Border readingBorder = this.biaoControls["bBiao" + row + "_"+i] as Border;
+                    TextBox readingTextBox = GetBiaoTextBox(readingBorder);
                     decimal cellVal;
-                    if (textBox1 != null && textBox1.Text.ToString()!="" && decimal.TryParse(textBox1.Text, out cellVal))
+                    if (readingTextBox != null && readingTextBox.Text.ToString()!="" && decimal.TryParse(readingTextBox.Text, out cellVal))
                     {
                         sum += cellVal;
                         num++;
                     }
                 }
 
-                Border border2 = this.biaoControls["bBiao" + row + "_" + 4] as Border;
-                TextBox textBox2 = GetBiaoTextBox(border2);
+                Border averageBorder = this.biaoControls["bBiao" + row + "_" + 4] as Border;
+                TextBox averageTextBox = GetBiaoTextBox(averageBorder);
                 // When all three cells are empty the average cell keeps its old text instead of
                 // being cleared.
-                if (textBox2 != null && num != 0)
+                if (averageTextBox != null && num != 0)
                 {
-                    textBox2.Text = (sum / num).ToString();
+                    averageTextBox.Text = (sum / num).ToString();
                 }
             }
         }
@@ -566,13 +566,13 @@ namespace DaltaRen
                 // selection stays put.
                 if (row < this.currPoint + 1)
                 {
-                    Border border1 = this.biaoControls["bBiao" + (row + 1) + "_" + col] as Border;
-                    return border1;
+                    Border nextBorder = this.biaoControls["bBiao" + (row + 1) + "_" + col] as Border;
+                    return nextBorder;
                 }
                 else if (col < 3)
                 {
-                    Border border1 = this.biaoControls["bBiao" + (1) + "_" + (col + 1)] as Border;
-                    return border1;
+                    Border nextBorder = this.biaoControls["bBiao" + (1) + "_" + (col + 1)] as Border;
+                    return nextBorder;
                 }
                 else if (col >= 3)
                 {
@@ -718,8 +718,8 @@ namespace DaltaRen
                 else 
                     isBDEmpty = false;
 
-                Border bb = UIHelper.FindChild<Border>(this.tableBiao, "bBiao" + i + "_" + 4);
-                TextBox tb = bb.Child as TextBox;
+                Border avgBorder = UIHelper.FindChild<Border>(this.tableBiao, "bBiao" + i + "_" + 4);
+                TextBox tb = avgBorder.Child as TextBox;
                 if (tb.Text == "")
                 {
                     
@@ -805,13 +805,13 @@ namespace DaltaRen
                     }
                 }
             }
-            bool addship = true;
+            bool selectionKept = true;
             // At most three sensors are allowed, which matches the three unit combo boxes and the
             // three ids sent to the device. Removing an item raises SelectionChanged again.
             if (this.lvSenor.SelectedItems.Count > 3)
             {
                 this.lvSenor.SelectedItems.Remove(lvSenor.SelectedItem);
-                addship = false;
+                selectionKept = false;
             }
 
             this.selectSenors.Clear();
@@ -836,7 +836,7 @@ namespace DaltaRen
             }
 
             // When the selection was trimmed, no select command is sent for the removed item.
-            if (addship)
+            if (selectionKept)
             {
                 ChooseSenor(lvSenor.SelectedItem as SenorMDL);
             }
@@ -1025,7 +1025,7 @@ namespace DaltaRen
             }
 
             double mj = StringHelper.toDouble(this.tbMainSenorMJ.Text, -1);
-            int mm = StringHelper.toInt(this.tbCGLC.Text);
+            int lc = StringHelper.toInt(this.tbCGLC.Text);
             int num = 0;
             // Custom point counts come from the text box, and an empty box leaves the count at 0.
             if (this.rbgMainInfoBDDS_0.IsChecked.Value)
@@ -1054,14 +1054,14 @@ namespace DaltaRen
                 this.showMsg("面积不能为负");
             }
 
-            this.createJianTable(mm, num);
+            this.createJianTable(lc, num);
         }
         private void tbMainSenorBDDS_0_TextChanged(object sender, TextChangedEventArgs e)
         {
-            int mm = StringHelper.toInt(this.tbMainSenorLC.Text);
+            int lc = StringHelper.toInt(this.tbMainSenorLC.Text);
             int count = StringHelper.toInt(this.tbMainSenorBDDS_0.Text);
 
-             this.createBiaoTable(mm, count);
+             this.createBiaoTable(lc, count);
         }
 
     }
