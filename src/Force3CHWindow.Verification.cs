@@ -63,7 +63,7 @@ namespace DaltaRen
                 // point is forced to 1.0. For example, 3 points give a step of 0.33, so the points
                 // are 0, 0.33, 0.66, 1.0. The final gap is therefore not always equal to the
                 // others.
-                double value = Math.Round(1.0/(double)point,2);
+                double step = Math.Round(1.0/(double)point,2);
                 for(int i=1;i<=point;i++)
                 {
                     if(i==point)
@@ -72,7 +72,7 @@ namespace DaltaRen
                     }
                     else
                     {
-                        points.Add(value*i);
+                        points.Add(step*i);
                     }
                 }
                 pointValues = points.ToArray();
@@ -129,7 +129,7 @@ namespace DaltaRen
             else
             {
                 List<double> points = new List<double>();
-                double value = Math.Round(1.0 / (double)point, 2);
+                double step = Math.Round(1.0 / (double)point, 2);
                 for (int i = 1; i <= point; i++)
                 {
                     if (i == point)
@@ -138,7 +138,7 @@ namespace DaltaRen
                     }
                     else
                     {
-                        points.Add(value * i);
+                        points.Add(step * i);
                     }
                 }
                 pointValues = points.ToArray();
@@ -148,15 +148,15 @@ namespace DaltaRen
                 for (int i = 0; i < pointValues.Length; i++)
                 {
                     TextBox tb = UIHelper.FindChild<TextBox>(normalRecord, "tbBiaoJD" + (i + 1).ToString());
-                    Border b = UIHelper.FindChild<Border>(normalRecord, "bJianFH" + (i + 1).ToString());
-                    TextBox tb2 = GetBiaoTextBox(b);
+                    Border fhBorder = UIHelper.FindChild<Border>(normalRecord, "bJianFH" + (i + 1).ToString());
+                    TextBox fhTextBox = GetBiaoTextBox(fhBorder);
                     if (tb != null)
                     {
                          tb.Text = ((double)lc * pointValues[i]).ToString();
                     }
-                    if (tb2 != null && tbMainSenorMJ.Text !=string.Empty && runModeCombo.SelectedIndex!=3)
+                    if (fhTextBox != null && tbMainSenorMJ.Text !=string.Empty && runModeCombo.SelectedIndex!=3)
                     {
-                        tb2.Text = ((double)lc * pointValues[i] * StringHelper.toDouble(tbMainSenorMJ.Text, -1)/10).ToString();
+                        fhTextBox.Text = ((double)lc * pointValues[i] * StringHelper.toDouble(tbMainSenorMJ.Text, -1)/10).ToString();
                     }
                 }
             }
@@ -422,10 +422,10 @@ namespace DaltaRen
             {
                 deviceMDL.IsCheck = false;
             }
-            DeviceMDL deviceMDL1 = lvDevices.SelectedItem as DeviceMDL;
-            if(deviceMDL1!=null)
+            DeviceMDL selectedDevice = lvDevices.SelectedItem as DeviceMDL;
+            if(selectedDevice!=null)
             {
-                deviceMDL1.IsCheck = true;
+                selectedDevice.IsCheck = true;
             }
             deviceSelPanel.Visibility = Visibility.Hidden;
         }
@@ -490,9 +490,9 @@ namespace DaltaRen
                 jingdu = 2;
             }
 
-            string tmp =border.Name; //比如 bJian1_1 bJian2_1
-            tmp = tmp.Replace("bJian", "");
-            string[] items = tmp.Split('_');
+            string name =border.Name; //比如 bJian1_1 bJian2_1
+            name = name.Replace("bJian", "");
+            string[] items = name.Split('_');
             if (items.Length == 2)
             {
                 int jdIndex = StringHelper.toInt(items[0]);
@@ -500,7 +500,7 @@ namespace DaltaRen
                 double maxVal = 0;
                 double minVal = 0;
                 double cfl = 0;
-                int count1 = 0;
+                int filledCount = 0;
                 for (int i = 1; i <= 3; i++)
                 {
                     Border b = biaoControls["bJian" + jdIndex.ToString() + "_" + i.ToString()] as Border;
@@ -509,30 +509,30 @@ namespace DaltaRen
                     {
                         if(tb.Text.ToString()!="")
                         {
-                            count1++;
-                            double value1 = StringHelper.toDouble(tb.Text, -1);
+                            filledCount++;
+                            double reading = StringHelper.toDouble(tb.Text, -1);
                             // Max and min are seeded only when reading 1 is filled. If _1 is
                             // empty, they stay at 0, and the range can include that 0.
                             if (i == 1)
                             {
-                                maxVal = value1;
-                                minVal = value1;
+                                maxVal = reading;
+                                minVal = reading;
                             }
                             else
                             {
-                                if (value1 > maxVal)
+                                if (reading > maxVal)
                                 {
-                                    maxVal = value1;
+                                    maxVal = reading;
                                 }
-                                if (value1 < minVal)
+                                if (reading < minVal)
                                 {
-                                    minVal = value1;
+                                    minVal = reading;
                                 }
                             }
                         }
                     }
                 }
-                 if (count1 <= 1)
+                 if (filledCount <= 1)
                 {
                     Border b = biaoControls["bJian" + jdIndex.ToString() + "_" + 6.ToString()] as Border;
                     TextBox tb1 = GetBiaoTextBox(b);
@@ -547,21 +547,21 @@ namespace DaltaRen
                     TextBox tb4 = GetBiaoTextBox(b);
                     if (tb4 != null)
                     {
-                        double ev = StringHelper.toDouble(tb4.Text,jingdu);
-                        double val1 = 0;
-                        if(ev==0)
+                        double average = StringHelper.toDouble(tb4.Text,jingdu);
+                        double repeatability = 0;
+                        if(average==0)
                         {
-                            val1 = 0;
+                            repeatability = 0;
                         }
                         else
                         {
-                            val1 = StringHelper.toDouble((object)((maxVal - minVal) / ev * 100), jingdu);
+                            repeatability = StringHelper.toDouble((object)((maxVal - minVal) / average * 100), jingdu);
                         }
                         b = biaoControls["bJian" + jdIndex.ToString() + "_" + 6.ToString()] as Border;
                         TextBox tb1 = GetBiaoTextBox(b);
                         if (tb1 != null)
                         {
-                            tb1.Text = val1.ToString() + "%";
+                            tb1.Text = repeatability.ToString() + "%";
                         }
                     }
                 }
@@ -571,21 +571,21 @@ namespace DaltaRen
         }
         /// <summary>
         /// Row mean (_4) of the filled readings. The number of decimals comes from the last filled
-        /// reading, so "10.25" gives a mean shown with 2 decimals. If no reading is filled, count1
+        /// reading, so "10.25" gives a mean shown with 2 decimals. If no reading is filled, filledCount
         /// is 0 and the mean is NaN.
         /// </summary>
         private void setJianAverageVal(Border border)
         {
             int jingdu = 0;
-            string tmp = border.Name; //比如 bJian1_1 bJian2_1
-            tmp = tmp.Replace("bJian", "");
-            string[] items = tmp.Split('_');
+            string name = border.Name; //比如 bJian1_1 bJian2_1
+            name = name.Replace("bJian", "");
+            string[] items = name.Split('_');
             if (items.Length == 2)
             {
                 int jdIndex = StringHelper.toInt(items[0]);
                 int trIndex = StringHelper.toInt(items[1]);
                 double total = 0;
-                int count1 = 0;
+                int filledCount = 0;
                 for (int i = 1; i <= 3; i++)
                 {
                     Border b = biaoControls["bJian" + jdIndex.ToString() + "_" + i.ToString()] as Border;
@@ -599,7 +599,7 @@ namespace DaltaRen
                                 jingdu = tb.Text.ToString().Split('.')[1].Length;
                             }
                             total += StringHelper.toDouble(tb.Text, -1);
-                            count1++;
+                            filledCount++;
                         }
                     }
                 }
@@ -607,7 +607,7 @@ namespace DaltaRen
                 TextBox tb1 = GetBiaoTextBox(bd);
                 if (tb1 != null)
                 {
-                    tb1.Text = StringHelper.toStringByDouble(total/ count1,jingdu);
+                    tb1.Text = StringHelper.toStringByDouble(total/ filledCount,jingdu);
                 }
             }
         }
@@ -618,24 +618,24 @@ namespace DaltaRen
         /// </summary>
         private void setFDBL(Border border)
         {
-            string tmp = border.Name; //比如 bJian1_1 bJian2_1
-            tmp = tmp.Replace("bJian", "");
-            string[] items = tmp.Split('_');
+            string name = border.Name; //比如 bJian1_1 bJian2_1
+            name = name.Replace("bJian", "");
+            string[] items = name.Split('_');
             if (items.Length == 2)
             {
                 int jdIndex = StringHelper.toInt(items[0]);
                 TextBox levelTB = UIHelper.FindChild<TextBox>(normalRecord, "tbBiaoJD" + jdIndex.ToString());
-                double value1 = StringHelper.toDouble(levelTB.Text, -1);
+                double pointVal = StringHelper.toDouble(levelTB.Text, -1);
                 Border b2 = biaoControls["bJian" + jdIndex.ToString() + "_" + 4.ToString()] as Border;
-                string value2 = GetBiaoTextBox(b2).Text;
-                int count1 = 0;
-                if (value2.Contains('.')) count1 = value2.Split('.')[1].Length;
-                double avgVal = StringHelper.toDouble(value2, -1);
+                string avgText = GetBiaoTextBox(b2).Text;
+                int decimals = 0;
+                if (avgText.Contains('.')) decimals = avgText.Split('.')[1].Length;
+                double avgVal = StringHelper.toDouble(avgText, -1);
                 double dw = StringHelper.toDouble(tbMainSenorMJ.Text, -1);
-                double fhbl = value1 / avgVal;
+                double fhbl = pointVal / avgVal;
                 Border b3 = UIHelper.FindChild<Border>(normalRecord, "bJianFH" + jdIndex.ToString());
                 TextBox tb = b3.Child as TextBox;
-                tb.Text = StringHelper.toStringByDouble(fhbl,count1);
+                tb.Text = StringHelper.toStringByDouble(fhbl,decimals);
             }
         }
         private void setFDBLWC(Border border)
@@ -649,19 +649,19 @@ namespace DaltaRen
             {
                 jingdu = 2;
             }
-            string tmp = border.Name; //比如 bJian1_1 bJian2_1
-            tmp = tmp.Replace("bJian", "");
-            string[] items = tmp.Split('_');
+            string name = border.Name; //比如 bJian1_1 bJian2_1
+            name = name.Replace("bJian", "");
+            string[] items = name.Split('_');
             if (items.Length == 2)
             {
                 int jdIndex = StringHelper.toInt(items[0]);
                 Border b3 = UIHelper.FindChild<Border>(normalRecord, "bJianFH" + jdIndex.ToString());
                 TextBox tb = b3.Child as TextBox;
-                double value1 = StringHelper.toDouble(tb.Text, -1);
-                double dw = StringHelper.toDouble(tbMainSenorMJ.Text, -1);
+                double fhVal = StringHelper.toDouble(tb.Text, -1);
+                double mj = StringHelper.toDouble(tbMainSenorMJ.Text, -1);
                 // Relative error of tbMainSenorMJ against the bJianFH value, in percent. For
                 // example, MJ 50 and FH 49 give ≈ 2.04. An FH of 0 gives infinity.
-                double wc = (dw - value1) / value1 * 100;
+                double wc = (mj - fhVal) / fhVal * 100;
                 Border b4 = biaoControls["bJian" + jdIndex.ToString() + "_" + 5.ToString()] as Border;
                 TextBox tb2 = GetBiaoTextBox(b4);
                 tb2.Text = StringHelper.toStringByDouble(wc,jingdu);
@@ -683,16 +683,16 @@ namespace DaltaRen
             {
                 jingdu = 2;
             }
-            string tmp = border.Name; //比如 bJian1_1 bJian2_1
-            tmp = tmp.Replace("bJian", "");
-            string[] items = tmp.Split('_');
+            string name = border.Name; //比如 bJian1_1 bJian2_1
+            name = name.Replace("bJian", "");
+            string[] items = name.Split('_');
             if (items.Length == 2)
             {
                 int jdIndex = StringHelper.toInt(items[0]);
-                int count1 = 0;
+                int filledCount = 0;
                 double maxVal = double.MinValue;
                 double minVal = double.MaxValue;
-                double centerVal = 0;
+                double range = 0;
                 for (int i = 1; i <= 3; i++)
                 {
                     Border b = biaoControls["bJian" + jdIndex.ToString() + "_" + i.ToString()] as Border;
@@ -702,21 +702,21 @@ namespace DaltaRen
                         double value = StringHelper.toDouble(strVal, -1);
                         if (value > maxVal) maxVal = value;
                         if (value < minVal) minVal = value;
-                        count1++;
+                        filledCount++;
                     }
                 }
-                if (count1 > 0) centerVal = maxVal -  minVal;
+                if (filledCount > 0) range = maxVal -  minVal;
 
                 //均值
                 Border b2 = biaoControls["bJian" + jdIndex.ToString() + "_" + 4.ToString()] as Border;
                 String strVal2 = GetBiaoTextBox(b2).Text;
                 double jz = StringHelper.toDouble(strVal2, -1);
                 if (jz == 0) return;
-                double value2 = centerVal / jz * 100;
+                double repeatability = range / jz * 100;
 
                 Border b3 = biaoControls["bJian" + jdIndex.ToString() + "_" + 6.ToString()] as Border;
                 TextBox tb2 = GetBiaoTextBox(b3);
-                tb2.Text = StringHelper.toStringByDouble(value2,jingdu);
+                tb2.Text = StringHelper.toStringByDouble(repeatability,jingdu);
             }
         }
         private void onDelayStopTimer(object sender, EventArgs e)
@@ -816,11 +816,11 @@ namespace DaltaRen
         /// </summary>
         private int getJCDNumber()
         {
-            int index1 = 1;
-            index1 = 1;
-            while (index1 <= 10)
+            int index = 1;
+            index = 1;
+            while (index <= 10)
             {
-                TextBox tbBiao = UIHelper.FindChild<TextBox>(normalRecord, "tbBiaoJD" + (index1).ToString());
+                TextBox tbBiao = UIHelper.FindChild<TextBox>(normalRecord, "tbBiaoJD" + (index).ToString());
                 if (tbBiao != null && tbBiao.Text.Length>0)
                 {
                 }
@@ -829,9 +829,9 @@ namespace DaltaRen
                     break;
                 }
 
-                index1++;
+                index++;
             }
-            return index1 - 1;
+            return index - 1;
         }
         /// <summary>
         /// Manual torque record: the current CH2 reading goes into the cell for the current point
