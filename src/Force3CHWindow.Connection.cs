@@ -100,9 +100,9 @@ namespace DaltaRen
         /// The conversion uses the channel's decimal places, default unit, chosen display unit and
         /// gravity setting. chIndex runs from 0 to 3, where 3 is the total.
         /// </summary>
-        private string GetUnitVal(int chIndex, double vv)
+        private string GetUnitVal(int chIndex, double value)
         {
-            return UnitHelper.GetUnitVal(senorXSW[chIndex], DefaultSenorDW[chIndex], unitState[chIndex], DefaultZLJSD[chIndex], vv);
+            return UnitHelper.GetUnitVal(senorXSW[chIndex], DefaultSenorDW[chIndex], unitState[chIndex], DefaultZLJSD[chIndex], value);
         }
 
         /// <summary>
@@ -125,23 +125,23 @@ namespace DaltaRen
                     // A single newline means exactly one complete line, so it goes out with the
                     // newline stripped. When several lines arrive at once they are split and
                     // dispatched one by one.
-                    int n = buffered.Count(f => f == '\n');
-                    if (n == 1)
+                    int lineCount = buffered.Count(f => f == '\n');
+                    if (lineCount == 1)
                     {
-                        string v = buffered.Replace("\n", string.Empty);
-                        BluetoothLeService_receiveDataEvent(v);
+                        string line = buffered.Replace("\n", string.Empty);
+                        BluetoothLeService_receiveDataEvent(line);
                     }
                     else
                     {
-                        string[] vs = buffered.Split('\n');
-                        foreach (string v2 in vs)
+                        string[] lines = buffered.Split('\n');
+                        foreach (string line in lines)
                         {
                             // Splitting on '\n' leaves an empty last piece because the buffer ends
                             // with a newline. Consecutive newlines give empty pieces too, and all
                             // of these are skipped.
-                            if (!v2.Equals(string.Empty))
+                            if (!line.Equals(string.Empty))
                             {
-                                BluetoothLeService_receiveDataEvent(v2);
+                                BluetoothLeService_receiveDataEvent(line);
                             }
                         }
                     }
@@ -268,22 +268,22 @@ namespace DaltaRen
             }
             else if (dataType == DeviceCMDType.STD_MEAS)
             {
-                double ss = deviceControlHelper.GetValData(data);
-                this.realAdVal = ss;
+                double adVal = deviceControlHelper.GetValData(data);
+                this.realAdVal = adVal;
                 // The standard-mode reading is shown relative to the AD value captured at the last
                 // zero. The absolute value is used, so a reading below zero is shown as positive.
-                realDeviceVal[0] = ss - this.zeroAD;
+                realDeviceVal[0] = adVal - this.zeroAD;
                 realDeviceVal[0] = Math.Abs(realDeviceVal[0]);
-                double ll = DeviceHelper.getDeviceRatio() * realDeviceVal[0];
+                double load = DeviceHelper.getDeviceRatio() * realDeviceVal[0];
                 // Readings smaller than the device's data accuracy are shown as exactly 0, so
                 // noise close to zero does not appear.
-                if (ll < DeviceHelper.getDeviceDataAcc()) 
+                if (load < DeviceHelper.getDeviceDataAcc()) 
                 {
-                    ll = 0;
+                    load = 0;
                 }
                 // The value is rounded to the device's decimal places and then formatted with that
                 // same number of places.
-                this.lbRealLMD.Content = StringHelper.toStringByDouble(StringHelper.toDouble(ll.ToString(), DeviceHelper.getDeviceDataBit()), DeviceHelper.getDeviceDataBit());
+                this.lbRealLMD.Content = StringHelper.toStringByDouble(StringHelper.toDouble(load.ToString(), DeviceHelper.getDeviceDataBit()), DeviceHelper.getDeviceDataBit());
             }
             else if (dataType == DeviceCMDType.SAV_RATIO)
             {
@@ -366,8 +366,8 @@ namespace DaltaRen
             // asynchronously as GET_SEN lines and get appended. The second clear after a
             // successful send can drop replies that arrived during the await.
             this.senors.Clear();
-            bool s = await deviceControlHelper.SendFindSensorCmd();
-            if (!s) 
+            bool status = await deviceControlHelper.SendFindSensorCmd();
+            if (!status) 
             {
                 MessageBox.Show("传感器获取失败");
             }
@@ -387,11 +387,11 @@ namespace DaltaRen
             // until it finishes. 0 means disconnected and 2 means connected.
             if (isConnectStatus == 1) return;
 
-            DeviceMDL d = lvDevices.SelectedItem as DeviceMDL;
-            SerialMDL s = lvSerials.SelectedItem as SerialMDL;
+            DeviceMDL device = lvDevices.SelectedItem as DeviceMDL;
+            SerialMDL serial = lvSerials.SelectedItem as SerialMDL;
             // A Bluetooth device is only connected when it differs from the current one. When no
             // new Bluetooth device is selected, a selected serial port is connected instead.
-            if(d!= null && (connectDevice == null || connectDevice.Id != d.Id))
+            if(device!= null && (connectDevice == null || connectDevice.Id != device.Id))
             {
                 // 先关闭串口
                 if(serialService.GetConnectStatus() == DeviceConnStatus.Connected)
@@ -404,15 +404,15 @@ namespace DaltaRen
                 isConnectStatus = 1;
                 try
                 {
-                    bool connectStatu = await bluetoothLeService.Connect(d.Id);
+                    bool connectStatu = await bluetoothLeService.Connect(device.Id);
                     if (connectStatu)
                     {
                         deviceControlHelper.SetService(bluetoothLeService);
                         isConnectStatus = 2;
-                        connectDevice = d;
+                        connectDevice = device;
 
                         ConnectDeviceName.Content = connectDevice.Name;
-                        d.AppConnected = true;
+                        device.AppConnected = true;
 
                         DeviceHelper.mCurDeviceName = connectDevice.Name;
                         // Switching the command set for the device name has to happen before any
@@ -432,7 +432,7 @@ namespace DaltaRen
                     else
                     {
                         isConnectStatus = 0;
-                        d.AppConnected = false;
+                        device.AppConnected = false;
                         MainDeviceStatus.Content = "未连接";
                         MessageBox.Show("连接失败");
                     }
@@ -440,12 +440,12 @@ namespace DaltaRen
                 catch (Exception ex)
                 {
                     isConnectStatus = 0;
-                    d.AppConnected = false;
+                    device.AppConnected = false;
                     MainDeviceStatus.Content = "未连接";
                     MessageBox.Show("连接失败");
                 }
             }
-            else if(s!= null)
+            else if(serial!= null)
             {
                 CleanConnectStatus();
                 serialService.DisConnect();
@@ -453,7 +453,7 @@ namespace DaltaRen
                 // This waits 700 ms on the UI thread after closing the port before reopening it.
                 System.Threading.Thread.Sleep(700);
 
-                connectSerial.Port = s.Port;
+                connectSerial.Port = serial.Port;
                 // The connect string takes the form "port:baud", for example "COM3:115200".
                 bool connectStatu = await serialService.Connect(connectSerial.Port + ":" + connectSerial.Baud);
                 if (connectStatu)
@@ -550,8 +550,8 @@ namespace DaltaRen
         #region 清零
         private async void bSetZeroEvent1(object sender, MouseButtonEventArgs e)
         {
-            bool s = await deviceControlHelper.SetCHZero(0);
-            if (s)
+            bool status = await deviceControlHelper.SetCHZero(0);
+            if (status)
             {
                 lbCH1Val.Content = "--";
             }
@@ -563,8 +563,8 @@ namespace DaltaRen
 
         private async void bSetZeroEvent2(object sender, MouseButtonEventArgs e)
         {
-            bool s = await deviceControlHelper.SetCHZero(1);
-            if (s)
+            bool status = await deviceControlHelper.SetCHZero(1);
+            if (status)
             {
                 lbCH2Val.Content = "--";
             }
@@ -576,8 +576,8 @@ namespace DaltaRen
 
         private async void bSetZeroEvent3(object sender, MouseButtonEventArgs e)
         {
-            bool s = await deviceControlHelper.SetCHZero(2);
-            if (s)
+            bool status = await deviceControlHelper.SetCHZero(2);
+            if (status)
             {
                 lbCH3Val.Content = "--";
             }
@@ -837,12 +837,12 @@ namespace DaltaRen
             // row has 6 cells, named bJian{row}_{col}.
             for (int r = 1; r <= 10; r++)
             {
-                JDData a = new JDData();
+                JDData jdData = new JDData();
                 TextBox tbJD = UIHelper.FindChild<TextBox>(normalRecord, "tbBiaoJD" + r.ToString());
-                a.JDD = tbJD.Text;
+                jdData.JDD = tbJD.Text;
                 Border bj = UIHelper.FindChild<Border>(normalRecord, "bJianFH" + r.ToString());
                 TextBox tbLL = GetBiaoTextBox(bj);
-                a.LLZH = tbLL.Text;
+                jdData.LLZH = tbLL.Text;
 
                 for (int c = 1; c <= 6; c++)
                 {
@@ -850,30 +850,30 @@ namespace DaltaRen
                     TextBox t = b.Child as TextBox;
                     if (c == 1)
                     {
-                        a.YQSZ1 = t.Text;
+                        jdData.YQSZ1 = t.Text;
                     }
                     else if (c == 2)
                     {
-                        a.YQSZ2 = t.Text;
+                        jdData.YQSZ2 = t.Text;
                     }
                     else if (c == 3)
                     {
-                        a.YQSZ3 = t.Text;
+                        jdData.YQSZ3 = t.Text;
                     }
                     else if (c == 4)
                     {
-                        a.JPZ = t.Text;
+                        jdData.JPZ = t.Text;
                     }
                     else if (c == 5)
                     {
-                        a.XDWC = t.Text;
+                        jdData.XDWC = t.Text;
                     }
                     else if (c == 6)
                     {
-                        a.CFXWC = t.Text;
+                        jdData.CFXWC = t.Text;
                     }
                 }
-                jDatas.Add(a);
+                jDatas.Add(jdData);
 
             }
             ExportXlsHelper.Export3CHJianData(data, jDatas,isZheng);
@@ -894,22 +894,22 @@ namespace DaltaRen
             // bBiao{row}_{col}.
             for (int r = 1; r <= 11; r++)
             {
-                BDData tt = new BDData();
+                BDData bdData = new BDData();
                 TextBox tbJD = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + r.ToString());
-                tt.BDD = tbJD.Text;
+                bdData.BDD = tbJD.Text;
                 Border b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + r.ToString() + "_1");
                 TextBox t = b.Child as TextBox;
-                tt.YQSZ1 = t.Text;
+                bdData.YQSZ1 = t.Text;
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + r.ToString() + "_2");
                 t = b.Child as TextBox;
-                tt.YQSZ2 = t.Text;
+                bdData.YQSZ2 = t.Text;
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + r.ToString() + "_3");
                 t = b.Child as TextBox;
-                tt.YQSZ3 = t.Text;
+                bdData.YQSZ3 = t.Text;
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + r.ToString() + "_4");
                 t = b.Child as TextBox;
-                tt.JPZ = t.Text;
-                biaoData.Add(tt);
+                bdData.JPZ = t.Text;
+                biaoData.Add(bdData);
             }
             ExportXlsHelper.ExportBiaoData(mdl,biaoData, null, true);
         }
@@ -918,11 +918,11 @@ namespace DaltaRen
         {
             if (ExportXlsHelper.Select3CHJianTemplate())
             {
-                double jdResult = ExportXlsHelper.Get3CHJianMJ();
+                double mj = ExportXlsHelper.Get3CHJianMJ();
                 // When the template gives a positive value, it fills that field and the
                 // theoretical values in the table.
-                if (jdResult > 0)            
-                    tbMainSenorMJ.Text = jdResult.ToString();
+                if (mj > 0)            
+                    tbMainSenorMJ.Text = mj.ToString();
                 this.JCDZList = ExportXlsHelper.Get3CHJianJCDList();
                 //获取结果
                 for (int i = 0; i < this.JCDZList.Count; i++)
@@ -930,7 +930,7 @@ namespace DaltaRen
                     TextBox tbL = UIHelper.FindChild<TextBox>(normalRecord, "tbBiaoJD" + (i + 1).ToString());
                     if(tbL != null)
                         tbL.Text = this.JCDZList[i].ToString();
-                    if (jdResult > 0)//计算理论值
+                    if (mj > 0)//计算理论值
                     {
                         Border bj = UIHelper.FindChild<Border>(normalRecord, "bJianFH" + (i + 1).ToString());
                         TextBox tbLL = GetBiaoTextBox(bj);
@@ -939,7 +939,7 @@ namespace DaltaRen
                             // The theoretical value equals the check point times the template
                             // value divided by 10. For example, a point of 20 with a value of 5
                             // gives 10.
-                            tbLL.Text = (this.JCDZList[i] * jdResult / 10).ToString();
+                            tbLL.Text = (this.JCDZList[i] * mj / 10).ToString();
                         }
                     }
 
