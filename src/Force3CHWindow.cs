@@ -192,7 +192,6 @@ namespace DaltaRen
             {
                 List<BDData> datalist = new List<BDData>();
                 IWorkbook workbook = null;
-                workbook = new XSSFWorkbook();
                 using (FileStream fs = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read))
                 {
                     // Only the extension decides the parser. ".xlsx" in any letter case uses XSSF,
@@ -478,11 +477,10 @@ namespace DaltaRen
         {
             // This feeds a fabricated line through the normal receive path, so no device is
             // needed. An input of 5 gives the fields 5, 15, 0.000 and 20 after "33:".
-            double curval = StringHelper.toDouble(testForceVal.Text);
-            double ch1Val = curval;
-            double ch2Val = curval + 10;
+            double ch1Val = StringHelper.toDouble(testForceVal.Text);
+            double ch2Val = ch1Val + 10;
             double totalVal = ch1Val + ch2Val;
-            string str = "33" + ":" + StringHelper.toStringByDouble(ch1Val) + "+" + StringHelper.toStringByDouble(ch2Val) + "+" + "0.000" + "+" + StringHelper.toStringByDouble(totalVal) + "\n";
+            string str = DeviceCMDType.FOECE_3H_MEAS + ":" + StringHelper.toStringByDouble(ch1Val) + "+" + StringHelper.toStringByDouble(ch2Val) + "+" + "0.000" + "+" + StringHelper.toStringByDouble(totalVal) + "\n";
             SerialService_receiveDataEvent(str);
         }
 
