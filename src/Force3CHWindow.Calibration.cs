@@ -406,7 +406,6 @@ namespace DaltaRen
             if (strs.Length == 2 && index >= 0 && index < 7)
             {
                 int row = StringHelper.toInt(strs[0]);
-                int col = StringHelper.toInt(strs[1]);
 
                 Border cellBorder = this.biaoControls["bJian" + row + "_" + (index + 1)] as Border;
                 TextBox textBox = GetBiaoTextBox(cellBorder);
@@ -522,7 +521,6 @@ namespace DaltaRen
             if (strs.Length == 2)
             {
                 int row = StringHelper.toInt(strs[0]);
-                int col = StringHelper.toInt(strs[1]);
 
                 decimal sum = 0;
                 int num = 0;
@@ -591,7 +589,6 @@ namespace DaltaRen
             if (strs.Length == 2)
             {
                 int row = StringHelper.toInt(strs[0]);
-                int col = StringHelper.toInt(strs[1]);
                 TextBox nextTextBox = null;
                 
                 // The verification table has 10 rows. After row 10 the selection wraps to row 1,
@@ -679,10 +676,6 @@ namespace DaltaRen
 
         private async void bBiaoSave_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            double xSum = 0;
-            double ySum = 0;
-            double xQuaSum = 0;
-            double XiYiSum = 0;
 
             this.saveSenorDataList();
 
