@@ -63,7 +63,7 @@ namespace DaltaRen
                 // point is forced to 1.0. For example, 3 points give a step of 0.33, so the points
                 // are 0, 0.33, 0.66, 1.0. The final gap is therefore not always equal to the
                 // others.
-                double step = Math.Round(1.0/(double)point,2);
+                double step = Math.Round(1.0/point,2);
                 for(int i=1;i<=point;i++)
                 {
                     if(i==point)
@@ -84,7 +84,7 @@ namespace DaltaRen
                     TextBox tb = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + (i + 1).ToString());
                     if (tb != null)
                     {
-                        tb.Text = ((double)lc * pointValues[i]).ToString();
+                        tb.Text = (lc * pointValues[i]).ToString();
                         BDDZList.Add(lc * pointValues[i]);
                     }
                 }
@@ -129,7 +129,7 @@ namespace DaltaRen
             else
             {
                 List<double> points = new List<double>();
-                double step = Math.Round(1.0 / (double)point, 2);
+                double step = Math.Round(1.0 / point, 2);
                 for (int i = 1; i <= point; i++)
                 {
                     if (i == point)
@@ -152,11 +152,11 @@ namespace DaltaRen
                     TextBox fhTextBox = GetBiaoTextBox(fhBorder);
                     if (tb != null)
                     {
-                         tb.Text = ((double)lc * pointValues[i]).ToString();
+                         tb.Text = (lc * pointValues[i]).ToString();
                     }
                     if (fhTextBox != null && tbMainSenorMJ.Text !=string.Empty && runModeCombo.SelectedIndex!=3)
                     {
-                        fhTextBox.Text = ((double)lc * pointValues[i] * StringHelper.toDouble(tbMainSenorMJ.Text, -1)/10).ToString();
+                        fhTextBox.Text = (lc * pointValues[i] * StringHelper.toDouble(tbMainSenorMJ.Text, -1)/10).ToString();
                     }
                 }
             }
@@ -496,10 +496,8 @@ namespace DaltaRen
             if (items.Length == 2)
             {
                 int jdIndex = StringHelper.toInt(items[0]);
-                int trIndex = StringHelper.toInt(items[1]);
                 double maxVal = 0;
                 double minVal = 0;
-                double cfl = 0;
                 int filledCount = 0;
                 for (int i = 1; i <= 3; i++)
                 {
@@ -555,7 +553,7 @@ namespace DaltaRen
                         }
                         else
                         {
-                            repeatability = StringHelper.toDouble((object)((maxVal - minVal) / average * 100), jingdu);
+                            repeatability = StringHelper.toDouble((maxVal - minVal) / average * 100, jingdu);
                         }
                         b = biaoControls["bJian" + jdIndex.ToString() + "_" + 6.ToString()] as Border;
                         TextBox tb1 = GetBiaoTextBox(b);
@@ -583,7 +581,6 @@ namespace DaltaRen
             if (items.Length == 2)
             {
                 int jdIndex = StringHelper.toInt(items[0]);
-                int trIndex = StringHelper.toInt(items[1]);
                 double total = 0;
                 int filledCount = 0;
                 for (int i = 1; i <= 3; i++)
@@ -614,7 +611,7 @@ namespace DaltaRen
         /// <summary>
         /// Load ratio: the nominal point value (tbBiaoJD) divided by the row mean, shown with as
         /// many decimals as the mean. It is written to the bJianFH cell, which createJianTable had
-        /// filled with the expected value. tbMainSenorMJ is read here but not used.
+        /// filled with the expected value.
         /// </summary>
         private void setFDBL(Border border)
         {
@@ -631,7 +628,6 @@ namespace DaltaRen
                 int decimals = 0;
                 if (avgText.Contains('.')) decimals = avgText.Split('.')[1].Length;
                 double avgVal = StringHelper.toDouble(avgText, -1);
-                double dw = StringHelper.toDouble(tbMainSenorMJ.Text, -1);
                 double fhbl = pointVal / avgVal;
                 Border b3 = UIHelper.FindChild<Border>(normalRecord, "bJianFH" + jdIndex.ToString());
                 TextBox tb = b3.Child as TextBox;
@@ -817,7 +813,6 @@ namespace DaltaRen
         private int getJCDNumber()
         {
             int index = 1;
-            index = 1;
             while (index <= 10)
             {
                 TextBox tbBiao = UIHelper.FindChild<TextBox>(normalRecord, "tbBiaoJD" + (index).ToString());
@@ -845,8 +840,6 @@ namespace DaltaRen
                 MessageBox.Show("请先开始检定！");
                 return;
             }
-            double ch2Val = StringHelper.toDouble(lbCH2Val.Content.ToString(), -1);
-            ;
             Border b = UIHelper.FindChild<Border>(normalRecord, "bJian" + (autoRunCount+1).ToString() + "_" + (autoRunTimes+1).ToString());
             setBorderSelect(b);
             TextBox tb = GetBiaoTextBox(b);
@@ -928,7 +921,7 @@ namespace DaltaRen
 
             if (data[0] == 1 && data[1] == 3 && data[2] == 2)
             {
-                val = ((int)data[3]) << 8 | data[4];
+                val = data[3] << 8 | data[4];
                 realPress = (double)val / 10;
 
                 //释放压力阶段的逻辑
@@ -974,7 +967,7 @@ namespace DaltaRen
             }
             else
             {
-                val = ((int)data[4]) << 8 | data[5];
+                val = data[4] << 8 | data[5];
                 switch (data[3])
                 {
                     case 101:
