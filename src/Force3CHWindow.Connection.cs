@@ -499,7 +499,7 @@ namespace DaltaRen
                 selectSenor.Id = id;
                 selectSenor.BCBDRQ = DateTime.Now.ToString("yyyy年MM月dd日");
 
-                bool status = await deviceControlHelper.SaveSensorBaseCmd(selectSenor);
+                await deviceControlHelper.SaveSensorBaseCmd(selectSenor);
             }
         }
 
@@ -602,7 +602,7 @@ namespace DaltaRen
 #pragma warning disable CA1416 // 验证平台兼容性
         private void newPoint(object sender, EventArgs e)
         {
-            Point p = new Point(70, (double)new Random().Next(30, 200));
+            Point p = new Point(70, new Random().Next(30, 200));
             AddCurvePoint(p);
         }
 #pragma warning restore CA1416 // 验证平台兼容性
