@@ -38,13 +38,13 @@ namespace DaltaRen
             }
             else
             {
-                SerialMDL s = seriesList.SelectedItem as SerialMDL;
-                if (s != null)
+                SerialMDL device = seriesList.SelectedItem as SerialMDL;
+                if (device != null)
                 {
                     // The baud rate is forced to 115200 whatever was selected.
-                    s.Baud = "115200";
+                    device.Baud = "115200";
 
-                    Boolean connectStatu = await serialService.Connect(s.Port + ":" + s.Baud);
+                    Boolean connectStatu = await serialService.Connect(device.Port + ":" + device.Baud);
                     if (connectStatu)
                     {
                         SerialConBtn.Content = "断开";
@@ -83,8 +83,8 @@ namespace DaltaRen
                     SerialData = string.Empty;
                     Dispatcher.InvokeAsync(new Action(() => {
 
-                        int num = buffered.Count(f => f == '\n');
-                        if (num == 1)
+                        int lineCount = buffered.Count(f => f == '\n');
+                        if (lineCount == 1)
                         {
                             buffered = buffered.Replace("\n", string.Empty);
                             StringHelper.TraceLine("Comm data:" + buffered);
@@ -92,13 +92,13 @@ namespace DaltaRen
                             
                         }
                         else {
-                            string[] strArray = buffered.Split('\n');
-                            foreach (string s in strArray)
+                            string[] lines = buffered.Split('\n');
+                            foreach (string line in lines)
                             {
-                                if (!s.Equals(string.Empty))
+                                if (!line.Equals(string.Empty))
                                 {
-                                    StringHelper.TraceLine("Comm data:" + s);
-                                    HandleReceiveData(s);
+                                    StringHelper.TraceLine("Comm data:" + line);
+                                    HandleReceiveData(line);
                                 }
                             }
                         }
@@ -121,13 +121,13 @@ namespace DaltaRen
                 str = str.Trim();
                 if (StringHelper.IsNumeric(str))
                 {
-                    int bit = 0;
-                    string[] sps = str.Split(new char[] { '.'});
-                    if (sps.Length == 2)
-                        bit = sps[1].Length;
-                    double t = StringHelper.toDouble(str);
-                    t = calFreqByBDData(t);
-                    lbFHz1.Content = StringHelper.toStringByDouble(t, bit);
+                    int decimals = 0;
+                    string[] parts = str.Split(new char[] { '.'});
+                    if (parts.Length == 2)
+                        decimals = parts[1].Length;
+                    double freq = StringHelper.toDouble(str);
+                    freq = calFreqByBDData(freq);
+                    lbFHz1.Content = StringHelper.toStringByDouble(freq, decimals);
                     lbSFHz1.Content = lbFHz1.Content.ToString();
                 }
             }
@@ -241,16 +241,16 @@ namespace DaltaRen
         private int getArrayIntVal(uint arrayIndex, uint startPos, byte[] data, uint intSize)
         {
             if (intSize > 4) return 0;
-            uint p = startPos + arrayIndex * intSize;
+            uint pos = startPos + arrayIndex * intSize;
             
-            if (data.Length > p+ intSize)
+            if (data.Length > pos+ intSize)
             {
-                if (intSize == 1) return data[p];
-                if (intSize == 2) return (data[p] << 8) + data[p + 1];
-                if (intSize == 3) return (data[p] << 16) + (data[p + 1] << 8) + data[p + 2];
+                if (intSize == 1) return data[pos];
+                if (intSize == 2) return (data[pos] << 8) + data[pos + 1];
+                if (intSize == 3) return (data[pos] << 16) + (data[pos + 1] << 8) + data[pos + 2];
                 // With intSize 4 a leading byte of 0x80 or more shifts into the sign bit, so the
                 // result is negative. Example: bytes 01 02 03 decode as 0x010203 = 66051.
-                if (intSize == 4) return (data[p] << 24) + (data[p + 1] << 16) + (data[p + 2] << 8) + data[p + 3];
+                if (intSize == 4) return (data[pos] << 24) + (data[pos + 1] << 16) + (data[pos + 2] << 8) + data[pos + 3];
             }
             return 0;
         }
@@ -307,7 +307,7 @@ namespace DaltaRen
         /// subtracted only when a value is shown, so the zero can change without resetting the
         /// extremes.
         /// </summary>
-        private void UsbService_receiveData(int[] data, DateTime t)
+        private void UsbService_receiveData(int[] data, DateTime time)
         {
             if (data.Length > 1)
             {
@@ -326,38 +326,38 @@ namespace DaltaRen
                 {
                     lbFPmax1.Content = GetUnitVal(calValByBDData(Fpmax[0] - MutlZeroVals[0], 0), 0);
                     lbFVmin1.Content = GetUnitVal(calValByBDData(Fvmin[0] - MutlZeroVals[0], 0), 0);
-                    double v = calValByBDData(data[0] - MutlZeroVals[0], 0);
-                    realBufs1.Add(v);
+                    double value = calValByBDData(data[0] - MutlZeroVals[0], 0);
+                    realBufs1.Add(value);
                     // The buffer is trimmed once it reaches avgNum, so the rolling average covers
                     // at most avgNum-1 samples.
                     if (realBufs1.Count >= avgNum)
                         realBufs1.RemoveAt(0);
                     if (datashowType == 0)
-                        lbRealVal1.Content = GetUnitVal(v, 0);
+                        lbRealVal1.Content = GetUnitVal(value, 0);
                     else
                     {
-                        double tmpval = 0;
-                        foreach (double dou in realBufs1)
-                            tmpval += dou;
-                        lbRealVal1.Content = GetUnitVal(tmpval / realBufs1.Count, 0);
+                        double sum = 0;
+                        foreach (double sample in realBufs1)
+                            sum += sample;
+                        lbRealVal1.Content = GetUnitVal(sum / realBufs1.Count, 0);
                     }
                     lbRealValSmall1.Content = lbRealVal1.Content;
                     if (chanelNum > 1)
                     {
                         lbFPmax2.Content = GetUnitVal(calValByBDData(Fpmax[1] - MutlZeroVals[1], 1), 1);
                         lbFVmin2.Content = GetUnitVal(calValByBDData(Fvmin[1] - MutlZeroVals[1], 1),1);
-                        double v2 = calValByBDData(data[1] - MutlZeroVals[1], 1);
-                        realBufs2.Add(v2);
+                        double value2 = calValByBDData(data[1] - MutlZeroVals[1], 1);
+                        realBufs2.Add(value2);
                         if (realBufs2.Count >= avgNum)
                             realBufs2.RemoveAt(0);
                         if (datashowType == 0)
-                            lbRealVal2.Content = GetUnitVal(v2, 1);
+                            lbRealVal2.Content = GetUnitVal(value2, 1);
                         else
                         {
-                            double tmpval = 0;
-                            foreach (double dou in realBufs2)
-                                tmpval += dou;
-                            lbRealVal2.Content = GetUnitVal(tmpval / realBufs2.Count, 1);
+                            double sum = 0;
+                            foreach (double sample in realBufs2)
+                                sum += sample;
+                            lbRealVal2.Content = GetUnitVal(sum / realBufs2.Count, 1);
                         }
                     }
                     #region 采样数据插入存储
@@ -394,14 +394,14 @@ namespace DaltaRen
                     // The lambda reading uses the manual ratio times the device ratio times the
                     // offset from the calibration zero of the selected channel. It is
                     // median-filtered with window 5 and then averaged.
-                    double v = ManSetRatios[curBiaoChanel] * getDevRatio() * (realDeviceVals[curBiaoChanel] - zeroADs[curBiaoChanel]);
-                    lmdBufs.Add(v);
+                    double reading = ManSetRatios[curBiaoChanel] * getDevRatio() * (realDeviceVals[curBiaoChanel] - zeroADs[curBiaoChanel]);
+                    lmdBufs.Add(reading);
                     if (lmdBufs.Count >= avgNum)
                     {
                         lmdBufs.RemoveAt(0);
                     }
-                    List<double> flistFilter = MedianFilter(lmdBufs,5);
-                    double tmpLmd = flistFilter.Average();
+                    List<double> filtered = MedianFilter(lmdBufs,5);
+                    double tmpLmd = filtered.Average();
                     lbRealLMD.Content = StringHelper.toStringByDouble(tmpLmd, DataBit);
                 }
                 #endregion
@@ -577,17 +577,17 @@ namespace DaltaRen
                                 {
                                     if (j == 0)
                                         continue;
-                                    BiaoDingData b = JianBDData[i][j];
-                                    double xd = b.L / (getDevRatio() * 1000000f) * 1000000f / ManSetRatios[i];
-                                    double prexd = JianBDData[i][j - 1].L / (getDevRatio() * 1000000f) * 1000000f / ManSetRatios[i];
+                                    BiaoDingData point = JianBDData[i][j];
+                                    double breakpoint = point.L / (getDevRatio() * 1000000f) * 1000000f / ManSetRatios[i];
+                                    double prevBreakpoint = JianBDData[i][j - 1].L / (getDevRatio() * 1000000f) * 1000000f / ManSetRatios[i];
                                     // K is the slope between neighbouring points: the change in A
-                                    // divided by the change in the converted reading xd. Two
+                                    // divided by the change in the converted reading, breakpoint. Two
                                     // points with equal L give a zero divisor, which makes K
                                     // infinite or NaN.
-                                    b.K = (b.A - JianBDData[i][j - 1].A) / (xd - prexd);
+                                    point.K = (point.A - JianBDData[i][j - 1].A) / (breakpoint - prevBreakpoint);
                                     
-                                    b.B = xd;
-                                    JianBDData[i][j] = b;
+                                    point.B = breakpoint;
+                                    JianBDData[i][j] = point;
                                 }
                             }
                         }
@@ -661,26 +661,26 @@ namespace DaltaRen
         {
             double max = calValByBDData(Fpmax[chanel] - MutlZeroVals[chanel], chanel);
             double min = calValByBDData(Fvmin[chanel] - MutlZeroVals[chanel], chanel);
-            double freq = Math.Abs(max - min);
+            double span = Math.Abs(max - min);
             // With no peak-to-min span yet, the band would be zero wide, so counting is skipped.
-            if (freq <= 0)
+            if (span <= 0)
                 return;
-            double plusminus = freq * 0.05;
+            double plusminus = span * 0.05;
             double smallval = cycleThreshold - plusminus;
             double bigval = cycleThreshold + plusminus;
             for (int i = 0; i < DataSize / filterSize; i++)
             {
-                double aval = calValByBDData(data[i * chanelNum + chanel] - MutlZeroVals[chanel], chanel);
+                double value = calValByBDData(data[i * chanelNum + chanel] - MutlZeroVals[chanel], chanel);
                 if (!cycleFindSmall[chanel])
                 {
-                    if (aval < smallval)
+                    if (value < smallval)
                     {
                         cycleFindSmall[chanel] = true;
                     }
                 }
                 else
                 {
-                    if (aval > bigval)
+                    if (value > bigval)
                     {
                         cycleCount[chanel]++;
                         cycleFindSmall[chanel] = false;
@@ -704,9 +704,9 @@ namespace DaltaRen
                         if (i != 4)
                         {
                             border.MouseDown += new MouseButtonEventHandler(B_MouseDown);
-                            TextBox t = GetBiaoTextBox(border);
-                            t.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(TextBox_PreviewMouseLeftButtonDown);
-                            t.TextChanged += new TextChangedEventHandler(Biao_TextBox_TextChanged);
+                            TextBox textBox = GetBiaoTextBox(border);
+                            textBox.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(TextBox_PreviewMouseLeftButtonDown);
+                            textBox.TextChanged += new TextChangedEventHandler(Biao_TextBox_TextChanged);
                         }
                         biaoControls.Add("bBiao" + j + "_" + i, border);
                     }
@@ -723,15 +723,15 @@ namespace DaltaRen
                         if (i != 4)
                         {
                             border.MouseDown += new MouseButtonEventHandler(B_MouseDown);
-                            TextBox t = GetBiaoTextBox(border);
-                            t.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(TextBox_PreviewMouseLeftButtonDown);
+                            TextBox textBox = GetBiaoTextBox(border);
+                            textBox.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(TextBox_PreviewMouseLeftButtonDown);
                         }
                         biaoControls.Add("bJian" + j + "_" + i, border);
-                        TextBox a = GetBiaoTextBox(border);
-                        if (a != null)
+                        TextBox cellTextBox = GetBiaoTextBox(border);
+                        if (cellTextBox != null)
                         {
-                            a.Margin = new Thickness(0);
-                            a.Padding = new Thickness(0);
+                            cellTextBox.Margin = new Thickness(0);
+                            cellTextBox.Padding = new Thickness(0);
                         }
                     }
                 }
@@ -742,11 +742,11 @@ namespace DaltaRen
             ComboBox cb = sender as ComboBox;
             // The channel number comes from the digits in the combo box name, so a name such as S3
             // selects list 2.
-            string str = Regex.Replace(cb.Name, @"[^0-9]+", "");
-            int chanelSel = StringHelper.toInt(str);
-            if (chanelSel > 0)
+            string digits = Regex.Replace(cb.Name, @"[^0-9]+", "");
+            int channel = StringHelper.toInt(digits);
+            if (channel > 0)
             {
-                freshBiaoFileList(chanelSel - 1);
+                freshBiaoFileList(channel - 1);
             }
         }
         private void initView()

@@ -261,9 +261,9 @@ namespace DaltaRen
                         {
                             for (int k = 0; k < DataSize / filterSize; k++)
                             {
-                                double v = calValByBDData(data[k * chanelNum] - MutlZeroVals[0], 0);
-                                cycleMax = cycleRecalc ? v : Math.Max(cycleMax, v);
-                                cycleMin = cycleRecalc ? v : Math.Min(cycleMin, v);
+                                double value = calValByBDData(data[k * chanelNum] - MutlZeroVals[0], 0);
+                                cycleMax = cycleRecalc ? value : Math.Max(cycleMax, value);
+                                cycleMin = cycleRecalc ? value : Math.Min(cycleMin, value);
                                 cycleRecalc = false;
                             }
                             setDataGrid(cycleRecordTime, cycleMin, cycleMax);
