@@ -91,7 +91,7 @@ namespace DaltaRen
                     }
                     chanelNum = mRecBuf[8];
                     cbFormat.SelectedValue = (int)mRecBuf[9];
-                    byte setOkRatio = mRecBuf[10];
+                    byte ratioBytes = mRecBuf[10];
                     tbDataLen.Text = mRecBuf[11].ToString();
                     string devName = "";
                     for (int i = 0; i < 18; i++)
@@ -103,10 +103,10 @@ namespace DaltaRen
                     for (uint i = 0; i < 12; i++)
                     {
                         
-                        // Each ratio takes setOkRatio bytes from offset 45 and is stored as an
+                        // Each ratio takes ratioBytes bytes from offset 45 and is stored as an
                         // integer scaled by 1e6. Example: 2500000 becomes 2.5.
-                        int bv = getArrayIntVal(i,45, mRecBuf, setOkRatio);
-                        ManSetRatios[i] = bv/1000000.0;
+                        int scaledRatio = getArrayIntVal(i,45, mRecBuf, ratioBytes);
+                        ManSetRatios[i] = scaledRatio/1000000.0;
                         TextBox mtxt = UIHelper.FindChild<TextBox>(Ratio12, "tbRatio" + (i + 1));
                         mtxt.Text = StringHelper.toStringByDouble(ManSetRatios[i], -1);
                         if(i==0) tbRatio.Text = StringHelper.toStringByDouble(ManSetRatios[i], -1);
@@ -149,7 +149,7 @@ namespace DaltaRen
                 Array.Copy(ParaHead, mSendBuf, ParaHead.Length);
                 Array.Copy(ParaEnd, 0, mSendBuf, 195, ParaEnd.Length);
                 int packSize = StringHelper.toInt(lbpackSize.Content.ToString());
-                int sampleRate1 = transSampleRateFromStr(((KeyValuePair<string, int>)cbSampleRate.SelectedValue).Key);
+                int newSampleRate = transSampleRateFromStr(((KeyValuePair<string, int>)cbSampleRate.SelectedValue).Key);
                 mSendBuf[5] = (byte)(packSize >> 8);
                 mSendBuf[6] = (byte)(packSize);
                 mSendBuf[7] = (byte)(((KeyValuePair<string, int>)cbSampleRate.SelectedValue).Value);
@@ -176,11 +176,11 @@ namespace DaltaRen
                         // The ratio is scaled by 1e6 and truncated. Its low 3 bytes are written
                         // big-endian by taking BitConverter's little-endian bytes in reverse:
                         // value 2.5 becomes 2500000 = 0x2625A0, sent as 26 25 A0.
-                        int bv = (int)(ManSetRatios[i] * 1000000);
-                        byte[] bvb = BitConverter.GetBytes(bv);
+                        int scaledRatio = (int)(ManSetRatios[i] * 1000000);
+                        byte[] scaledRatioBytes = BitConverter.GetBytes(scaledRatio);
                         int t = 0;
                         for (; t < mSendBuf[10]; t++)
-                            mSendBuf[45 + i * mSendBuf[10] + t] = bvb[mSendBuf[10] - t - 1];
+                            mSendBuf[45 + i * mSendBuf[10] + t] = scaledRatioBytes[mSendBuf[10] - t - 1];
 
                     }
                 }
@@ -188,18 +188,18 @@ namespace DaltaRen
                 {
                     // In any other channel mode the single ratio box fills all 12 slots.
                     // Non-numeric text sends 0.
-                    double bd = 0;
+                    double ratio = 0;
                     if (StringHelper.IsNumeric(tbRatio.Text))
                     {
-                        bd = StringHelper.toDouble(tbRatio.Text, 6);
+                        ratio = StringHelper.toDouble(tbRatio.Text, 6);
                     }
-                    int bv = (int)(bd * 1000000);
-                    byte[] bvb = BitConverter.GetBytes(bv);
+                    int scaledRatio = (int)(ratio * 1000000);
+                    byte[] scaledRatioBytes = BitConverter.GetBytes(scaledRatio);
                     for (uint i = 0; i < 12; i++)
                     {
-                        ManSetRatios[i] = bd;
+                        ManSetRatios[i] = ratio;
                         for (int t = 0; t < mSendBuf[10]; t++)
-                            mSendBuf[45 + i * mSendBuf[10] + t] = bvb[mSendBuf[10] - t - 1];
+                            mSendBuf[45 + i * mSendBuf[10] + t] = scaledRatioBytes[mSendBuf[10] - t - 1];
                     }
                 }
                 byte sum = 0;
@@ -213,7 +213,7 @@ namespace DaltaRen
                 if (CH375DLL.CH375WriteEndP(mIndex, 3u, mSendBuf, ref mLen))
                 {
                     //real time
-                    applySampleRate(sampleRate1);
+                    applySampleRate(newSampleRate);
                     MessageBox.Show("发送成功", "提示");
                 }
                 else
@@ -373,22 +373,22 @@ namespace DaltaRen
          **/
         private bool importBiaoData(int index, String path)
         {
-            NPOI.SS.UserModel.IWorkbook wk = null;
-            wk = new NPOI.XSSF.UserModel.XSSFWorkbook();
+            NPOI.SS.UserModel.IWorkbook workbook = null;
+            workbook = new NPOI.XSSF.UserModel.XSSFWorkbook();
 
             using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
                 // 2003版本
-                wk = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
+                workbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
                 fs.Close();
             }
             // Only the first sheet is read. Fixed cells give model (1,1), range (2,1), serial
             // (1,4), unit (3,1) and decimals (3,4). A missing row or cell throws here, because
             // GetRow and GetCell are used without checks.
-            NPOI.SS.UserModel.ISheet st = wk.GetSheetAt(0);
-            tbMainSenorXH.Text = st.GetRow(1).GetCell(1).ToString();
-            tbMainSenorLC.Text = st.GetRow(2).GetCell(1).ToString();
-            tbMainSenorBH.Text = st.GetRow(1).GetCell(4).ToString();
+            NPOI.SS.UserModel.ISheet sheet = workbook.GetSheetAt(0);
+            tbMainSenorXH.Text = sheet.GetRow(1).GetCell(1).ToString();
+            tbMainSenorLC.Text = sheet.GetRow(2).GetCell(1).ToString();
+            tbMainSenorBH.Text = sheet.GetRow(1).GetCell(4).ToString();
             //更新UI数据
             if (index == 0)
             {
@@ -397,9 +397,9 @@ namespace DaltaRen
                 MainSenorXH1.Content = tbMainSenorXH.Text;
                 MainSenorLC1.Content = tbMainSenorLC.Text;
                 //单位
-                senorDW[0] = st.GetRow(3).GetCell(1).ToString();
+                senorDW[0] = sheet.GetRow(3).GetCell(1).ToString();
                 //小数位数
-                senorXSW[0] = StringHelper.toInt(st.GetRow(3).GetCell(4).ToString());
+                senorXSW[0] = StringHelper.toInt(sheet.GetRow(3).GetCell(4).ToString());
                 //判断显示单位
                 if (senorDW[0] == "Nm" || senorDW[0] == "kNm" || senorDW[0] == "Nmm")
                 {
@@ -422,9 +422,9 @@ namespace DaltaRen
                 MainSenorXH2.Content = tbMainSenorXH.Text;
                 MainSenorLC2.Content = tbMainSenorLC.Text;
                 //单位
-                senorDW[1] = st.GetRow(3).GetCell(1).ToString();
+                senorDW[1] = sheet.GetRow(3).GetCell(1).ToString();
                 //小数位数
-                senorXSW[1] = StringHelper.toInt(st.GetRow(3).GetCell(4).ToString());
+                senorXSW[1] = StringHelper.toInt(sheet.GetRow(3).GetCell(4).ToString());
                 UnitCombo2.SelectedValue = senorDW[1];
                 //判断显示单位
                 if (senorDW[1] == "Nm" || senorDW[1] == "kNm" || senorDW[1] == "Nmm")
@@ -440,21 +440,21 @@ namespace DaltaRen
             }
 
             // Row 18 is optional. A zero or unreadable value falls back to 9.8.
-            if (st.GetRow(18) != null && st.GetRow(18).GetCell(1) != null)
+            if (sheet.GetRow(18) != null && sheet.GetRow(18).GetCell(1) != null)
             {
-                defaultZLJSD = StringHelper.toDecimal(st.GetRow(18).GetCell(1).ToString(), -1);
+                defaultZLJSD = StringHelper.toDecimal(sheet.GetRow(18).GetCell(1).ToString(), -1);
                 if (defaultZLJSD == 0m) defaultZLJSD = 9.8m;
             }
             //保存列表数据
             JianBDData[index].Clear();
-            double lastUkbBDData = 0;
+            double lastBreakpoint = 0;
             // At most 11 calibration rows are read, from spreadsheet rows 6 to 16. The first row
             // whose column 0 or column 4 is blank ends the table, so rows after a gap are ignored.
             for (int i = 0; i < 11; i++)
             {
                 //计算理论电压
-                String A = st.GetRow(i + 6)?.GetCell(0)?.ToString() ?? "";
-                String L = st.GetRow(i + 6)?.GetCell(4)?.ToString() ?? "";
+                String A = sheet.GetRow(i + 6)?.GetCell(0)?.ToString() ?? "";
+                String L = sheet.GetRow(i + 6)?.GetCell(4)?.ToString() ?? "";
                 if (A.Length == 0 || L.Length == 0)
                 {
                     break;
@@ -470,21 +470,21 @@ namespace DaltaRen
                     // Each later row converts its reading L into a device-unit breakpoint B by
                     // dividing by getDevRatio() and by this sensor's ManSetRatios entry; a zero
                     // ratio gives infinity and makes every later K zero or NaN.
-                    lastUkbBDData = bdd.L / (getDevRatio() * 1000000) * 1000000 / ManSetRatios[index];
-                    double ukPre = JianBDData[index][i - 1].L / (getDevRatio() * 1000000) * 1000000 / ManSetRatios[index];
+                    lastBreakpoint = bdd.L / (getDevRatio() * 1000000) * 1000000 / ManSetRatios[index];
+                    double prevBreakpoint = JianBDData[index][i - 1].L / (getDevRatio() * 1000000) * 1000000 / ManSetRatios[index];
                     // K is the slope between this row and the previous one: (A - previous A) / (B
                     // - previous B). Example: A 0 to 100 with B 0 to 2000 gives K = 0.05; two rows
                     // with the same L divide by zero.
-                    bdd.K = (bdd.A - JianBDData[index][i - 1].A) / (lastUkbBDData - ukPre);
-                    bdd.B = lastUkbBDData;
+                    bdd.K = (bdd.A - JianBDData[index][i - 1].A) / (lastBreakpoint - prevBreakpoint);
+                    bdd.B = lastBreakpoint;
                 }
                 JianBDData[index].Add(bdd);
             }
             // The expected maximum is set to 1.2 times the last breakpoint. Example: a last B of
             // 5000 gives 6000. If no row past the first was read, the previous maximum is kept.
-            if (lastUkbBDData > 0)
+            if (lastBreakpoint > 0)
             {
-                defaultMaxVal[index] = lastUkbBDData * 1.2;
+                defaultMaxVal[index] = lastBreakpoint * 1.2;
             }
             return true;
         }
@@ -584,11 +584,11 @@ namespace DaltaRen
             //只有数据格式和数据长度改变
             if (cbFormat != null && cbFormat.SelectedValue != null)
             {
-                int val = (int)cbFormat.SelectedValue;
+                int format = (int)cbFormat.SelectedValue;
                 // Packet size is format value times data length plus 20 bytes of framing. Example:
                 // 4 * 100 + 20 = 420. Non-numeric text throws FormatException.
-                int val1 = int.Parse(tbDataLen.Text);
-                lbpackSize.Content = val * val1 + 20;
+                int dataLen = int.Parse(tbDataLen.Text);
+                lbpackSize.Content = format * dataLen + 20;
             }
         }
 
@@ -617,9 +617,9 @@ namespace DaltaRen
         {
             if (cbFormat.SelectedValue != null && tbDataLen.Text != null)
             {
-                int val = (int)cbFormat.SelectedValue;
-                int val1 = int.Parse(tbDataLen.Text);
-                lbpackSize.Content = val * val1 + 20;
+                int format = (int)cbFormat.SelectedValue;
+                int dataLen = int.Parse(tbDataLen.Text);
+                lbpackSize.Content = format * dataLen + 20;
             }
         }
 
