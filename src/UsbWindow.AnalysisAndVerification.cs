@@ -24,7 +24,7 @@ namespace DaltaRen
             {
                 if (PVMarkPointList[i].Count > 2)
                 {
-                    int handCount = PVMarkPointList[i].Count;
+                    int markCount = PVMarkPointList[i].Count;
                     //auto 循环采集个数
                     if (curRunMode==(int)TestType.AUTO_COLLECT &&
                         collectCycle>0)
@@ -33,33 +33,33 @@ namespace DaltaRen
                         // skipped, so N cycles need 2 + 2N entries. For collectCycle 3 that caps
                         // the loop at 8.
                         int collectCount = 2 + collectCycle * 2; 
-                        if (handCount > collectCount)
+                        if (markCount > collectCount)
                         {
-                            handCount = collectCount;
+                            markCount = collectCount;
                         }
                     }
 
-                    for (int j = 2; j < handCount; j++)
+                    for (int j = 2; j < markCount; j++)
                     {
-                        var vv = PVMarkPointList[i][j];
-                        if (vv.data ==null) 
+                        var point = PVMarkPointList[i][j];
+                        if (point.data ==null) 
                         {
                             continue;
                         }
                         // Points stamped at or before catchTimeBase are not drawn.
-                        if (vv.data.DateTime <= catchTimeBase)
+                        if (point.data.DateTime <= catchTimeBase)
                             continue;
 
-                        addMarkPoint(Chart.ToOADatePrecise(vv.data.DateTime), vv.data.Value, true);
+                        addMarkPoint(Chart.ToOADatePrecise(point.data.DateTime), point.data.Value, true);
 
                     }
                 }                    
             }
         }
 
-        private void fillPVMarkPointData(int stPack, int endPack, long diff, int chanelCount)
+        private void fillPVMarkPointData(int stPack, int endPack, long diff, int unitsPerPack)
         {
-            if (chanelCount <= 0 || diff <= 0)
+            if (unitsPerPack <= 0 || diff <= 0)
                 return;
             for (int i = 0; i < chanelNum; i++)
             {
@@ -69,14 +69,14 @@ namespace DaltaRen
                 // on get data and are drawn.
                 for (int j = 2; j < PVMarkPointList[i].Count; j++)
                 {
-                    int dataIndexInOried = PVMarkPointList[i][j].index;
-                    if (dataIndexInOried < 0) continue;
+                    int sampleIndex = PVMarkPointList[i][j].index;
+                    if (sampleIndex < 0) continue;
                     // The stored index counts samples for one channel across packs, so dividing by
-                    // chanelCount gives the pack offset from stPack and the remainder gives the
+                    // unitsPerPack gives the pack offset from stPack and the remainder gives the
                     // slot inside that pack.
-                    int stPackIndex = (int)(dataIndexInOried / chanelCount);
-                    int dataIndex = dataIndexInOried % chanelCount;
-                    int targetPackIndex = stPack + stPackIndex;
+                    int packOffset = (int)(sampleIndex / unitsPerPack);
+                    int slot = sampleIndex % unitsPerPack;
+                    int targetPackIndex = stPack + packOffset;
                     // Points whose pack lies outside the drawn range keep their previous data;
                     // markPeakAndValley skips entries with null data.
                     if (targetPackIndex >= stPack && targetPackIndex < endPack
@@ -84,16 +84,16 @@ namespace DaltaRen
                     {
                         // Pack data is interleaved by channel: slot k of channel i lives at k *
                         // chanelNum + i.
-                        int targetValIndex = dataIndex * (int)chanelNum + i;
+                        int targetValIndex = slot * (int)chanelNum + i;
                         if (targetValIndex < 0 || targetValIndex >= allData[targetPackIndex].data.Length)
                             continue;
                         double realVal = calValByBDData(allData[targetPackIndex].data[targetValIndex] - MutlZeroVals[i], i);
                         // Timestamp offset from stPack start: whole packs before the point times
-                        // chanelCount samples, plus the position inside the pack, each sample diff
-                        // ticks apart. With chanelCount 10 and diff 1000, index 23 sits in pack 2
+                        // unitsPerPack samples, plus the position inside the pack, each sample diff
+                        // ticks apart. With unitsPerPack 10 and diff 1000, index 23 sits in pack 2
                         // at slot 3, so 2*10*1000 + 3*1000 = 23000 ticks.
-                        long stTicks1 = stPackIndex * chanelCount * diff + dataIndex * diff;
-                        DateTime dt = allData[stPack].dt.AddTicks(stTicks1);
+                        long ticks = packOffset * unitsPerPack * diff + slot * diff;
+                        DateTime dt = allData[stPack].dt.AddTicks(ticks);
                         PVMarkPointList[i][j].data = new MeasureModel()
                         {
                             DateTime = dt,
@@ -113,19 +113,19 @@ namespace DaltaRen
 
             Chart.clearData();
             //绘图去掉滤波点个数
-            int chanelCount = (int)DataSize / filterSize;
+            int unitsPerPack = (int)DataSize / filterSize;
             // Ticks per plotted sample, spread evenly over the range. For example, 10 packs with
             // 50 samples each spanning 5,000,000 ticks gives 10,000 ticks per sample. Integer
             // division drops any remainder.
-            long diff = (allData[endPack - 1].dt.Ticks - allData[stPack].dt.Ticks) / ((endPack - stPack) * chanelCount);
+            long diff = (allData[endPack - 1].dt.Ticks - allData[stPack].dt.Ticks) / ((endPack - stPack) * unitsPerPack);
             // Tick step between the interpolated points inserted between two real samples;
             // insertNum 0 gives one point per sample.
-            long PreVal = diff / (1 + insertNum);
+            long insertTickSpan = diff / (1 + insertNum);
             long thisTicks = 0;
             double[] lastVal = new double[chanelNum]; //上一个点的y坐标
             // Estimated number of chart points. Above overSize, only the first value of each
             // channel per pack is added, with no interpolation, so the chart stays bounded.
-            long totalPoints = (endPack - stPack) * chanelNum * chanelCount * (1 + insertNum);
+            long totalPoints = (endPack - stPack) * chanelNum * unitsPerPack * (1 + insertNum);
             long overSize = 6000000;
             if (totalPoints > overSize)
                 StringHelper.TraceLine("totalPoints:" + totalPoints + ",go simple way", true);
@@ -158,12 +158,12 @@ namespace DaltaRen
 
                         // With insertNum 1, going from 2.0 to 4.0 adds 2.0 and 3.0; 4.0 is drawn
                         // first by the next step.
-                        double handleVal = (realVal - lastVal[j]) / (1 + insertNum);
+                        double step = (realVal - lastVal[j]) / (1 + insertNum);
                         for (int f = 0; f < (1 + insertNum); f++)
                         {
-                            double thisVal = lastVal[j] + handleVal * f;
+                            double thisVal = lastVal[j] + step * f;
                             Chart.addData((int)j, thisVal,
-                                allData[stPack].dt.AddTicks(thisTicks + diff * k + f * PreVal),
+                                allData[stPack].dt.AddTicks(thisTicks + diff * k + f * insertTickSpan),
                                 false, false);
                         }
 
@@ -177,14 +177,14 @@ namespace DaltaRen
 
                 // thisTicks moves forward one full pack of samples, so diff * k within the next
                 // pack keeps going from there.
-                thisTicks += chanelCount * diff;
+                thisTicks += unitsPerPack * diff;
 
 
             }
 
-            // Mark point timestamps use the same diff and chanelCount as the drawn curve, so the
+            // Mark point timestamps use the same diff and unitsPerPack as the drawn curve, so the
             // marks line up with the plotted samples.
-            this.fillPVMarkPointData(stPack, endPack, diff, chanelCount);
+            this.fillPVMarkPointData(stPack, endPack, diff, unitsPerPack);
 
             // Chart axis and mark updates touch UI objects, so they are sent to the dispatcher
             // from the worker thread.
@@ -232,7 +232,7 @@ namespace DaltaRen
             }
             else
             {
-                List<double> c = new List<double>();
+                List<double> fractionList = new List<double>();
                 // Other point counts use equal steps rounded to two decimals, with the last forced
                 // to 1.0 so full scale is exact. For point 3: 0.33, 0.66, 1.0.
                 double avg = Math.Round(1 / (double)point, 2);
@@ -240,14 +240,14 @@ namespace DaltaRen
                 {
                     if (i == point)
                     {
-                        c.Add(1.0);
+                        fractionList.Add(1.0);
                     }
                     else
                     {
-                        c.Add(avg * i);
+                        fractionList.Add(avg * i);
                     }
                 }
-                ps = c.ToArray();
+                ps = fractionList.ToArray();
             }
             if (ps != null)
             {
@@ -497,12 +497,12 @@ namespace DaltaRen
                             minPeek = vlist[i][j].data;
                         if (j > indexX)
                         {
-                            double a = calValByBDData(vlist[i][j].data - MutlZeroVals[i], i);
-                            double b = calValByBDData(vlist[i][j - 1].data - MutlZeroVals[i], i);
+                            double value = calValByBDData(vlist[i][j].data - MutlZeroVals[i], i);
+                            double prevValue = calValByBDData(vlist[i][j - 1].data - MutlZeroVals[i], i);
                             // maxval is the swing to this point from the entry just before it:
                             // peak minus previous entry, or previous entry minus valley. Both are
                             // calibrated values.
-                            maxval = a - b;
+                            maxval = value - prevValue;
                         }
                         if (maxPeek < vlist[i][j].data)
                             maxPeek = vlist[i][j].data;
@@ -513,9 +513,9 @@ namespace DaltaRen
                             maxVa = vlist[i][j].data;
                         if (j > indexX)
                         {
-                            double a = calValByBDData(vlist[i][j].data - MutlZeroVals[i], i);
-                            double b = calValByBDData(vlist[i][j - 1].data - MutlZeroVals[i], i);
-                            maxval = b - a;
+                            double value = calValByBDData(vlist[i][j].data - MutlZeroVals[i], i);
+                            double prevValue = calValByBDData(vlist[i][j - 1].data - MutlZeroVals[i], i);
+                            maxval = prevValue - value;
                         }
                         if (minVa > vlist[i][j].data)
                             minVa = vlist[i][j].data;
@@ -619,8 +619,8 @@ namespace DaltaRen
                 // channel's full swing. With a swing of 100 and threshold 50, the value must drop
                 // below 45 and then rise above 55.
                 double rangePerc = cycleLc * 0.05;
-                double curRageT = this.cycleThreshold - rangePerc;
-                double curRagaT2 = this.cycleThreshold + rangePerc;
+                double lowThreshold = this.cycleThreshold - rangePerc;
+                double highThreshold = this.cycleThreshold + rangePerc;
                 bool outThreshold = false;
                 PVMarkPointList[i].Clear();
                 max[i] = new List<double>();
@@ -643,7 +643,7 @@ namespace DaltaRen
                         }
                         if (outThreshold)
                         {
-                            if (val > curRagaT2)
+                            if (val > highThreshold)
                             {
                                 max[i].Add(maxval);
                                 min[i].Add(minval);
@@ -663,7 +663,7 @@ namespace DaltaRen
                         }
                         else
                         {
-                            if (val < curRageT)
+                            if (val < lowThreshold)
                             {
                                 outThreshold = true;
                             }
@@ -803,8 +803,8 @@ namespace DaltaRen
                 int index2 = StringHelper.toInt(pos[1]);
 
                 // index picks column index + 1 in the same row; only columns 1 to 8 exist.
-                Border r = biaoControls["bJian" + index1 + "_" + (index + 1)] as Border;
-                TextBox tb = GetBiaoTextBox(r);
+                Border cell = biaoControls["bJian" + index1 + "_" + (index + 1)] as Border;
+                TextBox tb = GetBiaoTextBox(cell);
                 if (tb != null)
                 {
                     tb.Text = vals;
@@ -867,10 +867,10 @@ namespace DaltaRen
                 setJianBorderVal(selectBorder, 4, lbFPVmax1.Content?.ToString() + "," + lbFPVmax2.Content?.ToString());
                 setJianBorderVal(selectBorder, 5, lbFPVmin1.Content?.ToString() + "," + lbFPVmin2.Content?.ToString());
                 setJianBorderVal(selectBorder, 7, lbFHz1.Content?.ToString() + "," + lbFHz2.Content?.ToString());
-                Border r = getNextJianBorder(selectBorder);
-                if (r != null)
+                Border next = getNextJianBorder(selectBorder);
+                if (next != null)
                 {
-                    setBorderSelect(r);
+                    setBorderSelect(next);
                 }
             }
 
@@ -994,11 +994,11 @@ namespace DaltaRen
         {
 
             Border b = sender as Border;
-            string msg = b.Name;
-            if (msg.StartsWith("btnClrZ"))
+            string name = b.Name;
+            if (name.StartsWith("btnClrZ"))
             {
-                string mp = msg.Replace("btnClrZ", "");
-                int index = int.Parse(mp);
+                string number = name.Replace("btnClrZ", "");
+                int index = int.Parse(number);
                 StringHelper.TraceLine("click " + index,true);
                 MutlZeroVals[index - 1] = realDeviceVals[index - 1];
                 Fpmax[index - 1] = Int32.MinValue;

@@ -41,9 +41,9 @@ namespace DaltaRen
         /// <summary>
         /// Converts a calibrated value in the sensor's base unit (senorDW) into the display unit
         /// chosen by unitState, formatted to a decimal count based on senorXSW. Force states are 1
-        /// to 6 and torque states are 11 to 17; any other combination falls back to vv.ToString().
+        /// to 6 and torque states are 11 to 17; any other combination falls back to value.ToString().
         /// </summary>
-        private string GetUnitVal(double vv, int index)
+        private string GetUnitVal(double value, int index)
         {
             // A zero gravity value would divide by zero in the kgf-style states, so it is reset to
             // 9.8.
@@ -51,11 +51,11 @@ namespace DaltaRen
             decimal decVal;
             // Decimal cannot hold every double, so out-of-range values are clamped instead of
             // letting Convert throw. A value of NaN still throws.
-            if (vv > (double)decimal.MaxValue) decVal = decimal.MaxValue;
-            else if (vv < (double)decimal.MinValue) decVal = decimal.MinValue;
-            else decVal = Convert.ToDecimal(vv);
+            if (value > (double)decimal.MaxValue) decVal = decimal.MaxValue;
+            else if (value < (double)decimal.MinValue) decVal = decimal.MinValue;
+            else decVal = Convert.ToDecimal(value);
             int digits = senorXSW[index];
-            string result = vv.ToString();
+            string result = value.ToString();
             string dw = senorDW[index].ToUpper();
             if (dw == "N")
             {
@@ -397,14 +397,14 @@ namespace DaltaRen
             }
         }
 
-        private void setBorderSelect(Border b)
+        private void setBorderSelect(Border border)
         {
-            if (b == null) return;
+            if (border == null) return;
             // Only one border is highlighted at a time: the previous one is reset to white.
             if (selectBorder != null) selectBorder.Background = (System.Windows.Media.Brush)new BrushConverter().ConvertFromString("#FFFFFF");
-            b.Background = (System.Windows.Media.Brush)new BrushConverter().ConvertFromString("#CEE5FF");
-            selectBorder = b;
-            var textBox = GetBiaoTextBox(b);
+            border.Background = (System.Windows.Media.Brush)new BrushConverter().ConvertFromString("#CEE5FF");
+            selectBorder = border;
+            var textBox = GetBiaoTextBox(border);
             if (textBox != null)
             {
                 textBox.Focus();
@@ -680,7 +680,7 @@ namespace DaltaRen
             // kHz, otherwise 6.
             if (sampleRate <= 5000) pattern = "mm:ss，fff";
             else if (sampleRate == 10000) pattern = "mm:ss，ffff";
-            int maxSize = (int)DataSize / filterSize;
+            int unitsPerPack = (int)DataSize / filterSize;
             // The time span is measured from the first packet to the last packet's timestamp, not
             // past the end of the last packet.
             long totalTicks = allData[endPack - 1].dt.Ticks - allData[stPack].dt.Ticks;  //要导出的数据总时间
@@ -688,7 +688,7 @@ namespace DaltaRen
             // Packet timestamps are spread evenly across data units. For example, 1 s (10,000,000
             // ticks) over 10 packets of 100 units gives 10,000 ticks per unit. Integer division
             // drops the remainder, so the last unit ends slightly before the last packet time.
-            long tickSpan = totalTicks / ((endPack - stPack) * maxSize);   //要导出的数据总的数据单元之间的时间间隔
+            long tickSpan = totalTicks / ((endPack - stPack) * unitsPerPack);   //要导出的数据总的数据单元之间的时间间隔
             // Splits one unit interval into insertNum+1 steps. For example, 10,000 ticks with
             // insertNum 4 gives 2,000 ticks per inserted row.
             long tickSpanInser = tickSpan / (1 + insertNum);   //每一个数据单元之间插值之间的时间间隔
@@ -697,7 +697,7 @@ namespace DaltaRen
 
             List<double> preVals = new List<double>();
             List<double> spanVals = new List<double>();   //数据单元的增量
-            string preTime = null;   //上一个数据单元插值前的时间
+            string rowTime = null;   //上一个数据单元插值前的时间
             List<string> oData = new List<string>();
             for (int i = stPack; i < endPack; i++)
             {
@@ -709,7 +709,7 @@ namespace DaltaRen
                     // Inserted rows go between the previous real unit and this one. The first unit
                     // of an export has no predecessor, so it gets no inserted rows. Packet
                     // boundaries are crossed, because preVals carries over.
-                    if (insertNum > 0 && preTime != null)  //做数据插值
+                    if (insertNum > 0 && rowTime != null)  //做数据插值
                     {
                         spanVals.Clear();
                         for (int j = 0; j < preVals.Count; j++)   //遍历各个通道，获取各通道插值的增量
@@ -728,9 +728,9 @@ namespace DaltaRen
                             // Inserted row j sits j steps into the unit's slot. The real value
                             // then lands at step insertNum, near the end of the slot, not at its
                             // start.
-                            preTime = allData[stPack].dt.AddTicks(pastTicks + tickSpan * curPosi + j * tickSpanInser)
+                            rowTime = allData[stPack].dt.AddTicks(pastTicks + tickSpan * curPosi + j * tickSpanInser)
                                 .ToString(pattern);   //时间插值
-                            oData.Add(preTime);
+                            oData.Add(rowTime);
                             for (int k = 0; k < chanelNum; k++)   //各个通道的数值插值
                             {
                                 // Inserted values are j+1 steps from the previous value. For
@@ -753,9 +753,9 @@ namespace DaltaRen
                     // starts from the latest real sample.
                     preVals.Clear();
 
-                    preTime = allData[stPack].dt.AddTicks(pastTicks + tickSpan * curPosi + insertNum * tickSpanInser)
+                    rowTime = allData[stPack].dt.AddTicks(pastTicks + tickSpan * curPosi + insertNum * tickSpanInser)
                         .ToString(pattern);  //数据正值时的时间
-                    oData.Add(preTime);
+                    oData.Add(rowTime);
 
 
                     for (int j = 0; j < chanelNum; j++)
@@ -771,7 +771,7 @@ namespace DaltaRen
                     }
                     sw.WriteLine();
                 }
-                pastTicks += maxSize * tickSpan;
+                pastTicks += unitsPerPack * tickSpan;
                 counter++;
                 // Progress is counted in packets across all files, because counter is shared by
                 // reference. totalCount is the total packet count, so the bar reaches 100 only
@@ -818,17 +818,17 @@ namespace DaltaRen
             string pattern = "mm:ss.ffffff";
             if (sampleRate <= 5000) pattern = "mm:ss.fff";
             else if (sampleRate == 10000) pattern = "mm:ss.ffff";
-            int maxSize = (int)DataSize / filterSize;
+            int unitsPerPack = (int)DataSize / filterSize;
             long totalTicks = allData[endPack - 1].dt.Ticks - allData[stPack].dt.Ticks;  //要导出的数据总时间
 
-            long tickSpan = totalTicks / ((endPack - stPack) * maxSize);   //要导出的数据总的数据单元之间的时间间隔
+            long tickSpan = totalTicks / ((endPack - stPack) * unitsPerPack);   //要导出的数据总的数据单元之间的时间间隔
             long tickSpanInser = tickSpan / (1 + insertNum);   //每一个数据单元之间插值之间的时间间隔
 
             long pastTicks = 0;   //截止上一数据包的时间
 
             List<double> preVals = new List<double>();  //用于做数值插值的上一个数据点
             List<double> spanVals = new List<double>();   //数据单元的增量
-            string preTime = null;   //上一个数据单元插值前的时间
+            string rowTime = null;   //上一个数据单元插值前的时间
             List<string> oData = new List<string>();
             int rowIndex = 1;  //数据行序号
             for (int i = stPack; i < endPack; i++)
@@ -836,7 +836,7 @@ namespace DaltaRen
                 for (uint index = 0; index < DataSize / filterSize * chanelNum; index += chanelNum)   //遍历一个数据包里面的各个数据单元
                 {
                     uint curPosi = index / chanelNum;   //数据单元的序号
-                    if (insertNum > 0 && preTime != null)  //做数据插值
+                    if (insertNum > 0 && rowTime != null)  //做数据插值
                     {
                         spanVals.Clear();
                         for (int j = 0; j < preVals.Count; j++)   //遍历各个通道，获取各通道插值的增量
@@ -849,9 +849,9 @@ namespace DaltaRen
                         {
 
                             oData.Clear();
-                            preTime = allData[stPack].dt.AddTicks(pastTicks + tickSpan * curPosi + j * tickSpanInser)
+                            rowTime = allData[stPack].dt.AddTicks(pastTicks + tickSpan * curPosi + j * tickSpanInser)
                                 .ToString(pattern);   //时间插值
-                            oData.Add(preTime);
+                            oData.Add(rowTime);
                             for (int k = 0; k < chanelNum; k++)   //各个通道的数值插值
                             {
                                 string str_val2 = GetUnitVal(preVals[k] + spanVals[k] * (j + 1), k);   //数值插值
@@ -885,9 +885,9 @@ namespace DaltaRen
                     oData.Clear();
                     preVals.Clear();
 
-                    preTime = allData[stPack].dt.AddTicks(pastTicks + tickSpan * curPosi + insertNum * tickSpanInser)
+                    rowTime = allData[stPack].dt.AddTicks(pastTicks + tickSpan * curPosi + insertNum * tickSpanInser)
                         .ToString(pattern);  //数据正值时的时间
-                    oData.Add(preTime);
+                    oData.Add(rowTime);
 
 
                     for (int j = 0; j < chanelNum; j++)
@@ -916,7 +916,7 @@ namespace DaltaRen
                     }
                     rowIndex++;
                 }
-                pastTicks += maxSize * tickSpan;
+                pastTicks += unitsPerPack * tickSpan;
                 counter++;
                 worker.ReportProgress((int)(counter * 100) / totalCount);
 
