@@ -207,19 +207,19 @@ namespace DaltaRen
                     data.Record = StringHelper.toDouble(lbRealLMD.Content, DataBit);
                     if (tb != null)
                     {
-                        string anw = lbRealLMD.Content.ToString();
+                        string reading = lbRealLMD.Content.ToString();
                         // The minus sign is removed, so the table always holds the magnitude of
                         // the reading. A value that is not numeric afterwards is stored as "0".
-                        anw = anw.Replace("-", "");
+                        reading = reading.Replace("-", "");
 
-                        tb.Text = StringHelper.IsNumeric(anw) ? anw : "0";
+                        tb.Text = StringHelper.IsNumeric(reading) ? reading : "0";
                     }
                     setBiaoAverageVal(selectBorder);
                     // The entry added here is discarded later, because saveSenorDataList clears
                     // the list and rebuilds it from the table.
                     senorDataList.Add(data);
-                    Border bor = getNextBiaoBorder(selectBorder);
-                    if (bor != null) setBorderSelect(bor);
+                    Border next = getNextBiaoBorder(selectBorder);
+                    if (next != null) setBorderSelect(next);
                 }
             }
         }
@@ -560,7 +560,7 @@ namespace DaltaRen
                 // For other counts the step is 1/point rounded to two places, and the last point
                 // is set to exactly 1 so that rounding does not fall short of full range. Example:
                 // point 3 gives 0, 0.33, 0.66, 1.
-                double pVal = Math.Round(1.0 / point, 2);
+                double step = Math.Round(1.0 / point, 2);
                 for (int i = 1; i <= point; i++)
                 {
                     if (i == point)
@@ -569,7 +569,7 @@ namespace DaltaRen
                     }
                     else
                     {
-                        vals.Add(pVal * i);
+                        vals.Add(step * i);
                     }
                 }
                 pointVal = vals.ToArray();
@@ -818,12 +818,12 @@ namespace DaltaRen
             // which marker is closest; yy is not used.
             for (int i = 1; i < markPoints.Count; i++)
             {
-                double xx = Math.Abs(markPoints[i].HighlightedPoint.X - pointX);
+                double distanceX = Math.Abs(markPoints[i].HighlightedPoint.X - pointX);
                 double yy = Math.Abs(markPoints[i].HighlightedPoint.Y - pointY);
 
-                if (xx < minX)
+                if (distanceX < minX)
                 {
-                    minX = xx;
+                    minX = distanceX;
                     Index = i;
                 }
             }

@@ -91,7 +91,7 @@ namespace DaltaRen
             {
                 // The table is applied to the magnitude and the sign is restored at the end, so
                 // negative readings map as the mirror of positive ones.
-                double sign = System.Math.Abs(realVal);
+                double magnitude = System.Math.Abs(realVal);
                 double outdata = 0;
                 int len = FreqBDData.Count;
                 // Each row's B is the upper input bound of its segment and K its slope. Rows
@@ -100,12 +100,12 @@ namespace DaltaRen
                 // an input of 15 gives 0 + 10*2 + (15-10)*3 = 35.
                 for (int i = 0; i < len; i++)
                 {
-                    if (FreqBDData[i].B > sign)
+                    if (FreqBDData[i].B > magnitude)
                     {
                         if (i == 0)
-                            outdata = sign * FreqBDData[i].K;
+                            outdata = magnitude * FreqBDData[i].K;
                         else
-                            outdata += (sign - FreqBDData[i - 1].B) * FreqBDData[i].K;
+                            outdata += (magnitude - FreqBDData[i - 1].B) * FreqBDData[i].K;
                         break;
                     }
                     else
@@ -118,9 +118,9 @@ namespace DaltaRen
                 }
                 // Past the last breakpoint the last slope is extended. With the example above, 25
                 // gives 10*2 + 10*3 + 5*3 = 65. An input exactly on the last B gets no extra term.
-                if (sign > FreqBDData[len - 1].B)
+                if (magnitude > FreqBDData[len - 1].B)
                 {
-                    outdata += (sign - FreqBDData[len - 1].B) * FreqBDData[len - 1].K;
+                    outdata += (magnitude - FreqBDData[len - 1].B) * FreqBDData[len - 1].K;
                 }
                 if (realVal < 0) outdata = -outdata;
                 return outdata;
@@ -161,28 +161,28 @@ namespace DaltaRen
                     {
                         break;
                     }
-                    BiaoDingData o = new BiaoDingData();
+                    BiaoDingData point = new BiaoDingData();
                     // Cells that do not parse become -1.
-                    o.A = StringHelper.toDouble(strA, -1);
-                    o.L = StringHelper.toDouble(strL, -1);
+                    point.A = StringHelper.toDouble(strA, -1);
+                    point.L = StringHelper.toDouble(strL, -1);
                     // The first data row only anchors the table. Its K is 0 and its B keeps its
                     // default, so its term adds nothing.
                     if (i == 0)
                     {
-                        o.K = 0;
+                        point.K = 0;
                     }
                     else
                     {
-                        lastVal = o.L;
-                        double yval = FreqBDData[i - 1].L;
+                        lastVal = point.L;
+                        double prevL = FreqBDData[i - 1].L;
                         // The slope of a segment is the change in A over the change in L from the
                         // previous row, and its upper bound is this row's L. Example: rows (L=0,
                         // A=0) and (L=10, A=20) give K = 2 and B = 10.
-                        o.K = (o.A - FreqBDData[i - 1].A) / (lastVal - yval);
-                        o.B = lastVal;
+                        point.K = (point.A - FreqBDData[i - 1].A) / (lastVal - prevL);
+                        point.B = lastVal;
                     }
 
-                    FreqBDData.Add(o);
+                    FreqBDData.Add(point);
                 }
             }
         }
