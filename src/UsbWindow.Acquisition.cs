@@ -186,7 +186,7 @@ namespace DaltaRen
                 m_open = false;
                 if (threadUSBRead!=null)
                     threadUSBRead.Join();
-                CH375DLL.CH375CloseDevice((uint)mIndex);
+                CH375DLL.CH375CloseDevice(mIndex);
                 DevHandle = new IntPtr(-1);
                 MainDeviceStatus.Content = "未连接";
                 ConnectDeviceName.Content = "未连接设备";
@@ -205,7 +205,7 @@ namespace DaltaRen
             ushort pid;
             if (m_open == false)
             {
-                DevHandle = CH375DLL.CH375OpenDevice((uint)mIndex);
+                DevHandle = CH375DLL.CH375OpenDevice(mIndex);
                 if (DevHandle == new IntPtr(-1))
                 {
                     m_open = false;
@@ -613,7 +613,7 @@ namespace DaltaRen
                     // Samples are interleaved channel by channel from offset 15, each DataBytes
                     // wide. They are re-centred by subtracting a fixed offset for 3- or 2-byte
                     // widths, and for any other width the offset is 0.
-                    int[] data = new int[(uint)(DataSize * chanelNum)];
+                    int[] data = new int[DataSize * chanelNum];
                     int baseVal = 0;
                     for (uint m = 0; m < data.Length; m++)
                     {

@@ -135,7 +135,7 @@ namespace DaltaRen
                 {
                     if (totalPoints > overSize)
                     {
-                        Chart.addData((int)j, calValByBDData(allData[i].data[j] - MutlZeroVals[j], j),
+                        Chart.addData(j, calValByBDData(allData[i].data[j] - MutlZeroVals[j], j),
                             allData[i].dt,
                             false, false);
                         continue;
@@ -162,7 +162,7 @@ namespace DaltaRen
                         for (int f = 0; f < (1 + insertNum); f++)
                         {
                             double thisVal = lastVal[j] + step * f;
-                            Chart.addData((int)j, thisVal,
+                            Chart.addData(j, thisVal,
                                 allData[stPack].dt.AddTicks(thisTicks + diff * k + f * insertTickSpan),
                                 false, false);
                         }
@@ -382,10 +382,10 @@ namespace DaltaRen
                         temp += allData[j].data[k * chanelNum + i];
                         // Fpmax and Fvmin are never reset here; they keep extremes across runs
                         // until preview restarts and resets them.
-                        if (allData[j].data[k * chanelNum + i] > Fpmax[(int)i])
-                            Fpmax[(int)i] = allData[j].data[k * chanelNum + i];
-                        if (allData[j].data[k * chanelNum + i] < Fvmin[(int)i])
-                            Fvmin[(int)i] = allData[j].data[k * chanelNum + i];
+                        if (allData[j].data[k * chanelNum + i] > Fpmax[i])
+                            Fpmax[i] = allData[j].data[k * chanelNum + i];
+                        if (allData[j].data[k * chanelNum + i] < Fvmin[i])
+                            Fvmin[i] = allData[j].data[k * chanelNum + i];
                     }
                     avgs[i, j] = temp / (DataSize / filterSize);
                     j++;

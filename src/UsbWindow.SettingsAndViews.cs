@@ -154,11 +154,11 @@ namespace DaltaRen
                 mSendBuf[6] = (byte)(packSize);
                 mSendBuf[7] = (byte)(((KeyValuePair<string, int>)cbSampleRate.SelectedValue).Value);
                 mSendBuf[8] = (byte)(chanelSel);
-                mSendBuf[9] = (byte)byte.Parse(cbFormat.SelectedValue.ToString());
+                mSendBuf[9] = byte.Parse(cbFormat.SelectedValue.ToString());
                 // Ratios are always sent as 3 bytes each. That caps the scaled value at 0xFFFFFF,
                 // so a ratio above about 16.777215 loses its high byte.
-                mSendBuf[10] = (byte)3;
-                mSendBuf[11] = (byte)(byte.Parse(tbDataLen.Text));
+                mSendBuf[10] = 3;
+                mSendBuf[11] = byte.Parse(tbDataLen.Text);
                 // Bytes 43-44 are fixed marker bytes placed just before the ratio block.
                 mSendBuf[43] = 0xF1;
                 mSendBuf[44] = 0xF2;
