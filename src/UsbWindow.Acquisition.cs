@@ -435,11 +435,10 @@ namespace DaltaRen
         }
         /// <summary>
         /// Parameter packets have a fixed layout: a 5-byte head, an end marker at 195..198 and a
-        /// checksum byte at 199. packsize is read here but never used in the checks.
+        /// checksum byte at 199.
         /// </summary>
         private bool isParamDataOK(byte[] buf)
         {
-            uint packsize = (uint)getArrayIntVal(0, 5, buf, 2);
             if (!isArrayEqual(buf, 0, ParaReqHead, 5))
             {
                 StringHelper.TraceLine("Bad para head~");

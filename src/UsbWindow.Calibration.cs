@@ -34,7 +34,6 @@ namespace DaltaRen
             // empty, so rows after a gap are never collected.
             for (int i = 1; i <= 11; i++)
             {
-                List<string> strs = new List<string>();
                 TextBox tbBiaoBD = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + i);
 
                 if (tbBiaoBD == null || tbBiaoBD.Text == "")
@@ -812,14 +811,13 @@ namespace DaltaRen
 
             (double pointX, double pointY, int pIndex) = Chart.GetPointNearest(mouseCoordX, mouseCoordY);
 
-            double minX = double.MaxValue, minY = double.MaxValue;
+            double minX = double.MaxValue;
             int Index = -1;
             // Starts from 1 so the hover marker is never removed. Only the X distance decides
-            // which marker is closest; yy is not used.
+            // which marker is closest.
             for (int i = 1; i < markPoints.Count; i++)
             {
                 double distanceX = Math.Abs(markPoints[i].HighlightedPoint.X - pointX);
-                double yy = Math.Abs(markPoints[i].HighlightedPoint.Y - pointY);
 
                 if (distanceX < minX)
                 {

@@ -439,8 +439,7 @@ namespace DaltaRen
                     catchTimer.Stop();
                     endSenorJianDing();
                     startCatch = false;
-                    int allCount = allData.Count;
-                    if (allCount > 0)
+                    if (allData.Count > 0)
                     {
                         AnalysisData(0, allData.Count);
 
