@@ -623,7 +623,7 @@ namespace DaltaRen
             ComboBox cb = sender as ComboBox;
             // When the user leaves mode 1 or mode 2, they are asked whether to keep that mode's
             // grid data before switching; mode 1 also saves the chart as an image.
-            if (preRunMode == 1)
+            if (preRunMode == (int)RunModeState.RUN_SLOW)
             {
                 MessageBoxResult dr = MessageBox.Show("是否保存循环力数据？", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question);
                 if (dr == MessageBoxResult.OK)
@@ -634,7 +634,7 @@ namespace DaltaRen
                 }
 
             }
-            else if (preRunMode == 2)
+            else if (preRunMode == (int)RunModeState.RUN_PINLV)
             {
                 MessageBoxResult dr = MessageBox.Show("是否保存循环力变动性数据？", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question);
                 if (dr == MessageBoxResult.OK)
@@ -644,7 +644,7 @@ namespace DaltaRen
                 }
             }
             curRunMode = cb.SelectedIndex;
-            if (curRunMode == 0)
+            if (curRunMode == (int)RunModeState.RUN_DONGTAI)
             {
                 dataGrid.Visibility = Visibility.Collapsed;
                 XHLPanel.Visibility = Visibility.Collapsed;
@@ -655,7 +655,7 @@ namespace DaltaRen
 
                 XHLCalcPanel.Visibility = Visibility.Collapsed;
             }
-            else if (curRunMode == 1)
+            else if (curRunMode == (int)RunModeState.RUN_SLOW)
             {
                 dataGrid.Visibility = Visibility.Visible;
                 XHLPanel.Visibility = Visibility.Visible;
@@ -665,7 +665,7 @@ namespace DaltaRen
                 Val1Panel.Visibility = Visibility.Hidden;
                 XHLCalcPanel.Visibility = Visibility.Visible;
             }
-            else if (curRunMode == 2)
+            else if (curRunMode == (int)RunModeState.RUN_PINLV)
             {
                 dataGrid.Visibility = Visibility.Visible;
                 XHLPanel.Visibility = Visibility.Collapsed;
@@ -675,7 +675,7 @@ namespace DaltaRen
                 Val1Panel.Visibility = Visibility.Hidden;
                 XHLCalcPanel.Visibility = Visibility.Collapsed;
             }
-            else if (curRunMode == 3)
+            else if (curRunMode == (int)RunModeState.RUN_WEICHUAN)
             {
                 dataGrid.Visibility = Visibility.Collapsed;
                 XHLPanel.Visibility = Visibility.Collapsed;
