@@ -34,7 +34,6 @@ namespace DaltaRen
             // empty, so rows after a gap are never collected.
             for (int i = 1; i <= 11; i++)
             {
-                List<string> strs = new List<string>();
                 TextBox tbBiaoBD = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + i);
 
                 if (tbBiaoBD == null || tbBiaoBD.Text == "")
@@ -207,19 +206,19 @@ namespace DaltaRen
                     data.Record = StringHelper.toDouble(lbRealLMD.Content, DataBit);
                     if (tb != null)
                     {
-                        string anw = lbRealLMD.Content.ToString();
+                        string reading = lbRealLMD.Content.ToString();
                         // The minus sign is removed, so the table always holds the magnitude of
                         // the reading. A value that is not numeric afterwards is stored as "0".
-                        anw = anw.Replace("-", "");
+                        reading = reading.Replace("-", "");
 
-                        tb.Text = StringHelper.IsNumeric(anw) ? anw : "0";
+                        tb.Text = StringHelper.IsNumeric(reading) ? reading : "0";
                     }
                     setBiaoAverageVal(selectBorder);
                     // The entry added here is discarded later, because saveSenorDataList clears
                     // the list and rebuilds it from the table.
                     senorDataList.Add(data);
-                    Border bor = getNextBiaoBorder(selectBorder);
-                    if (bor != null) setBorderSelect(bor);
+                    Border next = getNextBiaoBorder(selectBorder);
+                    if (next != null) setBorderSelect(next);
                 }
             }
         }
@@ -560,7 +559,7 @@ namespace DaltaRen
                 // For other counts the step is 1/point rounded to two places, and the last point
                 // is set to exactly 1 so that rounding does not fall short of full range. Example:
                 // point 3 gives 0, 0.33, 0.66, 1.
-                double pVal = Math.Round(1.0 / point, 2);
+                double step = Math.Round(1.0 / point, 2);
                 for (int i = 1; i <= point; i++)
                 {
                     if (i == point)
@@ -569,7 +568,7 @@ namespace DaltaRen
                     }
                     else
                     {
-                        vals.Add(pVal * i);
+                        vals.Add(step * i);
                     }
                 }
                 pointVal = vals.ToArray();
@@ -624,7 +623,7 @@ namespace DaltaRen
             ComboBox cb = sender as ComboBox;
             // When the user leaves mode 1 or mode 2, they are asked whether to keep that mode's
             // grid data before switching; mode 1 also saves the chart as an image.
-            if (preRunMode == 1)
+            if (preRunMode == (int)RunModeState.RUN_SLOW)
             {
                 MessageBoxResult dr = MessageBox.Show("是否保存循环力数据？", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question);
                 if (dr == MessageBoxResult.OK)
@@ -635,7 +634,7 @@ namespace DaltaRen
                 }
 
             }
-            else if (preRunMode == 2)
+            else if (preRunMode == (int)RunModeState.RUN_PINLV)
             {
                 MessageBoxResult dr = MessageBox.Show("是否保存循环力变动性数据？", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question);
                 if (dr == MessageBoxResult.OK)
@@ -645,7 +644,7 @@ namespace DaltaRen
                 }
             }
             curRunMode = cb.SelectedIndex;
-            if (curRunMode == 0)
+            if (curRunMode == (int)RunModeState.RUN_DONGTAI)
             {
                 dataGrid.Visibility = Visibility.Collapsed;
                 XHLPanel.Visibility = Visibility.Collapsed;
@@ -656,7 +655,7 @@ namespace DaltaRen
 
                 XHLCalcPanel.Visibility = Visibility.Collapsed;
             }
-            else if (curRunMode == 1)
+            else if (curRunMode == (int)RunModeState.RUN_SLOW)
             {
                 dataGrid.Visibility = Visibility.Visible;
                 XHLPanel.Visibility = Visibility.Visible;
@@ -666,7 +665,7 @@ namespace DaltaRen
                 Val1Panel.Visibility = Visibility.Hidden;
                 XHLCalcPanel.Visibility = Visibility.Visible;
             }
-            else if (curRunMode == 2)
+            else if (curRunMode == (int)RunModeState.RUN_PINLV)
             {
                 dataGrid.Visibility = Visibility.Visible;
                 XHLPanel.Visibility = Visibility.Collapsed;
@@ -676,7 +675,7 @@ namespace DaltaRen
                 Val1Panel.Visibility = Visibility.Hidden;
                 XHLCalcPanel.Visibility = Visibility.Collapsed;
             }
-            else if (curRunMode == 3)
+            else if (curRunMode == (int)RunModeState.RUN_WEICHUAN)
             {
                 dataGrid.Visibility = Visibility.Collapsed;
                 XHLPanel.Visibility = Visibility.Collapsed;
@@ -812,18 +811,17 @@ namespace DaltaRen
 
             (double pointX, double pointY, int pIndex) = Chart.GetPointNearest(mouseCoordX, mouseCoordY);
 
-            double minX = double.MaxValue, minY = double.MaxValue;
+            double minX = double.MaxValue;
             int Index = -1;
             // Starts from 1 so the hover marker is never removed. Only the X distance decides
-            // which marker is closest; yy is not used.
+            // which marker is closest.
             for (int i = 1; i < markPoints.Count; i++)
             {
-                double xx = Math.Abs(markPoints[i].HighlightedPoint.X - pointX);
-                double yy = Math.Abs(markPoints[i].HighlightedPoint.Y - pointY);
+                double distanceX = Math.Abs(markPoints[i].HighlightedPoint.X - pointX);
 
-                if (xx < minX)
+                if (distanceX < minX)
                 {
-                    minX = xx;
+                    minX = distanceX;
                     Index = i;
                 }
             }
