@@ -90,7 +90,7 @@ namespace DaltaRen
                 // channel, and j steps from frame to frame.
                 for (uint j = 0; j < this.allData[i].data.Length; j += this.chanelNum)
                 {
-                    uint kbase = j / this.chanelNum;
+                    uint sampleIndex = j / this.chanelNum;
                     // Interpolation starts from the second frame of the chunk, because it needs
                     // the previous frame's values in prevVals.
                     if (insertNum > 0 && prevTime != null)
@@ -115,7 +115,7 @@ namespace DaltaRen
                             // Interpolated rows carry times at offsets 0..insertNum-1 times
                             // intervalTimes from this frame's base. The real sample below is
                             // written at offset insertNum.
-                            prevTime = this.allData[stPack].dt.AddTicks(prevTimes + spaceTimes * kbase + s * intervalTimes).ToString(formatStr);
+                            prevTime = this.allData[stPack].dt.AddTicks(prevTimes + spaceTimes * sampleIndex + s * intervalTimes).ToString(formatStr);
                             datas.Add(prevTime);
                             for (int k = 0; k < this.chanelNum; k++)
                             {
@@ -151,7 +151,7 @@ namespace DaltaRen
                     // from it.
                     prevVals.Clear();
                     row1 = sheet1.CreateRow(row);
-                    prevTime = this.allData[stPack].dt.AddTicks(prevTimes + spaceTimes * kbase + insertNum * intervalTimes).ToString(formatStr);
+                    prevTime = this.allData[stPack].dt.AddTicks(prevTimes + spaceTimes * sampleIndex + insertNum * intervalTimes).ToString(formatStr);
 
                     datas.Add(prevTime);
                     for (int s = 0; s < this.chanelNum; s++)
@@ -274,44 +274,44 @@ namespace DaltaRen
             // insertNum, so the raw budget shrinks to match; insertNum = 4 gives 200000.
             int perTotal = 1000000 / (1 + this.insertNum);
             // The average pack size is taken from at most the first 100 packs.
-            int max = Math.Min(100, this.allData.Count);
+            int samplePacks = Math.Min(100, this.allData.Count);
             int tmpTotal = 0;
-            for (int i = 0; i < max; i++)
+            for (int i = 0; i < samplePacks; i++)
             {
                 tmpTotal += this.allData[i].data.Length;
             }
             // Average number of values per pack, across all channels together.
-            int avgTotal = tmpTotal / max;
+            int avgTotal = tmpTotal / samplePacks;
             // Packs per file. A pack larger than the budget makes this zero, and the division and
             // modulo below would then fail.
             int perPackNum = perTotal / avgTotal;
-            int removes = this.allData.Count / perPackNum;
-            int rests = this.allData.Count % perPackNum;
+            int fullFiles = this.allData.Count / perPackNum;
+            int restPacks = this.allData.Count % perPackNum;
             // The file name is split at its last dot, and each chunk is saved as name-N.ext. The
             // picked name always has an extension from the dialog filter.
             int dotIndex = this.exportDataFileName.LastIndexOf('.');
-            String[] strs = new String[] { this.exportDataFileName.Substring(0, dotIndex), this.exportDataFileName.Substring(dotIndex + 1) };
+            String[] nameParts = new String[] { this.exportDataFileName.Substring(0, dotIndex), this.exportDataFileName.Substring(dotIndex + 1) };
 
             uint counter = 0;
-            for (int i = 0; i < removes; i++)
+            for (int i = 0; i < fullFiles; i++)
             {
-                if (strs[1] == "csv")
-                    this.saveRangeData2csv(i * perPackNum, (i + 1) * perPackNum, strs[0] + "-" + i.ToString() +
-                    "." + strs[1], ref counter, this.allData.Count);
+                if (nameParts[1] == "csv")
+                    this.saveRangeData2csv(i * perPackNum, (i + 1) * perPackNum, nameParts[0] + "-" + i.ToString() +
+                    "." + nameParts[1], ref counter, this.allData.Count);
                 else
-                    this.saveRangeData(i * perPackNum, (i + 1) * perPackNum, strs[0] + "-" + i.ToString() +
-                    "." + strs[1], ref counter, this.allData.Count);
+                    this.saveRangeData(i * perPackNum, (i + 1) * perPackNum, nameParts[0] + "-" + i.ToString() +
+                    "." + nameParts[1], ref counter, this.allData.Count);
             }
             // The leftover packs go to one more file with the next index. With fewer than two
             // packs, the save methods skip it.
-            if (rests > 0)
+            if (restPacks > 0)
             {
-                if (strs[1] == "csv")
-                    this.saveRangeData2csv(removes * perPackNum, removes * perPackNum + rests, strs[0] +
-                    "-" + removes.ToString() + "." + strs[1], ref counter, this.allData.Count);
+                if (nameParts[1] == "csv")
+                    this.saveRangeData2csv(fullFiles * perPackNum, fullFiles * perPackNum + restPacks, nameParts[0] +
+                    "-" + fullFiles.ToString() + "." + nameParts[1], ref counter, this.allData.Count);
                 else
-                    this.saveRangeData(removes * perPackNum, removes * perPackNum + rests, strs[0] +
-                    "-" + removes.ToString() + "." + strs[1], ref counter, this.allData.Count);
+                    this.saveRangeData(fullFiles * perPackNum, fullFiles * perPackNum + restPacks, nameParts[0] +
+                    "-" + fullFiles.ToString() + "." + nameParts[1], ref counter, this.allData.Count);
             }
         }
 
@@ -339,14 +339,14 @@ namespace DaltaRen
         }
 
         /// <summary>
-        /// Runs on drawWorker and fills the chart from packs [pas[0], pas[1]). It also turns the PV
+        /// Runs on drawWorker and fills the chart from packs [range[0], range[1]). It also turns the PV
         /// sample indices from AnalysisCycle into times and values.
         /// </summary>
         private void draw_DoWork(object sender, DoWorkEventArgs e)
         {
-            int[] pas = e.Argument as int[];
-            int startPack = pas[0];
-            int endPack = pas[1];
+            int[] range = e.Argument as int[];
+            int startPack = range[0];
+            int endPack = range[1];
             if ((endPack - startPack) < 2 || endPack > this.allData.Count)
                 return;
             this.Chart.clearData();
@@ -367,14 +367,14 @@ namespace DaltaRen
             // Counts every plotted point, interpolated ones included. Above two million, the
             // reduced path below is taken instead.
             long totalPoint = points * this.chanelNum * (1 + insertNum);
-            long lPoint = 2000000;
-            if (totalPoint > lPoint)
+            long pointLimit = 2000000;
+            if (totalPoint > pointLimit)
                 StringHelper.TraceLine("totalPoints:" + totalPoint.ToString() + ",go simple way", true);
             for (int i = startPack; i < endPack; i++)
             {
                 for (int j = 0; j < this.chanelNum; j++)
                 {
-                    if (totalPoint > lPoint)
+                    if (totalPoint > pointLimit)
                     {
                         //海量数据时不能进行插值
                         this.Chart.addData(j, this.allData[i].data[j], this.allData[i].dt, false);
@@ -465,46 +465,46 @@ namespace DaltaRen
             this.tbBiaoJD9.Text = "";
             this.tbBiaoJD10.Text = "";
 
-            double[] prts = null;
+            double[] fractions = null;
             if (point == 5)
             {
-                prts = new double[5] { 0.2, 0.4, 0.6, 0.8, 1 };
+                fractions = new double[5] { 0.2, 0.4, 0.6, 0.8, 1 };
             }
             else if (point == 8)
             {
-                prts = new double[8] { 0.1, 0.2, 0.3, 0.4, 0.5, 0.6, 0.8, 1 };
+                fractions = new double[8] { 0.1, 0.2, 0.3, 0.4, 0.5, 0.6, 0.8, 1 };
             }
             else if (point == 10)
             {
-                prts = new double[10] { 0.1, 0.2, 0.3, 0.4, 0.5, 0.6, 0.7, 0.8, 0.9, 1 };
+                fractions = new double[10] { 0.1, 0.2, 0.3, 0.4, 0.5, 0.6, 0.7, 0.8, 0.9, 1 };
             }
             else
             {
-                List<double> it = new List<double>();
-                // Rounding makes the steps inexact. For point = 3, s = 0.33, which gives 0.33,
+                List<double> fractionList = new List<double>();
+                // Rounding makes the steps inexact. For point = 3, step = 0.33, which gives 0.33,
                 // 0.66 and then 1.0.
-                double s = Math.Round(1.0 / point, 2);
+                double step = Math.Round(1.0 / point, 2);
                 for (int i = 1; i <= point; i++)
                 {
                     if (i == point)
                     {
-                        it.Add(1.0);
+                        fractionList.Add(1.0);
                     }
                     else
                     {
-                        it.Add(s * i);
+                        fractionList.Add(step * i);
                     }
                 }
-                prts = it.ToArray();
+                fractions = fractionList.ToArray();
             }
-            if (prts != null)
+            if (fractions != null)
             {
-                for (int i = 0; i < prts.Length; i++)
+                for (int i = 0; i < fractions.Length; i++)
                 {
                     TextBox tb = UIHelper.FindChild<TextBox>(this.normalRecord, "tbBiaoJD" + (i + 1).ToString());
                     if (tb != null)
                     {
-                        tb.Text = (lc * prts[i]).ToString();
+                        tb.Text = (lc * fractions[i]).ToString();
                     }
                 }
             }
@@ -618,7 +618,7 @@ namespace DaltaRen
                 return;
 
             //计算出每一包的平均值
-            double[,] prts = new double[this.chanelNum, this.allData.Count];
+            double[,] packAverages = new double[this.chanelNum, this.allData.Count];
             for (int kk = 0; kk < this.chanelNum; kk++)
             {
                 for (int i = stPack; i < endPack; i++)
@@ -634,7 +634,7 @@ namespace DaltaRen
                         if (this.allData[i].data[j * this.chanelNum + kk] < Fvmin[kk])
                             Fvmin[kk] = this.allData[i].data[j * this.chanelNum + kk];
                     }
-                    prts[kk, i] = aver / (this.allData[i].data.Length / this.chanelNum);
+                    packAverages[kk, i] = aver / (this.allData[i].data.Length / this.chanelNum);
                 }
             }
 
@@ -650,13 +650,13 @@ namespace DaltaRen
                     // stPack.
                     if (i == stPack + 1)
                     {
-                        if (prts[kk, i] > prts[kk, i - 1])
+                        if (packAverages[kk, i] > packAverages[kk, i - 1])
                         {
                             double minVal = getMinPointInFrame(stPack, kk);
                             datas[kk].Add(new AnalysisP(1, minVal));
                             prevType = 1;
                         }
-                        else if (prts[kk, i] < prts[kk, i - 1])
+                        else if (packAverages[kk, i] < packAverages[kk, i - 1])
                         {
                             double maxVal = getMaxPointInFrame(stPack, kk);
                             datas[kk].Add(new AnalysisP(0, maxVal));
@@ -669,16 +669,16 @@ namespace DaltaRen
                     {
                         // A local maximum is a peak. So is any drop that comes right after a
                         // valley, which catches flat tops.
-                        if ((prts[kk, i] > prts[kk, i - 1] && prts[kk, i] > prts[kk, i + 1])
-                            || (prts[kk, i] > prts[kk, i + 1] && prevType == 1))
+                        if ((packAverages[kk, i] > packAverages[kk, i - 1] && packAverages[kk, i] > packAverages[kk, i + 1])
+                            || (packAverages[kk, i] > packAverages[kk, i + 1] && prevType == 1))
                         {
                             double maxVal = getMaxPointInFrame(i, kk);
                             datas[kk].Add(new AnalysisP(0, maxVal));
                             prevType = 2;
                             continue;
                         }
-                        else if ((prts[kk, i] < prts[kk, i - 1] && prts[kk, i] < prts[kk, i + 1])
-                               || (prts[kk, i] < prts[kk, i + 1] && prevType == 2))
+                        else if ((packAverages[kk, i] < packAverages[kk, i - 1] && packAverages[kk, i] < packAverages[kk, i + 1])
+                               || (packAverages[kk, i] < packAverages[kk, i + 1] && prevType == 2))
                         {
                             double minVal = getMinPointInFrame(i, kk);
                             datas[kk].Add(new AnalysisP(1, minVal));
@@ -688,13 +688,13 @@ namespace DaltaRen
                     }
                     else
                     {
-                        if (prts[kk, i] > prts[kk, i - 1])
+                        if (packAverages[kk, i] > packAverages[kk, i - 1])
                         {
                             // The final slope reads its extreme from pack endPack - 1.
                             double maxVal = getMaxPointInFrame(endPack - 1, kk);
                             datas[kk].Add(new AnalysisP(0, maxVal));
                         }
-                        else if (prts[kk, i] < prts[kk, i - 1])
+                        else if (packAverages[kk, i] < packAverages[kk, i - 1])
                         {
                             double minVal = getMinPointInFrame(endPack - 1, kk);
                             datas[kk].Add(new AnalysisP(1, minVal));
@@ -712,34 +712,34 @@ namespace DaltaRen
 
             for (int kk = 0; kk < this.chanelNum; kk++)
             {
-                double maxMax = Double.MinValue;
+                double maxValley = Double.MinValue;
                 double maxGap = Double.MinValue;
-                double maxMin = Double.MinValue;
-                double minMax = Double.MaxValue;
+                double maxPeak = Double.MinValue;
+                double minPeak = Double.MaxValue;
                 double minGap = Double.MaxValue;
-                double minMin = Double.MaxValue;
+                double minValley = Double.MaxValue;
 
                 double gap = 0;
                 int firstIndex = 0;
                 int lastIndex = 0;
-                int totalNum = 0;
+                int totalPeaks = 0;
                 // firstIndex is where the second peak is met, and lastIndex is where the count of
-                // peaks reaches totalNum - 1. The first and last, which may be partial cycles, are
+                // peaks reaches totalPeaks - 1. The first and last, which may be partial cycles, are
                 // left out. With fewer than three peaks, both stay 0 and only entry 0 is used.
-                int lNum = 0;
+                int peakCount = 0;
                 for (int i = 0; i < datas[kk].Count; i++)
                 {
                     if (datas[kk][i].pType == 0)
-                        totalNum++;
+                        totalPeaks++;
                 }
-                lNum = 0;
+                peakCount = 0;
                 for (int i = 0; i < datas[kk].Count; i++)
                 {
                     if (datas[kk][i].pType == 0)
-                        lNum++;
-                    if (lNum == 2 && firstIndex == 0)
+                        peakCount++;
+                    if (peakCount == 2 && firstIndex == 0)
                         firstIndex = i;
-                    if (lNum == (totalNum - 1) && lastIndex == 0)
+                    if (peakCount == (totalPeaks - 1) && lastIndex == 0)
                         lastIndex = i;
                 }
 
@@ -747,35 +747,35 @@ namespace DaltaRen
                 {
                     if (datas[kk][i].pType == 0)
                     {
-                        if (minMax > datas[kk][i].data)
-                            minMax = datas[kk][i].data;
+                        if (minPeak > datas[kk][i].data)
+                            minPeak = datas[kk][i].data;
                         if (i > firstIndex)
                         {
 
                             // Gaps are calibrated differences between neighbouring turning points.
                             // A peak's gap is measured from the point before it, and a valley's is
                             // measured to it, so both come out positive.
-                            double d1 = calValByBDData(datas[kk][i].data - MutlZeroVals[kk], kk);
-                            double d2 = calValByBDData(datas[kk][i - 1].data - MutlZeroVals[kk], kk);
-                            gap = d1 - d2;
+                            double curVal = calValByBDData(datas[kk][i].data - MutlZeroVals[kk], kk);
+                            double prevVal = calValByBDData(datas[kk][i - 1].data - MutlZeroVals[kk], kk);
+                            gap = curVal - prevVal;
                         }
 
-                        if (maxMin < datas[kk][i].data)
-                            maxMin = datas[kk][i].data;
+                        if (maxPeak < datas[kk][i].data)
+                            maxPeak = datas[kk][i].data;
                     }
                     else
                     {
-                        if (maxMax < datas[kk][i].data)
-                            maxMax = datas[kk][i].data;
+                        if (maxValley < datas[kk][i].data)
+                            maxValley = datas[kk][i].data;
                         if (i > firstIndex)
                         {
 
-                            double d1 = calValByBDData(datas[kk][i].data - MutlZeroVals[kk], kk);
-                            double d2 = calValByBDData(datas[kk][i - 1].data - MutlZeroVals[kk], kk);
-                            gap = d2 - d1;
+                            double curVal = calValByBDData(datas[kk][i].data - MutlZeroVals[kk], kk);
+                            double prevVal = calValByBDData(datas[kk][i - 1].data - MutlZeroVals[kk], kk);
+                            gap = prevVal - curVal;
                         }
-                        if (minMin > datas[kk][i].data)
-                            minMin = datas[kk][i].data;
+                        if (minValley > datas[kk][i].data)
+                            minValley = datas[kk][i].data;
                     }
 
                     if (i > firstIndex)
@@ -790,28 +790,28 @@ namespace DaltaRen
                 // Only channels 0 and 1 have labels to show results on.
                 if (kk == 0)
                 {
-                    this.lbFPmin1.Content = GetUnitVal(calValByBDData(minMax - this.MutlZeroVals[0], 0), 0);
-                    this.lbFVmax1.Content = GetUnitVal(calValByBDData(maxMax - this.MutlZeroVals[0], 0), 0);
+                    this.lbFPmin1.Content = GetUnitVal(calValByBDData(minPeak - this.MutlZeroVals[0], 0), 0);
+                    this.lbFVmax1.Content = GetUnitVal(calValByBDData(maxValley - this.MutlZeroVals[0], 0), 0);
                     this.lbFPVmax1.Content = GetUnitVal(maxGap, 0);
                     this.lbFPVmin1.Content = GetUnitVal(minGap, 0);
                 }
                 else if (kk == 1)
                 {
-                    this.lbFPmin2.Content = GetUnitVal(calValByBDData(minMax - this.MutlZeroVals[1], 1), 1);
-                    this.lbFVmax2.Content = GetUnitVal(calValByBDData(maxMax - this.MutlZeroVals[1], 1), 1);
+                    this.lbFPmin2.Content = GetUnitVal(calValByBDData(minPeak - this.MutlZeroVals[1], 1), 1);
+                    this.lbFVmax2.Content = GetUnitVal(calValByBDData(maxValley - this.MutlZeroVals[1], 1), 1);
                     this.lbFPVmax2.Content = GetUnitVal(maxGap, 1);
                     this.lbFPVmin2.Content = GetUnitVal(minGap, 1);
                 }
 
                 if (kk == 0)
                 {
-                    this.lbFPmax1.Content = GetUnitVal(calValByBDData(maxMin - this.MutlZeroVals[0], 0),0);
-                    this.lbFVmin1.Content = GetUnitVal(calValByBDData(minMin - this.MutlZeroVals[0], 0), 0);
+                    this.lbFPmax1.Content = GetUnitVal(calValByBDData(maxPeak - this.MutlZeroVals[0], 0),0);
+                    this.lbFVmin1.Content = GetUnitVal(calValByBDData(minValley - this.MutlZeroVals[0], 0), 0);
                 }
                 else if (kk == 1)
                 {
-                    this.lbFPmax2.Content = GetUnitVal(calValByBDData(maxMin - this.MutlZeroVals[1], 1), 1);
-                    this.lbFVmin2.Content = GetUnitVal(calValByBDData(minMin - this.MutlZeroVals[1], 1), 1);
+                    this.lbFPmax2.Content = GetUnitVal(calValByBDData(maxPeak - this.MutlZeroVals[1], 1), 1);
+                    this.lbFVmin2.Content = GetUnitVal(calValByBDData(minValley - this.MutlZeroVals[1], 1), 1);
                 }
 
             }
@@ -826,10 +826,10 @@ namespace DaltaRen
             if (this.tbXHZQ.Text == "" || this.tbXHJS.Text == "" || this.tbXHJS.Text == "0")
                 return;
 
-            double yz = StringHelper.toDouble(this.tbXHZQ.Text, -1);
-            double js = StringHelper.toDouble(this.tbXHJS.Text, -1);
-            double wc = (yz - js) * 100 / js;
-            this.tbJSWC.Text = StringHelper.toStringByDouble(wc, 2) + "%";
+            double setCount = StringHelper.toDouble(this.tbXHZQ.Text, -1);
+            double counted = StringHelper.toDouble(this.tbXHJS.Text, -1);
+            double errorPercent = (setCount - counted) * 100 / counted;
+            this.tbJSWC.Text = StringHelper.toStringByDouble(errorPercent, 2) + "%";
         }
 
         /// <summary>
@@ -1014,11 +1014,11 @@ namespace DaltaRen
             string[] values = name.Split('_');
             if (values.Length == 2)
             {
-                int vs = StringHelper.toInt(values[0]);
-                int vl = StringHelper.toInt(values[1]);
+                int row = StringHelper.toInt(values[0]);
+                int col = StringHelper.toInt(values[1]);
 
                 TextBox tb = null;
-                if (vs + 1 > 10)
+                if (row + 1 > 10)
                 {
                     tb = UIHelper.FindChild<TextBox>(this.normalRecord, "tbBiaoJD1");
                     if (tb == null) { return null; }
@@ -1028,10 +1028,10 @@ namespace DaltaRen
                 }
                 else
                 {
-                    tb = UIHelper.FindChild<TextBox>(this.normalRecord, "tbBiaoJD" + (vs + 1).ToString());
+                    tb = UIHelper.FindChild<TextBox>(this.normalRecord, "tbBiaoJD" + (row + 1).ToString());
                     if (tb == null) { return null; }
 
-                    Border b = biaoControls["bJian" + (vs + 1).ToString() + "_1"] as Border;
+                    Border b = biaoControls["bJian" + (row + 1).ToString() + "_1"] as Border;
                     return b;
                 }
             }
@@ -1051,11 +1051,11 @@ namespace DaltaRen
             string[] values = name.Split('_');
             if (values.Length == 2)
             {
-                int vs = StringHelper.toInt(values[0]);
-                int vl = StringHelper.toInt(values[1]);
+                int row = StringHelper.toInt(values[0]);
+                int col = StringHelper.toInt(values[1]);
 
             if (index < 0 || index >= 8) return;
-                Border b = biaoControls["bJian" + vs.ToString() + "_" + (index+1).ToString()] as Border;
+                Border b = biaoControls["bJian" + row.ToString() + "_" + (index+1).ToString()] as Border;
                 TextBox tb = GetBiaoTextBox(b);
                 if (tb != null)
                 {
@@ -1071,19 +1071,19 @@ namespace DaltaRen
             string[] values = name.Split('_');
             if (values.Length == 2)
             {
-                int vs = StringHelper.toInt(values[0]);
-                int vl = StringHelper.toInt(values[1]);
+                int row = StringHelper.toInt(values[0]);
+                int col = StringHelper.toInt(values[1]);
 
                 // Moves down the rows of the current column. Past row currPoint + 1 it goes to row
                 // 1 of the next column, and at column 3 it stays on the same border.
-                if (vs < currPoint + 1)
+                if (row < currPoint + 1)
                 {
-                    Border b = biaoControls["bBiao" + (vs + 1).ToString() + "_" + vl.ToString()] as Border;
+                    Border b = biaoControls["bBiao" + (row + 1).ToString() + "_" + col.ToString()] as Border;
                     return b;
                 }
-                else if (vl < 3)
+                else if (col < 3)
                 {
-                    Border b = biaoControls["bBiao" + 1.ToString() + "_" + (vl + 1).ToString()] as Border;
+                    Border b = biaoControls["bBiao" + 1.ToString() + "_" + (col + 1).ToString()] as Border;
                     return b;
                 }
                 else
