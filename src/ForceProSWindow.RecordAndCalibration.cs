@@ -168,8 +168,8 @@ namespace DaltaRen
             if (borderName.StartsWith("btnClrZ"))
             {
                 string chanel = borderName.Replace("btnClrZ", "");
-                int chanelNum = int.Parse(chanel);
-                StringHelper.TraceLine("click " + chanelNum, true);
+                int chanelNo = int.Parse(chanel);
+                StringHelper.TraceLine("click " + chanelNo, true);
             }
         }
         private TextBox GetBiaoTextBox(Border border)
@@ -182,8 +182,8 @@ namespace DaltaRen
         }
         private void bClearJianDingData_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            MessageBoxResult dr = System.Windows.MessageBox.Show("确定清空表格吗？", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question);
-            if (dr == MessageBoxResult.OK)
+            MessageBoxResult result = System.Windows.MessageBox.Show("确定清空表格吗？", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question);
+            if (result == MessageBoxResult.OK)
             {
                 // Only columns 1 to 6 are cleared; the average and deviation columns 7 and 8 keep
                 // their text.
@@ -386,8 +386,8 @@ namespace DaltaRen
                 }
             }
 
-            MessageBoxResult dr = System.Windows.MessageBox.Show("是否保存标定数据", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question);
-            if (dr == MessageBoxResult.OK)
+            MessageBoxResult result = System.Windows.MessageBox.Show("是否保存标定数据", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question);
+            if (result == MessageBoxResult.OK)
             {
                 // Saving the calibration goes through the same export as the export button.
                 // Kstring is built here but not used by this call.
@@ -414,7 +414,7 @@ namespace DaltaRen
                 int row = StringHelper.toInt(borderXY[0]);
                 int colum = StringHelper.toInt(borderXY[1]);
                 decimal sum = 0;
-                int arc = 0;
+                int filledCount = 0;
                 // Averages only the filled cells among columns 1 to 3 of the row. For example, 1.2
                 // and 1.4 with one blank cell give 1.30000. Decimal is used so the 5-decimal
                 // result carries no binary rounding noise.
@@ -426,16 +426,16 @@ namespace DaltaRen
                     if (tbBiao != null && tbBiao.Text.ToString() != "" && decimal.TryParse(tbBiao.Text, out cellVal))
                     {
                         sum += cellVal;
-                        arc++;
+                        filledCount++;
                     }
                 }
                 Border borderAvg = biaoControls["bBiao" + row + "_" + 4] as Border;
                 TextBox tbAvg = GetBiaoTextBox(borderAvg);
-                // When no reading is filled, arc is 0 and the average cell is left as it was
+                // When no reading is filled, filledCount is 0 and the average cell is left as it was
                 // instead of dividing by zero.
-                if (tbAvg != null && arc != 0)
+                if (tbAvg != null && filledCount != 0)
                 {
-                    tbAvg.Text = StringHelper.toStringByDecimal(sum / arc, 5);
+                    tbAvg.Text = StringHelper.toStringByDecimal(sum / filledCount, 5);
                 }
             }
         }
@@ -581,22 +581,22 @@ namespace DaltaRen
             {
 
                 List<BDData> bdList = new List<BDData>();
-                IWorkbook hssfworkbook = null;
-                hssfworkbook = new XSSFWorkbook();
+                IWorkbook workbook = null;
+                workbook = new XSSFWorkbook();
                 using (System.IO.FileStream fsSource = new System.IO.FileStream(dialog.FileName, FileMode.Open, FileAccess.Read))
                 {
                     // The workbook type is chosen by file extension: .xlsx goes through XSSF and
                     // everything else through HSSF (.xls).
                     if (dialog.FileName.EndsWith(".xlsx", StringComparison.OrdinalIgnoreCase))
-                        hssfworkbook = new XSSFWorkbook(fsSource);
+                        workbook = new XSSFWorkbook(fsSource);
                     else
-                        hssfworkbook = new HSSFWorkbook(fsSource);
+                        workbook = new HSSFWorkbook(fsSource);
                     fsSource.Close();
                 }
                 // Cell positions follow the calibration export template: model, range, unit and
                 // decimal places sit in the header rows, and points are on rows 6 to 16. A missing
                 // row or cell there throws, except for row 18, which is checked.
-                ISheet sheet = hssfworkbook.GetSheetAt(0);
+                ISheet sheet = workbook.GetSheetAt(0);
 
                 tbMainSenorXH.Text = sheet.GetRow(1).GetCell(1).ToString();
                 tbMainSenorLC.Text = sheet.GetRow(2).GetCell(1).ToString();
@@ -918,24 +918,24 @@ namespace DaltaRen
             }
             else
             {
-                List<double> ps = new List<double>();
-                ps.Add(0);
+                List<double> fractionList = new List<double>();
+                fractionList.Add(0);
                 // The step is rounded to two decimals, so with 3 points it is 0.33 and the points
                 // are 0, 0.33, 0.66 and then exactly 1; the last point is always forced to 1 so
                 // the table ends at the full range.
-                double cell = Math.Round(1.0/ point, 2) ;
+                double step = Math.Round(1.0/ point, 2) ;
                 for (int i = 1; i <= point; i++)
                 {
                     if (i == point)
                     {
-                        ps.Add(1);
+                        fractionList.Add(1);
                     }
                     else
                     {
-                        ps.Add(cell * i);
+                        fractionList.Add(step * i);
                     }
                 }
-                pointsDouble = ps.ToArray();
+                pointsDouble = fractionList.ToArray();
             }
            
             if (pointsDouble != null)

@@ -251,12 +251,12 @@ namespace DaltaRen
             {
                 if (StringHelper.IsNumeric(cfValley.Text) && StringHelper.IsNumeric(cfPeak.Text))
                 {
-                    int t1 = StringHelper.GetDecimalCount(cfPeak.Text);
-                    int t2 = StringHelper.GetDecimalCount(cfValley.Text);
+                    int peakDecimals = StringHelper.GetDecimalCount(cfPeak.Text);
+                    int valleyDecimals = StringHelper.GetDecimalCount(cfValley.Text);
                     // The range is shown with the larger decimal count of the two inputs. Example:
                     // 12.5 and 3.25 give 9.25.
-                    int t = t1 > t2 ? t1 : t2;
-                    cfRange.Content = StringHelper.toStringByDouble(StringHelper.toDouble(cfPeak.Text) - StringHelper.toDouble(cfValley.Text), t);
+                    int decimals = peakDecimals > valleyDecimals ? peakDecimals : valleyDecimals;
+                    cfRange.Content = StringHelper.toStringByDouble(StringHelper.toDouble(cfPeak.Text) - StringHelper.toDouble(cfValley.Text), decimals);
                 }
             }
         }
@@ -266,11 +266,11 @@ namespace DaltaRen
             string fileName = ExportXlsHelper.SelectJianTemplate(ExportXlsHelper.ForceProSJianTemplateRoot);
             ImportExcelDataToUI(fileName);
 
-            Configuration cfa = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
             // The indexer only works if the key already exists, which GetPreSaveData makes sure of
             // when it runs first.
-            cfa.AppSettings.Settings["SelectForceProSExcelFile"].Value = fileName;
-            cfa.Save(ConfigurationSaveMode.Modified);
+            config.AppSettings.Settings["SelectForceProSExcelFile"].Value = fileName;
+            config.Save(ConfigurationSaveMode.Modified);
             ConfigurationManager.RefreshSection("appSettings");
         }
 
@@ -281,9 +281,9 @@ namespace DaltaRen
             // stored name also skips loading.
             if(defaultName == null)
             {
-                Configuration cfa = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-                cfa.AppSettings.Settings.Add("SelectForceProSExcelFile", ExportXlsHelper.ForceProSJianTemplateFile);
-                cfa.Save(ConfigurationSaveMode.Modified);
+                Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+                config.AppSettings.Settings.Add("SelectForceProSExcelFile", ExportXlsHelper.ForceProSJianTemplateFile);
+                config.Save(ConfigurationSaveMode.Modified);
                 ConfigurationManager.RefreshSection("appSettings");
             }
             else
@@ -328,7 +328,7 @@ namespace DaltaRen
                             {
                                 bool isContain = false;
                                 string key = value.Substring(1, nextIndex - 1);
-                                string vv = value.Substring(nextIndex + 1);
+                                string fieldValue = value.Substring(nextIndex + 1);
                                 foreach (KeyValuePair<string, Control> item in parameterDic)
                                 {
                                     if (item.Key.Equals(key))
@@ -341,18 +341,18 @@ namespace DaltaRen
                                             // A combo value not yet in its list is added. For
                                             // CBCGCCYJ the enlarged list is saved back to its list
                                             // file so it persists.
-                                            if (!dBZQList.Contains(vv))
+                                            if (!dBZQList.Contains(fieldValue))
                                             {
-                                                dBZQList.Add(vv);
+                                                dBZQList.Add(fieldValue);
                                                 if (template == CBCGCCYJ)
                                                     ExportXlsHelper.SaveBZList(ExportXlsHelper.ForceProSBZListFile, dBZQList.ToList());
                                             }
-                                            template.Text = vv;
+                                            template.Text = fieldValue;
                                         }
                                         else if (item.Value.GetType() == typeof(TextBox))
                                         {
                                             TextBox template = item.Value as TextBox;
-                                            template.Text = vv;
+                                            template.Text = fieldValue;
                                         }
                                         // The keys are matched one to one, so the search stops at
                                         // the first match.
@@ -443,7 +443,7 @@ namespace DaltaRen
                 // Row 0 of the sheet is a header, so the data rows start at i + 1. The loop stops
                 // at the first row with an empty A or B cell.
                 FreqBDData.Clear();
-                double preL = 0;
+                double curL = 0;
                 for (int i = 0; i < sheet.PhysicalNumberOfRows - 1; i++)
                 {
                     if (sheet.GetRow(i + 1) == null || sheet.GetRow(i + 1).GetCell(0) == null || sheet.GetRow(i + 1).GetCell(1) == null)
@@ -465,10 +465,10 @@ namespace DaltaRen
                     }
                     else
                     {
-                        preL = currentBiaoDingData.L;
-                        double LL = FreqBDData[i - 1].L;
-                        currentBiaoDingData.K = (currentBiaoDingData.A - FreqBDData[i - 1].A) / (preL - LL);
-                        currentBiaoDingData.B = preL;
+                        curL = currentBiaoDingData.L;
+                        double prevL = FreqBDData[i - 1].L;
+                        currentBiaoDingData.K = (currentBiaoDingData.A - FreqBDData[i - 1].A) / (curL - prevL);
+                        currentBiaoDingData.B = curL;
                     }
                     FreqBDData.Add(currentBiaoDingData);
                 }
@@ -616,10 +616,10 @@ namespace DaltaRen
                     for (int j = 1; j < JianBDData[i].Count; j++)
                     {
                         BiaoDingData b = JianBDData[i][j];
-                        double xd = b.L / getDevRatio() / ManSetRatios[i];
-                        double prexd = JianBDData[i][j - 1].L / getDevRatio() / ManSetRatios[i];
-                        b.K = (b.A - JianBDData[i][j - 1].A) / (xd - prexd);
-                        b.B = xd;
+                        double breakpoint = b.L / getDevRatio() / ManSetRatios[i];
+                        double prevBreakpoint = JianBDData[i][j - 1].L / getDevRatio() / ManSetRatios[i];
+                        b.K = (b.A - JianBDData[i][j - 1].A) / (breakpoint - prevBreakpoint);
+                        b.B = breakpoint;
                         JianBDData[i][j] = b;
                     }
                 }
@@ -696,12 +696,12 @@ namespace DaltaRen
             }
             else
             {
-                SerialMDL s = seriesList.SelectedItem as SerialMDL;
-                if (s != null)
+                SerialMDL serial = seriesList.SelectedItem as SerialMDL;
+                if (serial != null)
                 {
                     // 频率计固定为 115200 波特率
-                    s.Baud = "115200";
-                    if (await serialService.Connect(s.Port + ":" + s.Baud))
+                    serial.Baud = "115200";
+                    if (await serialService.Connect(serial.Port + ":" + serial.Baud))
                     {
                         SerialConBtn.Content = "断开";
                         isSerialConnected = true;
@@ -741,9 +741,9 @@ namespace DaltaRen
             if (!str.Contains("Hz")) return;
             str = str.Replace("Hz", string.Empty).Trim();
             if (!StringHelper.IsNumeric(str)) return;
-            string[] sps = str.Split('.');
-            int bit = sps.Length == 2 ? sps[1].Length : 0;
-            lbFHz1.Content = StringHelper.toStringByDouble(calFreqByBDData(StringHelper.toDouble(str)), bit);
+            string[] parts = str.Split('.');
+            int decimals = parts.Length == 2 ? parts[1].Length : 0;
+            lbFHz1.Content = StringHelper.toStringByDouble(calFreqByBDData(StringHelper.toDouble(str)), decimals);
             lbSFHz1.Content = lbFHz1.Content;
         }
         #endregion
@@ -763,16 +763,16 @@ namespace DaltaRen
                 freshBiaoFileList(1);
                 return;
             }
-            SenorMDL s = sensors[curExportSensorIndex];
-            tbMainSenorXH.Text = s.XH;
-            tbMainSenorBH.Text = s.BH;
-            tbMainSenorZLXS.Text = s.ZLXS;
-            tbMainSenorLC.Text = s.LC;
-            RadioButton dw = UIHelper.FindChild<RadioButton>(lableShow, "rbBiaoMainSenorDW_" + s.DW);
+            SenorMDL sensor = sensors[curExportSensorIndex];
+            tbMainSenorXH.Text = sensor.XH;
+            tbMainSenorBH.Text = sensor.BH;
+            tbMainSenorZLXS.Text = sensor.ZLXS;
+            tbMainSenorLC.Text = sensor.LC;
+            RadioButton dw = UIHelper.FindChild<RadioButton>(lableShow, "rbBiaoMainSenorDW_" + sensor.DW);
             if (dw != null) dw.IsChecked = true;
-            RadioButton xsw = UIHelper.FindChild<RadioButton>(lableShow, "rbgSenorXSW_" + s.XSW);
+            RadioButton xsw = UIHelper.FindChild<RadioButton>(lableShow, "rbgSenorXSW_" + sensor.XSW);
             if (xsw != null) xsw.IsChecked = true;
-            KstringToData(sensorKStrings[s]);
+            KstringToData(sensorKStrings[sensor]);
             ExportBiaoXlsEvent(null, null);
             curExportSensorIndex++;
             lbExportPrompt.Content = "已导出 " + curExportSensorIndex + "/" + sensors.Count;

@@ -505,15 +505,15 @@ namespace DaltaRen
                 lbRealUnitSmall1.Content = unit;
                 // The current reading is redrawn at once in the new unit, with the zero offset
                 // removed before calibration as everywhere else.
-                double vv = calValByBDData(realDeviceVals[0] - MutlZeroVals[0], 0);
-                lbRealVal1.Content = GetUnitVal(vv, 0);
+                double val = calValByBDData(realDeviceVals[0] - MutlZeroVals[0], 0);
+                lbRealVal1.Content = GetUnitVal(val, 0);
                 lbRealValSmall1.Content = lbRealVal1.Content;
             }
             else if (index == 1)
             {
                 lbRealUnit2.Content = unit;
-                double vv = calValByBDData(realDeviceVals[1] - MutlZeroVals[1], 1);
-                lbRealVal2.Content = GetUnitVal(vv, 1);
+                double val = calValByBDData(realDeviceVals[1] - MutlZeroVals[1], 1);
+                lbRealVal2.Content = GetUnitVal(val, 1);
             }
 
             if (lbTbUnit != null)
@@ -631,9 +631,9 @@ namespace DaltaRen
             // packet. If endTime is past the last packet, the range ends at the last packet.
             for (int i = 0; i < allData.Count; i++)
             {
-                double tt = (allData[i].dt - allData[0].dt).TotalSeconds;
-                if (tt >= startTime && stPack == -1) stPack = i;
-                if (tt >= endTime && endPack == -1) endPack = i;
+                double elapsed = (allData[i].dt - allData[0].dt).TotalSeconds;
+                if (elapsed >= startTime && stPack == -1) stPack = i;
+                if (elapsed >= endTime && endPack == -1) endPack = i;
             }
             if (endPack == -1 && stPack != -1) endPack = allData.Count;
             drawAllData(stPack, endPack);
@@ -649,10 +649,10 @@ namespace DaltaRen
             b.Background = (new BrushConverter().ConvertFromString("#CEE5FF") as SolidColorBrush);
             selectBorder = b;
 
-            TextBox t = GetBiaoTextBox(b);
-            if (t != null)
+            TextBox box = GetBiaoTextBox(b);
+            if (box != null)
             {
-                t.Focus();
+                box.Focus();
             }
         }
 
@@ -685,7 +685,7 @@ namespace DaltaRen
         private void bBeginJianDing_MouseDown(object sender, MouseButtonEventArgs e)
         {
             // Collection needs a calibration file on at least one channel, because raw readings
-            // are only meaningful after calOByBDData-style conversion.
+            // are only meaningful after calValByBDData conversion.
             if (isLoadBiao[0] || isLoadBiao[1])//判断是否加载了标定文件
             {
                 tbManSetLCL.Focus();
@@ -822,8 +822,8 @@ namespace DaltaRen
                 lbFWCFX.Content = lbFWBDX.Content;
                 lbFZCFX.Content = lbFZBDX.Content;
 
-                double fmax = 0;
-                double hmax = 0;
+                double peakDeviation = 0;
+                double ampDeviation = 0;
 
                 double avgVal = sumVal / i;
                 double avgMin = sumMin / i;
@@ -839,20 +839,20 @@ namespace DaltaRen
                     double amp = toDouble(i % 2 == 0 ? gridDatas[i / 2].Amp1 : gridDatas[i / 2].Amp2, -1);
                     // Keeps the signed largest deviation from the mean for both peak and
                     // amplitude.
-                    if (Math.Abs(max - avgVal) > Math.Abs(fmax)) fmax = max - avgVal;
-                    if (Math.Abs(amp - avgAmp) > Math.Abs(hmax)) hmax = amp - avgAmp;
+                    if (Math.Abs(max - avgVal) > Math.Abs(peakDeviation)) peakDeviation = max - avgVal;
+                    if (Math.Abs(amp - avgAmp) > Math.Abs(ampDeviation)) ampDeviation = amp - avgAmp;
                 }
                 if (i > 0)
                 {
                     if (StringHelper.IsNumeric(cfPeak.Text)) // 如果输入了标准值,计算几何相对精度值
                     {
-                        double ccv = StringHelper.toDouble(cfPeak.Text, -1);// 输入标准值
-                        lbFZWC.Content = toStringByDouble((ccv - avgVal) * 100.0 / avgAmp, 1) + "%";
+                        double standardPeak = StringHelper.toDouble(cfPeak.Text, -1);// 输入标准值
+                        lbFZWC.Content = toStringByDouble((standardPeak - avgVal) * 100.0 / avgAmp, 1) + "%";
                     }
                     if (StringHelper.IsNumeric(cfRange.Content.ToString())) // 如果定义了满量程,计算示值误差
                     {
-                        double ccv = StringHelper.toDouble(cfRange.Content.ToString(), -1);//满量程
-                        lbFWWC.Content = toStringByDouble((ccv - avgAmp) * 100.0 / avgAmp, 1) + "%";
+                        double standardRange = StringHelper.toDouble(cfRange.Content.ToString(), -1);//满量程
+                        lbFWWC.Content = toStringByDouble((standardRange - avgAmp) * 100.0 / avgAmp, 1) + "%";
                     }
                 }
                 // Row 11 of the grid receives the averaged valley and peak.
@@ -982,7 +982,7 @@ namespace DaltaRen
                 //计算该包第一个数据的时间
                 for (uint x = 0; x < allData[i].data.Length; x += chanelNum)
                 {
-                    uint xx = x / chanelNum;
+                    uint sampleIndex = x / chanelNum;
                     // Interpolation needs the previous real sample in valBuf. timeStr is still
                     // null before the first real row is written, so no rows are inserted ahead of
                     // the first sample.
@@ -1002,9 +1002,9 @@ namespace DaltaRen
                         {
                             buf.Clear();
                             // Inserted rows take times from the current sample's slot, offset +
-                            // intv * xx, plus y sub-steps. The real sample row that follows uses
+                            // intv * sampleIndex, plus y sub-steps. The real sample row that follows uses
                             // insertNum sub-steps.
-                            timeStr = allData[stPack].dt.AddTicks(offset + intv * xx + y * subIntv).ToString(timeFormat);
+                            timeStr = allData[stPack].dt.AddTicks(offset + intv * sampleIndex + y * subIntv).ToString(timeFormat);
                             buf.Add(timeStr);
 
                             for (uint j = 0; j < chanelNum; j++)
@@ -1026,7 +1026,7 @@ namespace DaltaRen
                     // sample. The interpolation for the next sample reads them as the previous
                     // point.
                     valBuf.Clear();
-                    timeStr = allData[stPack].dt.AddTicks(offset + intv * xx + insertNum * subIntv).ToString(timeFormat);
+                    timeStr = allData[stPack].dt.AddTicks(offset + intv * sampleIndex + insertNum * subIntv).ToString(timeFormat);
                     buf.Add(timeStr);
                     for (uint j = 0; j < chanelNum; j++)
                     {

@@ -47,12 +47,12 @@ namespace DaltaRen
                     if (datashowType == 0) lbRealVal1.Content = GetUnitVal(val, 0);
                     else
                     {
-                        double rv = 0;
+                        double sum = 0;
                         foreach (double v in realBufs1)
                         {
-                            rv += v;
+                            sum += v;
                         }
-                        lbRealVal1.Content = GetUnitVal(rv / realBufs1.Count, 0);
+                        lbRealVal1.Content = GetUnitVal(sum / realBufs1.Count, 0);
                     }
                     // The small view mirrors channel 1's main label so both stay in step without a
                     // second calculation.
@@ -70,12 +70,12 @@ namespace DaltaRen
                         if (datashowType == 0) lbRealVal2.Content = GetUnitVal(val, 1);
                         else
                         {
-                            double rv = 0;
+                            double sum = 0;
                             foreach (double v in realBufs2)
                             {
-                                rv += v;
+                                sum += v;
                             }
-                            lbRealVal2.Content = GetUnitVal(rv / realBufs2.Count, 1);
+                            lbRealVal2.Content = GetUnitVal(sum / realBufs2.Count, 1);
                         }
                     }
                     if (isPreview || isJian)
@@ -125,14 +125,14 @@ namespace DaltaRen
                     {
                         lmdBufs.RemoveAt(0);
                     }
-                    double rv = 0;
+                    double sum = 0;
                     foreach (double v in lmdBufs)
                     {
-                        rv += v;
+                        sum += v;
                     }
                     // Shown with DataBit decimals as the mean of the same kind of sliding window
                     // used in normal mode.
-                    lbRealLMD.Content = StringHelper.toStringByDouble(rv / lmdBufs.Count, DataBit);
+                    lbRealLMD.Content = StringHelper.toStringByDouble(sum / lmdBufs.Count, DataBit);
                 }
             }
             else
