@@ -39,7 +39,7 @@ namespace DaltaRen
 
             for (uint i = 0; i < this.chanelNum; i++)
             {
-                titles.Add(((int)(i + 1)).ToString() + "路");
+                titles.Add((i + 1).ToString() + "路");
             }
             int colIndex = 0;
             foreach (string item in titles)

@@ -729,7 +729,7 @@ namespace DaltaRen
             {
                 if (i == 0)
                 {
-                    kdata[i].BDD =((decimal)( kdata[i].B * kdata[i].K)).ToString();
+                    kdata[i].BDD =( kdata[i].B * kdata[i].K).ToString();
                 }
                 else
                 {

@@ -264,7 +264,7 @@ namespace DaltaRen
         string GetUnitVal(double vv, int index)
         {
             //和新设备直接传输的是采集电压,只有在需要显示力值时进行转换
-            if (defaultZLJSD == (decimal)0)
+            if (defaultZLJSD == 0)
                 defaultZLJSD = 9.8M;
 
             decimal v;

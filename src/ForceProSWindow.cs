@@ -765,17 +765,17 @@ namespace DaltaRen
 
             // Fixed layout: model, range and serial number are in rows 1 and 2, and unit and
             // decimals in row 3.
-            tbMainSenorXH.Text = ((NPOI.SS.UserModel.ICell)sheet.GetRow(1).GetCell(1)).ToString();
-            tbMainSenorLC.Text = ((NPOI.SS.UserModel.ICell)sheet.GetRow(2).GetCell(1)).ToString();
-            tbMainSenorBH.Text = ((NPOI.SS.UserModel.ICell)sheet.GetRow(1).GetCell(4)).ToString();
+            tbMainSenorXH.Text = sheet.GetRow(1).GetCell(1).ToString();
+            tbMainSenorLC.Text = sheet.GetRow(2).GetCell(1).ToString();
+            tbMainSenorBH.Text = sheet.GetRow(1).GetCell(4).ToString();
 
             if (index == 0)
             {
                 MainSenorBH1.Content = tbMainSenorBH.Text;
                 MainSenorXH1.Content = tbMainSenorXH.Text;
                 MainSenorLC1.Content = tbMainSenorLC.Text;
-                senorDW[0] = ((NPOI.SS.UserModel.ICell)sheet.GetRow(3).GetCell(1)).ToString();
-                senorXSW[0] = StringHelper.toInt(((NPOI.SS.UserModel.ICell)sheet.GetRow(3).GetCell(4)).ToString());
+                senorDW[0] = sheet.GetRow(3).GetCell(1).ToString();
+                senorXSW[0] = StringHelper.toInt(sheet.GetRow(3).GetCell(4).ToString());
 
                 // Torque units switch to the second unit list; anything else uses the force list.
                 if (senorDW[0] == "Nm" || senorDW[0] == "kNm" || senorDW[0] == "Nmm") curUnitList[0] = 1;
@@ -793,8 +793,8 @@ namespace DaltaRen
                 MainSenorBH2.Content = tbMainSenorBH.Text;
                 MainSenorXH2.Content = tbMainSenorXH.Text;
                 MainSenorLC2.Content = tbMainSenorLC.Text;
-                senorDW[1] = ((NPOI.SS.UserModel.ICell)sheet.GetRow(3).GetCell(1)).ToString();
-                senorXSW[1] = StringHelper.toInt(((NPOI.SS.UserModel.ICell)sheet.GetRow(3).GetCell(4)).ToString());
+                senorDW[1] = sheet.GetRow(3).GetCell(1).ToString();
+                senorXSW[1] = StringHelper.toInt(sheet.GetRow(3).GetCell(4).ToString());
                 UnitCombo2.SelectedValue = senorDW[1];
                 if (senorDW[1] == "Nm" || senorDW[1] == "kNm" || senorDW[1] == "Nmm") curUnitList[1] = 1;
                 else curUnitList[1] = 0;
@@ -820,8 +820,8 @@ namespace DaltaRen
                 {
                     break;
                 }
-                string a = ((NPOI.SS.UserModel.ICell)row.GetCell(0)).ToString();
-                string l = ((NPOI.SS.UserModel.ICell)row.GetCell(4)).ToString();
+                string a = row.GetCell(0).ToString();
+                string l = row.GetCell(4).ToString();
                 if (a.Length == 0 || l.Length == 0)
                 {
                     break;
