@@ -1023,16 +1023,14 @@ namespace DaltaRen
                     tb = UIHelper.FindChild<TextBox>(this.normalRecord, "tbBiaoJD1");
                     if (tb == null) { return null; }
 
-                    Border b = biaoControls["bJian1_1"] as Border;
-                    return b;
+                    return biaoControls["bJian1_1"] as Border;
                 }
                 else
                 {
                     tb = UIHelper.FindChild<TextBox>(this.normalRecord, "tbBiaoJD" + (row + 1).ToString());
                     if (tb == null) { return null; }
 
-                    Border b = biaoControls["bJian" + (row + 1).ToString() + "_1"] as Border;
-                    return b;
+                    return biaoControls["bJian" + (row + 1).ToString() + "_1"] as Border;
                 }
             }
             else
@@ -1078,13 +1076,11 @@ namespace DaltaRen
                 // 1 of the next column, and at column 3 it stays on the same border.
                 if (row < currPoint + 1)
                 {
-                    Border b = biaoControls["bBiao" + (row + 1).ToString() + "_" + col.ToString()] as Border;
-                    return b;
+                    return biaoControls["bBiao" + (row + 1).ToString() + "_" + col.ToString()] as Border;
                 }
                 else if (col < 3)
                 {
-                    Border b = biaoControls["bBiao" + 1.ToString() + "_" + (col + 1).ToString()] as Border;
-                    return b;
+                    return biaoControls["bBiao" + 1.ToString() + "_" + (col + 1).ToString()] as Border;
                 }
                 else
                 {

@@ -281,7 +281,6 @@ namespace DaltaRen
             senorDataList.Clear();
             for (int i = 1; i <= 11; i++)
             {
-                List<string> usbNowArr = new List<string>();
                 TextBox tb = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + i);
                 // Rows are read in order and reading stops at the first empty calibration value,
                 // so a gap hides every row after it.
@@ -300,9 +299,7 @@ namespace DaltaRen
                     // the manual ratio of the current channel, so slopes are computed in raw
                     // device units. An average that cannot be parsed becomes -1 before that
                     // division.
-                    double devRatio = StringHelper.toDouble(tbBiao.Text, -1)  / getDevRatio() / ManSetRatios[curBiaoChanel];
-
-                    bdModel.Record = devRatio;
+                    bdModel.Record = StringHelper.toDouble(tbBiao.Text, -1)  / getDevRatio() / ManSetRatios[curBiaoChanel];
                     bdModel.BDD = StringHelper.toDouble(tb.Text, -1);
                     senorDataList.Add(bdModel);
                 }
@@ -370,8 +367,7 @@ namespace DaltaRen
                 // calibration value over change in averaged reading. For example, points (Record
                 // 0, BDD 0) and (Record 200, BDD 100) give K = 0.5. Two points with equal Record
                 // divide by zero, which in double yields infinity or NaN instead of throwing.
-                double K = (senorDataList[i].BDD - senorDataList[i - 1].BDD) / (senorDataList[i].Record - senorDataList[i - 1].Record);
-                senorDataList[i].K = K;
+                senorDataList[i].K = (senorDataList[i].BDD - senorDataList[i - 1].BDD) / (senorDataList[i].Record - senorDataList[i - 1].Record);
                 // The last pair gets no trailing "+", so Kstring is "record+K+record+K..." with a
                 // separator only between pairs.
                 if (i == dataSize - 1)

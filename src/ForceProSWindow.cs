@@ -95,8 +95,7 @@ namespace DaltaRen
                         plot.Refresh();
                     }
 
-                    TimeSpan span = t - preTime;
-                    double msDuration = span.TotalMilliseconds;
+                    double msDuration = (t - preTime).TotalMilliseconds;
                     // Without a device connection the statistics are refreshed here roughly once a
                     // second, driven by frame timestamps.
                     if (!isSerialConnected)//未连接设备则手动使用定时器统计刷新
@@ -757,9 +756,8 @@ namespace DaltaRen
             // replaced.
             using (System.IO.FileStream fsRead = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read))
             {
-                NPOI.HSSF.UserModel.HSSFWorkbook hssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fsRead);
+                workbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fsRead);
                 fsRead.Close();
-                workbook = hssfworkbook;
             }
             NPOI.SS.UserModel.ISheet sheet = workbook.GetSheetAt(0);
 
