@@ -119,9 +119,9 @@ namespace DaltaRen
 
         private void switchBackByFormState()
         {
-            if (formState == 1)
+            if (formState == FormState.NORMAL)
                 normalButton.IsChecked = true;
-            else if (formState == 3)
+            else if (formState == FormState.LITTLE_PARAMEN)
                 labelButton.IsChecked = true;
             else if (formState == 4)
                 settingButton.IsChecked = true;
@@ -144,7 +144,7 @@ namespace DaltaRen
                 lableShow.Visibility = Visibility.Hidden;
                 settingShow.Visibility = Visibility.Hidden;
                 littleParamerPanel.Visibility = Visibility.Visible;
-                formState = 1;
+                formState = FormState.NORMAL;
             }
             if ("labelButton".Equals(rb.Name.ToString()))
             {
@@ -171,7 +171,7 @@ namespace DaltaRen
 
             // Mode 2 is never assigned here, so it is only reached when formState was set
             // elsewhere.
-            if (formState == 1 || formState == 2)
+            if (formState == FormState.NORMAL || formState == 2)
             {
                 funType_SelectionChanged(comboxFunType, null);
                 spLMD.Visibility = Visibility.Collapsed;
