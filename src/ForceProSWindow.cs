@@ -47,12 +47,12 @@ namespace DaltaRen
                     if (datashowType == 0) lbRealVal1.Content = GetUnitVal(val, 0);
                     else
                     {
-                        double rv = 0;
+                        double sum = 0;
                         foreach (double v in realBufs1)
                         {
-                            rv += v;
+                            sum += v;
                         }
-                        lbRealVal1.Content = GetUnitVal(rv / realBufs1.Count, 0);
+                        lbRealVal1.Content = GetUnitVal(sum / realBufs1.Count, 0);
                     }
                     // The small view mirrors channel 1's main label so both stay in step without a
                     // second calculation.
@@ -70,12 +70,12 @@ namespace DaltaRen
                         if (datashowType == 0) lbRealVal2.Content = GetUnitVal(val, 1);
                         else
                         {
-                            double rv = 0;
+                            double sum = 0;
                             foreach (double v in realBufs2)
                             {
-                                rv += v;
+                                sum += v;
                             }
-                            lbRealVal2.Content = GetUnitVal(rv / realBufs2.Count, 1);
+                            lbRealVal2.Content = GetUnitVal(sum / realBufs2.Count, 1);
                         }
                     }
                     if (isPreview || isJian)
@@ -95,8 +95,7 @@ namespace DaltaRen
                         plot.Refresh();
                     }
 
-                    TimeSpan span = t - preTime;
-                    double msDuration = span.TotalMilliseconds;
+                    double msDuration = (t - preTime).TotalMilliseconds;
                     // Without a device connection the statistics are refreshed here roughly once a
                     // second, driven by frame timestamps.
                     if (!isSerialConnected)//未连接设备则手动使用定时器统计刷新
@@ -125,14 +124,14 @@ namespace DaltaRen
                     {
                         lmdBufs.RemoveAt(0);
                     }
-                    double rv = 0;
+                    double sum = 0;
                     foreach (double v in lmdBufs)
                     {
-                        rv += v;
+                        sum += v;
                     }
                     // Shown with DataBit decimals as the mean of the same kind of sliding window
                     // used in normal mode.
-                    lbRealLMD.Content = StringHelper.toStringByDouble(rv / lmdBufs.Count, DataBit);
+                    lbRealLMD.Content = StringHelper.toStringByDouble(sum / lmdBufs.Count, DataBit);
                 }
             }
             else
@@ -757,25 +756,24 @@ namespace DaltaRen
             // replaced.
             using (System.IO.FileStream fsRead = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read))
             {
-                NPOI.HSSF.UserModel.HSSFWorkbook hssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fsRead);
+                workbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fsRead);
                 fsRead.Close();
-                workbook = hssfworkbook;
             }
             NPOI.SS.UserModel.ISheet sheet = workbook.GetSheetAt(0);
 
             // Fixed layout: model, range and serial number are in rows 1 and 2, and unit and
             // decimals in row 3.
-            tbMainSenorXH.Text = ((NPOI.SS.UserModel.ICell)sheet.GetRow(1).GetCell(1)).ToString();
-            tbMainSenorLC.Text = ((NPOI.SS.UserModel.ICell)sheet.GetRow(2).GetCell(1)).ToString();
-            tbMainSenorBH.Text = ((NPOI.SS.UserModel.ICell)sheet.GetRow(1).GetCell(4)).ToString();
+            tbMainSenorXH.Text = sheet.GetRow(1).GetCell(1).ToString();
+            tbMainSenorLC.Text = sheet.GetRow(2).GetCell(1).ToString();
+            tbMainSenorBH.Text = sheet.GetRow(1).GetCell(4).ToString();
 
             if (index == 0)
             {
                 MainSenorBH1.Content = tbMainSenorBH.Text;
                 MainSenorXH1.Content = tbMainSenorXH.Text;
                 MainSenorLC1.Content = tbMainSenorLC.Text;
-                senorDW[0] = ((NPOI.SS.UserModel.ICell)sheet.GetRow(3).GetCell(1)).ToString();
-                senorXSW[0] = StringHelper.toInt(((NPOI.SS.UserModel.ICell)sheet.GetRow(3).GetCell(4)).ToString());
+                senorDW[0] = sheet.GetRow(3).GetCell(1).ToString();
+                senorXSW[0] = StringHelper.toInt(sheet.GetRow(3).GetCell(4).ToString());
 
                 // Torque units switch to the second unit list; anything else uses the force list.
                 if (senorDW[0] == "Nm" || senorDW[0] == "kNm" || senorDW[0] == "Nmm") curUnitList[0] = 1;
@@ -793,8 +791,8 @@ namespace DaltaRen
                 MainSenorBH2.Content = tbMainSenorBH.Text;
                 MainSenorXH2.Content = tbMainSenorXH.Text;
                 MainSenorLC2.Content = tbMainSenorLC.Text;
-                senorDW[1] = ((NPOI.SS.UserModel.ICell)sheet.GetRow(3).GetCell(1)).ToString();
-                senorXSW[1] = StringHelper.toInt(((NPOI.SS.UserModel.ICell)sheet.GetRow(3).GetCell(4)).ToString());
+                senorDW[1] = sheet.GetRow(3).GetCell(1).ToString();
+                senorXSW[1] = StringHelper.toInt(sheet.GetRow(3).GetCell(4).ToString());
                 UnitCombo2.SelectedValue = senorDW[1];
                 if (senorDW[1] == "Nm" || senorDW[1] == "kNm" || senorDW[1] == "Nmm") curUnitList[1] = 1;
                 else curUnitList[1] = 0;
@@ -820,8 +818,8 @@ namespace DaltaRen
                 {
                     break;
                 }
-                string a = ((NPOI.SS.UserModel.ICell)row.GetCell(0)).ToString();
-                string l = ((NPOI.SS.UserModel.ICell)row.GetCell(4)).ToString();
+                string a = row.GetCell(0).ToString();
+                string l = row.GetCell(4).ToString();
                 if (a.Length == 0 || l.Length == 0)
                 {
                     break;
