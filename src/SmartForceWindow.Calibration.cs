@@ -115,13 +115,13 @@ namespace DaltaRen
         private void TextBox_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             TextBox senderTextBox = sender as TextBox;
-            Border selectBorder = GetBorderByTextBox(senderTextBox);
-            if (selectBorder != null)
+            Border clickedBorder = GetBorderByTextBox(senderTextBox);
+            if (clickedBorder != null)
             {
                 //取消上一个选中表格的选中状态
                 if (this.selectBorder != null) this.selectBorder.Background = (System.Windows.Media.Brush)new BrushConverter().ConvertFromString("#FFFFFF");
                 //设置新选的表格状态为选中状态
-                setBorderSelect(selectBorder);
+                setBorderSelect(clickedBorder);
             }
         }
 
@@ -133,13 +133,13 @@ namespace DaltaRen
         private void TextBox_FocusableChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             TextBox senderTextBox = sender as TextBox;
-            Border selectBorder = GetBorderByTextBox(senderTextBox);
-            if (selectBorder != null)
+            Border clickedBorder = GetBorderByTextBox(senderTextBox);
+            if (clickedBorder != null)
             {
                 //取消上一个选中表格的选中状态
                 if (this.selectBorder != null) this.selectBorder.Background = (System.Windows.Media.Brush)new BrushConverter().ConvertFromString("#FFFFFF");
                 //设置新选的表格状态为选中状态
-                setBorderSelect(selectBorder);
+                setBorderSelect(clickedBorder);
             }
         }
 
@@ -213,8 +213,8 @@ namespace DaltaRen
             if (status)
             {
                 // A new calibration always starts recording at column 1, row 1.
-                Border selectBorder = UIHelper.FindChild<Border>(this.tableBiao, "bBiao1_1");
-                setBorderSelect(selectBorder);
+                Border firstBorder = UIHelper.FindChild<Border>(this.tableBiao, "bBiao1_1");
+                setBorderSelect(firstBorder);
                 this.lbStartBiaoDing.Content = "停止标定";
                 realAdVal = 0f;
                 realDeviceVal = 0f;
@@ -265,8 +265,8 @@ namespace DaltaRen
                 this.lbRealMaxValUnit.Content = DefaultSenorDW;
                 this.lbTbUnit.Content = "检定/校准点("+DefaultSenorDW+")" ;
                 this.lbStartJianDing.Content = "停止检定";
-                Border selectBorder = biaoControls["bJian1_1"] as Border;
-                setBorderSelect(selectBorder);
+                Border firstBorder = biaoControls["bJian1_1"] as Border;
+                setBorderSelect(firstBorder);
                 //设置标定系数
                 setXiShu();
                 senorXSW = StringHelper.toInt(selectSenor.XSW);
@@ -499,16 +499,16 @@ namespace DaltaRen
         //检定记录点后，计算示值误差
         private void setJianSZWC(Border border)
         {
-            int DefaultSenorXSW = 1;//小数位
+            int decimalPlaces = 1;//小数位
             // The decimal places come from the radio buttons, not from the sensor, and default to
             // 1.
             if (rbJianXSW_1.IsChecked ?? false)
             {
-                DefaultSenorXSW = 1;
+                decimalPlaces = 1;
             }
             else if (rbJianXSW_2.IsChecked ?? false)
             {
-                DefaultSenorXSW = 2;
+                decimalPlaces = 2;
             }
             string jiandingname = border.Name;
             jiandingname = jiandingname.Replace("bJian", ""); //格式为 列_行
@@ -521,21 +521,21 @@ namespace DaltaRen
                 TextBox tbBD = UIHelper.FindChild<TextBox>(this.normalRecord, "tbBiaoJD" + col.ToString());
                 if (tbBD != null)
                 {
-                    double adVal = StringHelper.toDouble(tbBD.Text, DefaultSenorXSW);
-                    Border showxszBorder = biaoControls["bJian" + col.ToString() + "_" + 4.ToString()] as Border;
-                    TextBox showBorder = GetBiaoTextBox(showxszBorder);
-                    if (showBorder != null)
+                    double standardVal = StringHelper.toDouble(tbBD.Text, decimalPlaces);
+                    Border avgBorder = biaoControls["bJian" + col.ToString() + "_" + 4.ToString()] as Border;
+                    TextBox avgTextBox = GetBiaoTextBox(avgBorder);
+                    if (avgTextBox != null)
                     {
-                        string showBorderText = showBorder.Text.ToString();
-                        string[] voltageValueSplit = showBorder.Text.ToString().Split(';');
-                        if (voltageValueSplit.Length > 1)
-                            showBorderText = voltageValueSplit[0];
+                        string avgText = avgTextBox.Text.ToString();
+                        string[] valueParts = avgTextBox.Text.ToString().Split(';');
+                        if (valueParts.Length > 1)
+                            avgText = valueParts[0];
                         // Row 4 holds "average;temperature", so only the part before ';' is the
                         // indicated value.
-                        double showAdVal = StringHelper.toDouble(showBorderText, -1);
+                        double avgVal = StringHelper.toDouble(avgText, -1);
                         string szwcVal = "0";
                         // A zero average would divide by zero, so the error is shown as 0.
-                        if (showAdVal == 0)
+                        if (avgVal == 0)
                         {
                             szwcVal = "0";
                         }
@@ -543,7 +543,7 @@ namespace DaltaRen
                         {
                             // Indication error in percent, relative to the indicated average.
                             // Example: standard 100, average 98 gives (100-98)/98*100 ≈ 2.04%.
-                            szwcVal = StringHelper.toStringByDouble((adVal - showAdVal) / showAdVal * 100, DefaultSenorXSW);
+                            szwcVal = StringHelper.toStringByDouble((standardVal - avgVal) / avgVal * 100, decimalPlaces);
                         }
                         Border szwcBorder = biaoControls["bJian" + col.ToString() + "_" + 5.ToString()] as Border;
                         TextBox szwcTextBox = GetBiaoTextBox(szwcBorder);
@@ -562,14 +562,14 @@ namespace DaltaRen
         //检定记录点后，计算重复性
         private void setJianCFL(Border border)
         {
-            int DefaultSenorXSW = 1;//小数位
+            int decimalPlaces = 1;//小数位
             if (rbJianXSW_1.IsChecked ?? false)
             {
-                DefaultSenorXSW = 1;
+                decimalPlaces = 1;
             }
             else if (rbJianXSW_2.IsChecked ?? false)
             {
-                DefaultSenorXSW = 2;
+                decimalPlaces = 2;
             }
             string jiandingname = border.Name;
             jiandingname = jiandingname.Replace("bJian", ""); //格式为 列_行
@@ -588,8 +588,8 @@ namespace DaltaRen
                     if (currentTextBox != null && currentTextBox.Text.ToString() != "")
                     {
                         string currentTextBoxText = currentTextBox.Text.ToString();
-                        string[] voltageValueSplit = currentTextBox.Text.ToString().Split(';');
-                        if (voltageValueSplit.Length > 1) currentTextBoxText = voltageValueSplit[0];
+                        string[] valueParts = currentTextBox.Text.ToString().Split(';');
+                        if (valueParts.Length > 1) currentTextBoxText = valueParts[0];
                         validCount++;
                         double value = StringHelper.toDouble(currentTextBoxText, -1);
                         // Max and min are seeded from row 1 only. If row 1 is empty, they stay at
@@ -624,7 +624,7 @@ namespace DaltaRen
                     {
                         // The average cell holds "avg;temp", so only the part before ';' is the
                         // average.
-                        double avgVal = StringHelper.toDouble(currentTextBox.Text.Split(';')[0], DefaultSenorXSW);
+                        double avgVal = StringHelper.toDouble(currentTextBox.Text.Split(';')[0], decimalPlaces);
                         double cflVal = 0;
                         if (avgVal == 0)
                         {
@@ -634,7 +634,7 @@ namespace DaltaRen
                         {
                             // Repeatability is the range (max − min) as a percent of the average.
                             // Example: readings 99, 100, 101 with average 100 give 2%.
-                            cflVal = StringHelper.toDouble((((sMaxVal - sMinVal) / avgVal) * 100), DefaultSenorXSW);
+                            cflVal = StringHelper.toDouble((((sMaxVal - sMinVal) / avgVal) * 100), decimalPlaces);
                         }
                         currentBorder = biaoControls["bJian" + col.ToString() + "_" + 6.ToString()] as Border;
                         TextBox currentcflTextBox = GetBiaoTextBox(currentBorder);
@@ -671,11 +671,11 @@ namespace DaltaRen
                         string currentTextBoxText = currentTextBox.Text.ToString();
                         // Verification cells hold "value;temperature". The first part is the
                         // reading and the second is the temperature recorded with it.
-                        string[] voltageValueSplit = currentTextBox.Text.ToString().Split(';');
-                        if (voltageValueSplit.Length > 1)
+                        string[] valueParts = currentTextBox.Text.ToString().Split(';');
+                        if (valueParts.Length > 1)
                         {
-                            currentTextBoxText = voltageValueSplit[0];
-                            sumtem += StringHelper.toDouble(voltageValueSplit[1], -1);
+                            currentTextBoxText = valueParts[0];
+                            sumtem += StringHelper.toDouble(valueParts[1], -1);
                         }
                         if (currentTextBoxText.Split('.').Length > 1)
                         {
@@ -828,14 +828,14 @@ namespace DaltaRen
                     break;
                 }
                 //取平均值列
-                SenorBDData sdw = new SenorBDData();
+                SenorBDData pointData = new SenorBDData();
                 Border avgBorder = UIHelper.FindChild<Border>(this.tableBiao, "bBiao" + i.ToString() + "_" + 4.ToString());
                 TextBox avgTextBox = avgBorder.Child as TextBox;
                 // The stored record is the average divided by the device ratio. It undoes the
                 // ratio that SetBiaoRecordEvent applied when the reading was taken.
-                sdw.Record = StringHelper.toDouble(avgTextBox.Text, -1) / DeviceHelper.getDeviceRatio();
-                sdw.BDD = StringHelper.toDouble(tbBiaoBD.Text, -1);
-                senorDataList.Add(sdw);
+                pointData.Record = StringHelper.toDouble(avgTextBox.Text, -1) / DeviceHelper.getDeviceRatio();
+                pointData.BDD = StringHelper.toDouble(tbBiaoBD.Text, -1);
+                senorDataList.Add(pointData);
             }
             // Sorting puts the points in the order the slope loop expects, and the check that
             // element 0 has BDD 0 relies on that order.
@@ -884,8 +884,8 @@ namespace DaltaRen
                 else
                     isBDEmpty = false;
 
-                Border bb = UIHelper.FindChild<Border>(this.tableBiao, "bBiao" + i.ToString() + "_" + 4);
-                TextBox tb = bb.Child as TextBox;
+                Border avgBorder = UIHelper.FindChild<Border>(this.tableBiao, "bBiao" + i.ToString() + "_" + 4);
+                TextBox tb = avgBorder.Child as TextBox;
                 if (tb.Text == "")
                 {
                 }
@@ -1021,13 +1021,13 @@ namespace DaltaRen
         //删除传感器
         private async void delSenor()
         {
-            SenorMDL selectsenor = this.lvSenor.SelectedItem as SenorMDL;
+            SenorMDL listSelection = this.lvSenor.SelectedItem as SenorMDL;
             // The device is asked to delete selectSenor by Id, but the list removes the list
             // view's selected item. These are expected to be the same sensor.
             bool status = await deviceControlHelper.DelSensorCmd(selectSenor.Id);
             if (status)
             {
-                senors.Remove(selectsenor);
+                senors.Remove(listSelection);
                 selectSenor = null;
                 showBiaoMainSenorInfo(new SenorMDL());
                 showSenorInfo(new SenorMDL());
