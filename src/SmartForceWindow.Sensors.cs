@@ -48,57 +48,57 @@ namespace DaltaRen
             tbMainBiaoBDD11.Text = "";
             BDDZList.Clear();
 
-            double[] arr = null;
+            double[] ratios = null;
             if (point == 5)
             {
                 // The 5, 8 and 10 point layouts are fixed tables. The 8 point table skips 0.70 and
                 // jumps from 0.60 to 0.80.
-                arr = new double[] { 0, 0.2, 0.4, 0.6, 0.8, 1 };
+                ratios = new double[] { 0, 0.2, 0.4, 0.6, 0.8, 1 };
             }
             else if (point == 8)
             {
-                arr = new double[] { 0, 0.10, 0.20, 0.30, 0.40, 0.50, 0.60, 0.80, 1 };
+                ratios = new double[] { 0, 0.10, 0.20, 0.30, 0.40, 0.50, 0.60, 0.80, 1 };
             }
             else if (point == 10)
             {
-                arr = new double[] { 0, 0.1, 0.2, 0.3, 0.4, 0.5, 0.6, 0.7, 0.8, 0.9, 1 };
+                ratios = new double[] { 0, 0.1, 0.2, 0.3, 0.4, 0.5, 0.6, 0.7, 0.8, 0.9, 1 };
             }
             else
             {
-                List<double> lst = new List<double>();
-                lst.Add(0);
+                List<double> ratioList = new List<double>();
+                ratioList.Add(0);
                 // For point counts other than 5, 8 and 10, the step is rounded to two places and
                 // the last ratio is forced to 1. With point = 3, for example, the step is 0.33 and
                 // the ratios are 0, 0.33, 0.66, 1, so the final gap is 0.34.
-                double kkk = Math.Round(1.0 / point, 2);
+                double step = Math.Round(1.0 / point, 2);
                 for (int i = 1; i <= point; i++)
                 {
                     if (i == point)
                     {
-                        lst.Add(1);
+                        ratioList.Add(1);
                     }
                     else
                     {
-                        lst.Add(kkk * i);
+                        ratioList.Add(step * i);
                     }
                 }
-                arr = lst.ToArray();
+                ratios = ratioList.ToArray();
             }
 
-            if (arr != null)
+            if (ratios != null)
             {
-                for (int i = 0; i < arr.Length; i++)
+                for (int i = 0; i < ratios.Length; i++)
                 {
                     // The Biao table has eleven boxes, one per ratio including the zero point, so
                     // a point count of 10 fills them all. Only boxes that are found add a value to
                     // BDDZList, so the list stays in step with the filled boxes.
-                    TextBox ttt = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + (i + 1));
-                    if (ttt != null)
+                    TextBox pointBox = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + (i + 1));
+                    if (pointBox != null)
                     {
-                        // The capacity is an int, so lc * arr[i] is a double. The rounded steps
+                        // The capacity is an int, so lc * ratios[i] is a double. The rounded steps
                         // can therefore show fractional loads, such as 100 * 0.33 = 33.
-                        ttt.Text = (lc * arr[i]).ToString();
-                        BDDZList.Add((lc * arr[i]));
+                        pointBox.Text = (lc * ratios[i]).ToString();
+                        BDDZList.Add((lc * ratios[i]));
                     }
                 }
             }
@@ -129,47 +129,47 @@ namespace DaltaRen
             tbBiaoJD9.Text = "";
             tbBiaoJD10.Text = "";
 
-            double[] arr = null;
+            double[] ratios = null;
             if (point == 5)
             {
-                arr = new double[] { 0.2, 0.4, 0.6, 0.8, 1 };
+                ratios = new double[] { 0.2, 0.4, 0.6, 0.8, 1 };
             }
             else if (point == 8)
             {
-                arr = new double[] { 0.10, 0.20, 0.30, 0.40, 0.50, 0.60, 0.80, 1 };
+                ratios = new double[] { 0.10, 0.20, 0.30, 0.40, 0.50, 0.60, 0.80, 1 };
             }
             else if (point == 10)
             {
-                arr = new double[] { 0.1, 0.2, 0.3, 0.4, 0.5, 0.6, 0.7, 0.8, 0.9, 1 };
+                ratios = new double[] { 0.1, 0.2, 0.3, 0.4, 0.5, 0.6, 0.7, 0.8, 0.9, 1 };
             }
             else
             {
-                List<double> lst = new List<double>();
+                List<double> ratioList = new List<double>();
                 // Same rounding as in createBiaoTable: with point = 6 the step is 0.17, giving
                 // 0.17, 0.34, ..., 0.85 and then 1.
-                double kkk = Math.Round(1.0 / point, 2);
+                double step = Math.Round(1.0 / point, 2);
                 for (int i = 1; i <= point; i++)
                 {
                     if (i == point)
                     {
-                        lst.Add(1);
+                        ratioList.Add(1);
                     }
                     else
                     {
-                        lst.Add(kkk * i);
+                        ratioList.Add(step * i);
                     }
                 }
-                arr = lst.ToArray();
+                ratios = ratioList.ToArray();
             }
 
-            if (arr != null)
+            if (ratios != null)
             {
-                for (int i = 0; i < arr.Length; i++)
+                for (int i = 0; i < ratios.Length; i++)
                 {
-                    TextBox ttt = UIHelper.FindChild<TextBox>(normalRecord, "tbBiaoJD" + (i + 1));
-                    if (ttt != null)
+                    TextBox pointBox = UIHelper.FindChild<TextBox>(normalRecord, "tbBiaoJD" + (i + 1));
+                    if (pointBox != null)
                     {
-                        ttt.Text = (lc * arr[i]).ToString();
+                        pointBox.Text = (lc * ratios[i]).ToString();
                     }
                 }
             }
@@ -249,19 +249,19 @@ namespace DaltaRen
         {
             // The unit buttons are rebuilt only when UnitHelper returns a list. On null, the old
             // buttons stay.
-            string[] us = UnitHelper.getUnitsFromUnit(unit);
-            if (us != null)
+            string[] units = UnitHelper.getUnitsFromUnit(unit);
+            if (units != null)
             {
                 UnitPanel.Children.Clear();
-                for (int i = 0; i < us.Length; i++)
+                for (int i = 0; i < units.Length; i++)
                 {
-                    RadioButton bo = new RadioButton();
-                    bo.Content = us[i];
+                    RadioButton button = new RadioButton();
+                    button.Content = units[i];
                     // The button name embeds the unit text, so a unit containing characters not
                     // allowed in a name would make this assignment fail.
-                    bo.Name = "rbgMainUnit_" + us[i];
-                    bo.Click += rbgMainUnit_Checked;
-                    UnitPanel.Children.Add(bo);
+                    button.Name = "rbgMainUnit_" + units[i];
+                    button.Click += rbgMainUnit_Checked;
+                    UnitPanel.Children.Add(button);
                 }
             }
         }
@@ -642,7 +642,7 @@ namespace DaltaRen
         /// multiplying by 1000 removes three, never going below 0. If the sensor unit or the state
         /// matches no branch, the plain decimal text is returned.
         /// </summary>
-        string GetUnitVal(double vv)
+        string GetUnitVal(double value)
         {
             // A zero gravity factor falls back to 9.8 so the kgf, tf and g conversions never
             // divide by zero.
@@ -651,7 +651,7 @@ namespace DaltaRen
                 defaultZLJSD = 9.8M;
             }
 
-            decimal Val = Convert.ToDecimal(vv);
+            decimal Val = Convert.ToDecimal(value);
             int xsw = senorXSW;
             string val = Val.ToString();
 
@@ -920,21 +920,21 @@ namespace DaltaRen
                     // passed on as is. When it holds several lines, they are split and empty
                     // pieces are skipped, since a trailing newline leaves an empty piece at the
                     // end.
-                    int re = buffered.Count(f => f == '\n');
-                    if (re == 1)
+                    int newlineCount = buffered.Count(f => f == '\n');
+                    if (newlineCount == 1)
                     {
-                        string d = buffered.Replace("\n", string.Empty);
-                        BluetoothLeService_receiveDataEvent(d);
+                        string line = buffered.Replace("\n", string.Empty);
+                        BluetoothLeService_receiveDataEvent(line);
                     }
                     else
                     {
-                        string[] arr = buffered.Split(new char[] { '\n' });
+                        string[] lines = buffered.Split(new char[] { '\n' });
 
-                        foreach (string ss in arr)
+                        foreach (string line in lines)
                         {
-                            if (!ss.Equals(string.Empty))
+                            if (!line.Equals(string.Empty))
                             {
-                                BluetoothLeService_receiveDataEvent(ss);
+                                BluetoothLeService_receiveDataEvent(line);
                             }
                         }
                     }
