@@ -93,14 +93,14 @@ namespace DaltaRen
                     if (tbAutoStartForce.Text.Length > 0)
                     {
 
-                        double select = StringHelper.toDouble(tbAutoStartForce.Text, -1);
+                        double startForce = StringHelper.toDouble(tbAutoStartForce.Text, -1);
                         // The tolerance is 1% of the span between the end and start forces. With a
-                        // start of 10 and an end of 110, the span is 100, c is 1, and recording
-                        // starts once the reading is within 1 of 10. If both fields are equal, c
+                        // start of 10 and an end of 110, the span is 100, tolerance is 1, and recording
+                        // starts once the reading is within 1 of 10. If both fields are equal, tolerance
                         // is 0 and the strict comparison can never match.
-                        double accuracy = StringHelper.toDouble(tbAutoEndForce.Text, -1) - StringHelper.toDouble(tbAutoStartForce.Text, -1);
-                        double c = accuracy * 0.01;
-                        if (Math.Abs(lbRealValDouble - select) < c)
+                        double span = StringHelper.toDouble(tbAutoEndForce.Text, -1) - StringHelper.toDouble(tbAutoStartForce.Text, -1);
+                        double tolerance = span * 0.01;
+                        if (Math.Abs(lbRealValDouble - startForce) < tolerance)
                         {
                             lbStartCaiji.Content = "停止采集";
                             collectState = 1;
@@ -124,14 +124,14 @@ namespace DaltaRen
                 // batches.
                 if (collectState == 1)
                 {
-                    packData d;
-                    d.data = lbRealValDouble;
-                    d.dt = nowDt;
-                    allData.Add(d);
-                    MeasureModel mm = new MeasureModel();
-                    mm.Value = lbRealValDouble;
-                    mm.DateTime = nowDt;
-                    chartBuf.Add(mm);
+                    packData sample;
+                    sample.data = lbRealValDouble;
+                    sample.dt = nowDt;
+                    allData.Add(sample);
+                    MeasureModel chartPoint = new MeasureModel();
+                    chartPoint.Value = lbRealValDouble;
+                    chartPoint.DateTime = nowDt;
+                    chartBuf.Add(chartPoint);
                     timespan = (nowDt - freshDt).TotalMilliseconds;
                     // The chart is pushed and redrawn at most about every 50 ms, instead of once
                     // per sample.
@@ -161,10 +161,10 @@ namespace DaltaRen
                     if (collectMode == 1)
                     {
 
-                        double select = StringHelper.toDouble(tbAutoEndForce.Text, -1);
-                        double accuracy = StringHelper.toDouble(tbAutoEndForce.Text, -1) - StringHelper.toDouble(tbAutoStartForce.Text, -1);
-                        double c = accuracy * 0.01;
-                        if (Math.Abs(lbRealValDouble - select) < c)
+                        double endForce = StringHelper.toDouble(tbAutoEndForce.Text, -1);
+                        double span = StringHelper.toDouble(tbAutoEndForce.Text, -1) - StringHelper.toDouble(tbAutoStartForce.Text, -1);
+                        double tolerance = span * 0.01;
+                        if (Math.Abs(lbRealValDouble - endForce) < tolerance)
                         {
                             endCaiji();
                         }
@@ -343,10 +343,10 @@ namespace DaltaRen
             if (isConnectStatus == 1) {
                 return;
             }
-            DeviceMDL d = lvDevices.SelectedItem as DeviceMDL;
-            SerialMDL s = lvSerials.SelectedItem as SerialMDL;
+            DeviceMDL device = lvDevices.SelectedItem as DeviceMDL;
+            SerialMDL serial = lvSerials.SelectedItem as SerialMDL;
             //选择蓝牙设备
-            if (d != null && (connectDevice == null || connectDevice.Id != d.Id))
+            if (device != null && (connectDevice == null || connectDevice.Id != device.Id))
             {
                 if (serialService.GetConnectStatus() == DeviceConnStatus.Connected)
                 {
@@ -359,14 +359,14 @@ namespace DaltaRen
                 {
                     // Any exception during connect is treated the same as a failed connect and
                     // resets the status to 0.
-                    bool connectStatu = await bluetoothLeService.Connect(d.Id);
+                    bool connectStatu = await bluetoothLeService.Connect(device.Id);
                     if (connectStatu)
                     {
                         deviceControlHelper.SetService(bluetoothLeService);
                         isConnectStatus = 2;
-                        connectDevice = d;
+                        connectDevice = device;
                         ConnectDeviceName.Content = connectDevice.Name;
-                        d.AppConnected = true;
+                        device.AppConnected = true;
                         DeviceHelper.mCurDeviceName = connectDevice.Name;
                         DeviceHelper.changeCmdForNewDev();
 
@@ -382,7 +382,7 @@ namespace DaltaRen
                     else
                     {
                         isConnectStatus = 0;
-                        d.AppConnected = false;
+                        device.AppConnected = false;
                         MainDeviceStatus.Content = "未连接";
                         MsgBox.Show("连接失败");
                     }
@@ -390,7 +390,7 @@ namespace DaltaRen
                 catch (Exception)
                 {
                     isConnectStatus = 0;
-                    d.AppConnected = false;
+                    device.AppConnected = false;
                     MainDeviceStatus.Content = "未连接";
                     MsgBox.Show("连接失败");
                 }
@@ -399,7 +399,7 @@ namespace DaltaRen
 
 
             }
-            else if (s != null)//选择串口设备
+            else if (serial != null)//选择串口设备
             {
                 // Serial always disconnects and reconnects, even for the same port. The sleep
                 // blocks the UI thread so the port has time to close before it is reopened.
@@ -408,7 +408,7 @@ namespace DaltaRen
                 serialService.DisConnect();
                 //超过50ms就可以判断端口被关闭
                 Thread.Sleep(700);
-                connectSerial.Port = s.Port;
+                connectSerial.Port = serial.Port;
                 // The connection string is "port:baud", for example "COM3:115200".
                 bool connectStatu = await serialService.Connect(connectSerial.Port + ":" + connectSerial.Baud);
                 if (connectStatu)
@@ -474,10 +474,10 @@ namespace DaltaRen
                     sensorChoose.Visibility = Visibility.Hidden;
                     labelButton.IsChecked = true;
                     // The number of table points is taken from the range text box.
-                    int dian = StringHelper.toInt(tbMainSenorLC.Text);
+                    int senorLC = StringHelper.toInt(tbMainSenorLC.Text);
                     int ss = StringHelper.toInt(tbMainSenorBDDS_0.Text);
                     showBiaoMainSenorInfo(selectSenor);
-                    createBiaoTable(dian, getPointVal());
+                    createBiaoTable(senorLC, getPointVal());
                 }
             }
             else
@@ -558,14 +558,14 @@ namespace DaltaRen
 
         private void Border_MouseEnter(object sender, MouseEventArgs e)
         {
-            Border b = sender as Border;
-            b.Background = (Brush)new BrushConverter().ConvertFromString("#CEE5FF");
+            Border border = sender as Border;
+            border.Background = (Brush)new BrushConverter().ConvertFromString("#CEE5FF");
         }
 
         private void Border_MouseLeave(object sender, MouseEventArgs e)
         {
-            Border b = sender as Border;
-            b.Background = (Brush)new BrushConverter().ConvertFromString("#FFFFFF");
+            Border border = sender as Border;
+            border.Background = (Brush)new BrushConverter().ConvertFromString("#FFFFFF");
 
         }
 
@@ -750,71 +750,71 @@ namespace DaltaRen
         /// </summary>
         private void exportJianOrZheng(bool isZheng)
         {
-            ExportDataMDL t = new ExportDataMDL();
+            ExportDataMDL exportInfo = new ExportDataMDL();
             //检定证书基本信息
-            t.CCBH = tbCGCCBH.Text.ToString();
-            t.KHMC = tbCGKHMC.Text.ToString();
-            t.YQMC = tbCGYQMC.Text.ToString();
-            t.DJH = tbCGDJH.Text.ToString();
-            t.XH = tbCGXH.Text.ToString();
-            t.LC = tbCGLC.Text.ToString();
-            t.SCCJ = tbCGSCCJ.Text.ToString();
-            t.CCYJ = CBCGCCYJ.Text.ToString();
-            t.CCDD = tbCGCCDD.Text.ToString();
-            t.WD = tbCGWD.Text.ToString();
-            t.SD = tbCGSD.Text.ToString();
-            t.JDRQ = tbCGJDRQ.Text.ToString();
-            t.MainSenorJDY = tbMainSenorJDY.Text.ToString();
-            t.MainSenorHYY = tbMainSenorHYY.Text.ToString();
-            t.JianLDXDWC = tbJianLDXDWC.Text.ToString();
-            t.JianLDPY = tbJianLDPY.Text.ToString();
+            exportInfo.CCBH = tbCGCCBH.Text.ToString();
+            exportInfo.KHMC = tbCGKHMC.Text.ToString();
+            exportInfo.YQMC = tbCGYQMC.Text.ToString();
+            exportInfo.DJH = tbCGDJH.Text.ToString();
+            exportInfo.XH = tbCGXH.Text.ToString();
+            exportInfo.LC = tbCGLC.Text.ToString();
+            exportInfo.SCCJ = tbCGSCCJ.Text.ToString();
+            exportInfo.CCYJ = CBCGCCYJ.Text.ToString();
+            exportInfo.CCDD = tbCGCCDD.Text.ToString();
+            exportInfo.WD = tbCGWD.Text.ToString();
+            exportInfo.SD = tbCGSD.Text.ToString();
+            exportInfo.JDRQ = tbCGJDRQ.Text.ToString();
+            exportInfo.MainSenorJDY = tbMainSenorJDY.Text.ToString();
+            exportInfo.MainSenorHYY = tbMainSenorHYY.Text.ToString();
+            exportInfo.JianLDXDWC = tbJianLDXDWC.Text.ToString();
+            exportInfo.JianLDPY = tbJianLDPY.Text.ToString();
             //传感器基本信息
 
-            t.MainSenorName = lbMainSenorName.Content.ToString(); ;
-            t.MainSenorLC = lbMainSenorLC.Content.ToString(); ;
-            t.MainSenorBH = lbMainSenorBH.Content.ToString(); ;
-            t.MainSenorXH = lbMainSenorXH.Content.ToString(); ;
-            t.MainSenorZSYXRQ = lbMainSenorZSYXRQ.Content.ToString(); ;
-            t.MainSenorJSZB = lbMainSenorJSZB.Content.ToString(); ;
+            exportInfo.MainSenorName = lbMainSenorName.Content.ToString(); ;
+            exportInfo.MainSenorLC = lbMainSenorLC.Content.ToString(); ;
+            exportInfo.MainSenorBH = lbMainSenorBH.Content.ToString(); ;
+            exportInfo.MainSenorXH = lbMainSenorXH.Content.ToString(); ;
+            exportInfo.MainSenorZSYXRQ = lbMainSenorZSYXRQ.Content.ToString(); ;
+            exportInfo.MainSenorJSZB = lbMainSenorJSZB.Content.ToString(); ;
 
             List<JDData> data = new List<JDData>();
             for (int i = 1; i <= 10; i++)
             {
-                JDData d = new JDData();
-                TextBox jd = UIHelper.FindChild<TextBox>(normalRecord, "tbBiaoJD" + i.ToString());
-                d.JDD = jd.Text;
+                JDData row = new JDData();
+                TextBox pointBox = UIHelper.FindChild<TextBox>(normalRecord, "tbBiaoJD" + i.ToString());
+                row.JDD = pointBox.Text;
                 for (int j = 1; j <= 6; j++)
                 {
-                    Border borderHwmc = UIHelper.FindChild<Border>(normalRecord, "bJian" + i.ToString() + "_" + j.ToString());
-                    TextBox tt = borderHwmc.Child as TextBox;
+                    Border cellBorder = UIHelper.FindChild<Border>(normalRecord, "bJian" + i.ToString() + "_" + j.ToString());
+                    TextBox cellBox = cellBorder.Child as TextBox;
                     if (j == 1)
                     {
-                        d.YQSZ1 = tt.Text;
+                        row.YQSZ1 = cellBox.Text;
                     }
                     else if (j == 2)
                     {
-                        d.YQSZ2 = tt.Text;
+                        row.YQSZ2 = cellBox.Text;
                     }
                     else if (j == 3)
                     {
-                        d.YQSZ3 = tt.Text;
+                        row.YQSZ3 = cellBox.Text;
                     }
                     else if (j == 4)
                     {
-                        d.JPZ = tt.Text;
+                        row.JPZ = cellBox.Text;
                     }
                     else if (j == 5)
                     {
-                        d.XDWC = tt.Text;
+                        row.XDWC = cellBox.Text;
                     }
                     else if (j == 6)
                     {
-                        d.CFXWC = tt.Text;
+                        row.CFXWC = cellBox.Text;
                     }
                 }
-                data.Add(d);
+                data.Add(row);
             }
-            ExportXlsHelper.ExportJianData(t, data, isZheng);
+            ExportXlsHelper.ExportJianData(exportInfo, data, isZheng);
         }
         private void bJianRecordExportxls_Event(object sender, MouseButtonEventArgs e)
         {
@@ -826,44 +826,44 @@ namespace DaltaRen
         private void ExportBiaoXlsEvent(object sender, MouseButtonEventArgs e)
         {
 
-            SenorMDL m = new SenorMDL();
-            getMainSenorInfo(m);
+            SenorMDL senorMDL = new SenorMDL();
+            getMainSenorInfo(senorMDL);
             // The calibration date is stamped with today's date in yyyy年MM月dd日 form.
-            m.BCBDRQ = DateTime.Now.ToString("yyyy年MM月dd日");
-            m.initDic();
+            senorMDL.BCBDRQ = DateTime.Now.ToString("yyyy年MM月dd日");
+            senorMDL.initDic();
 
             List<BDData> data = new List<BDData>();
             // This reads an 11 × 4 grid from tableBiao: the points tbMainBiaoBDD1..11, and cells
             // bBiao{i}_{j} holding three readings and the mean.
             for (int i = 1; i <= 11; i++)
             {
-                BDData d = new BDData();
-                TextBox jd = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + i.ToString());
-                d.BDD = jd.Text;
+                BDData row = new BDData();
+                TextBox pointBox = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + i.ToString());
+                row.BDD = pointBox.Text;
                 for (int j = 1; j <= 4; j++)
                 {
-                    Border borderHwmc = UIHelper.FindChild<Border>(tableBiao, "bBiao" + i.ToString() + "_" + j.ToString());
-                    TextBox tt = borderHwmc.Child as TextBox;
+                    Border cellBorder = UIHelper.FindChild<Border>(tableBiao, "bBiao" + i.ToString() + "_" + j.ToString());
+                    TextBox cellBox = cellBorder.Child as TextBox;
                     if (j == 1)
                     {
-                        d.YQSZ1 = tt.Text;
+                        row.YQSZ1 = cellBox.Text;
                     }
                     else if (j == 2)
                     {
-                        d.YQSZ2 = tt.Text;
+                        row.YQSZ2 = cellBox.Text;
                     }
                     else if (j == 3)
                     {
-                        d.YQSZ3 = tt.Text;
+                        row.YQSZ3 = cellBox.Text;
                     }
                     else if (j == 4)
                     {
-                        d.JPZ = tt.Text;
+                        row.JPZ = cellBox.Text;
                     }
                 }
-                data.Add(d);
+                data.Add(row);
             }
-            ExportXlsHelper.ExportBiaoData(m, data, null, true);
+            ExportXlsHelper.ExportBiaoData(senorMDL, data, null, true);
         }
 
 
@@ -992,28 +992,28 @@ namespace DaltaRen
         private void Border_MouseEnter_2(object sender, MouseEventArgs e)
         {
 
-            Border b = sender as Border;
-            b.Background = (Brush)new BrushConverter().ConvertFromString("#CCCCCC");
+            Border border = sender as Border;
+            border.Background = (Brush)new BrushConverter().ConvertFromString("#CCCCCC");
         }
 
         private void Border_MouseLeave_1(object sender, MouseEventArgs e)
         {
-            Border b = sender as Border;
+            Border border = sender as Border;
 
-            b.Background = (Brush)new BrushConverter().ConvertFromString("#4D6077");
+            border.Background = (Brush)new BrushConverter().ConvertFromString("#4D6077");
         }
 
         private void Border_MouseLeave_2(object sender, MouseEventArgs e)
         {
 
-            Border b = sender as Border;
-            b.Background = (Brush)new BrushConverter().ConvertFromString("#3AD450");
+            Border border = sender as Border;
+            border.Background = (Brush)new BrushConverter().ConvertFromString("#3AD450");
         }
 
         private void Border_MouseLeave_3(object sender, MouseEventArgs e)
         {
-            Border b = sender as Border;
-            b.Background = (Brush)new BrushConverter().ConvertFromString("#3F53F3");
+            Border border = sender as Border;
+            border.Background = (Brush)new BrushConverter().ConvertFromString("#3F53F3");
         }
 
         private void close_MouseEnter(object sender, MouseEventArgs e)
