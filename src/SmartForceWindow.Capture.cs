@@ -485,17 +485,17 @@ namespace DaltaRen
             {
                 if (isFindAll)
                 {
-                    double mix = Double.MaxValue;
-                    packData mix_pack = new packData();
+                    double minDistance = Double.MaxValue;
+                    packData nearestPack = new packData();
                     bool isFind = false;
                     for (int j = 0; j < allData.Count; j++)
                     {
                         // The comparison is strict, so when two samples are equally close, the
                         // earlier one is kept.
-                        if (Math.Abs(allData[j].data - rangeList[i]) < mix)
+                        if (Math.Abs(allData[j].data - rangeList[i]) < minDistance)
                         {
-                            mix = Math.Abs(allData[j].data - rangeList[i]);
-                            mix_pack = allData[j];
+                            minDistance = Math.Abs(allData[j].data - rangeList[i]);
+                            nearestPack = allData[j];
                             isFind = true;
                         }
                     }
@@ -506,9 +506,9 @@ namespace DaltaRen
                         // a range of 1000, the nearest sample must be less than 50 from the
                         // target.
                         double delta = range * 0.05;
-                        if (mix < delta)
+                        if (minDistance < delta)
                         {
-                            analysedData.Add(mix_pack);
+                            analysedData.Add(nearestPack);
                             // Point 0 has no earlier point, so its box is not written here.
                             if (i > 0)
                             {
@@ -547,10 +547,10 @@ namespace DaltaRen
             double avgV = range / allData.Count;
             for (int i = 0; i < allData.Count; i++)
             {
-                packData pk = new packData();
-                pk.data = i * avgV;
-                pk.dt = allData[i].dt;
-                allData[i] = pk;
+                packData pack = new packData();
+                pack.data = i * avgV;
+                pack.dt = allData[i].dt;
+                allData[i] = pack;
             }
         }
         /// <summary>
@@ -634,35 +634,35 @@ namespace DaltaRen
 
         private Boolean saveData(string filename)
         {
-            Boolean flag = false;
+            Boolean saved = false;
             IWorkbook workbook = null;
             // SXSSFWorkbook writes the xlsx format that the save dialog offers.
             workbook = new SXSSFWorkbook();
             ISheet sheet = workbook.CreateSheet("采集数据");
-            IRow rows = sheet.CreateRow((0));
+            IRow headerRow = sheet.CreateRow((0));
             sheet.SetColumnWidth(0, 3000);
             List<string> titles = new List<string>();
             titles.Add("时间");titles.Add("数据");
-            int temp = 0;
+            int column = 0;
             foreach (var item in titles)
             {
-                ICell cell0 = rows.CreateCell(temp);
-                cell0.SetCellType(CellType.String);
-                cell0.SetCellValue(item);
-                temp++;
+                ICell cell = headerRow.CreateCell(column);
+                cell.SetCellType(CellType.String);
+                cell.SetCellValue(item);
+                column++;
             }
             int i= 1;
             foreach (var item in allData)
             {
-                IRow rows1 = sheet.CreateRow((i));
-                ICell cell0 = rows1.CreateCell(0);
-                cell0.SetCellType(CellType.String);
+                IRow row = sheet.CreateRow((i));
+                ICell cell = row.CreateCell(0);
+                cell.SetCellType(CellType.String);
                 // Row i holds sample i-1, because row 0 is the header. Only the time of day is
                 // written, so a capture that crosses midnight would restart from 00:00.
-                cell0.SetCellValue(allData[i - 1].dt.ToString("HH:mm:ss.fff"));
-                cell0 = rows1.CreateCell(1);
-                cell0.SetCellType(CellType.Numeric);
-                cell0.SetCellValue(allData[i - 1].data);
+                cell.SetCellValue(allData[i - 1].dt.ToString("HH:mm:ss.fff"));
+                cell = row.CreateCell(1);
+                cell.SetCellType(CellType.Numeric);
+                cell.SetCellValue(allData[i - 1].data);
                 i++;
             }
             // The workbook is written to memory first, so a file that is locked or open only fails
@@ -674,10 +674,10 @@ namespace DaltaRen
             {
                 using (FileStream fs = new FileStream(filename, FileMode.Create, FileAccess.Write))
                 {
-                    byte[] barray = stream.ToArray();
-                    fs.Write(barray, 0, barray.Length);
+                    byte[] bytes = stream.ToArray();
+                    fs.Write(bytes, 0, bytes.Length);
                     fs.Flush();
-                    flag = true;
+                    saved = true;
                 }
             }
             catch
@@ -686,7 +686,7 @@ namespace DaltaRen
             }
             stream.Close();
             stream.Dispose();
-            return flag;
+            return saved;
         }
         private void bExportData_MouseDown(object sender, MouseButtonEventArgs e)
         {
@@ -741,9 +741,9 @@ namespace DaltaRen
                 DateTime time = allData[i].dt;
                 // Times are counted in seconds from the first sample. They are not measured from
                 // catchBeginTime.
-                double cost = (time - allData[0].dt).TotalSeconds;
-                if (cost >= begin && ibegin == -1) ibegin = i;
-                if (cost >= end && iend == -1) iend = i;
+                double seconds = (time - allData[0].dt).TotalSeconds;
+                if (seconds >= begin && ibegin == -1) ibegin = i;
+                if (seconds >= end && iend == -1) iend = i;
             }
             if (iend == -1 && ibegin != -1) iend = allData.Count;
             drawAllData(ibegin,iend);
