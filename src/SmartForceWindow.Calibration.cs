@@ -347,7 +347,7 @@ namespace DaltaRen
             if (isConnectStatus == 2)
             {
                 timeCounter.Text = "00:00.00s";
-                this.tCounter = DateTime.Now;
+                this.counterStartTime = DateTime.Now;
             }
         }
 
@@ -370,7 +370,7 @@ namespace DaltaRen
         {
             if (isConnectStatus == 2)
             {
-                this.tCounter = DateTime.Now;
+                this.counterStartTime = DateTime.Now;
                 this.timeCounter.Text = "00:00.00s";
                 this.counterTimer.Start();
             }

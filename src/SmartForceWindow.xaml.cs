@@ -33,7 +33,7 @@ namespace DaltaRen
         #region 定时器
         private System.Windows.Threading.DispatcherTimer counterTimer = new System.Windows.Threading.DispatcherTimer();
 
-        private DateTime tCounter = DateTime.Now;
+        private DateTime counterStartTime = DateTime.Now;
 
         #endregion
         // 0 未连接 1已连接
@@ -109,9 +109,9 @@ namespace DaltaRen
 
         private void onCounterTimer(object sender, EventArgs e)
         {
-            TimeSpan deltaTime = DateTime.Now - tCounter;
+            TimeSpan deltaTime = DateTime.Now - counterStartTime;
 
-            // Shows minutes, seconds and hundredths elapsed since tCounter; Milliseconds / 10
+            // Shows minutes, seconds and hundredths elapsed since counterStartTime; Milliseconds / 10
             // turns 0..999 ms into 00..99, so 1234 ms reads "00:01.23s". Minutes wraps at 60
             // because only the Minutes component is used, not TotalMinutes.
             timeCounter.Text = $"{deltaTime.Minutes:D2}:{deltaTime.Seconds:D2}.{(deltaTime.Milliseconds / 10):D2}s";
