@@ -1008,7 +1008,7 @@ namespace DaltaRen
             if (selectSenor != null)
             {
                 //删除传感器
-                passwordState = 1;
+                passwordState = CheckPasswordState.SenorDel;
                 txtPassword.Password = "";
                 checkedPassword.Visibility = Visibility.Visible;
             }

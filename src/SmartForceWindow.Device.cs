@@ -1000,20 +1000,20 @@ namespace DaltaRen
         {
             Border border = sender as Border;
 
-            border.Background = (Brush)new BrushConverter().ConvertFromString("#4D6077");
+            border.Background = (Brush)new BrushConverter().ConvertFromString(Dark);
         }
 
         private void Border_MouseLeave_2(object sender, MouseEventArgs e)
         {
 
             Border border = sender as Border;
-            border.Background = (Brush)new BrushConverter().ConvertFromString("#3AD450");
+            border.Background = (Brush)new BrushConverter().ConvertFromString(Green);
         }
 
         private void Border_MouseLeave_3(object sender, MouseEventArgs e)
         {
             Border border = sender as Border;
-            border.Background = (Brush)new BrushConverter().ConvertFromString("#3F53F3");
+            border.Background = (Brush)new BrushConverter().ConvertFromString(Blue);
         }
 
         private void close_MouseEnter(object sender, MouseEventArgs e)

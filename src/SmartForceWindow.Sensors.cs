@@ -472,7 +472,7 @@ namespace DaltaRen
             {
                 // passwordState 3 marks that the password panel opened here belongs to the
                 // calibrate action.
-                passwordState = 3;
+                passwordState = CheckPasswordState.TableEnd;
                 checkedPassword.Visibility = Visibility.Visible;
                 txtPassword.Password = "";
             }

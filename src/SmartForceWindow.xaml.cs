@@ -46,7 +46,7 @@ namespace DaltaRen
         /// </summary>
         private double adTolmd = 0.000002956;
         private ILog _log = LogManager.GetLogger("TicketFace");
-        private int formState = 1;
+        private int formState = MainFormState.Normal;
         private SenorMDL selectSenor = null;
         private double realJiaheVal = 0d;
         private double realDeviceVal = 0d;
@@ -188,7 +188,7 @@ namespace DaltaRen
             // States 1 and 2 show a converted force value with peak and unit, and state 3 shows
             // the raw converter reading, so the peak, live and unit panels are hidden and the unit
             // labels cleared.
-            if (formState == 1 || formState == 2)
+            if (formState == MainFormState.Normal || formState == MainFormState.Curve)
             {
                 lbMainSSZ.Content = "实时值";
                 spFengZhi.Visibility = Visibility.Visible;
@@ -208,7 +208,7 @@ namespace DaltaRen
                     lbRealMaxValUnit.Content = "N";
                 }
             }
-            else if (formState == 3)
+            else if (formState == MainFormState.Label)
             {
                 lbMainSSZ.Content = "AD值";
                 spFengZhi.Visibility = Visibility.Collapsed;
