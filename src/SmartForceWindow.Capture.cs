@@ -326,7 +326,7 @@ namespace DaltaRen
                 // The value shown in the fourth column is B scaled by the device ratio and rounded
                 // to the device's decimal places.
                 decimal jpz = biaoList[i].B * Convert.ToDecimal(DeviceHelper.getDeviceRatio());
-                textBox.Text = StringHelper.toStringByDouble(StringHelper.toDouble((object)jpz, DeviceHelper.getDeviceDataBit()), DeviceHelper.getDeviceDataBit());
+                textBox.Text = StringHelper.toStringByDouble(StringHelper.toDouble(jpz, DeviceHelper.getDeviceDataBit()), DeviceHelper.getDeviceDataBit());
             }
         }
         private void bReadDeviceBiaoEvent(object sender, MouseButtonEventArgs e)

@@ -628,7 +628,7 @@ namespace DaltaRen
             foreach (RadioButton rb in radioButtonSp.Children)
             {//依次往里添加
                 rb.PreviewMouseLeftButtonDown += Item_PreviewMouseLeftButtonDown;
-                rb.Checked += new RoutedEventHandler(radioButtonChecked);
+                rb.Checked += radioButtonChecked;
             }
         }
         /// <summary>
@@ -752,22 +752,22 @@ namespace DaltaRen
         {
             ExportDataMDL exportInfo = new ExportDataMDL();
             //检定证书基本信息
-            exportInfo.CCBH = tbCGCCBH.Text.ToString();
-            exportInfo.KHMC = tbCGKHMC.Text.ToString();
-            exportInfo.YQMC = tbCGYQMC.Text.ToString();
-            exportInfo.DJH = tbCGDJH.Text.ToString();
-            exportInfo.XH = tbCGXH.Text.ToString();
-            exportInfo.LC = tbCGLC.Text.ToString();
-            exportInfo.SCCJ = tbCGSCCJ.Text.ToString();
-            exportInfo.CCYJ = CBCGCCYJ.Text.ToString();
-            exportInfo.CCDD = tbCGCCDD.Text.ToString();
-            exportInfo.WD = tbCGWD.Text.ToString();
-            exportInfo.SD = tbCGSD.Text.ToString();
-            exportInfo.JDRQ = tbCGJDRQ.Text.ToString();
-            exportInfo.MainSenorJDY = tbMainSenorJDY.Text.ToString();
-            exportInfo.MainSenorHYY = tbMainSenorHYY.Text.ToString();
-            exportInfo.JianLDXDWC = tbJianLDXDWC.Text.ToString();
-            exportInfo.JianLDPY = tbJianLDPY.Text.ToString();
+            exportInfo.CCBH = tbCGCCBH.Text;
+            exportInfo.KHMC = tbCGKHMC.Text;
+            exportInfo.YQMC = tbCGYQMC.Text;
+            exportInfo.DJH = tbCGDJH.Text;
+            exportInfo.XH = tbCGXH.Text;
+            exportInfo.LC = tbCGLC.Text;
+            exportInfo.SCCJ = tbCGSCCJ.Text;
+            exportInfo.CCYJ = CBCGCCYJ.Text;
+            exportInfo.CCDD = tbCGCCDD.Text;
+            exportInfo.WD = tbCGWD.Text;
+            exportInfo.SD = tbCGSD.Text;
+            exportInfo.JDRQ = tbCGJDRQ.Text;
+            exportInfo.MainSenorJDY = tbMainSenorJDY.Text;
+            exportInfo.MainSenorHYY = tbMainSenorHYY.Text;
+            exportInfo.JianLDXDWC = tbJianLDXDWC.Text;
+            exportInfo.JianLDPY = tbJianLDPY.Text;
             //传感器基本信息
 
             exportInfo.MainSenorName = lbMainSenorName.Content.ToString(); ;
