@@ -174,9 +174,8 @@ namespace DaltaRen
         {
             //取消上一个选中表格的选中状态
             if (this.selectBorder != null) this.selectBorder.Background = (System.Windows.Media.Brush)new BrushConverter().ConvertFromString("#FFFFFF");
-            Border tempBorder = sender as Border;
             //设置新选的表格状态为选中状态
-            setBorderSelect(tempBorder);
+            setBorderSelect(sender as Border);
         }
 
 
@@ -234,7 +233,7 @@ namespace DaltaRen
         private async void endSenorJianDing()
         {
             //断开传感器
-            bool statue = await deviceControlHelper.StopCalMessage();
+            await deviceControlHelper.StopCalMessage();
             // The display is reset even if the stop command fails, unlike endSenorBiaoDing.
             this.lbRealVal.Content = "---";
             this.lbRealMaxVal.Content = "---";
@@ -249,7 +248,7 @@ namespace DaltaRen
         {
             // The sensor is selected on the device before sampling starts. The 200 ms Thread.Sleep
             // blocks the UI thread between the two commands.
-            bool status = await deviceControlHelper.SelectSensorCmd(selectSenor.Id);
+            await deviceControlHelper.SelectSensorCmd(selectSenor.Id);
             Thread.Sleep(200);
             bool statue = await deviceControlHelper.StartCalMessage();
             if (statue)
@@ -389,12 +388,12 @@ namespace DaltaRen
             // Settings are sent as "sample+filter+baud+00". Sample is 1 = low, 2 = default, 3 =
             // high; filter is 1 or 2.
             string settings = sample.ToString() + "+" + filter.ToString() + "+" + baudSelCombox.Text + "+00";
-            bool status = await deviceControlHelper.SendSttings(settings);
+            await deviceControlHelper.SendSttings(settings);
         }
 
         private async void bReadSetting_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            bool status = await deviceControlHelper.ReadSttings();
+            await deviceControlHelper.ReadSttings();
         }
 
         #endregion
@@ -715,8 +714,7 @@ namespace DaltaRen
                 // stays on the last cell.
                 if (col < (currPoint + 1))
                 {
-                    Border nextBorder = biaoControls["bBiao" + (col + 1).ToString() + "_" + row.ToString()] as Border;
-                    return nextBorder;
+                    return biaoControls["bBiao" + (col + 1).ToString() + "_" + row.ToString()] as Border;
                 }
                 else
                 {
@@ -726,8 +724,7 @@ namespace DaltaRen
                     }
                     else
                     {
-                        Border nextBorder = biaoControls["bBiao" + 1.ToString() + "_" + (row + 1).ToString()] as Border;
-                        return nextBorder;
+                        return biaoControls["bBiao" + 1.ToString() + "_" + (row + 1).ToString()] as Border;
                     }
                 }
             }
@@ -766,8 +763,7 @@ namespace DaltaRen
                         }
                         else
                         {
-                            Border nextBorder = biaoControls["bJian" + 1.ToString() + "_" + (row + 1).ToString()] as Border;
-                            return nextBorder;
+                            return biaoControls["bJian" + 1.ToString() + "_" + (row + 1).ToString()] as Border;
                         }
                     }
                     else
@@ -781,8 +777,7 @@ namespace DaltaRen
                         }
                         else
                         {
-                            Border nextBorder = biaoControls["bJian" + (col + 1).ToString() + "_" + row.ToString()] as Border;
-                            return nextBorder;
+                            return biaoControls["bJian" + (col + 1).ToString() + "_" + row.ToString()] as Border;
                         }
                     }
                 }

@@ -774,12 +774,10 @@ namespace DaltaRen
 
         private void SampleRateSel_Checked(object sender, RoutedEventArgs e)
         {
-            RadioButton rb = sender as RadioButton;            
         }
 
         private void FilterParSel_Checked(object sender, RoutedEventArgs e)
         {
-            RadioButton rb = sender as RadioButton;
         }
 
         private void SensorSel_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -452,7 +452,7 @@ namespace DaltaRen
                 selectSenor.Id = id;
                 selectSenor.BCBDRQ = DateTime.Now.ToString("yyyy年MM月dd日");
 
-                bool status = await deviceControlHelper.SaveSensorBaseCmd(selectSenor);
+                await deviceControlHelper.SaveSensorBaseCmd(selectSenor);
             }
         }
         private void PasswordOkEvent(object sender, MouseButtonEventArgs e)
@@ -475,7 +475,6 @@ namespace DaltaRen
                     labelButton.IsChecked = true;
                     // The number of table points is taken from the range text box.
                     int senorLC = StringHelper.toInt(tbMainSenorLC.Text);
-                    int ss = StringHelper.toInt(tbMainSenorBDDS_0.Text);
                     showBiaoMainSenorInfo(selectSenor);
                     createBiaoTable(senorLC, getPointVal());
                 }
