@@ -33,7 +33,7 @@ namespace DaltaRen
         #region 定时器
         private System.Windows.Threading.DispatcherTimer counterTimer = new System.Windows.Threading.DispatcherTimer();
 
-        private DateTime tCounter = DateTime.Now;
+        private DateTime counterStartTime = DateTime.Now;
 
         #endregion
         // 0 未连接 1已连接
@@ -46,7 +46,7 @@ namespace DaltaRen
         /// </summary>
         private double adTolmd = 0.000002956;
         private ILog _log = LogManager.GetLogger("TicketFace");
-        private int formState = 1;
+        private int formState = MainFormState.Normal;
         private SenorMDL selectSenor = null;
         private double realJiaheVal = 0d;
         private double realDeviceVal = 0d;
@@ -109,9 +109,9 @@ namespace DaltaRen
 
         private void onCounterTimer(object sender, EventArgs e)
         {
-            TimeSpan deltaTime = DateTime.Now - tCounter;
+            TimeSpan deltaTime = DateTime.Now - counterStartTime;
 
-            // Shows minutes, seconds and hundredths elapsed since tCounter; Milliseconds / 10
+            // Shows minutes, seconds and hundredths elapsed since counterStartTime; Milliseconds / 10
             // turns 0..999 ms into 00..99, so 1234 ms reads "00:01.23s". Minutes wraps at 60
             // because only the Minutes component is used, not TotalMinutes.
             timeCounter.Text = $"{deltaTime.Minutes:D2}:{deltaTime.Seconds:D2}.{(deltaTime.Milliseconds / 10):D2}s";
@@ -188,7 +188,7 @@ namespace DaltaRen
             // States 1 and 2 show a converted force value with peak and unit, and state 3 shows
             // the raw converter reading, so the peak, live and unit panels are hidden and the unit
             // labels cleared.
-            if (formState == 1 || formState == 2)
+            if (formState == MainFormState.Normal || formState == MainFormState.Curve)
             {
                 lbMainSSZ.Content = "实时值";
                 spFengZhi.Visibility = Visibility.Visible;
@@ -208,7 +208,7 @@ namespace DaltaRen
                     lbRealMaxValUnit.Content = "N";
                 }
             }
-            else if (formState == 3)
+            else if (formState == MainFormState.Label)
             {
                 lbMainSSZ.Content = "AD值";
                 spFengZhi.Visibility = Visibility.Collapsed;
