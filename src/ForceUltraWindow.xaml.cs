@@ -305,25 +305,25 @@ namespace DaltaRen
         /// string, which then has the checksum appended.
         /// </summary>
         private int calCRC(string data,bool isRemoveCrcStr){
-                int i, cnt1, iv, cp;
-				cnt1 = 0;
+                int i, plusCount, plusTotal, sum;
+				plusCount = 0;
                 for (i = 0; i < data.Length; i++){ 
 					if (data[i] == '+'){
-						cnt1++;
+						plusCount++;
                     }
                 }
-                iv = cnt1;
-                cnt1 = 0;
-				cp = 0;
+                plusTotal = plusCount;
+                plusCount = 0;
+				sum = 0;
 				for (i = 0; i < data.Length; i++){
-					if (data[i] == '+')	cnt1++;
-					cp += (byte)(data[i]);
-					// iv holds the total number of '+' characters, so this break fires on the last
+					if (data[i] == '+')	plusCount++;
+					sum += (byte)(data[i]);
+					// plusTotal holds the total number of '+' characters, so this break fires on the last
 					// '+' and leaves the checksum digits out of the sum.
-					if (cnt1 == iv && isRemoveCrcStr)	break;
+					if (plusCount == plusTotal && isRemoveCrcStr)	break;
 				}
 
-                return cp;
+                return sum;
         }
 
         /// <summary>
@@ -1249,23 +1249,23 @@ namespace DaltaRen
 
         private Border getNextBiaoBorder(Border border){
 
-            string nbm = border.Name;
-            nbm = nbm.Replace("bBiao", "");
-            string[] btttt = nbm.Split('_');
-            if(btttt.Length==2){
-                int b8 = StringHelper.toInt(btttt[0]);
-                int x8 = StringHelper.toInt(btttt[1]);
+            string cellName = border.Name;
+            cellName = cellName.Replace("bBiao", "");
+            string[] parts = cellName.Split('_');
+            if(parts.Length==2){
+                int row = StringHelper.toInt(parts[0]);
+                int col = StringHelper.toInt(parts[1]);
                 // Recording walks down the current column until row currPoint+1, then jumps to row
                 // 1 of the next reading column. After the bottom of column 3 it stays on the same
                 // cell.
-                if (b8 < currPoint+1){
-                    Border b = biaoControls["bBiao" + (b8 + 1).ToString() + "_" + x8.ToString()] as Border;
+                if (row < currPoint+1){
+                    Border b = biaoControls["bBiao" + (row + 1).ToString() + "_" + col.ToString()] as Border;
                     return b;
                 }else{
-                    if (x8 >= 3) { 
+                    if (col >= 3) { 
                         return border;
                     }
-                    Border b2 = biaoControls["bBiao" + (1).ToString() + "_" + (x8 + 1).ToString()] as Border;
+                    Border b2 = biaoControls["bBiao" + (1).ToString() + "_" + (col + 1).ToString()] as Border;
                     return b2;
                 } 
             }else{
@@ -1325,32 +1325,32 @@ namespace DaltaRen
         
 
         private void setBiaoAverageVal(Border border){
-              string a = border.Name;
-             a = a.Replace("bBiao", "");
+              string cellName = border.Name;
+             cellName = cellName.Replace("bBiao", "");
              
-             string[] b = a.Split('_');
-             if (b.Length == 2){
-                   int d = StringHelper.toInt(b[0]);
-                   int h = StringHelper.toInt(b[1]);
-                   decimal t;
-                   t = new decimal();
-                   int kNum=0;
+             string[] parts = cellName.Split('_');
+             if (parts.Length == 2){
+                   int row = StringHelper.toInt(parts[0]);
+                   int h = StringHelper.toInt(parts[1]);
+                   decimal sum;
+                   sum = new decimal();
+                   int count=0;
                    // Only non-empty reading cells count toward the average. For example, 1.0, 1.2
                    // and an empty cell give 1.1. Non-numeric text is skipped like an empty cell.
                    for (int i = 1; i <= 3; i++){
-                       Border n = biaoControls["bBiao" + d.ToString() + "_" + i.ToString()] as Border;
-                       TextBox tb = GetBiaoTextBox(n);
+                       Border cell = biaoControls["bBiao" + row.ToString() + "_" + i.ToString()] as Border;
+                       TextBox tb = GetBiaoTextBox(cell);
                        decimal cellVal;
                        if (tb != null && tb.Text.ToString() !="" && decimal.TryParse(tb.Text, out cellVal)){
-                           t += cellVal;
-                           kNum += 1;
+                           sum += cellVal;
+                           count += 1;
                        }                       
                    }
-                   Border bd = biaoControls["bBiao" + d.ToString() + "_" + 4.ToString()] as Border;
-                   TextBox tbd = GetBiaoTextBox(bd);
+                   Border avgBorder = biaoControls["bBiao" + row.ToString() + "_" + 4.ToString()] as Border;
+                   TextBox avgBox = GetBiaoTextBox(avgBorder);
                    // When all three readings are empty, the old average is left in place.
-                   if(tbd!=null && kNum!=0){
-                       tbd.Text = StringHelper.toStringByDecimal(t / kNum, 6);
+                   if(avgBox!=null && count!=0){
+                       avgBox.Text = StringHelper.toStringByDecimal(sum / count, 6);
                    }
              }
         }
