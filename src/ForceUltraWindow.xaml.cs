@@ -281,13 +281,13 @@ namespace DaltaRen
                         {
                             // When several lines arrived together, each non-empty line is handled
                             // as its own frame.
-                            string[] tmpList = buffered.Split('\n');
-                            foreach (var s in tmpList)
+                            string[] lines = buffered.Split('\n');
+                            foreach (var line in lines)
                             {
-                                if (!s.Equals(string.Empty))
+                                if (!line.Equals(string.Empty))
                                 {
-                                    if (!s.StartsWith("10:")) StringHelper.TraceLine("Comm data:" + s, true);
-                                    HandleReceiveData(s);
+                                    if (!line.StartsWith("10:")) StringHelper.TraceLine("Comm data:" + line, true);
+                                    HandleReceiveData(line);
                                 }
                             }
                         }
@@ -338,8 +338,8 @@ namespace DaltaRen
                 // The field after the last '+' is the checksum. It must equal the byte sum of
                 // everything up to and including that '+'.
                 int crc = StringHelper.toInt(datas[datas.Length - 1]);
-                int mcrc = calCRC(str, true);
-                if (crc == mcrc)
+                int computedCrc = calCRC(str, true);
+                if (crc == computedCrc)
                 {
                     if (parseStr[0] == "10")
                     {
@@ -384,18 +384,18 @@ namespace DaltaRen
                             // selected is ignored. This stops a late reply from overwriting the
                             // fields after the user has switched channel.
                             if (cbSettingChannel.SelectedIndex + 1 != chIndex) return;
-                            int sf = StringHelper.toInt(datas[1]);
+                            int speedCode = StringHelper.toInt(datas[1]);
                             // The device reports the speed code, not the list index, so the code
                             // is looked up in speedVal. An unknown code leaves the current
                             // selection unchanged.
                             for (int i2 = 0; i2 < speedVal.Length; i2++){
-                                if (sf == speedVal[i2]){
+                                if (speedCode == speedVal[i2]){
                                     cbSpeedSel.SelectedIndex = i2;
                                     break;
                                 }
                             }
-                            int fl = StringHelper.toInt(datas[2]);
-                            cbFilterSel.SelectedIndex = fl;
+                            int filterIndex = StringHelper.toInt(datas[2]);
+                            cbFilterSel.SelectedIndex = filterIndex;
                             tbFilter1.Text = datas[3];
                             tbFilter2.Text = datas[4];
                             tbFilter3.Text = datas[5];
@@ -412,20 +412,20 @@ namespace DaltaRen
                             if (i * 2 + 2 >= datas.Length){
                                 break;
                             }
-                            int lc = StringHelper.toInt(datas[i * 2 + 1]);
-                            double bzz = StringHelper.toDouble(datas[i * 2 + 2]);
-                            if (lc == 0){
+                            int rawCount = StringHelper.toInt(datas[i * 2 + 1]);
+                            double ratio = StringHelper.toDouble(datas[i * 2 + 2]);
+                            if (rawCount == 0){
                                 break;
                             }
                             Border b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1).ToString() + "_" + (1).ToString()) as Border;
                             if (b != null){
-                                TextBox ttt = GetBiaoTextBox(b) as TextBox;
-                                ttt.Text = StringHelper.toStringByDouble(lc * DevRatio, 6);
+                                TextBox cellBox = GetBiaoTextBox(b) as TextBox;
+                                cellBox.Text = StringHelper.toStringByDouble(rawCount * DevRatio, 6);
                             }
 
                             TextBox tb = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + (i + 1).ToString()) as TextBox;
                             if (tb != null){
-                                tb.Text = StringHelper.toStringByDouble(bzz * lc * DevRatio,6);
+                                tb.Text = StringHelper.toStringByDouble(ratio * rawCount * DevRatio,6);
                             }
                         }
                     }else if (parseStr[0] == "100"){
@@ -506,8 +506,8 @@ namespace DaltaRen
                 return;
             }
 
-            SerialMDL s = seriesList.SelectedItem as SerialMDL;
-            if (s != null)
+            SerialMDL serial = seriesList.SelectedItem as SerialMDL;
+            if (serial != null)
             {
                 for(int i = 0; i < 12; i++)
                 {
@@ -516,9 +516,9 @@ namespace DaltaRen
                     MaxVals[i]  = Double.MinValue;
                 }
                 // The baud rate is always 115200, whatever the port entry held before.
-                s.Baud = "115200";
+                serial.Baud = "115200";
                 // The connection string is "port:baud", as the serial service expects.
-                var connectStatu = await serialService.Connect(s.Port + ":" + s.Baud);
+                var connectStatu = await serialService.Connect(serial.Port + ":" + serial.Baud);
                 if (connectStatu)
                 {
                     SerialConBtn.Content = "断开";
