@@ -890,11 +890,11 @@ namespace DaltaRen
             senorDW[index] = sheetINSpection.GetRow(3).GetCell(1).ToString();
             senorXSW[index] = StringHelper.toInt(sheetINSpection.GetRow(3).GetCell(4).ToString());
 
-            ComboBox tbUnits = GetChannelUnitCombo(index);
-            if (tbUnits != null)
+            ComboBox unitCombo = GetChannelUnitCombo(index);
+            if (unitCombo != null)
             {
-                tbUnits.ItemsSource = new ObservableCollection<string>(UnitHelper.getUnitsFromUnit(senorDW[index]));
-                tbUnits.SelectedValue = senorDW[index];
+                unitCombo.ItemsSource = new ObservableCollection<string>(UnitHelper.getUnitsFromUnit(senorDW[index]));
+                unitCombo.SelectedValue = senorDW[index];
             }
             
             unitState[index] = UnitHelper.getUnitState(senorDW[index]);
@@ -910,36 +910,36 @@ namespace DaltaRen
                 if (defaultZLJSD == 0) defaultZLJSD = 9.80;
             }
             JianBDData[index].Clear();
-            double maxWC = 0;
+            double breakpoint = 0;
             for (int i = 0; i < 11; i++){ 
-                string a = sheetINSpection.GetRow(i+6)?.GetCell(0)?.ToString() ?? "";
-                string b = sheetINSpection.GetRow(i + 6)?.GetCell(4)?.ToString() ?? "";
+                string standardText = sheetINSpection.GetRow(i+6)?.GetCell(0)?.ToString() ?? "";
+                string averageText = sheetINSpection.GetRow(i + 6)?.GetCell(4)?.ToString() ?? "";
                 // The points end at the first row whose standard or average cell is empty.
-                if (a.Length == 0 || b.Length == 0) {
+                if (standardText.Length == 0 || averageText.Length == 0) {
                     break;
                 }
-                BiaoDingData t =new BiaoDingData();
-                t.A =StringHelper.toDouble(a);
-                t.L =StringHelper.toDouble (b);
+                BiaoDingData point =new BiaoDingData();
+                point.A =StringHelper.toDouble(standardText);
+                point.L =StringHelper.toDouble (averageText);
                 // The first point is the origin of the curve, with K and B both 0.
-                if (i == 0) t.K = 0;
+                if (i == 0) point.K = 0;
                 else {
                     // Raw averages are divided by the manual ratio, which is 1 by default, before
                     // they become breakpoints.
-                    maxWC = t.L/ManSetRatios[index];
-                    double lastwc = JianBDData[index][i - 1].L /ManSetRatios[index];
+                    breakpoint = point.L/ManSetRatios[index];
+                    double prevBreakpoint = JianBDData[index][i - 1].L /ManSetRatios[index];
                     // The slope is the force step over the raw step. For example, A 0→100 over raw
                     // 0→1.0 gives K = 100. Equal consecutive averages divide by zero.
-                    t.K = (t.A - JianBDData[index][i - 1].A) / (maxWC - lastwc);
-                    t.B = maxWC ;
+                    point.K = (point.A - JianBDData[index][i - 1].A) / (breakpoint - prevBreakpoint);
+                    point.B = breakpoint ;
                 }
-                JianBDData[index].Add(t);
+                JianBDData[index].Add(point);
             }
 
-            if(maxWC>0){
+            if(breakpoint>0){
                 // The nominal maximum is 1.2 × the last raw breakpoint. It stays unchanged if only
                 // one point was read.
-                defaultMaxVal[index] = maxWC*1.2;
+                defaultMaxVal[index] = breakpoint*1.2;
             }
 
             return true;
@@ -1186,9 +1186,9 @@ namespace DaltaRen
             Border border = sender as Border;
             border.Background = (Brush)new BrushConverter().ConvertFromString("#3F53F3");
         }
-		private string GetUnitVal(double vv,int chIndex)
+		private string GetUnitVal(double value,int chIndex)
         {
-            return UnitHelper.GetUnitVal(senorXSW[chIndex], senorDW[chIndex],unitState[chIndex], defaultZLJSD, vv);
+            return UnitHelper.GetUnitVal(senorXSW[chIndex], senorDW[chIndex],unitState[chIndex], defaultZLJSD, value);
         }
 		private void bSetBiaoZeroEvent(object sender, MouseButtonEventArgs e)
         {
@@ -1357,8 +1357,8 @@ namespace DaltaRen
 
         private void ResetTotalPoint(){
             for (int k = 1; k <= 11; k++){
-                var bbd = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + k.ToString()) as TextBox;
-                    if (bbd == null || bbd.Text.Length == 0){
+                var pointBox = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + k.ToString()) as TextBox;
+                    if (pointBox == null || pointBox.Text.Length == 0){
                         // currPoint becomes two less than the first empty standard row. For
                         // example, rows 1–6 filled gives k = 7 and currPoint = 5, so recording
                         // runs down to row 6. With all 11 rows filled, currPoint is left as it
@@ -1382,8 +1382,8 @@ namespace DaltaRen
                     tb.Text = StringHelper.IsNumeric(lmd)?lmd:"0";
                }
                 setBiaoAverageVal(selectBorder);
-                Border nb=getNextBiaoBorder(selectBorder);
-                if(nb!=null)setBorderSelect(nb);
+                Border nextBorder=getNextBiaoBorder(selectBorder);
+                if(nextBorder!=null)setBorderSelect(nextBorder);
             }
         }
 
@@ -1447,29 +1447,29 @@ namespace DaltaRen
 
             List<BDData> BDDL = new List<BDData>();
             for (int k = 1; k <= 11; k++){
-                BDData t = new BDData();
-                var bbd = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + k.ToString()) as TextBox;
-                t.BDD = bbd.Text;
+                BDData rowData = new BDData();
+                var pointBox = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + k.ToString()) as TextBox;
+                rowData.BDD = pointBox.Text;
 
                 Border b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + k.ToString() + "_1") as Border;
 
-                TextBox bb = b.Child as TextBox;
+                TextBox cellBox = b.Child as TextBox;
 
-                t.YQSZ1 = bb.Text;
+                rowData.YQSZ1 = cellBox.Text;
 
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + k.ToString() + "_2") as Border;
-                bb = b.Child as TextBox;
-                t.YQSZ2 = bb.Text;
+                cellBox = b.Child as TextBox;
+                rowData.YQSZ2 = cellBox.Text;
 
                 b =  UIHelper.FindChild<Border>(tableBiao, "bBiao" + k.ToString() + "_3") as Border;
-                bb = b.Child as TextBox;
-                t.YQSZ3 = bb.Text;
+                cellBox = b.Child as TextBox;
+                rowData.YQSZ3 = cellBox.Text;
 
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + k.ToString() + "_4") as Border;
-                bb = b.Child as TextBox;
-                t.JPZ = bb.Text;
+                cellBox = b.Child as TextBox;
+                rowData.JPZ = cellBox.Text;
 
-                BDDL.Add(t);
+                BDDL.Add(rowData);
             }
             ExportXlsHelper.ExportBiaoData(senorMDL, BDDL, ExportXlsHelper.ForceUltraBiaoTemplateExportPath,true);
         }
@@ -1515,50 +1515,50 @@ namespace DaltaRen
                     rbBiaoMainSenorDW_Nmm.IsChecked = true;
                 }
 
-                string jiewzd = sheetINSpection.GetRow(3).GetCell(4).ToString();
-                if (jiewzd == "1"){
+                string digits = sheetINSpection.GetRow(3).GetCell(4).ToString();
+                if (digits == "1"){
                     rbgSenorXSW_1.IsChecked = true;
-                }else if (jiewzd == "2"){
+                }else if (digits == "2"){
                     rbgSenorXSW_2.IsChecked = true;
-                }else if (jiewzd == "3"){
+                }else if (digits == "3"){
                     rbgSenorXSW_3.IsChecked = true;
                 }
-                else if (jiewzd == "4"){
+                else if (digits == "4"){
                     rbgSenorXSW_4.IsChecked = true;
                 }
                 // Rows 6–16 fill table rows 1–11.
                 for (int i = 6; i < 17; i++){
-                    BDData t = new BDData();
-                    t.BDD = sheetINSpection.GetRow(i)?.GetCell(0)?.ToString() ?? "";
-                    t.YQSZ1 = sheetINSpection.GetRow(i)?.GetCell(1)?.ToString() ?? "";
-                    t.YQSZ2 = sheetINSpection.GetRow(i)?.GetCell(2)?.ToString() ?? "";
-                    t.YQSZ3 = sheetINSpection.GetRow(i)?.GetCell(3)?.ToString() ?? "";
-                    t.JPZ = sheetINSpection.GetRow(i)?.GetCell(4)?.ToString() ?? "";
-                    BDDL.Add(t);
+                    BDData rowData = new BDData();
+                    rowData.BDD = sheetINSpection.GetRow(i)?.GetCell(0)?.ToString() ?? "";
+                    rowData.YQSZ1 = sheetINSpection.GetRow(i)?.GetCell(1)?.ToString() ?? "";
+                    rowData.YQSZ2 = sheetINSpection.GetRow(i)?.GetCell(2)?.ToString() ?? "";
+                    rowData.YQSZ3 = sheetINSpection.GetRow(i)?.GetCell(3)?.ToString() ?? "";
+                    rowData.JPZ = sheetINSpection.GetRow(i)?.GetCell(4)?.ToString() ?? "";
+                    BDDL.Add(rowData);
                 }
                 for (int k = 0; k < BDDL.Count; k++){
-                    int p = k+1;
-                    var bbd = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD"+ p.ToString()) as TextBox;
-                    if(bbd!=null){
-                        bbd.Text = BDDL[k].BDD;
+                    int row = k+1;
+                    var pointBox = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD"+ row.ToString()) as TextBox;
+                    if(pointBox!=null){
+                        pointBox.Text = BDDL[k].BDD;
                     }
 
-                    Border b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (p).ToString() + "_" + 1.ToString()) as Border;
-                    TextBox bb = b.Child as TextBox;
+                    Border b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (row).ToString() + "_" + 1.ToString()) as Border;
+                    TextBox cellBox = b.Child as TextBox;
 
-                    bb.Text = BDDL[k].YQSZ1;
+                    cellBox.Text = BDDL[k].YQSZ1;
 
-                    b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (p).ToString() + "_" + 2.ToString()) as Border;
-                    bb = b.Child as TextBox;
-                    bb.Text = BDDL[k].YQSZ2;
+                    b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (row).ToString() + "_" + 2.ToString()) as Border;
+                    cellBox = b.Child as TextBox;
+                    cellBox.Text = BDDL[k].YQSZ2;
 
-                    b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (p).ToString() + "_" + 3.ToString()) as Border;
-                    bb = b.Child as TextBox;
-                    bb.Text = BDDL[k].YQSZ3;
+                    b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (row).ToString() + "_" + 3.ToString()) as Border;
+                    cellBox = b.Child as TextBox;
+                    cellBox.Text = BDDL[k].YQSZ3;
 
-                    b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (p).ToString() + "_" + 4.ToString()) as Border;
-                    bb = b.Child as TextBox;
-                    bb.Text = BDDL[k].JPZ;
+                    b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (row).ToString() + "_" + 4.ToString()) as Border;
+                    cellBox = b.Child as TextBox;
+                    cellBox.Text = BDDL[k].JPZ;
                 }
             }
         }
@@ -1604,8 +1604,8 @@ namespace DaltaRen
         }
 
         private void ZLXS_lostFocus(object sender, RoutedEventArgs e){
-            TextBox t = (TextBox)sender;
-            if (t.Text == "" || t.Text == "0") MessageBox.Show("重力加速度不能为0或者空");
+            TextBox textBox = (TextBox)sender;
+            if (textBox.Text == "" || textBox.Text == "0") MessageBox.Show("重力加速度不能为0或者空");
         }
 
         private void rbgMainSenorBDDS_Checked(object sender, RoutedEventArgs e)
@@ -1654,33 +1654,33 @@ namespace DaltaRen
             tbMainBiaoBDD11.Text = "";
             
             BDDZList.Clear();
-            double[] ptt=null;
+            double[] fractions=null;
             if (point == 5){
-                ptt = new double[] { 0, 0.2, 0.4, 0.6, 0.8, 1 };
+                fractions = new double[] { 0, 0.2, 0.4, 0.6, 0.8, 1 };
             }else if (point == 8){
-                ptt = new double[] { 0, 0.1, 0.2, 0.3, 0.4, 0.5,0.6, 0.8, 1 };
+                fractions = new double[] { 0, 0.1, 0.2, 0.3, 0.4, 0.5,0.6, 0.8, 1 };
             }else if (point == 10){
-                ptt = new double[] { 0, 0.1, 0.2, 0.3, 0.4, 0.5, 0.6, 0.7, 0.8, 0.9, 1 };
+                fractions = new double[] { 0, 0.1, 0.2, 0.3, 0.4, 0.5, 0.6, 0.7, 0.8, 0.9, 1 };
             }else { 
-                List<double> i2 =new List<double>();
-                i2.Add(0);
+                List<double> fractionList =new List<double>();
+                fractionList.Add(0);
                 // Custom fractions are rounded to two decimals and the last one is forced to 1.
                 // For example, 3 points gives 0, 0.33, 0.66, 1.
-                double avlv = Math.Round(1.0 / point, 2);
+                double step = Math.Round(1.0 / point, 2);
                 for (int i = 1; i <= point; i++){
-                    if (i == point) i2.Add(1);
-                    else i2.Add(avlv * i);
+                    if (i == point) fractionList.Add(1);
+                    else fractionList.Add(step * i);
                 }
-                ptt = i2.ToArray();
+                fractions = fractionList.ToArray();
             }
-            if (ptt != null){
-                for (int i = 0; i < ptt.Length; i++){
-                    var cv = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + (i + 1).ToString()) as TextBox;
-                    if (cv != null){
+            if (fractions != null){
+                for (int i = 0; i < fractions.Length; i++){
+                    var pointBox = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + (i + 1).ToString()) as TextBox;
+                    if (pointBox != null){
                         // The range is parsed as an integer, so a fractional range is truncated
                         // before scaling.
-                        cv.Text = (lc * ptt[i]).ToString();
-                        BDDZList.Add(lc * ptt[i]);
+                        pointBox.Text = (lc * fractions[i]).ToString();
+                        BDDZList.Add(lc * fractions[i]);
                     }
                 }
             }
@@ -1700,8 +1700,8 @@ namespace DaltaRen
 
         private void tb_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            Regex _inputRegex2 = new Regex("[^0-9]+");
-            e.Handled = _inputRegex2.IsMatch(e.Text);
+            Regex nonDigits = new Regex("[^0-9]+");
+            e.Handled = nonDigits.IsMatch(e.Text);
         }
 
         private void showMsg(string str)
@@ -1711,33 +1711,33 @@ namespace DaltaRen
 
         private void GetPreSaveData()
         {
-            var data = ConfigurationManager.AppSettings["ForceUltraSel"];
+            var savedSelection = ConfigurationManager.AppSettings["ForceUltraSel"];
             // A missing key is created with twelve -1 entries. Selections are restored only on the
             // next load.
-            if (data == null)
+            if (savedSelection == null)
             {
                 Configuration configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
                 configuration.AppSettings.Settings.Add("ForceUltraSel","-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1");
                 configuration.Save(ConfigurationSaveMode.Modified);
                 ConfigurationManager.RefreshSection("appSettings");
             }else{
-                if (data.Length > 0){
-                      string[] idList = data.Split(',');
+                if (savedSelection.Length > 0){
+                      string[] idList = savedSelection.Split(',');
                       for(int i = 0; i < idList.Length; i++){
                           ComboBox cmb = UIHelper.FindChild<ComboBox>(SensorSelPanel, "S" + (i + 1).ToString()) as ComboBox;
-                          int xlh = StringHelper.toInt(idList[i]);
+                          int fileIndex = StringHelper.toInt(idList[i]);
                           // The bound is the number of files in this channel's list.
-                          if(cmb!=null && xlh>=0 && biaoFileList[i].Count>xlh){
-                              cmb.SelectedIndex = xlh;
+                          if(cmb!=null && fileIndex>=0 && biaoFileList[i].Count>fileIndex){
+                              cmb.SelectedIndex = fileIndex;
                           }
                       }
                 }
             }
 
-            var data2 = ConfigurationManager.AppSettings["ForceUltraIP"];
+            var savedAddress = ConfigurationManager.AppSettings["ForceUltraIP"];
             // A missing address key is created with a default, and the same address fills both the
             // device and the network fields.
-            if (data2 == null){
+            if (savedAddress == null){
                 Configuration configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
                 configuration.AppSettings.Settings.Add("ForceUltraIP", "192.168.3.251:8083");
                 configuration.Save(ConfigurationSaveMode.Modified);
@@ -1747,8 +1747,8 @@ namespace DaltaRen
                 tbNetIP.Text="192.168.3.251";
                 tbNetPort.Text="8083";
             }else{
-                if (data2.Length > 0){
-                      string[] ips = data2.Split(':');
+                if (savedAddress.Length > 0){
+                      string[] ips = savedAddress.Split(':');
                       if(ips.Length>1){
                           tbDevIP.Text=ips[0];
                           tbDevPort.Text=ips[1];
@@ -1803,17 +1803,17 @@ namespace DaltaRen
             if (MutlMaxUnits[0] == null) return;
             for (int i = 0; i < 12; i++){
                 string senorDWS = "mV/V";
-                ComboBox tb = GetChannelUnitCombo(i);
-                if(tb!=null){
+                ComboBox unitCombo = GetChannelUnitCombo(i);
+                if(unitCombo!=null){
                     if (rgbForce.IsChecked.Value){
                         // Force mode shows the unit picked in the combo, or the sensor's own unit
                         // if none is picked. Sensitivity mode always shows mV/V.
-                        if (tb.SelectedValue == null) senorDWS = senorDW[i]; else senorDWS = tb.SelectedValue.ToString();
-                        tb.Visibility = Visibility.Visible;
-                    }else tb.Visibility = Visibility.Hidden;
+                        if (unitCombo.SelectedValue == null) senorDWS = senorDW[i]; else senorDWS = unitCombo.SelectedValue.ToString();
+                        unitCombo.Visibility = Visibility.Visible;
+                    }else unitCombo.Visibility = Visibility.Hidden;
                 }
-                Label lb = GetChannelUnitLabel(i);
-                if (lb != null) lb.Visibility = rgbForce.IsChecked.Value ? Visibility.Visible : Visibility.Hidden;
+                Label unitLabel = GetChannelUnitLabel(i);
+                if (unitLabel != null) unitLabel.Visibility = rgbForce.IsChecked.Value ? Visibility.Visible : Visibility.Hidden;
 
                 MutlMaxUnits[i].Content = senorDWS;
                 MutlRealUnits[i].Content = senorDWS;
@@ -1906,16 +1906,16 @@ namespace DaltaRen
             // uses 33 and 53 for the same directions.
             string sendContent = rbFixPositive.IsChecked.GetValueOrDefault() ? "32:" : "52:";
             sendContent += (curBiaoChanel+1).ToString() + "+";
-            double df = 0d;
+            double average = 0d;
             for (int i = 0; i < 10; i++){
                Border b = UIHelper.FindChild<Border>(tableBiao, "bBiao"+ (i+1).ToString() + "_"+4.ToString()) as Border;
                 if (b != null){
                     TextBox tbOb = GetBiaoTextBox(b);
                     if (tbOb.Text.Length > 0 && StringHelper.IsNumeric(tbOb.Text)){
-                        df = StringHelper.toDouble(tbOb.Text);
+                        average = StringHelper.toDouble(tbOb.Text);
                         // The average is sent as a whole raw count: average / DevRatio rounded to
                         // 0 decimals.
-                        sendContent += StringHelper.toStringByDouble(df / DevRatio, 0) + "+";
+                        sendContent += StringHelper.toStringByDouble(average / DevRatio, 0) + "+";
                     }
                     else sendContent += "0+";
                }
@@ -1924,7 +1924,7 @@ namespace DaltaRen
                  if (tb != null){
                       // The standard force is sent as its ratio to this row's average. The
                       // device's "33"/"53" reply multiplies back by the count to restore it.
-                      if (tb.Text.Length > 0 && StringHelper.IsNumeric(tb.Text)) sendContent += StringHelper.toStringByDouble(StringHelper.toDouble(tb.Text) / df, 6) + "+";
+                      if (tb.Text.Length > 0 && StringHelper.IsNumeric(tb.Text)) sendContent += StringHelper.toStringByDouble(StringHelper.toDouble(tb.Text) / average, 6) + "+";
                       else sendContent +="0.000000+";
                  }
             }
@@ -1954,7 +1954,7 @@ namespace DaltaRen
                 showMsg("偏移量不能为空或者非数字"); return;
             }
             // The percentage becomes a factor. For example, 5 gives 1.05 and -2 gives 0.98.
-            double btj = 1 + StringHelper.toDouble(tbOffset.Text) / 100;
+            double factor = 1 + StringHelper.toDouble(tbOffset.Text) / 100;
             for (int i = 0; i < 3; i++){
                 for (int j = 0; j < 10; j++){
                     Border b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (j + 1).ToString() + "_" + (i + 1).ToString()) as Border;
@@ -1963,7 +1963,7 @@ namespace DaltaRen
                         // Each reading column is scaled down to its first empty or non-numeric
                         // cell. Each change recomputes that row's average through TextChanged.
                         if(tbOb.Text.Length>0 && StringHelper.IsNumeric(tbOb.Text)){
-                            tbOb.Text = StringHelper.toStringByDouble(StringHelper.toDouble(tbOb.Text) * btj,6);
+                            tbOb.Text = StringHelper.toStringByDouble(StringHelper.toDouble(tbOb.Text) * factor,6);
                         }else{
                             break;
                         } 
@@ -1977,9 +1977,9 @@ namespace DaltaRen
             ComboBox cb = sender as ComboBox;
             if(cb!=null){
                 // The channel index comes from the suffix after '_', so "TS6_3" maps to index 2.
-                string[] a= cb.Name.Split('_');
-                if(a.Length>1 && cb.SelectedValue!=null){
-                    string index=a[1];
+                string[] nameParts= cb.Name.Split('_');
+                if(nameParts.Length>1 && cb.SelectedValue!=null){
+                    string index=nameParts[1];
                     int idx=StringHelper.toInt(index)-1;
                     unitState[idx] = UnitHelper.getUnitState(cb.SelectedValue.ToString());
                     MutlRealUnits[idx].Content = cb.SelectedValue.ToString();
