@@ -419,7 +419,7 @@ namespace DaltaRen
                             }
                             Border b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1).ToString() + "_" + (1).ToString()) as Border;
                             if (b != null){
-                                TextBox cellBox = GetBiaoTextBox(b) as TextBox;
+                                TextBox cellBox = GetBiaoTextBox(b);
                                 cellBox.Text = StringHelper.toStringByDouble(rawCount * DevRatio, 6);
                             }
 
@@ -607,7 +607,7 @@ namespace DaltaRen
                         }
                         // biaoControls is keyed by the cell name. getNextBiaoBorder and
                         // setBiaoAverageVal look cells up here by "bBiao{row}_{col}".
-                        biaoControls.Add("bBiao" + j.ToString() + "_" + i.ToString(), b as FrameworkElement);
+                        biaoControls.Add("bBiao" + j.ToString() + "_" + i.ToString(), b);
                     }
                 }
             }
@@ -1019,7 +1019,7 @@ namespace DaltaRen
         {
             RadioButton radioButton = sender as RadioButton;
 
-            if ("normalButton".Equals(radioButton.Name.ToString()))
+            if ("normalButton".Equals(radioButton.Name))
             {
                 if(isBiao){
                     MessageBoxResult msgResult= MessageBox.Show("系统正在标定状态,是否退出标定", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question);
@@ -1035,7 +1035,7 @@ namespace DaltaRen
                 }
             }
 
-            if ("curveButton".Equals(radioButton.Name.ToString()))
+            if ("curveButton".Equals(radioButton.Name))
             {
                 if(isBiao){
                     MessageBoxResult msgResult= MessageBox.Show("系统正在标定状态,是否退出标定", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question);
@@ -1049,7 +1049,7 @@ namespace DaltaRen
                 }
             }
 
-            if ("labelButton".Equals(radioButton.Name.ToString()))
+            if ("labelButton".Equals(radioButton.Name))
             {
                 if(isJian){
                     MessageBoxResult msgResult= MessageBox.Show("系统正在检定状态,是否退出检定", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question);
@@ -1065,7 +1065,7 @@ namespace DaltaRen
                 }
             }
 
-            if ("settingButton".Equals(radioButton.Name.ToString()))
+            if ("settingButton".Equals(radioButton.Name))
             {
                 if(isJian){
                     MessageBoxResult msgResult= MessageBox.Show("系统正在检定状态,是否退出检定", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question);
@@ -1085,7 +1085,7 @@ namespace DaltaRen
         {
             RadioButton radioButton = sender as RadioButton;
 
-            if ("normalButton".Equals(radioButton.Name.ToString()))
+            if ("normalButton".Equals(radioButton.Name))
             {
                 normalPanel.Visibility = Visibility.Visible;
                 chartPanel.Visibility = Visibility.Hidden;
@@ -1094,7 +1094,7 @@ namespace DaltaRen
                 formState = 1;
             }
 
-            if ("curveButton".Equals(radioButton.Name.ToString()))
+            if ("curveButton".Equals(radioButton.Name))
             {
                 normalPanel.Visibility = Visibility.Hidden;
                 chartPanel.Visibility = Visibility.Visible;
@@ -1102,7 +1102,7 @@ namespace DaltaRen
             }
 
 
-            if ("labelButton".Equals(radioButton.Name.ToString()))
+            if ("labelButton".Equals(radioButton.Name))
             {
                 // Checking this button only opens the password overlay. The screen itself switches
                 // in PasswordOkEvent.
@@ -1111,7 +1111,7 @@ namespace DaltaRen
                 txtPassword.Password = "";
             }
 
-            if ("settingButton".Equals(radioButton.Name.ToString()))
+            if ("settingButton".Equals(radioButton.Name))
             {
                 normalPanel.Visibility = Visibility.Visible;
                 spLMD.Visibility = Visibility.Visible;
@@ -1341,7 +1341,7 @@ namespace DaltaRen
                        Border cell = biaoControls["bBiao" + row.ToString() + "_" + i.ToString()] as Border;
                        TextBox tb = GetBiaoTextBox(cell);
                        decimal cellVal;
-                       if (tb != null && tb.Text.ToString() !="" && decimal.TryParse(tb.Text, out cellVal)){
+                       if (tb != null && tb.Text !="" && decimal.TryParse(tb.Text, out cellVal)){
                            sum += cellVal;
                            count += 1;
                        }                       
