@@ -663,19 +663,19 @@ namespace DaltaRen
                 for (int i = 1; i <= 3; i++)
                 {
                     Border b = biaoControls["bBiao" + x + "_" + i] as Border;
-                    TextBox xt = GetBiaoTextBox(b);
+                    TextBox cellBox = GetBiaoTextBox(b);
                     decimal cellVal;
-                    if (xt != null && xt.Text.ToString() != "" && decimal.TryParse(xt.Text, out cellVal))
+                    if (cellBox != null && cellBox.Text.ToString() != "" && decimal.TryParse(cellBox.Text, out cellVal))
                     {
                         avgVal += cellVal;
                         cnt++;
                     }
                 }
-                Border ae = biaoControls["bBiao" + x + "_" + 4] as Border;
-                var yy = GetBiaoTextBox(ae);
-                if (yy != null && cnt != 0)
+                Border cellBorder = biaoControls["bBiao" + x + "_" + 4] as Border;
+                var avgBox = GetBiaoTextBox(cellBorder);
+                if (avgBox != null && cnt != 0)
                 {
-                    yy.Text = (avgVal / cnt).ToString();
+                    avgBox.Text = (avgVal / cnt).ToString();
                 }
             }
         }
@@ -710,11 +710,11 @@ namespace DaltaRen
                 {
                     double jdzv = StringHelper.toDouble(jdz.Text, bit);
 
-                    Border ae = biaoControls["bJian" + x + "_" + 4] as Border;
-                    var xx = GetBiaoTextBox(ae);
-                    if (xx != null)
+                    Border cellBorder = biaoControls["bJian" + x + "_" + 4] as Border;
+                    var avgBox = GetBiaoTextBox(cellBorder);
+                    if (avgBox != null)
                     {
-                        double pjz = StringHelper.toDouble(xx.Text, -1);
+                        double pjz = StringHelper.toDouble(avgBox.Text, -1);
                         string res = "0";
                         if (pjz == 0)
                         {
@@ -725,11 +725,11 @@ namespace DaltaRen
                             res = StringHelper.toStringByDouble((jdzv - pjz) / pjz * 100, bit);
                         }
 
-                        ae = biaoControls["bJian" + x + "_" + 5] as Border;
-                        TextBox szw = GetBiaoTextBox(ae);
-                        if (szw != null)
+                        cellBorder = biaoControls["bJian" + x + "_" + 5] as Border;
+                        TextBox resultBox = GetBiaoTextBox(cellBorder);
+                        if (resultBox != null)
                         {
-                            szw.Text = res + "%";
+                            resultBox.Text = res + "%";
                         }
                     }
                 }
@@ -767,11 +767,11 @@ namespace DaltaRen
                 for (int i = 1; i <= 3; i++)
                 {
                     Border b = biaoControls["bJian" + x + "_" + i] as Border;
-                    TextBox xt = GetBiaoTextBox(b);
-                    if (xt != null && xt.Text.ToString() != "")
+                    TextBox cellBox = GetBiaoTextBox(b);
+                    if (cellBox != null && cellBox.Text.ToString() != "")
                     {
                         m++;
-                        double v = StringHelper.toDouble(xt.Text, -1);
+                        double v = StringHelper.toDouble(cellBox.Text, -1);
                         if (i == 1)
                         {
                             max = v;
@@ -794,19 +794,19 @@ namespace DaltaRen
                 if (m <= 1)
                 {
                     Border b = biaoControls["bJian" + x + "_" + 6] as Border;
-                    TextBox xt = GetBiaoTextBox(b);
-                    if (xt != null)
+                    TextBox cellBox = GetBiaoTextBox(b);
+                    if (cellBox != null)
                     {
-                        xt.Text = "0" + "%";
+                        cellBox.Text = "0" + "%";
                     }
                 }
                 else
                 {
-                    Border ae = biaoControls["bJian" + x + "_" + 4] as Border;
-                    var xx = GetBiaoTextBox(ae);
-                    if (xx != null)
+                    Border cellBorder = biaoControls["bJian" + x + "_" + 4] as Border;
+                    var avgBox = GetBiaoTextBox(cellBorder);
+                    if (avgBox != null)
                     {
-                        double pjz = StringHelper.toDouble(xx.Text, bit);
+                        double pjz = StringHelper.toDouble(avgBox.Text, bit);
                         double res = 0.0;
                         if (pjz == 0)
                         {
@@ -817,11 +817,11 @@ namespace DaltaRen
                             res = StringHelper.toDouble((max - min) / pjz * 100, bit);
                         }
 
-                        ae = biaoControls["bJian" + x + "_" + 6] as Border;
-                        TextBox szw = GetBiaoTextBox(ae);
-                        if (szw != null)
+                        cellBorder = biaoControls["bJian" + x + "_" + 6] as Border;
+                        TextBox resultBox = GetBiaoTextBox(cellBorder);
+                        if (resultBox != null)
                         {
-                            szw.Text = res + "%";
+                            resultBox.Text = res + "%";
                         }
                     }
                 }
@@ -849,23 +849,23 @@ namespace DaltaRen
                 for (int i = 1; i <= 3; i++)
                 {
                     Border b = biaoControls["bJian" + x + "_" + i] as Border;
-                    TextBox xt = GetBiaoTextBox(b);
-                    if (xt != null && xt.Text.ToString() != "")
+                    TextBox cellBox = GetBiaoTextBox(b);
+                    if (cellBox != null && cellBox.Text.ToString() != "")
                     {
-                        if (xt.Text.ToString().Split('.').Length > 1)
+                        if (cellBox.Text.ToString().Split('.').Length > 1)
                         {
-                            bit = xt.Text.ToString().Split('.')[1].Length;
+                            bit = cellBox.Text.ToString().Split('.')[1].Length;
                         }
-                        allVal += StringHelper.toDouble(xt.Text, -1);
+                        allVal += StringHelper.toDouble(cellBox.Text, -1);
                         cnt++;
                     }
                 }
 
-                Border ae = biaoControls["bJian" + x + "_" + 4] as Border;
-                var yy = GetBiaoTextBox(ae);
-                if (yy != null)
+                Border cellBorder = biaoControls["bJian" + x + "_" + 4] as Border;
+                var avgBox = GetBiaoTextBox(cellBorder);
+                if (avgBox != null)
                 {
-                    yy.Text = StringHelper.toStringByDouble(allVal / cnt, bit);
+                    avgBox.Text = StringHelper.toStringByDouble(allVal / cnt, bit);
                 }
             }
         }
@@ -2485,28 +2485,28 @@ namespace DaltaRen
                 for (int i = 1; i <= 6; i++)
                 {
                     var b = UIHelper.FindChild<Border>(normalRecord, "bJian" + j + "_" + i);
-                    TextBox xt = b.Child as TextBox;
+                    TextBox cellBox = b.Child as TextBox;
                     if (i == 1)
                     {
-                        jd.YQSZ1 = xt.Text;
+                        jd.YQSZ1 = cellBox.Text;
                     }
                     else if (i == 2)
                     {
-                        jd.YQSZ2 = xt.Text;
+                        jd.YQSZ2 = cellBox.Text;
                     } else if (i == 3)
                     {
-                        jd.YQSZ3 = xt.Text;
+                        jd.YQSZ3 = cellBox.Text;
                     } else if (i == 4)
                     {
-                        jd.JPZ = xt.Text;
+                        jd.JPZ = cellBox.Text;
                     }
                     else if (i == 5)
                     {
-                        jd.XDWC = xt.Text;
+                        jd.XDWC = cellBox.Text;
                     }
                     else if (i == 6)
                     {
-                        jd.CFXWC = xt.Text;
+                        jd.CFXWC = cellBox.Text;
                     }
                 }
                 jds.Add(jd);
@@ -2538,17 +2538,17 @@ namespace DaltaRen
                 var bdXz = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + i);
                 dd.BDD = bdXz.Text.ToString();
                 var b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + i + "_1");
-                TextBox xt = b.Child as TextBox;
-                dd.YQSZ1 = xt.Text;
+                TextBox cellBox = b.Child as TextBox;
+                dd.YQSZ1 = cellBox.Text;
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + i + "_2");
-                xt = b.Child as TextBox;
-                dd.YQSZ2 = xt.Text;
+                cellBox = b.Child as TextBox;
+                dd.YQSZ2 = cellBox.Text;
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + i + "_3");
-                xt = b.Child as TextBox;
-                dd.YQSZ3 = xt.Text;
+                cellBox = b.Child as TextBox;
+                dd.YQSZ3 = cellBox.Text;
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + i + "_4");
-                xt = b.Child as TextBox;
-                dd.JPZ = xt.Text;
+                cellBox = b.Child as TextBox;
+                dd.JPZ = cellBox.Text;
                 ds.Add(dd);
             }
 
@@ -2899,17 +2899,17 @@ namespace DaltaRen
                         bdXz.Text = ds[i].BDD;
                     }
                     var b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1) + "_" + 1);
-                    TextBox xt = b.Child as TextBox;
-                    xt.Text = ds[i].YQSZ1;
+                    TextBox cellBox = b.Child as TextBox;
+                    cellBox.Text = ds[i].YQSZ1;
                     b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1) + "_" + 2);
-                    xt = b.Child as TextBox;
-                    xt.Text = ds[i].YQSZ2;
+                    cellBox = b.Child as TextBox;
+                    cellBox.Text = ds[i].YQSZ2;
                     b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1) + "_" + 3);
-                    xt = b.Child as TextBox;
-                    xt.Text = ds[i].YQSZ3;
+                    cellBox = b.Child as TextBox;
+                    cellBox.Text = ds[i].YQSZ3;
                     b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1) + "_" + 4);
-                    xt = b.Child as TextBox;
-                    xt.Text = ds[i].JPZ;
+                    cellBox = b.Child as TextBox;
+                    cellBox.Text = ds[i].JPZ;
                 }
                 isImport = true;
             }
@@ -2966,17 +2966,17 @@ namespace DaltaRen
                     bdXz.Text = "";
                 }
                 var b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1) + "_" + 1);
-                TextBox xt = b.Child as TextBox;
-                xt.Text = "";
+                TextBox cellBox = b.Child as TextBox;
+                cellBox.Text = "";
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1) + "_" + 2);
-                xt = b.Child as TextBox;
-                xt.Text = "";
+                cellBox = b.Child as TextBox;
+                cellBox.Text = "";
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1) + "_" + 3);
-                xt = b.Child as TextBox;
-                xt.Text = "";
+                cellBox = b.Child as TextBox;
+                cellBox.Text = "";
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1) + "_" + 4);
-                xt = b.Child as TextBox;
-                xt.Text = "";
+                cellBox = b.Child as TextBox;
+                cellBox.Text = "";
             }
 
             for (int i = 0; i < ds.Count; i++)
@@ -2987,8 +2987,8 @@ namespace DaltaRen
                     bdXz.Text = StringHelper.toStringByDouble(StringHelper.toDouble(ds[i].BDD, 2), -1);
                 }
                 var b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1) + "_" + 4);
-                TextBox xt = b.Child as TextBox;
-                xt.Text = StringHelper.toStringByDouble(StringHelper.toDouble((ds[i].B*Convert.ToDecimal(DeviceHelper.getDeviceRatio())), DeviceHelper.getDeviceDataBit()), DeviceHelper.getDeviceDataBit());
+                TextBox cellBox = b.Child as TextBox;
+                cellBox.Text = StringHelper.toStringByDouble(StringHelper.toDouble((ds[i].B*Convert.ToDecimal(DeviceHelper.getDeviceRatio())), DeviceHelper.getDeviceDataBit()), DeviceHelper.getDeviceDataBit());
             }
         }
 
