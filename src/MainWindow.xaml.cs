@@ -1759,17 +1759,17 @@ namespace DaltaRen
                     int cnt = buffered.Count(f => f == '\n');
                     if (cnt == 1)
                     {
-                        string d = buffered.Replace("\n", string.Empty);
-                       BluetoothLeService_receiveDataEvent(d);
+                        string line = buffered.Replace("\n", string.Empty);
+                       BluetoothLeService_receiveDataEvent(line);
                     }
                     else
                     {
-                        string[] vs = buffered.Split('\n');
-                        foreach (string ve in vs)
+                        string[] lines = buffered.Split('\n');
+                        foreach (string line in lines)
                         {
-                            if (!ve.Equals(string.Empty))
+                            if (!line.Equals(string.Empty))
                             {
-                               BluetoothLeService_receiveDataEvent(ve);
+                               BluetoothLeService_receiveDataEvent(line);
                             }
                         }
                     }
@@ -1801,11 +1801,11 @@ namespace DaltaRen
                 preFreshTime = ctime;
                 if (chartBuf.Count > 1)
                 {
-                    long cnt = (chartBuf[chartBuf.Count-1].DateTime - chartBuf[0].DateTime).Ticks;
-                    long pre = cnt / (chartBuf.Count-1);
+                    long spanTicks = (chartBuf[chartBuf.Count-1].DateTime - chartBuf[0].DateTime).Ticks;
+                    long stepTicks = spanTicks / (chartBuf.Count-1);
                     for (int i = 0; i < chartBuf.Count; i++)
                     {
-                        chartBuf[i].DateTime = chartBuf[0].DateTime.AddTicks(pre * i);
+                        chartBuf[i].DateTime = chartBuf[0].DateTime.AddTicks(stepTicks * i);
                     }
                 }
                 Chart.addRangeData(0, chartBuf, true, true);
@@ -1820,11 +1820,11 @@ namespace DaltaRen
         /// </summary>
         private float HexStrToFloat(string hexStr)
         {
-            byte[] bs = Enumerable.Range(0, hexStr.Length)
+            byte[] bytes = Enumerable.Range(0, hexStr.Length)
                     .Where(x => x % 2 == 0)
                     .Select(x => Convert.ToByte(hexStr.Substring(x, 2), 16))
                     .ToArray();
-            return BitConverter.ToSingle(bs, 0);
+            return BitConverter.ToSingle(bytes, 0);
         }
         private void showVal(string realval,string maxval,string angelval)
         {
@@ -1849,14 +1849,14 @@ namespace DaltaRen
             int resType = deviceControlHelper.GetDeviceCMDType(data);
             if (resType == DeviceCMDType.GET_SEN)
             {
-                SenorMDL s = SenorMDLGenerator.GenerateMaxSensor(data);
-                if (s != null && selectSenor != null && s.Id == selectSenor.Id)
+                SenorMDL senor = SenorMDLGenerator.GenerateMaxSensor(data);
+                if (senor != null && selectSenor != null && senor.Id == selectSenor.Id)
                 {
-                    ChooseSenor(s);
+                    ChooseSenor(senor);
                 }
-                if (s != null)
+                if (senor != null)
                 {
-                    senors.Add(s);
+                    senors.Add(senor);
                 }
             }
             else if (resType == DeviceCMDType.GET_SEN_RAT)
@@ -1869,8 +1869,8 @@ namespace DaltaRen
             }
             else if (resType == DeviceCMDType.ACK_SEN_BAS_SAV)
             {
-                bool b = deviceControlHelper.GetBoolData(data);
-                if (b)
+                bool saved = deviceControlHelper.GetBoolData(data);
+                if (saved)
                 {
                     deviceControlHelper.StopCalMessage();
                     showMsg("传感器保存成功");
@@ -1880,16 +1880,16 @@ namespace DaltaRen
             }
             else if (resType == DeviceCMDType.HIGH_SPEED_DATA)
             {
-                string data1 = deviceControlHelper.GetValDataString(data);
+                string payload = deviceControlHelper.GetValDataString(data);
                 // An 18-character payload holds a signed 9-character real value, then an
                 // 8-character peak. The peak takes the sign character of the real value.
-                if (data1.Length == 18)
+                if (payload.Length == 18)
                 {
-                    string v1 = data1.Substring(0, 9);
-                    string v2 = data1.Substring(9, 8);
-                    v2 = data1.Substring(0, 1) + v2;
-                    realDeviceVal = StringHelper.toDouble(v1, senorXSW);
-                    maxDeviceVal = StringHelper.toDouble(v2, senorXSW);
+                    string realText = payload.Substring(0, 9);
+                    string peakText = payload.Substring(9, 8);
+                    peakText = payload.Substring(0, 1) + peakText;
+                    realDeviceVal = StringHelper.toDouble(realText, senorXSW);
+                    maxDeviceVal = StringHelper.toDouble(peakText, senorXSW);
                     showVal(GetUnitVal(realDeviceVal), GetUnitVal(maxDeviceVal), "");
                 }
             }
@@ -1906,25 +1906,25 @@ namespace DaltaRen
             }
             else if (resType == DeviceCMDType.CAL_MEAS2)
             {
-                string data1 = deviceControlHelper.GetValDataString(data);
-                string[] vs = data1.Split('+');
+                string payload = deviceControlHelper.GetValDataString(data);
+                string[] fields = payload.Split('+');
                 // A '+'-separated payload: index 0 is the real value, 1 the peak, 3 the angle.
                 // Fewer than four fields are ignored.
-                if (vs.Length > 3)
+                if (fields.Length > 3)
                 {
-                    realDeviceVal = StringHelper.toDouble(vs[0], senorXSW);
-                    maxDeviceVal = StringHelper.toDouble(vs[1], senorXSW);
-                    showVal(GetUnitVal(realDeviceVal), GetUnitVal(maxDeviceVal), vs[3]);
+                    realDeviceVal = StringHelper.toDouble(fields[0], senorXSW);
+                    maxDeviceVal = StringHelper.toDouble(fields[1], senorXSW);
+                    showVal(GetUnitVal(realDeviceVal), GetUnitVal(maxDeviceVal), fields[3]);
                 }
             }
             else if (resType == DeviceCMDType.STD_MEAS)
             {
-                double hexD = deviceControlHelper.GetValData(data);
-                realAdVal = hexD;
+                double adVal = deviceControlHelper.GetValData(data);
+                realAdVal = adVal;
 
                 // In calibration mode the displayed value is the AD distance from the last zero,
                 // always positive.
-                realDeviceVal = hexD - zeroAD;
+                realDeviceVal = adVal - zeroAD;
 
                 realDeviceVal = Math.Abs(realDeviceVal);
 
@@ -1964,8 +1964,8 @@ namespace DaltaRen
             }
             else if (resType == DeviceCMDType.ACK_SEN_CFG_SAV)
             {
-                bool b = deviceControlHelper.GetBoolData(data);
-                if (b)
+                bool saved = deviceControlHelper.GetBoolData(data);
+                if (saved)
                 {
                     deviceControlHelper.StopCalMessage();
                     showMsg("ACK_SEN_CFG_SAV:保存成功");
@@ -1975,8 +1975,8 @@ namespace DaltaRen
             }
             else if (resType == DeviceCMDType.SAV_SEN_BASE)
             {
-                bool b = deviceControlHelper.GetBoolData(data);
-                if (b)
+                bool saved = deviceControlHelper.GetBoolData(data);
+                if (saved)
                 {
                     deviceControlHelper.StopCalMessage();
                     showMsg("传感器保存成功");
