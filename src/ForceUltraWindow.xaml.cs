@@ -1259,14 +1259,12 @@ namespace DaltaRen
                 // 1 of the next reading column. After the bottom of column 3 it stays on the same
                 // cell.
                 if (row < currPoint+1){
-                    Border b = biaoControls["bBiao" + (row + 1).ToString() + "_" + col.ToString()] as Border;
-                    return b;
+                    return biaoControls["bBiao" + (row + 1).ToString() + "_" + col.ToString()] as Border;
                 }else{
                     if (col >= 3) { 
                         return border;
                     }
-                    Border b2 = biaoControls["bBiao" + (1).ToString() + "_" + (col + 1).ToString()] as Border;
-                    return b2;
+                    return biaoControls["bBiao" + (1).ToString() + "_" + (col + 1).ToString()] as Border;
                 } 
             }else{
                 return null;
@@ -1331,7 +1329,6 @@ namespace DaltaRen
              string[] parts = cellName.Split('_');
              if (parts.Length == 2){
                    int row = StringHelper.toInt(parts[0]);
-                   int h = StringHelper.toInt(parts[1]);
                    decimal sum;
                    sum = new decimal();
                    int count=0;

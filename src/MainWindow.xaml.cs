@@ -655,7 +655,6 @@ namespace DaltaRen
             if (vals.Length == 2)
             {
                 int x = StringHelper.toInt(vals[0]);
-                int y = StringHelper.toInt(vals[1]);
 
                 Decimal avgVal = new Decimal();
                 int cnt = 0;
@@ -703,7 +702,6 @@ namespace DaltaRen
             if (vals.Length == 2)
             {
                 int x = StringHelper.toInt(vals[0]);
-                int y = StringHelper.toInt(vals[1]);
 
                 TextBox jdz = UIHelper.FindChild<TextBox>(normalRecord, "tbBiaoJD" + x);
                 if (jdz != null)
@@ -759,10 +757,8 @@ namespace DaltaRen
             if (vals.Length == 2)
             {
                 int x = StringHelper.toInt(vals[0]);
-                int y = StringHelper.toInt(vals[1]);
                 double max = 0;
                 double min = 0;
-                double val1 = 0;
                 int m = 0;
                 for (int i = 1; i <= 3; i++)
                 {
@@ -842,7 +838,6 @@ namespace DaltaRen
             if (vals.Length == 2)
             {
                 int x = StringHelper.toInt(vals[0]);
-                int y = StringHelper.toInt(vals[1]);
                 double allVal = 0.0;
                 int cnt = 0;
 
@@ -886,13 +881,11 @@ namespace DaltaRen
 
                 if (x < currPoint + 1)
                 {
-                    Border b = biaoControls["bBiao" + (x + 1) + "_" + y] as Border;
-                    return b;
+                    return biaoControls["bBiao" + (x + 1) + "_" + y] as Border;
                 }
                 else if (y < 3)
                 {
-                    Border b = biaoControls["bBiao" + 1 + "_" + (y + 1)] as Border;
-                    return b;
+                    return biaoControls["bBiao" + 1 + "_" + (y + 1)] as Border;
                 }
                 else
                 {
@@ -929,16 +922,14 @@ namespace DaltaRen
                     if (di == null)
                         return null;
 
-                    Border b = biaoControls["bJian" + (1) + "_" + (y + 1)] as Border;
-                    return b;
+                    return biaoControls["bJian" + (1) + "_" + (y + 1)] as Border;
                 }
 
                 di = UIHelper.FindChild<TextBox>(normalRecord, "tbBiaoJD" + (x + 1));
                 if (di == null)
                     return null;
 
-                Border ba = biaoControls["bJian" + (x + 1) + "_" + y] as Border;
-                return ba;
+                return biaoControls["bJian" + (x + 1) + "_" + y] as Border;
             }
             return null;
         }
@@ -970,8 +961,6 @@ namespace DaltaRen
             senorDataList.Clear();
             for (int i = 1; i <= 11; i++)
             {
-                List<string> oneLineList = new List<string>();
-
                 var xz = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + i);
                 if (xz == null || xz.Text == "")
                 {
@@ -1895,8 +1884,7 @@ namespace DaltaRen
             }
             else if (resType == DeviceCMDType.CAL_MEAS)
             {
-                double d = deviceControlHelper.GetValData(data);
-                realDeviceVal = d;
+                realDeviceVal = deviceControlHelper.GetValData(data);
                 // The peak keeps whichever of the old peak and the new reading has the larger
                 // magnitude, and it is stored as an absolute value.
                 maxDeviceVal = Math.Abs(maxDeviceVal) >= Math.Abs(realDeviceVal) ? maxDeviceVal : realDeviceVal;
@@ -2166,14 +2154,13 @@ namespace DaltaRen
         private async void bSetZeroAngelEvent(object sender, MouseButtonEventArgs e)
         {
             bool status = await deviceControlHelper.SetZeroAngelCMD();
-            bool t = status;
             // The result is applied on the UI thread after a 100 ms pause on a worker thread.
             Thread sub = new Thread(() =>
             {
                 Thread.Sleep(100);
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    if (t)
+                    if (status)
                     {
                         lbAngelVal.Content = "---";
                     }
@@ -2186,13 +2173,12 @@ namespace DaltaRen
         private async void bSetZeroEvent(object sender, MouseButtonEventArgs e)
         {
             bool status = await deviceControlHelper.SetZeroCMD();
-            bool t = status;
             Thread sub = new Thread(() =>
             {
                 Thread.Sleep(100);
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    if (t)
+                    if (status)
                     {
                         // The AD reading at the moment of zeroing becomes the new zero, and the
                         // peak is reset.
