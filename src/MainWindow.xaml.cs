@@ -664,7 +664,7 @@ namespace DaltaRen
                     Border b = biaoControls["bBiao" + x + "_" + i] as Border;
                     TextBox cellBox = GetBiaoTextBox(b);
                     decimal cellVal;
-                    if (cellBox != null && cellBox.Text.ToString() != "" && decimal.TryParse(cellBox.Text, out cellVal))
+                    if (cellBox != null && cellBox.Text != "" && decimal.TryParse(cellBox.Text, out cellVal))
                     {
                         avgVal += cellVal;
                         cnt++;
@@ -764,7 +764,7 @@ namespace DaltaRen
                 {
                     Border b = biaoControls["bJian" + x + "_" + i] as Border;
                     TextBox cellBox = GetBiaoTextBox(b);
-                    if (cellBox != null && cellBox.Text.ToString() != "")
+                    if (cellBox != null && cellBox.Text != "")
                     {
                         m++;
                         double v = StringHelper.toDouble(cellBox.Text, -1);
@@ -845,11 +845,11 @@ namespace DaltaRen
                 {
                     Border b = biaoControls["bJian" + x + "_" + i] as Border;
                     TextBox cellBox = GetBiaoTextBox(b);
-                    if (cellBox != null && cellBox.Text.ToString() != "")
+                    if (cellBox != null && cellBox.Text != "")
                     {
-                        if (cellBox.Text.ToString().Split('.').Length > 1)
+                        if (cellBox.Text.Split('.').Length > 1)
                         {
-                            bit = cellBox.Text.ToString().Split('.')[1].Length;
+                            bit = cellBox.Text.Split('.')[1].Length;
                         }
                         allVal += StringHelper.toDouble(cellBox.Text, -1);
                         cnt++;
