@@ -281,13 +281,13 @@ namespace DaltaRen
                         {
                             // When several lines arrived together, each non-empty line is handled
                             // as its own frame.
-                            string[] tmpList = buffered.Split('\n');
-                            foreach (var s in tmpList)
+                            string[] lines = buffered.Split('\n');
+                            foreach (var line in lines)
                             {
-                                if (!s.Equals(string.Empty))
+                                if (!line.Equals(string.Empty))
                                 {
-                                    if (!s.StartsWith("10:")) StringHelper.TraceLine("Comm data:" + s, true);
-                                    HandleReceiveData(s);
+                                    if (!line.StartsWith("10:")) StringHelper.TraceLine("Comm data:" + line, true);
+                                    HandleReceiveData(line);
                                 }
                             }
                         }
@@ -305,25 +305,25 @@ namespace DaltaRen
         /// string, which then has the checksum appended.
         /// </summary>
         private int calCRC(string data,bool isRemoveCrcStr){
-                int i, cnt1, iv, cp;
-				cnt1 = 0;
+                int i, plusCount, plusTotal, sum;
+				plusCount = 0;
                 for (i = 0; i < data.Length; i++){ 
 					if (data[i] == '+'){
-						cnt1++;
+						plusCount++;
                     }
                 }
-                iv = cnt1;
-                cnt1 = 0;
-				cp = 0;
+                plusTotal = plusCount;
+                plusCount = 0;
+				sum = 0;
 				for (i = 0; i < data.Length; i++){
-					if (data[i] == '+')	cnt1++;
-					cp += (byte)(data[i]);
-					// iv holds the total number of '+' characters, so this break fires on the last
+					if (data[i] == '+')	plusCount++;
+					sum += (byte)(data[i]);
+					// plusTotal holds the total number of '+' characters, so this break fires on the last
 					// '+' and leaves the checksum digits out of the sum.
-					if (cnt1 == iv && isRemoveCrcStr)	break;
+					if (plusCount == plusTotal && isRemoveCrcStr)	break;
 				}
 
-                return cp;
+                return sum;
         }
 
         /// <summary>
@@ -338,8 +338,8 @@ namespace DaltaRen
                 // The field after the last '+' is the checksum. It must equal the byte sum of
                 // everything up to and including that '+'.
                 int crc = StringHelper.toInt(datas[datas.Length - 1]);
-                int mcrc = calCRC(str, true);
-                if (crc == mcrc)
+                int computedCrc = calCRC(str, true);
+                if (crc == computedCrc)
                 {
                     if (parseStr[0] == "10")
                     {
@@ -384,18 +384,18 @@ namespace DaltaRen
                             // selected is ignored. This stops a late reply from overwriting the
                             // fields after the user has switched channel.
                             if (cbSettingChannel.SelectedIndex + 1 != chIndex) return;
-                            int sf = StringHelper.toInt(datas[1]);
+                            int speedCode = StringHelper.toInt(datas[1]);
                             // The device reports the speed code, not the list index, so the code
                             // is looked up in speedVal. An unknown code leaves the current
                             // selection unchanged.
                             for (int i2 = 0; i2 < speedVal.Length; i2++){
-                                if (sf == speedVal[i2]){
+                                if (speedCode == speedVal[i2]){
                                     cbSpeedSel.SelectedIndex = i2;
                                     break;
                                 }
                             }
-                            int fl = StringHelper.toInt(datas[2]);
-                            cbFilterSel.SelectedIndex = fl;
+                            int filterIndex = StringHelper.toInt(datas[2]);
+                            cbFilterSel.SelectedIndex = filterIndex;
                             tbFilter1.Text = datas[3];
                             tbFilter2.Text = datas[4];
                             tbFilter3.Text = datas[5];
@@ -412,20 +412,20 @@ namespace DaltaRen
                             if (i * 2 + 2 >= datas.Length){
                                 break;
                             }
-                            int lc = StringHelper.toInt(datas[i * 2 + 1]);
-                            double bzz = StringHelper.toDouble(datas[i * 2 + 2]);
-                            if (lc == 0){
+                            int rawCount = StringHelper.toInt(datas[i * 2 + 1]);
+                            double ratio = StringHelper.toDouble(datas[i * 2 + 2]);
+                            if (rawCount == 0){
                                 break;
                             }
                             Border b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1).ToString() + "_" + (1).ToString()) as Border;
                             if (b != null){
-                                TextBox ttt = GetBiaoTextBox(b) as TextBox;
-                                ttt.Text = StringHelper.toStringByDouble(lc * DevRatio, 6);
+                                TextBox cellBox = GetBiaoTextBox(b);
+                                cellBox.Text = StringHelper.toStringByDouble(rawCount * DevRatio, 6);
                             }
 
                             TextBox tb = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + (i + 1).ToString()) as TextBox;
                             if (tb != null){
-                                tb.Text = StringHelper.toStringByDouble(bzz * lc * DevRatio,6);
+                                tb.Text = StringHelper.toStringByDouble(ratio * rawCount * DevRatio,6);
                             }
                         }
                     }else if (parseStr[0] == "100"){
@@ -506,8 +506,8 @@ namespace DaltaRen
                 return;
             }
 
-            SerialMDL s = seriesList.SelectedItem as SerialMDL;
-            if (s != null)
+            SerialMDL serial = seriesList.SelectedItem as SerialMDL;
+            if (serial != null)
             {
                 for(int i = 0; i < 12; i++)
                 {
@@ -516,9 +516,9 @@ namespace DaltaRen
                     MaxVals[i]  = Double.MinValue;
                 }
                 // The baud rate is always 115200, whatever the port entry held before.
-                s.Baud = "115200";
+                serial.Baud = "115200";
                 // The connection string is "port:baud", as the serial service expects.
-                var connectStatu = await serialService.Connect(s.Port + ":" + s.Baud);
+                var connectStatu = await serialService.Connect(serial.Port + ":" + serial.Baud);
                 if (connectStatu)
                 {
                     SerialConBtn.Content = "断开";
@@ -607,7 +607,7 @@ namespace DaltaRen
                         }
                         // biaoControls is keyed by the cell name. getNextBiaoBorder and
                         // setBiaoAverageVal look cells up here by "bBiao{row}_{col}".
-                        biaoControls.Add("bBiao" + j.ToString() + "_" + i.ToString(), b as FrameworkElement);
+                        biaoControls.Add("bBiao" + j.ToString() + "_" + i.ToString(), b);
                     }
                 }
             }
@@ -890,11 +890,11 @@ namespace DaltaRen
             senorDW[index] = sheetINSpection.GetRow(3).GetCell(1).ToString();
             senorXSW[index] = StringHelper.toInt(sheetINSpection.GetRow(3).GetCell(4).ToString());
 
-            ComboBox tbUnits = GetChannelUnitCombo(index);
-            if (tbUnits != null)
+            ComboBox unitCombo = GetChannelUnitCombo(index);
+            if (unitCombo != null)
             {
-                tbUnits.ItemsSource = new ObservableCollection<string>(UnitHelper.getUnitsFromUnit(senorDW[index]));
-                tbUnits.SelectedValue = senorDW[index];
+                unitCombo.ItemsSource = new ObservableCollection<string>(UnitHelper.getUnitsFromUnit(senorDW[index]));
+                unitCombo.SelectedValue = senorDW[index];
             }
             
             unitState[index] = UnitHelper.getUnitState(senorDW[index]);
@@ -910,36 +910,36 @@ namespace DaltaRen
                 if (defaultZLJSD == 0) defaultZLJSD = 9.80;
             }
             JianBDData[index].Clear();
-            double maxWC = 0;
+            double breakpoint = 0;
             for (int i = 0; i < 11; i++){ 
-                string a = sheetINSpection.GetRow(i+6)?.GetCell(0)?.ToString() ?? "";
-                string b = sheetINSpection.GetRow(i + 6)?.GetCell(4)?.ToString() ?? "";
+                string standardText = sheetINSpection.GetRow(i+6)?.GetCell(0)?.ToString() ?? "";
+                string averageText = sheetINSpection.GetRow(i + 6)?.GetCell(4)?.ToString() ?? "";
                 // The points end at the first row whose standard or average cell is empty.
-                if (a.Length == 0 || b.Length == 0) {
+                if (standardText.Length == 0 || averageText.Length == 0) {
                     break;
                 }
-                BiaoDingData t =new BiaoDingData();
-                t.A =StringHelper.toDouble(a);
-                t.L =StringHelper.toDouble (b);
+                BiaoDingData point =new BiaoDingData();
+                point.A =StringHelper.toDouble(standardText);
+                point.L =StringHelper.toDouble (averageText);
                 // The first point is the origin of the curve, with K and B both 0.
-                if (i == 0) t.K = 0;
+                if (i == 0) point.K = 0;
                 else {
                     // Raw averages are divided by the manual ratio, which is 1 by default, before
                     // they become breakpoints.
-                    maxWC = t.L/ManSetRatios[index];
-                    double lastwc = JianBDData[index][i - 1].L /ManSetRatios[index];
+                    breakpoint = point.L/ManSetRatios[index];
+                    double prevBreakpoint = JianBDData[index][i - 1].L /ManSetRatios[index];
                     // The slope is the force step over the raw step. For example, A 0→100 over raw
                     // 0→1.0 gives K = 100. Equal consecutive averages divide by zero.
-                    t.K = (t.A - JianBDData[index][i - 1].A) / (maxWC - lastwc);
-                    t.B = maxWC ;
+                    point.K = (point.A - JianBDData[index][i - 1].A) / (breakpoint - prevBreakpoint);
+                    point.B = breakpoint ;
                 }
-                JianBDData[index].Add(t);
+                JianBDData[index].Add(point);
             }
 
-            if(maxWC>0){
+            if(breakpoint>0){
                 // The nominal maximum is 1.2 × the last raw breakpoint. It stays unchanged if only
                 // one point was read.
-                defaultMaxVal[index] = maxWC*1.2;
+                defaultMaxVal[index] = breakpoint*1.2;
             }
 
             return true;
@@ -1019,7 +1019,7 @@ namespace DaltaRen
         {
             RadioButton radioButton = sender as RadioButton;
 
-            if ("normalButton".Equals(radioButton.Name.ToString()))
+            if ("normalButton".Equals(radioButton.Name))
             {
                 if(isBiao){
                     MessageBoxResult msgResult= MessageBox.Show("系统正在标定状态,是否退出标定", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question);
@@ -1035,7 +1035,7 @@ namespace DaltaRen
                 }
             }
 
-            if ("curveButton".Equals(radioButton.Name.ToString()))
+            if ("curveButton".Equals(radioButton.Name))
             {
                 if(isBiao){
                     MessageBoxResult msgResult= MessageBox.Show("系统正在标定状态,是否退出标定", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question);
@@ -1049,7 +1049,7 @@ namespace DaltaRen
                 }
             }
 
-            if ("labelButton".Equals(radioButton.Name.ToString()))
+            if ("labelButton".Equals(radioButton.Name))
             {
                 if(isJian){
                     MessageBoxResult msgResult= MessageBox.Show("系统正在检定状态,是否退出检定", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question);
@@ -1065,7 +1065,7 @@ namespace DaltaRen
                 }
             }
 
-            if ("settingButton".Equals(radioButton.Name.ToString()))
+            if ("settingButton".Equals(radioButton.Name))
             {
                 if(isJian){
                     MessageBoxResult msgResult= MessageBox.Show("系统正在检定状态,是否退出检定", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question);
@@ -1085,7 +1085,7 @@ namespace DaltaRen
         {
             RadioButton radioButton = sender as RadioButton;
 
-            if ("normalButton".Equals(radioButton.Name.ToString()))
+            if ("normalButton".Equals(radioButton.Name))
             {
                 normalPanel.Visibility = Visibility.Visible;
                 chartPanel.Visibility = Visibility.Hidden;
@@ -1094,7 +1094,7 @@ namespace DaltaRen
                 formState = 1;
             }
 
-            if ("curveButton".Equals(radioButton.Name.ToString()))
+            if ("curveButton".Equals(radioButton.Name))
             {
                 normalPanel.Visibility = Visibility.Hidden;
                 chartPanel.Visibility = Visibility.Visible;
@@ -1102,7 +1102,7 @@ namespace DaltaRen
             }
 
 
-            if ("labelButton".Equals(radioButton.Name.ToString()))
+            if ("labelButton".Equals(radioButton.Name))
             {
                 // Checking this button only opens the password overlay. The screen itself switches
                 // in PasswordOkEvent.
@@ -1111,7 +1111,7 @@ namespace DaltaRen
                 txtPassword.Password = "";
             }
 
-            if ("settingButton".Equals(radioButton.Name.ToString()))
+            if ("settingButton".Equals(radioButton.Name))
             {
                 normalPanel.Visibility = Visibility.Visible;
                 spLMD.Visibility = Visibility.Visible;
@@ -1186,9 +1186,9 @@ namespace DaltaRen
             Border border = sender as Border;
             border.Background = (Brush)new BrushConverter().ConvertFromString("#3F53F3");
         }
-		private string GetUnitVal(double vv,int chIndex)
+		private string GetUnitVal(double value,int chIndex)
         {
-            return UnitHelper.GetUnitVal(senorXSW[chIndex], senorDW[chIndex],unitState[chIndex], defaultZLJSD, vv);
+            return UnitHelper.GetUnitVal(senorXSW[chIndex], senorDW[chIndex],unitState[chIndex], defaultZLJSD, value);
         }
 		private void bSetBiaoZeroEvent(object sender, MouseButtonEventArgs e)
         {
@@ -1249,24 +1249,22 @@ namespace DaltaRen
 
         private Border getNextBiaoBorder(Border border){
 
-            string nbm = border.Name;
-            nbm = nbm.Replace("bBiao", "");
-            string[] btttt = nbm.Split('_');
-            if(btttt.Length==2){
-                int b8 = StringHelper.toInt(btttt[0]);
-                int x8 = StringHelper.toInt(btttt[1]);
+            string cellName = border.Name;
+            cellName = cellName.Replace("bBiao", "");
+            string[] parts = cellName.Split('_');
+            if(parts.Length==2){
+                int row = StringHelper.toInt(parts[0]);
+                int col = StringHelper.toInt(parts[1]);
                 // Recording walks down the current column until row currPoint+1, then jumps to row
                 // 1 of the next reading column. After the bottom of column 3 it stays on the same
                 // cell.
-                if (b8 < currPoint+1){
-                    Border b = biaoControls["bBiao" + (b8 + 1).ToString() + "_" + x8.ToString()] as Border;
-                    return b;
+                if (row < currPoint+1){
+                    return biaoControls["bBiao" + (row + 1).ToString() + "_" + col.ToString()] as Border;
                 }else{
-                    if (x8 >= 3) { 
+                    if (col >= 3) { 
                         return border;
                     }
-                    Border b2 = biaoControls["bBiao" + (1).ToString() + "_" + (x8 + 1).ToString()] as Border;
-                    return b2;
+                    return biaoControls["bBiao" + (1).ToString() + "_" + (col + 1).ToString()] as Border;
                 } 
             }else{
                 return null;
@@ -1325,40 +1323,39 @@ namespace DaltaRen
         
 
         private void setBiaoAverageVal(Border border){
-              string a = border.Name;
-             a = a.Replace("bBiao", "");
+              string cellName = border.Name;
+             cellName = cellName.Replace("bBiao", "");
              
-             string[] b = a.Split('_');
-             if (b.Length == 2){
-                   int d = StringHelper.toInt(b[0]);
-                   int h = StringHelper.toInt(b[1]);
-                   decimal t;
-                   t = new decimal();
-                   int kNum=0;
+             string[] parts = cellName.Split('_');
+             if (parts.Length == 2){
+                   int row = StringHelper.toInt(parts[0]);
+                   decimal sum;
+                   sum = new decimal();
+                   int count=0;
                    // Only non-empty reading cells count toward the average. For example, 1.0, 1.2
                    // and an empty cell give 1.1. Non-numeric text is skipped like an empty cell.
                    for (int i = 1; i <= 3; i++){
-                       Border n = biaoControls["bBiao" + d.ToString() + "_" + i.ToString()] as Border;
-                       TextBox tb = GetBiaoTextBox(n);
+                       Border cell = biaoControls["bBiao" + row.ToString() + "_" + i.ToString()] as Border;
+                       TextBox tb = GetBiaoTextBox(cell);
                        decimal cellVal;
-                       if (tb != null && tb.Text.ToString() !="" && decimal.TryParse(tb.Text, out cellVal)){
-                           t += cellVal;
-                           kNum += 1;
+                       if (tb != null && tb.Text !="" && decimal.TryParse(tb.Text, out cellVal)){
+                           sum += cellVal;
+                           count += 1;
                        }                       
                    }
-                   Border bd = biaoControls["bBiao" + d.ToString() + "_" + 4.ToString()] as Border;
-                   TextBox tbd = GetBiaoTextBox(bd);
+                   Border avgBorder = biaoControls["bBiao" + row.ToString() + "_" + 4.ToString()] as Border;
+                   TextBox avgBox = GetBiaoTextBox(avgBorder);
                    // When all three readings are empty, the old average is left in place.
-                   if(tbd!=null && kNum!=0){
-                       tbd.Text = StringHelper.toStringByDecimal(t / kNum, 6);
+                   if(avgBox!=null && count!=0){
+                       avgBox.Text = StringHelper.toStringByDecimal(sum / count, 6);
                    }
              }
         }
 
         private void ResetTotalPoint(){
             for (int k = 1; k <= 11; k++){
-                var bbd = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + k.ToString()) as TextBox;
-                    if (bbd == null || bbd.Text.Length == 0){
+                var pointBox = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + k.ToString()) as TextBox;
+                    if (pointBox == null || pointBox.Text.Length == 0){
                         // currPoint becomes two less than the first empty standard row. For
                         // example, rows 1–6 filled gives k = 7 and currPoint = 5, so recording
                         // runs down to row 6. With all 11 rows filled, currPoint is left as it
@@ -1382,8 +1379,8 @@ namespace DaltaRen
                     tb.Text = StringHelper.IsNumeric(lmd)?lmd:"0";
                }
                 setBiaoAverageVal(selectBorder);
-                Border nb=getNextBiaoBorder(selectBorder);
-                if(nb!=null)setBorderSelect(nb);
+                Border nextBorder=getNextBiaoBorder(selectBorder);
+                if(nextBorder!=null)setBorderSelect(nextBorder);
             }
         }
 
@@ -1447,29 +1444,29 @@ namespace DaltaRen
 
             List<BDData> BDDL = new List<BDData>();
             for (int k = 1; k <= 11; k++){
-                BDData t = new BDData();
-                var bbd = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + k.ToString()) as TextBox;
-                t.BDD = bbd.Text;
+                BDData rowData = new BDData();
+                var pointBox = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + k.ToString()) as TextBox;
+                rowData.BDD = pointBox.Text;
 
                 Border b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + k.ToString() + "_1") as Border;
 
-                TextBox bb = b.Child as TextBox;
+                TextBox cellBox = b.Child as TextBox;
 
-                t.YQSZ1 = bb.Text;
+                rowData.YQSZ1 = cellBox.Text;
 
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + k.ToString() + "_2") as Border;
-                bb = b.Child as TextBox;
-                t.YQSZ2 = bb.Text;
+                cellBox = b.Child as TextBox;
+                rowData.YQSZ2 = cellBox.Text;
 
                 b =  UIHelper.FindChild<Border>(tableBiao, "bBiao" + k.ToString() + "_3") as Border;
-                bb = b.Child as TextBox;
-                t.YQSZ3 = bb.Text;
+                cellBox = b.Child as TextBox;
+                rowData.YQSZ3 = cellBox.Text;
 
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + k.ToString() + "_4") as Border;
-                bb = b.Child as TextBox;
-                t.JPZ = bb.Text;
+                cellBox = b.Child as TextBox;
+                rowData.JPZ = cellBox.Text;
 
-                BDDL.Add(t);
+                BDDL.Add(rowData);
             }
             ExportXlsHelper.ExportBiaoData(senorMDL, BDDL, ExportXlsHelper.ForceUltraBiaoTemplateExportPath,true);
         }
@@ -1515,50 +1512,50 @@ namespace DaltaRen
                     rbBiaoMainSenorDW_Nmm.IsChecked = true;
                 }
 
-                string jiewzd = sheetINSpection.GetRow(3).GetCell(4).ToString();
-                if (jiewzd == "1"){
+                string digits = sheetINSpection.GetRow(3).GetCell(4).ToString();
+                if (digits == "1"){
                     rbgSenorXSW_1.IsChecked = true;
-                }else if (jiewzd == "2"){
+                }else if (digits == "2"){
                     rbgSenorXSW_2.IsChecked = true;
-                }else if (jiewzd == "3"){
+                }else if (digits == "3"){
                     rbgSenorXSW_3.IsChecked = true;
                 }
-                else if (jiewzd == "4"){
+                else if (digits == "4"){
                     rbgSenorXSW_4.IsChecked = true;
                 }
                 // Rows 6–16 fill table rows 1–11.
                 for (int i = 6; i < 17; i++){
-                    BDData t = new BDData();
-                    t.BDD = sheetINSpection.GetRow(i)?.GetCell(0)?.ToString() ?? "";
-                    t.YQSZ1 = sheetINSpection.GetRow(i)?.GetCell(1)?.ToString() ?? "";
-                    t.YQSZ2 = sheetINSpection.GetRow(i)?.GetCell(2)?.ToString() ?? "";
-                    t.YQSZ3 = sheetINSpection.GetRow(i)?.GetCell(3)?.ToString() ?? "";
-                    t.JPZ = sheetINSpection.GetRow(i)?.GetCell(4)?.ToString() ?? "";
-                    BDDL.Add(t);
+                    BDData rowData = new BDData();
+                    rowData.BDD = sheetINSpection.GetRow(i)?.GetCell(0)?.ToString() ?? "";
+                    rowData.YQSZ1 = sheetINSpection.GetRow(i)?.GetCell(1)?.ToString() ?? "";
+                    rowData.YQSZ2 = sheetINSpection.GetRow(i)?.GetCell(2)?.ToString() ?? "";
+                    rowData.YQSZ3 = sheetINSpection.GetRow(i)?.GetCell(3)?.ToString() ?? "";
+                    rowData.JPZ = sheetINSpection.GetRow(i)?.GetCell(4)?.ToString() ?? "";
+                    BDDL.Add(rowData);
                 }
                 for (int k = 0; k < BDDL.Count; k++){
-                    int p = k+1;
-                    var bbd = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD"+ p.ToString()) as TextBox;
-                    if(bbd!=null){
-                        bbd.Text = BDDL[k].BDD;
+                    int row = k+1;
+                    var pointBox = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD"+ row.ToString()) as TextBox;
+                    if(pointBox!=null){
+                        pointBox.Text = BDDL[k].BDD;
                     }
 
-                    Border b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (p).ToString() + "_" + 1.ToString()) as Border;
-                    TextBox bb = b.Child as TextBox;
+                    Border b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (row).ToString() + "_" + 1.ToString()) as Border;
+                    TextBox cellBox = b.Child as TextBox;
 
-                    bb.Text = BDDL[k].YQSZ1;
+                    cellBox.Text = BDDL[k].YQSZ1;
 
-                    b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (p).ToString() + "_" + 2.ToString()) as Border;
-                    bb = b.Child as TextBox;
-                    bb.Text = BDDL[k].YQSZ2;
+                    b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (row).ToString() + "_" + 2.ToString()) as Border;
+                    cellBox = b.Child as TextBox;
+                    cellBox.Text = BDDL[k].YQSZ2;
 
-                    b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (p).ToString() + "_" + 3.ToString()) as Border;
-                    bb = b.Child as TextBox;
-                    bb.Text = BDDL[k].YQSZ3;
+                    b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (row).ToString() + "_" + 3.ToString()) as Border;
+                    cellBox = b.Child as TextBox;
+                    cellBox.Text = BDDL[k].YQSZ3;
 
-                    b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (p).ToString() + "_" + 4.ToString()) as Border;
-                    bb = b.Child as TextBox;
-                    bb.Text = BDDL[k].JPZ;
+                    b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (row).ToString() + "_" + 4.ToString()) as Border;
+                    cellBox = b.Child as TextBox;
+                    cellBox.Text = BDDL[k].JPZ;
                 }
             }
         }
@@ -1604,8 +1601,8 @@ namespace DaltaRen
         }
 
         private void ZLXS_lostFocus(object sender, RoutedEventArgs e){
-            TextBox t = (TextBox)sender;
-            if (t.Text == "" || t.Text == "0") MessageBox.Show("重力加速度不能为0或者空");
+            TextBox textBox = (TextBox)sender;
+            if (textBox.Text == "" || textBox.Text == "0") MessageBox.Show("重力加速度不能为0或者空");
         }
 
         private void rbgMainSenorBDDS_Checked(object sender, RoutedEventArgs e)
@@ -1654,33 +1651,33 @@ namespace DaltaRen
             tbMainBiaoBDD11.Text = "";
             
             BDDZList.Clear();
-            double[] ptt=null;
+            double[] fractions=null;
             if (point == 5){
-                ptt = new double[] { 0, 0.2, 0.4, 0.6, 0.8, 1 };
+                fractions = new double[] { 0, 0.2, 0.4, 0.6, 0.8, 1 };
             }else if (point == 8){
-                ptt = new double[] { 0, 0.1, 0.2, 0.3, 0.4, 0.5,0.6, 0.8, 1 };
+                fractions = new double[] { 0, 0.1, 0.2, 0.3, 0.4, 0.5,0.6, 0.8, 1 };
             }else if (point == 10){
-                ptt = new double[] { 0, 0.1, 0.2, 0.3, 0.4, 0.5, 0.6, 0.7, 0.8, 0.9, 1 };
+                fractions = new double[] { 0, 0.1, 0.2, 0.3, 0.4, 0.5, 0.6, 0.7, 0.8, 0.9, 1 };
             }else { 
-                List<double> i2 =new List<double>();
-                i2.Add(0);
+                List<double> fractionList =new List<double>();
+                fractionList.Add(0);
                 // Custom fractions are rounded to two decimals and the last one is forced to 1.
                 // For example, 3 points gives 0, 0.33, 0.66, 1.
-                double avlv = Math.Round(1.0 / point, 2);
+                double step = Math.Round(1.0 / point, 2);
                 for (int i = 1; i <= point; i++){
-                    if (i == point) i2.Add(1);
-                    else i2.Add(avlv * i);
+                    if (i == point) fractionList.Add(1);
+                    else fractionList.Add(step * i);
                 }
-                ptt = i2.ToArray();
+                fractions = fractionList.ToArray();
             }
-            if (ptt != null){
-                for (int i = 0; i < ptt.Length; i++){
-                    var cv = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + (i + 1).ToString()) as TextBox;
-                    if (cv != null){
+            if (fractions != null){
+                for (int i = 0; i < fractions.Length; i++){
+                    var pointBox = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + (i + 1).ToString()) as TextBox;
+                    if (pointBox != null){
                         // The range is parsed as an integer, so a fractional range is truncated
                         // before scaling.
-                        cv.Text = (lc * ptt[i]).ToString();
-                        BDDZList.Add(lc * ptt[i]);
+                        pointBox.Text = (lc * fractions[i]).ToString();
+                        BDDZList.Add(lc * fractions[i]);
                     }
                 }
             }
@@ -1700,8 +1697,8 @@ namespace DaltaRen
 
         private void tb_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            Regex _inputRegex2 = new Regex("[^0-9]+");
-            e.Handled = _inputRegex2.IsMatch(e.Text);
+            Regex nonDigits = new Regex("[^0-9]+");
+            e.Handled = nonDigits.IsMatch(e.Text);
         }
 
         private void showMsg(string str)
@@ -1711,33 +1708,33 @@ namespace DaltaRen
 
         private void GetPreSaveData()
         {
-            var data = ConfigurationManager.AppSettings["ForceUltraSel"];
+            var savedSelection = ConfigurationManager.AppSettings["ForceUltraSel"];
             // A missing key is created with twelve -1 entries. Selections are restored only on the
             // next load.
-            if (data == null)
+            if (savedSelection == null)
             {
                 Configuration configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
                 configuration.AppSettings.Settings.Add("ForceUltraSel","-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1");
                 configuration.Save(ConfigurationSaveMode.Modified);
                 ConfigurationManager.RefreshSection("appSettings");
             }else{
-                if (data.Length > 0){
-                      string[] idList = data.Split(',');
+                if (savedSelection.Length > 0){
+                      string[] idList = savedSelection.Split(',');
                       for(int i = 0; i < idList.Length; i++){
                           ComboBox cmb = UIHelper.FindChild<ComboBox>(SensorSelPanel, "S" + (i + 1).ToString()) as ComboBox;
-                          int xlh = StringHelper.toInt(idList[i]);
+                          int fileIndex = StringHelper.toInt(idList[i]);
                           // The bound is the number of files in this channel's list.
-                          if(cmb!=null && xlh>=0 && biaoFileList[i].Count>xlh){
-                              cmb.SelectedIndex = xlh;
+                          if(cmb!=null && fileIndex>=0 && biaoFileList[i].Count>fileIndex){
+                              cmb.SelectedIndex = fileIndex;
                           }
                       }
                 }
             }
 
-            var data2 = ConfigurationManager.AppSettings["ForceUltraIP"];
+            var savedAddress = ConfigurationManager.AppSettings["ForceUltraIP"];
             // A missing address key is created with a default, and the same address fills both the
             // device and the network fields.
-            if (data2 == null){
+            if (savedAddress == null){
                 Configuration configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
                 configuration.AppSettings.Settings.Add("ForceUltraIP", "192.168.3.251:8083");
                 configuration.Save(ConfigurationSaveMode.Modified);
@@ -1747,8 +1744,8 @@ namespace DaltaRen
                 tbNetIP.Text="192.168.3.251";
                 tbNetPort.Text="8083";
             }else{
-                if (data2.Length > 0){
-                      string[] ips = data2.Split(':');
+                if (savedAddress.Length > 0){
+                      string[] ips = savedAddress.Split(':');
                       if(ips.Length>1){
                           tbDevIP.Text=ips[0];
                           tbDevPort.Text=ips[1];
@@ -1803,17 +1800,17 @@ namespace DaltaRen
             if (MutlMaxUnits[0] == null) return;
             for (int i = 0; i < 12; i++){
                 string senorDWS = "mV/V";
-                ComboBox tb = GetChannelUnitCombo(i);
-                if(tb!=null){
+                ComboBox unitCombo = GetChannelUnitCombo(i);
+                if(unitCombo!=null){
                     if (rgbForce.IsChecked.Value){
                         // Force mode shows the unit picked in the combo, or the sensor's own unit
                         // if none is picked. Sensitivity mode always shows mV/V.
-                        if (tb.SelectedValue == null) senorDWS = senorDW[i]; else senorDWS = tb.SelectedValue.ToString();
-                        tb.Visibility = Visibility.Visible;
-                    }else tb.Visibility = Visibility.Hidden;
+                        if (unitCombo.SelectedValue == null) senorDWS = senorDW[i]; else senorDWS = unitCombo.SelectedValue.ToString();
+                        unitCombo.Visibility = Visibility.Visible;
+                    }else unitCombo.Visibility = Visibility.Hidden;
                 }
-                Label lb = GetChannelUnitLabel(i);
-                if (lb != null) lb.Visibility = rgbForce.IsChecked.Value ? Visibility.Visible : Visibility.Hidden;
+                Label unitLabel = GetChannelUnitLabel(i);
+                if (unitLabel != null) unitLabel.Visibility = rgbForce.IsChecked.Value ? Visibility.Visible : Visibility.Hidden;
 
                 MutlMaxUnits[i].Content = senorDWS;
                 MutlRealUnits[i].Content = senorDWS;
@@ -1906,16 +1903,16 @@ namespace DaltaRen
             // uses 33 and 53 for the same directions.
             string sendContent = rbFixPositive.IsChecked.GetValueOrDefault() ? "32:" : "52:";
             sendContent += (curBiaoChanel+1).ToString() + "+";
-            double df = 0d;
+            double average = 0d;
             for (int i = 0; i < 10; i++){
                Border b = UIHelper.FindChild<Border>(tableBiao, "bBiao"+ (i+1).ToString() + "_"+4.ToString()) as Border;
                 if (b != null){
                     TextBox tbOb = GetBiaoTextBox(b);
                     if (tbOb.Text.Length > 0 && StringHelper.IsNumeric(tbOb.Text)){
-                        df = StringHelper.toDouble(tbOb.Text);
+                        average = StringHelper.toDouble(tbOb.Text);
                         // The average is sent as a whole raw count: average / DevRatio rounded to
                         // 0 decimals.
-                        sendContent += StringHelper.toStringByDouble(df / DevRatio, 0) + "+";
+                        sendContent += StringHelper.toStringByDouble(average / DevRatio, 0) + "+";
                     }
                     else sendContent += "0+";
                }
@@ -1924,7 +1921,7 @@ namespace DaltaRen
                  if (tb != null){
                       // The standard force is sent as its ratio to this row's average. The
                       // device's "33"/"53" reply multiplies back by the count to restore it.
-                      if (tb.Text.Length > 0 && StringHelper.IsNumeric(tb.Text)) sendContent += StringHelper.toStringByDouble(StringHelper.toDouble(tb.Text) / df, 6) + "+";
+                      if (tb.Text.Length > 0 && StringHelper.IsNumeric(tb.Text)) sendContent += StringHelper.toStringByDouble(StringHelper.toDouble(tb.Text) / average, 6) + "+";
                       else sendContent +="0.000000+";
                  }
             }
@@ -1954,7 +1951,7 @@ namespace DaltaRen
                 showMsg("偏移量不能为空或者非数字"); return;
             }
             // The percentage becomes a factor. For example, 5 gives 1.05 and -2 gives 0.98.
-            double btj = 1 + StringHelper.toDouble(tbOffset.Text) / 100;
+            double factor = 1 + StringHelper.toDouble(tbOffset.Text) / 100;
             for (int i = 0; i < 3; i++){
                 for (int j = 0; j < 10; j++){
                     Border b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (j + 1).ToString() + "_" + (i + 1).ToString()) as Border;
@@ -1963,7 +1960,7 @@ namespace DaltaRen
                         // Each reading column is scaled down to its first empty or non-numeric
                         // cell. Each change recomputes that row's average through TextChanged.
                         if(tbOb.Text.Length>0 && StringHelper.IsNumeric(tbOb.Text)){
-                            tbOb.Text = StringHelper.toStringByDouble(StringHelper.toDouble(tbOb.Text) * btj,6);
+                            tbOb.Text = StringHelper.toStringByDouble(StringHelper.toDouble(tbOb.Text) * factor,6);
                         }else{
                             break;
                         } 
@@ -1977,9 +1974,9 @@ namespace DaltaRen
             ComboBox cb = sender as ComboBox;
             if(cb!=null){
                 // The channel index comes from the suffix after '_', so "TS6_3" maps to index 2.
-                string[] a= cb.Name.Split('_');
-                if(a.Length>1 && cb.SelectedValue!=null){
-                    string index=a[1];
+                string[] nameParts= cb.Name.Split('_');
+                if(nameParts.Length>1 && cb.SelectedValue!=null){
+                    string index=nameParts[1];
                     int idx=StringHelper.toInt(index)-1;
                     unitState[idx] = UnitHelper.getUnitState(cb.SelectedValue.ToString());
                     MutlRealUnits[idx].Content = cb.SelectedValue.ToString();

@@ -655,7 +655,6 @@ namespace DaltaRen
             if (vals.Length == 2)
             {
                 int x = StringHelper.toInt(vals[0]);
-                int y = StringHelper.toInt(vals[1]);
 
                 Decimal avgVal = new Decimal();
                 int cnt = 0;
@@ -663,19 +662,19 @@ namespace DaltaRen
                 for (int i = 1; i <= 3; i++)
                 {
                     Border b = biaoControls["bBiao" + x + "_" + i] as Border;
-                    TextBox xt = GetBiaoTextBox(b);
+                    TextBox cellBox = GetBiaoTextBox(b);
                     decimal cellVal;
-                    if (xt != null && xt.Text.ToString() != "" && decimal.TryParse(xt.Text, out cellVal))
+                    if (cellBox != null && cellBox.Text != "" && decimal.TryParse(cellBox.Text, out cellVal))
                     {
                         avgVal += cellVal;
                         cnt++;
                     }
                 }
-                Border ae = biaoControls["bBiao" + x + "_" + 4] as Border;
-                var yy = GetBiaoTextBox(ae);
-                if (yy != null && cnt != 0)
+                Border cellBorder = biaoControls["bBiao" + x + "_" + 4] as Border;
+                var avgBox = GetBiaoTextBox(cellBorder);
+                if (avgBox != null && cnt != 0)
                 {
-                    yy.Text = (avgVal / cnt).ToString();
+                    avgBox.Text = (avgVal / cnt).ToString();
                 }
             }
         }
@@ -703,18 +702,17 @@ namespace DaltaRen
             if (vals.Length == 2)
             {
                 int x = StringHelper.toInt(vals[0]);
-                int y = StringHelper.toInt(vals[1]);
 
                 TextBox jdz = UIHelper.FindChild<TextBox>(normalRecord, "tbBiaoJD" + x);
                 if (jdz != null)
                 {
                     double jdzv = StringHelper.toDouble(jdz.Text, bit);
 
-                    Border ae = biaoControls["bJian" + x + "_" + 4] as Border;
-                    var xx = GetBiaoTextBox(ae);
-                    if (xx != null)
+                    Border cellBorder = biaoControls["bJian" + x + "_" + 4] as Border;
+                    var avgBox = GetBiaoTextBox(cellBorder);
+                    if (avgBox != null)
                     {
-                        double pjz = StringHelper.toDouble(xx.Text, -1);
+                        double pjz = StringHelper.toDouble(avgBox.Text, -1);
                         string res = "0";
                         if (pjz == 0)
                         {
@@ -725,11 +723,11 @@ namespace DaltaRen
                             res = StringHelper.toStringByDouble((jdzv - pjz) / pjz * 100, bit);
                         }
 
-                        ae = biaoControls["bJian" + x + "_" + 5] as Border;
-                        TextBox szw = GetBiaoTextBox(ae);
-                        if (szw != null)
+                        cellBorder = biaoControls["bJian" + x + "_" + 5] as Border;
+                        TextBox resultBox = GetBiaoTextBox(cellBorder);
+                        if (resultBox != null)
                         {
-                            szw.Text = res + "%";
+                            resultBox.Text = res + "%";
                         }
                     }
                 }
@@ -759,19 +757,17 @@ namespace DaltaRen
             if (vals.Length == 2)
             {
                 int x = StringHelper.toInt(vals[0]);
-                int y = StringHelper.toInt(vals[1]);
                 double max = 0;
                 double min = 0;
-                double val1 = 0;
                 int m = 0;
                 for (int i = 1; i <= 3; i++)
                 {
                     Border b = biaoControls["bJian" + x + "_" + i] as Border;
-                    TextBox xt = GetBiaoTextBox(b);
-                    if (xt != null && xt.Text.ToString() != "")
+                    TextBox cellBox = GetBiaoTextBox(b);
+                    if (cellBox != null && cellBox.Text != "")
                     {
                         m++;
-                        double v = StringHelper.toDouble(xt.Text, -1);
+                        double v = StringHelper.toDouble(cellBox.Text, -1);
                         if (i == 1)
                         {
                             max = v;
@@ -794,19 +790,19 @@ namespace DaltaRen
                 if (m <= 1)
                 {
                     Border b = biaoControls["bJian" + x + "_" + 6] as Border;
-                    TextBox xt = GetBiaoTextBox(b);
-                    if (xt != null)
+                    TextBox cellBox = GetBiaoTextBox(b);
+                    if (cellBox != null)
                     {
-                        xt.Text = "0" + "%";
+                        cellBox.Text = "0" + "%";
                     }
                 }
                 else
                 {
-                    Border ae = biaoControls["bJian" + x + "_" + 4] as Border;
-                    var xx = GetBiaoTextBox(ae);
-                    if (xx != null)
+                    Border cellBorder = biaoControls["bJian" + x + "_" + 4] as Border;
+                    var avgBox = GetBiaoTextBox(cellBorder);
+                    if (avgBox != null)
                     {
-                        double pjz = StringHelper.toDouble(xx.Text, bit);
+                        double pjz = StringHelper.toDouble(avgBox.Text, bit);
                         double res = 0.0;
                         if (pjz == 0)
                         {
@@ -817,11 +813,11 @@ namespace DaltaRen
                             res = StringHelper.toDouble((max - min) / pjz * 100, bit);
                         }
 
-                        ae = biaoControls["bJian" + x + "_" + 6] as Border;
-                        TextBox szw = GetBiaoTextBox(ae);
-                        if (szw != null)
+                        cellBorder = biaoControls["bJian" + x + "_" + 6] as Border;
+                        TextBox resultBox = GetBiaoTextBox(cellBorder);
+                        if (resultBox != null)
                         {
-                            szw.Text = res + "%";
+                            resultBox.Text = res + "%";
                         }
                     }
                 }
@@ -842,30 +838,29 @@ namespace DaltaRen
             if (vals.Length == 2)
             {
                 int x = StringHelper.toInt(vals[0]);
-                int y = StringHelper.toInt(vals[1]);
                 double allVal = 0.0;
                 int cnt = 0;
 
                 for (int i = 1; i <= 3; i++)
                 {
                     Border b = biaoControls["bJian" + x + "_" + i] as Border;
-                    TextBox xt = GetBiaoTextBox(b);
-                    if (xt != null && xt.Text.ToString() != "")
+                    TextBox cellBox = GetBiaoTextBox(b);
+                    if (cellBox != null && cellBox.Text != "")
                     {
-                        if (xt.Text.ToString().Split('.').Length > 1)
+                        if (cellBox.Text.Split('.').Length > 1)
                         {
-                            bit = xt.Text.ToString().Split('.')[1].Length;
+                            bit = cellBox.Text.Split('.')[1].Length;
                         }
-                        allVal += StringHelper.toDouble(xt.Text, -1);
+                        allVal += StringHelper.toDouble(cellBox.Text, -1);
                         cnt++;
                     }
                 }
 
-                Border ae = biaoControls["bJian" + x + "_" + 4] as Border;
-                var yy = GetBiaoTextBox(ae);
-                if (yy != null)
+                Border cellBorder = biaoControls["bJian" + x + "_" + 4] as Border;
+                var avgBox = GetBiaoTextBox(cellBorder);
+                if (avgBox != null)
                 {
-                    yy.Text = StringHelper.toStringByDouble(allVal / cnt, bit);
+                    avgBox.Text = StringHelper.toStringByDouble(allVal / cnt, bit);
                 }
             }
         }
@@ -886,13 +881,11 @@ namespace DaltaRen
 
                 if (x < currPoint + 1)
                 {
-                    Border b = biaoControls["bBiao" + (x + 1) + "_" + y] as Border;
-                    return b;
+                    return biaoControls["bBiao" + (x + 1) + "_" + y] as Border;
                 }
                 else if (y < 3)
                 {
-                    Border b = biaoControls["bBiao" + 1 + "_" + (y + 1)] as Border;
-                    return b;
+                    return biaoControls["bBiao" + 1 + "_" + (y + 1)] as Border;
                 }
                 else
                 {
@@ -929,16 +922,14 @@ namespace DaltaRen
                     if (di == null)
                         return null;
 
-                    Border b = biaoControls["bJian" + (1) + "_" + (y + 1)] as Border;
-                    return b;
+                    return biaoControls["bJian" + (1) + "_" + (y + 1)] as Border;
                 }
 
                 di = UIHelper.FindChild<TextBox>(normalRecord, "tbBiaoJD" + (x + 1));
                 if (di == null)
                     return null;
 
-                Border ba = biaoControls["bJian" + (x + 1) + "_" + y] as Border;
-                return ba;
+                return biaoControls["bJian" + (x + 1) + "_" + y] as Border;
             }
             return null;
         }
@@ -970,8 +961,6 @@ namespace DaltaRen
             senorDataList.Clear();
             for (int i = 1; i <= 11; i++)
             {
-                List<string> oneLineList = new List<string>();
-
                 var xz = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + i);
                 if (xz == null || xz.Text == "")
                 {
@@ -1759,17 +1748,17 @@ namespace DaltaRen
                     int cnt = buffered.Count(f => f == '\n');
                     if (cnt == 1)
                     {
-                        string d = buffered.Replace("\n", string.Empty);
-                       BluetoothLeService_receiveDataEvent(d);
+                        string line = buffered.Replace("\n", string.Empty);
+                       BluetoothLeService_receiveDataEvent(line);
                     }
                     else
                     {
-                        string[] vs = buffered.Split('\n');
-                        foreach (string ve in vs)
+                        string[] lines = buffered.Split('\n');
+                        foreach (string line in lines)
                         {
-                            if (!ve.Equals(string.Empty))
+                            if (!line.Equals(string.Empty))
                             {
-                               BluetoothLeService_receiveDataEvent(ve);
+                               BluetoothLeService_receiveDataEvent(line);
                             }
                         }
                     }
@@ -1801,11 +1790,11 @@ namespace DaltaRen
                 preFreshTime = ctime;
                 if (chartBuf.Count > 1)
                 {
-                    long cnt = (chartBuf[chartBuf.Count-1].DateTime - chartBuf[0].DateTime).Ticks;
-                    long pre = cnt / (chartBuf.Count-1);
+                    long spanTicks = (chartBuf[chartBuf.Count-1].DateTime - chartBuf[0].DateTime).Ticks;
+                    long stepTicks = spanTicks / (chartBuf.Count-1);
                     for (int i = 0; i < chartBuf.Count; i++)
                     {
-                        chartBuf[i].DateTime = chartBuf[0].DateTime.AddTicks(pre * i);
+                        chartBuf[i].DateTime = chartBuf[0].DateTime.AddTicks(stepTicks * i);
                     }
                 }
                 Chart.addRangeData(0, chartBuf, true, true);
@@ -1820,11 +1809,11 @@ namespace DaltaRen
         /// </summary>
         private float HexStrToFloat(string hexStr)
         {
-            byte[] bs = Enumerable.Range(0, hexStr.Length)
+            byte[] bytes = Enumerable.Range(0, hexStr.Length)
                     .Where(x => x % 2 == 0)
                     .Select(x => Convert.ToByte(hexStr.Substring(x, 2), 16))
                     .ToArray();
-            return BitConverter.ToSingle(bs, 0);
+            return BitConverter.ToSingle(bytes, 0);
         }
         private void showVal(string realval,string maxval,string angelval)
         {
@@ -1849,14 +1838,14 @@ namespace DaltaRen
             int resType = deviceControlHelper.GetDeviceCMDType(data);
             if (resType == DeviceCMDType.GET_SEN)
             {
-                SenorMDL s = SenorMDLGenerator.GenerateMaxSensor(data);
-                if (s != null && selectSenor != null && s.Id == selectSenor.Id)
+                SenorMDL senor = SenorMDLGenerator.GenerateMaxSensor(data);
+                if (senor != null && selectSenor != null && senor.Id == selectSenor.Id)
                 {
-                    ChooseSenor(s);
+                    ChooseSenor(senor);
                 }
-                if (s != null)
+                if (senor != null)
                 {
-                    senors.Add(s);
+                    senors.Add(senor);
                 }
             }
             else if (resType == DeviceCMDType.GET_SEN_RAT)
@@ -1869,8 +1858,8 @@ namespace DaltaRen
             }
             else if (resType == DeviceCMDType.ACK_SEN_BAS_SAV)
             {
-                bool b = deviceControlHelper.GetBoolData(data);
-                if (b)
+                bool saved = deviceControlHelper.GetBoolData(data);
+                if (saved)
                 {
                     deviceControlHelper.StopCalMessage();
                     showMsg("传感器保存成功");
@@ -1880,23 +1869,22 @@ namespace DaltaRen
             }
             else if (resType == DeviceCMDType.HIGH_SPEED_DATA)
             {
-                string data1 = deviceControlHelper.GetValDataString(data);
+                string payload = deviceControlHelper.GetValDataString(data);
                 // An 18-character payload holds a signed 9-character real value, then an
                 // 8-character peak. The peak takes the sign character of the real value.
-                if (data1.Length == 18)
+                if (payload.Length == 18)
                 {
-                    string v1 = data1.Substring(0, 9);
-                    string v2 = data1.Substring(9, 8);
-                    v2 = data1.Substring(0, 1) + v2;
-                    realDeviceVal = StringHelper.toDouble(v1, senorXSW);
-                    maxDeviceVal = StringHelper.toDouble(v2, senorXSW);
+                    string realText = payload.Substring(0, 9);
+                    string peakText = payload.Substring(9, 8);
+                    peakText = payload.Substring(0, 1) + peakText;
+                    realDeviceVal = StringHelper.toDouble(realText, senorXSW);
+                    maxDeviceVal = StringHelper.toDouble(peakText, senorXSW);
                     showVal(GetUnitVal(realDeviceVal), GetUnitVal(maxDeviceVal), "");
                 }
             }
             else if (resType == DeviceCMDType.CAL_MEAS)
             {
-                double d = deviceControlHelper.GetValData(data);
-                realDeviceVal = d;
+                realDeviceVal = deviceControlHelper.GetValData(data);
                 // The peak keeps whichever of the old peak and the new reading has the larger
                 // magnitude, and it is stored as an absolute value.
                 maxDeviceVal = Math.Abs(maxDeviceVal) >= Math.Abs(realDeviceVal) ? maxDeviceVal : realDeviceVal;
@@ -1906,25 +1894,25 @@ namespace DaltaRen
             }
             else if (resType == DeviceCMDType.CAL_MEAS2)
             {
-                string data1 = deviceControlHelper.GetValDataString(data);
-                string[] vs = data1.Split('+');
+                string payload = deviceControlHelper.GetValDataString(data);
+                string[] fields = payload.Split('+');
                 // A '+'-separated payload: index 0 is the real value, 1 the peak, 3 the angle.
                 // Fewer than four fields are ignored.
-                if (vs.Length > 3)
+                if (fields.Length > 3)
                 {
-                    realDeviceVal = StringHelper.toDouble(vs[0], senorXSW);
-                    maxDeviceVal = StringHelper.toDouble(vs[1], senorXSW);
-                    showVal(GetUnitVal(realDeviceVal), GetUnitVal(maxDeviceVal), vs[3]);
+                    realDeviceVal = StringHelper.toDouble(fields[0], senorXSW);
+                    maxDeviceVal = StringHelper.toDouble(fields[1], senorXSW);
+                    showVal(GetUnitVal(realDeviceVal), GetUnitVal(maxDeviceVal), fields[3]);
                 }
             }
             else if (resType == DeviceCMDType.STD_MEAS)
             {
-                double hexD = deviceControlHelper.GetValData(data);
-                realAdVal = hexD;
+                double adVal = deviceControlHelper.GetValData(data);
+                realAdVal = adVal;
 
                 // In calibration mode the displayed value is the AD distance from the last zero,
                 // always positive.
-                realDeviceVal = hexD - zeroAD;
+                realDeviceVal = adVal - zeroAD;
 
                 realDeviceVal = Math.Abs(realDeviceVal);
 
@@ -1964,8 +1952,8 @@ namespace DaltaRen
             }
             else if (resType == DeviceCMDType.ACK_SEN_CFG_SAV)
             {
-                bool b = deviceControlHelper.GetBoolData(data);
-                if (b)
+                bool saved = deviceControlHelper.GetBoolData(data);
+                if (saved)
                 {
                     deviceControlHelper.StopCalMessage();
                     showMsg("ACK_SEN_CFG_SAV:保存成功");
@@ -1975,8 +1963,8 @@ namespace DaltaRen
             }
             else if (resType == DeviceCMDType.SAV_SEN_BASE)
             {
-                bool b = deviceControlHelper.GetBoolData(data);
-                if (b)
+                bool saved = deviceControlHelper.GetBoolData(data);
+                if (saved)
                 {
                     deviceControlHelper.StopCalMessage();
                     showMsg("传感器保存成功");
@@ -2166,14 +2154,13 @@ namespace DaltaRen
         private async void bSetZeroAngelEvent(object sender, MouseButtonEventArgs e)
         {
             bool status = await deviceControlHelper.SetZeroAngelCMD();
-            bool t = status;
             // The result is applied on the UI thread after a 100 ms pause on a worker thread.
             Thread sub = new Thread(() =>
             {
                 Thread.Sleep(100);
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    if (t)
+                    if (status)
                     {
                         lbAngelVal.Content = "---";
                     }
@@ -2186,13 +2173,12 @@ namespace DaltaRen
         private async void bSetZeroEvent(object sender, MouseButtonEventArgs e)
         {
             bool status = await deviceControlHelper.SetZeroCMD();
-            bool t = status;
             Thread sub = new Thread(() =>
             {
                 Thread.Sleep(100);
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    if (t)
+                    if (status)
                     {
                         // The AD reading at the moment of zeroing becomes the new zero, and the
                         // peak is reset.
@@ -2485,28 +2471,28 @@ namespace DaltaRen
                 for (int i = 1; i <= 6; i++)
                 {
                     var b = UIHelper.FindChild<Border>(normalRecord, "bJian" + j + "_" + i);
-                    TextBox xt = b.Child as TextBox;
+                    TextBox cellBox = b.Child as TextBox;
                     if (i == 1)
                     {
-                        jd.YQSZ1 = xt.Text;
+                        jd.YQSZ1 = cellBox.Text;
                     }
                     else if (i == 2)
                     {
-                        jd.YQSZ2 = xt.Text;
+                        jd.YQSZ2 = cellBox.Text;
                     } else if (i == 3)
                     {
-                        jd.YQSZ3 = xt.Text;
+                        jd.YQSZ3 = cellBox.Text;
                     } else if (i == 4)
                     {
-                        jd.JPZ = xt.Text;
+                        jd.JPZ = cellBox.Text;
                     }
                     else if (i == 5)
                     {
-                        jd.XDWC = xt.Text;
+                        jd.XDWC = cellBox.Text;
                     }
                     else if (i == 6)
                     {
-                        jd.CFXWC = xt.Text;
+                        jd.CFXWC = cellBox.Text;
                     }
                 }
                 jds.Add(jd);
@@ -2538,17 +2524,17 @@ namespace DaltaRen
                 var bdXz = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + i);
                 dd.BDD = bdXz.Text.ToString();
                 var b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + i + "_1");
-                TextBox xt = b.Child as TextBox;
-                dd.YQSZ1 = xt.Text;
+                TextBox cellBox = b.Child as TextBox;
+                dd.YQSZ1 = cellBox.Text;
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + i + "_2");
-                xt = b.Child as TextBox;
-                dd.YQSZ2 = xt.Text;
+                cellBox = b.Child as TextBox;
+                dd.YQSZ2 = cellBox.Text;
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + i + "_3");
-                xt = b.Child as TextBox;
-                dd.YQSZ3 = xt.Text;
+                cellBox = b.Child as TextBox;
+                dd.YQSZ3 = cellBox.Text;
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + i + "_4");
-                xt = b.Child as TextBox;
-                dd.JPZ = xt.Text;
+                cellBox = b.Child as TextBox;
+                dd.JPZ = cellBox.Text;
                 ds.Add(dd);
             }
 
@@ -2899,17 +2885,17 @@ namespace DaltaRen
                         bdXz.Text = ds[i].BDD;
                     }
                     var b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1) + "_" + 1);
-                    TextBox xt = b.Child as TextBox;
-                    xt.Text = ds[i].YQSZ1;
+                    TextBox cellBox = b.Child as TextBox;
+                    cellBox.Text = ds[i].YQSZ1;
                     b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1) + "_" + 2);
-                    xt = b.Child as TextBox;
-                    xt.Text = ds[i].YQSZ2;
+                    cellBox = b.Child as TextBox;
+                    cellBox.Text = ds[i].YQSZ2;
                     b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1) + "_" + 3);
-                    xt = b.Child as TextBox;
-                    xt.Text = ds[i].YQSZ3;
+                    cellBox = b.Child as TextBox;
+                    cellBox.Text = ds[i].YQSZ3;
                     b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1) + "_" + 4);
-                    xt = b.Child as TextBox;
-                    xt.Text = ds[i].JPZ;
+                    cellBox = b.Child as TextBox;
+                    cellBox.Text = ds[i].JPZ;
                 }
                 isImport = true;
             }
@@ -2966,17 +2952,17 @@ namespace DaltaRen
                     bdXz.Text = "";
                 }
                 var b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1) + "_" + 1);
-                TextBox xt = b.Child as TextBox;
-                xt.Text = "";
+                TextBox cellBox = b.Child as TextBox;
+                cellBox.Text = "";
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1) + "_" + 2);
-                xt = b.Child as TextBox;
-                xt.Text = "";
+                cellBox = b.Child as TextBox;
+                cellBox.Text = "";
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1) + "_" + 3);
-                xt = b.Child as TextBox;
-                xt.Text = "";
+                cellBox = b.Child as TextBox;
+                cellBox.Text = "";
                 b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1) + "_" + 4);
-                xt = b.Child as TextBox;
-                xt.Text = "";
+                cellBox = b.Child as TextBox;
+                cellBox.Text = "";
             }
 
             for (int i = 0; i < ds.Count; i++)
@@ -2987,8 +2973,8 @@ namespace DaltaRen
                     bdXz.Text = StringHelper.toStringByDouble(StringHelper.toDouble(ds[i].BDD, 2), -1);
                 }
                 var b = UIHelper.FindChild<Border>(tableBiao, "bBiao" + (i + 1) + "_" + 4);
-                TextBox xt = b.Child as TextBox;
-                xt.Text = StringHelper.toStringByDouble(StringHelper.toDouble((ds[i].B*Convert.ToDecimal(DeviceHelper.getDeviceRatio())), DeviceHelper.getDeviceDataBit()), DeviceHelper.getDeviceDataBit());
+                TextBox cellBox = b.Child as TextBox;
+                cellBox.Text = StringHelper.toStringByDouble(StringHelper.toDouble((ds[i].B*Convert.ToDecimal(DeviceHelper.getDeviceRatio())), DeviceHelper.getDeviceDataBit()), DeviceHelper.getDeviceDataBit());
             }
         }
 
