@@ -57,33 +57,27 @@ namespace DaltaRen
 
             if (rbgMainFunx1.IsChecked.GetValueOrDefault())
             {
-                MainWindow fralocdvrecordWindow = new MainWindow();
-                this.NavigationService.Navigate(fralocdvrecordWindow, "This is main page.");
+                this.NavigationService.Navigate(new MainWindow(), "This is main page.");
             }
             else if (rbgMainFunx2.IsChecked.GetValueOrDefault())
             {
-                UsbWindow mainWin = new UsbWindow();
-                this.NavigationService.Navigate(mainWin, "This is usb page.");
+                this.NavigationService.Navigate(new UsbWindow(), "This is usb page.");
             }
             else if (rbgMainFunx3.IsChecked.GetValueOrDefault())
             {
-                Force3CHWindow test3CH = new Force3CHWindow();
-                this.NavigationService.Navigate(test3CH, "This is Force3CH page.");
+                this.NavigationService.Navigate(new Force3CHWindow(), "This is Force3CH page.");
             }
             else if (rbgMainFunx4.IsChecked.GetValueOrDefault())
             {
-                SmartForceWindow mainWin = new SmartForceWindow();
-                this.NavigationService.Navigate(mainWin, "This is SmartForce page.");
+                this.NavigationService.Navigate(new SmartForceWindow(), "This is SmartForce page.");
             }
             else if (rbgMainFunx5.IsChecked.GetValueOrDefault())
             {
-                ForceUltraWindow v = new ForceUltraWindow();
-                this.NavigationService.Navigate(v, "This is forceUltra page.");
+                this.NavigationService.Navigate(new ForceUltraWindow(), "This is forceUltra page.");
             }
             else if (rbgMainFunx6.IsChecked.GetValueOrDefault())
             {
-                ForceProSWindow v = new ForceProSWindow();
-                this.NavigationService.Navigate(v, "This is ForceProSWindow page.");
+                this.NavigationService.Navigate(new ForceProSWindow(), "This is ForceProSWindow page.");
             }
         }
 
@@ -98,7 +92,6 @@ namespace DaltaRen
 
         private void ClearChartDataEvent(object sender, MouseButtonEventArgs e)
         {
-            Random r = new Random();
             // The flag must be set before Start, otherwise the thread sees false and exits at
             // once.
             m_open = true;
