@@ -127,8 +127,8 @@ namespace DaltaRen
             // value for a failed open.
             for (uint i = 0; i < 16; i++)
             {
-                IntPtr h = CH375DLL.CH375OpenDevice(i);
-                if (h != new IntPtr(-1))
+                IntPtr handle = CH375DLL.CH375OpenDevice(i);
+                if (handle != new IntPtr(-1))
                 {
                     mIndex = i;
                     OnOpenCH375Device();
@@ -248,13 +248,13 @@ namespace DaltaRen
             // Each channel value is 4 bytes, big-endian, at offset index*4. Bytes 01 02 03 04 give
             // 0x01020304. The strict > test needs at least one byte past the value, or 0 is
             // returned.
-            int i = arrayIndex * 4 ;
-            if (data.Length > i + 4)
+            int offset = arrayIndex * 4 ;
+            if (data.Length > offset + 4)
             {
-                return ((UInt32)data[i] << 24) +
-                       ((UInt32)data[i + 1] << 16) +
-                       ((UInt32)data[i + 2] << 8) +
-                       data[i + 3];
+                return ((UInt32)data[offset] << 24) +
+                       ((UInt32)data[offset + 1] << 16) +
+                       ((UInt32)data[offset + 2] << 8) +
+                       data[offset + 3];
             }
             else
                 return 0;
