@@ -40,8 +40,7 @@ namespace DaltaRen
                 // Reads the code before the first colon, e.g. "301:12.5" gives 301. No colon, a
                 // non-number or a value outside Int16 ends in the catch, so 0 means the reply
                 // could not be parsed.
-                int cmd = Convert.ToInt16(data.Substring(0, data.IndexOf(":")));
-                return cmd;
+                return Convert.ToInt16(data.Substring(0, data.IndexOf(":")));
             }
             catch
             {
@@ -100,8 +99,7 @@ namespace DaltaRen
         /// <param name="mdl"></param>
         public async Task<bool> SaveSensorBaseCmd(SenorMDL mdl)
         {
-            var st = mdl.ToBaseCMDStirng();
-            return await service.WriteData(st);
+            return await service.WriteData(mdl.ToBaseCMDStirng());
         }
 
         /// <summary>
@@ -110,8 +108,7 @@ namespace DaltaRen
         /// <param name="settings">配置内容</param>
         public async Task<bool> SendSttings(string settings)
         {
-            var st = DeviceCMDType.SMART_FORCE_SETTING + ":" + settings + "\n";
-            return await service.WriteData(st);
+            return await service.WriteData(DeviceCMDType.SMART_FORCE_SETTING + ":" + settings + "\n");
         }
 
         /// <summary>
@@ -120,8 +117,7 @@ namespace DaltaRen
         /// <returns></returns>
         public async Task<bool> ReadSttings()
         {
-            var st = DeviceCMDType.SMART_FORCE_READ_SETTING + ":\n";
-            return await service.WriteData(st);
+            return await service.WriteData(DeviceCMDType.SMART_FORCE_READ_SETTING + ":\n");
         }
 
         /// <summary>
@@ -195,8 +191,7 @@ namespace DaltaRen
         public virtual async Task<bool> SendMaxMode(int mode)
         {
             // Code 305 is written literally here, so mode 2 gives "305:2+0\n".
-            var modeStr = "305:" + mode + "+0\n";
-            return await service.WriteData(modeStr);
+            return await service.WriteData("305:" + mode + "+0\n");
         }
 
         /// <summary>
@@ -248,8 +243,7 @@ namespace DaltaRen
             {
                 // This Substring cannot overrun, so the catch only turns a null reply into an
                 // empty string.
-                var str = data.Substring(data.IndexOf(":") + 1);
-                return str;
+                return data.Substring(data.IndexOf(":") + 1);
             }
             catch
             {
@@ -263,8 +257,7 @@ namespace DaltaRen
         public string GetSenorId(string data)
         {
             // Without a colon the whole reply is returned as the id.
-            var str = data.Substring(data.IndexOf(":") + 1);
-            return str;
+            return data.Substring(data.IndexOf(":") + 1);
         }
     }
 }
