@@ -96,7 +96,6 @@ namespace DaltaRen
         {
 			try
 			{
-                string xswStr = "0";
                 // Fixed patterns cover 0 to 7 decimals; any other value, including below -1, falls
                 // back to default formatting.
                 if (xsw == -1) { return d.ToString(); } else
@@ -154,8 +153,7 @@ namespace DaltaRen
         {
             try
             {
-                decimal v = decimal.Zero;
-                v = Convert.ToDecimal(o);
+                decimal v = Convert.ToDecimal(o);
                 if (xsw != -1)
                 {
                     // Math.Round on decimal uses banker's rounding by default, so 2.345 at 2
@@ -178,15 +176,13 @@ namespace DaltaRen
         public static decimal toDecimalKeXue(string str)
         {
             // Unlike the other converters, bad input throws here instead of returning 0.
-            decimal result = 0.0m; // 定义结果变量，初始值为0.0
 
             // 判断字符串中是否含有 "E" 或 "e"，表示可能是科学计数法格式
             if (str.Contains("E") || str.Contains("e"))
             {
                 // NumberStyles.Float accepts exponents such as "1.5E-3" and gives 0.0015, which
                 // Convert.ToDecimal rejects.
-                result = decimal.Parse(str, System.Globalization.NumberStyles.Float);
-                return result;
+                return decimal.Parse(str, System.Globalization.NumberStyles.Float);
             }
             else
             {
@@ -206,9 +202,7 @@ namespace DaltaRen
             // gives 0 by the catch, so a real 0 cannot be told apart from a failure.
             try
             {
-                int i = int.MinValue;
-                i = Convert.ToInt32(o);
-                return i;
+                return Convert.ToInt32(o);
             }
             catch
             {
@@ -225,8 +219,7 @@ namespace DaltaRen
         {
             try
             {
-                double v = 0d;
-                v = Convert.ToDouble(o);
+                double v = Convert.ToDouble(o);
                 if (xsw != -1)
                 {
                     // Double rounding is also to-even and acts on the binary value, so 2.675 at 2
