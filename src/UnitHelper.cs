@@ -25,20 +25,20 @@ namespace DaltaRen
         private const int FirstGravityUnit = 3;
 
         /// <summary>
-        /// Formats v, held in the sensor unit baseUnit with xsw decimals, in the unit of code
+        /// Formats value, held in the sensor unit baseUnit with xsw decimals, in the unit of code
         /// unitState. Dividing by a power of ten adds decimals and multiplying removes them, never
         /// below 0, and dividing by gravity adds one: 12.34 N with 2 digits shows as 0.01234 kN, and
         /// in gf with max(2+1-3, 0) = 0 digits. g is the gravity used for the kgf-based units (0 means
         /// 9.8). A base unit other than N, kN, MN, Nm, kNm and Nmm, or a code outside its family,
-        /// gives v.ToString().
+        /// gives value.ToString().
         /// </summary>
-        public static string GetUnitVal(int xsw, string baseUnit, int unitState, double gravity, double vv)
+        public static string GetUnitVal(int xsw, string baseUnit, int unitState, double gravity, double value)
         {
             decimal g = gravity == 0 ? 9.8m : Convert.ToDecimal(gravity);
             decimal decVal;
-            if (vv > (double)decimal.MaxValue) decVal = decimal.MaxValue;
-            else if (vv < (double)decimal.MinValue) decVal = decimal.MinValue;
-            else decVal = Convert.ToDecimal(vv);
+            if (value > (double)decimal.MaxValue) decVal = decimal.MaxValue;
+            else if (value < (double)decimal.MinValue) decVal = decimal.MinValue;
+            else decVal = Convert.ToDecimal(value);
 
             decimal[] per = ForcePer;
             int[] exp = ForceExp;
@@ -51,7 +51,7 @@ namespace DaltaRen
                 to = unitState - 11;
             }
             if (from < 0 || from >= FirstGravityUnit || to < 0 || to >= per.Length)
-                return vv.ToString();
+                return value.ToString();
 
             decimal val = decVal / per[from] * per[to];
             int digits = xsw + exp[to] - exp[from];
