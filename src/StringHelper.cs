@@ -233,7 +233,7 @@ namespace DaltaRen
                 return 0.0;
             }
         }
-        public static decimal ChangeDataToD(string strData)
+        public static decimal ChangeDataToDecimal(string strData)
         {
             decimal result = 0.0m;
             // An exponent in either case is parsed as a float; other input is converted directly,

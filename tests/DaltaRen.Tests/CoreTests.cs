@@ -36,7 +36,7 @@ namespace DaltaRen.Tests
             Assert.Equal(0, StringHelper.toInt("12.x"));
             Assert.Equal(0.0, StringHelper.toDouble(null));
             Assert.Equal(0.0015m, StringHelper.toDecimalKeXue("1.5E-3"));
-            Assert.Equal(1.5m, StringHelper.ChangeDataToD("1.5"));
+            Assert.Equal(1.5m, StringHelper.ChangeDataToDecimal("1.5"));
             Assert.Equal(3, StringHelper.GetDecimalCount("1.250"));
         }
 
