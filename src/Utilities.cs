@@ -10,17 +10,14 @@ namespace DaltaRen
             var uuidBytes = uuid.ToByteArray();
             // Guid.ToByteArray stores the first group little-endian, so this is its low 16 bits:
             // 12345678-... gives 0x5678.
-            var tempShortId = (ushort)((uuidBytes[0] << 0 & 0xff) | (uuidBytes[1] << 8 & 0xff00));
-
-            return tempShortId;
+            return (ushort)((uuidBytes[0] << 0 & 0xff) | (uuidBytes[1] << 8 & 0xff00));
         }
 
         public static byte[] ReadBufferToBytes(IBuffer buffer)
         {
             // use the DataReader to pull out the bytes
-            uint byteLength = buffer.Length;
             // Sized to buffer.Length so that ReadBytes fills it exactly.
-            byte[] returnBytes = new byte[byteLength];
+            byte[] returnBytes = new byte[buffer.Length];
 
             using (DataReader reader = DataReader.FromBuffer(buffer))
             {
