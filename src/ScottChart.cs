@@ -31,9 +31,9 @@ namespace DaltaRen
 
         int curLength = 0;
 
-        public ScottChart(Plot polt)
+        public ScottChart(Plot plot)
         {
-            plt = polt;
+            plt = plot;
             plt.XAxis.TickLabelFormat("mm:ss.fff", dateTimeFormat: true);
         }
 
@@ -105,14 +105,14 @@ namespace DaltaRen
             oldxs = dataxs;
             oldys = datays;
 
-            int[] olds = nowIndex;
+            int[] oldNowIndex = nowIndex;
             SignalPlotXY[] oldPlots = signalPlot;
 
             #region resize
             // The new length is never smaller than the current one, and only the shorter of the
             // two lengths is copied, so an undersized request never truncates the buffers.
             int newLen = len > curLength ? len : curLength;
-            int olderLen = len > curLength ? curLength : len;
+            int copyLen = len > curLength ? curLength : len;
             // setSeriesNum replaces every array and clears the plot, so the old references must be
             // held before this call for the copy to work. Series visibility and render limits are
             // reset here and restored from the old series when copying.
@@ -121,11 +121,11 @@ namespace DaltaRen
             {
                 for (int i = 0; i < seriesNum; i++)
                 {
-                    Array.Copy(oldxs[i], 0, dataxs[i], 0, olderLen);
-                    Array.Copy(oldys[i], 0, datays[i], 0, olderLen);
-                    // The copy keeps existing data only up to olderLen, which is safe while
+                    Array.Copy(oldxs[i], 0, dataxs[i], 0, copyLen);
+                    Array.Copy(oldys[i], 0, datays[i], 0, copyLen);
+                    // The copy keeps existing data only up to copyLen, which is safe while
                     // nowIndex never exceeds the old length.
-                    nowIndex[i] = olds[i];
+                    nowIndex[i] = oldNowIndex[i];
                     signalPlot[i].MaxRenderIndex = oldPlots[i].MaxRenderIndex;
                     signalPlot[i].IsVisible = oldPlots[i].IsVisible;
 
@@ -165,8 +165,8 @@ namespace DaltaRen
                 // Grows to at least SINGAL_NUM beyond the request and never by less than
                 // SINGAL_NUM. Example: curLength 10000, len 10000 gives 20000; len 25000 gives
                 // 35000.
-                int addlen = (curLength + SINGAL_NUM) > len ? curLength + SINGAL_NUM : len + SINGAL_NUM;
-                resizeChartBuf(addlen, true);
+                int grownLen = (curLength + SINGAL_NUM) > len ? curLength + SINGAL_NUM : len + SINGAL_NUM;
+                resizeChartBuf(grownLen, true);
                 StringHelper.TraceLine("adj buf len to: " + curLength.ToString(), true);
             }
         }
@@ -204,8 +204,8 @@ namespace DaltaRen
                 nowIndex[index] = nowIndex[index] + data.Count;
                 #endregion
                 #region remove buf
-                int sLen = nowIndex[index] > MAX_REALTIME_POINT ? nowIndex[index] - MAX_REALTIME_POINT : 0;
-                int sLen1 = 0;
+                int dropByCount = nowIndex[index] > MAX_REALTIME_POINT ? nowIndex[index] - MAX_REALTIME_POINT : 0;
+                int dropByAge = 0;
                 if (nowIndex[index] > 0)
                 {
                     t2 = dataxs[index][nowIndex[index] - 1];
@@ -213,21 +213,21 @@ namespace DaltaRen
                     t1 = t2 - DATA_TIME / (24.0 * 3600);
                     // Stops one short of the newest point, so at least one sample always survives
                     // the age trim even if all are older than the window.
-                    while (sLen1 < nowIndex[index] - 1)
+                    while (dropByAge < nowIndex[index] - 1)
                     {
-                        if (dataxs[index][sLen1] < t1) sLen1++;
+                        if (dataxs[index][dropByAge] < t1) dropByAge++;
                         else break;
 
                     }
                 }
 
-                int sLen2 = sLen > sLen1 ? sLen : sLen1;
-                if (sLen2 > 0)
+                int dropCount = dropByCount > dropByAge ? dropByCount : dropByAge;
+                if (dropCount > 0)
                 {
-                    int nlen2 = nowIndex[index] - sLen2;
-                    Array.Copy(dataxs[index], sLen2, dataxs[index], 0, nlen2);
-                    Array.Copy(datays[index], sLen2, datays[index], 0, nlen2);
-                    nowIndex[index] = nlen2;
+                    int keptLen = nowIndex[index] - dropCount;
+                    Array.Copy(dataxs[index], dropCount, dataxs[index], 0, keptLen);
+                    Array.Copy(datays[index], dropCount, datays[index], 0, keptLen);
+                    nowIndex[index] = keptLen;
                 }
                 #endregion
                 signalPlot[index].MaxRenderIndex = nowIndex[index] - 1;
@@ -255,12 +255,12 @@ namespace DaltaRen
             // buffer is grown first.
             if (nowIndex[index] + data.Count < dataxs[index].Length)
             {
-                bool cond1 = (nowIndex[index] > MAX_REALTIME_POINT) || countDiffSecs(dataxs[index][0], data[data.Count - 1].DateTime) > DATA_TIME;
+                bool scrollDue = (nowIndex[index] > MAX_REALTIME_POINT) || countDiffSecs(dataxs[index][0], data[data.Count - 1].DateTime) > DATA_TIME;
 
                 // The shift-and-overwrite path needs at least data.Count existing points. The
                 // series length and MaxRenderIndex stay unchanged, giving a fixed-width scrolling
                 // window.
-                if (nowIndex[index] >= data.Count && cond1 && bScroll)
+                if (nowIndex[index] >= data.Count && scrollDue && bScroll)
                 {
                     Array.Copy(dataxs[index], data.Count, dataxs[index], 0, nowIndex[index] - data.Count);
                     Array.Copy(datays[index], data.Count, datays[index], 0, nowIndex[index] - data.Count);
@@ -303,8 +303,8 @@ namespace DaltaRen
             {
                 // Scrolling starts once the window holds more than MAX_REALTIME_POINT points or
                 // spans more than DATA_TIME seconds from the oldest point to t.
-                bool cond = (nowIndex[index] > MAX_REALTIME_POINT) || countDiffSecs(dataxs[index][0], t) > DATA_TIME;
-                if (nowIndex[index] > 0 && bScroll && cond)
+                bool scrollDue = (nowIndex[index] > MAX_REALTIME_POINT) || countDiffSecs(dataxs[index][0], t) > DATA_TIME;
+                if (nowIndex[index] > 0 && bScroll && scrollDue)
                 {
                     // Drops the oldest sample and writes the new one in the last used slot, so the
                     // count stays constant while scrolling.
