@@ -95,7 +95,7 @@ namespace DaltaRen
             // Built from ticks because DateTime.ToOADate rounds to whole milliseconds, which would
             // collapse closely spaced samples on the mm:ss.fff axis. Example: 12 hours after the
             // epoch gives 0.5. Dates before the OLE epoch throw.
-            return System.Convert.ToDouble((dt - oaEpoch).Ticks) / (double)(10000000L * 24 * 3600);
+            return System.Convert.ToDouble((dt - oaEpoch).Ticks) / TimeSpan.TicksPerDay;
         }
 
         private void resizeChartBuf(int len,bool bCopy)
@@ -358,8 +358,7 @@ namespace DaltaRen
             // Default name is the current date only, so saving twice on one day proposes the same
             // file.
             save.FileName = DateTime.Now.ToString("yyyyMMdd");
-            var iRes = save.ShowDialog();
-            if (iRes == false)
+            if (save.ShowDialog() == false)
             {
                 return;
             }
