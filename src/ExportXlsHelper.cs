@@ -23,9 +23,9 @@ namespace DaltaRen
     /// </summary>
     public static class ExportXlsHelper
     {
-        private static readonly string S = Path.DirectorySeparatorChar.ToString();
+        private static readonly string Sep = Path.DirectorySeparatorChar.ToString();
         private static readonly string BaseDir = Environment.CurrentDirectory;
-        private static readonly string TemplateRoot = S + "Template" + S;
+        private static readonly string TemplateRoot = Sep + "Template" + Sep;
 
         public static readonly string JianTemplateRoot = TemplateRoot;
         public static readonly string JianTemplateFile = BaseDir + TemplateRoot + "JianTemplate.xls";
@@ -33,21 +33,21 @@ namespace DaltaRen
         private static readonly string ZhengTemplateFile = BaseDir + TemplateRoot + "ZhengTemplate.xls";
         private static readonly string BiaoTemplateFile = BaseDir + TemplateRoot + "BiaoTemplate.xls";
 
-        private static readonly string CHJianTemplateRoot = TemplateRoot + "3CH" + S;
+        private static readonly string CHJianTemplateRoot = TemplateRoot + "3CH" + Sep;
 
-        public static readonly string UsbJianTemplateRoot = TemplateRoot + "Usb" + S;
+        public static readonly string UsbJianTemplateRoot = TemplateRoot + "Usb" + Sep;
         public static readonly string UsbJianTemplateFile = BaseDir + UsbJianTemplateRoot + "JianTemplate.xls";
         public static readonly string USBBZListFile = BaseDir + UsbJianTemplateRoot + "BZList.txt";
-        public static readonly string UsbBiaoTemplateExportPath = UsbJianTemplateRoot + "Biao" + S;
-        public static readonly string UsbFreqBiaoPath = UsbJianTemplateRoot + "Freq" + S;
+        public static readonly string UsbBiaoTemplateExportPath = UsbJianTemplateRoot + "Biao" + Sep;
+        public static readonly string UsbFreqBiaoPath = UsbJianTemplateRoot + "Freq" + Sep;
 
-        public static readonly string ForceProSJianTemplateRoot = TemplateRoot + "ForceProS" + S;
+        public static readonly string ForceProSJianTemplateRoot = TemplateRoot + "ForceProS" + Sep;
         public static readonly string ForceProSJianTemplateFile = BaseDir + ForceProSJianTemplateRoot + "JianTemplate.xls";
         public static readonly string ForceProSBZListFile = BaseDir + ForceProSJianTemplateRoot + "BZList.txt";
-        public static readonly string ForceProSBiaoTemplateExportPath = ForceProSJianTemplateRoot + "Biao" + S;
-        public static readonly string ForceProSFreqBiaoPath = ForceProSJianTemplateRoot + "Freq" + S;
+        public static readonly string ForceProSBiaoTemplateExportPath = ForceProSJianTemplateRoot + "Biao" + Sep;
+        public static readonly string ForceProSFreqBiaoPath = ForceProSJianTemplateRoot + "Freq" + Sep;
 
-        public static readonly string ForceUltraBiaoTemplateExportPath = TemplateRoot + "ForceUltra" + S + "Biao" + S;
+        public static readonly string ForceUltraBiaoTemplateExportPath = TemplateRoot + "ForceUltra" + Sep + "Biao" + Sep;
 
         private static string jianTemplate = JianTemplateFile;
         private static string zhengTemplate = ZhengTemplateFile;
