@@ -80,7 +80,7 @@ namespace DaltaRen
             if(string.IsNullOrWhiteSpace(value)) return false;
 
             // Needs 1 to 5 digits and no leading zero, and the value may not exceed 65535.
-            return Regex.IsMatch(value, @"^[1-9][0-9]{0,4}$") && int.Parse(value) <= 65535;
+            return Regex.IsMatch(value, @"^[1-9][0-9]{0,4}$") && int.Parse(value) <= System.Net.IPEndPoint.MaxPort;
         }
 
 
