@@ -57,33 +57,27 @@ namespace DaltaRen
 
             if (rbgMainFunx1.IsChecked.GetValueOrDefault())
             {
-                MainWindow fralocdvrecordWindow = new MainWindow();
-                this.NavigationService.Navigate(fralocdvrecordWindow, "This is main page.");
+                this.NavigationService.Navigate(new MainWindow(), "This is main page.");
             }
             else if (rbgMainFunx2.IsChecked.GetValueOrDefault())
             {
-                UsbWindow mainWin = new UsbWindow();
-                this.NavigationService.Navigate(mainWin, "This is usb page.");
+                this.NavigationService.Navigate(new UsbWindow(), "This is usb page.");
             }
             else if (rbgMainFunx3.IsChecked.GetValueOrDefault())
             {
-                Force3CHWindow test3CH = new Force3CHWindow();
-                this.NavigationService.Navigate(test3CH, "This is Force3CH page.");
+                this.NavigationService.Navigate(new Force3CHWindow(), "This is Force3CH page.");
             }
             else if (rbgMainFunx4.IsChecked.GetValueOrDefault())
             {
-                SmartForceWindow mainWin = new SmartForceWindow();
-                this.NavigationService.Navigate(mainWin, "This is SmartForce page.");
+                this.NavigationService.Navigate(new SmartForceWindow(), "This is SmartForce page.");
             }
             else if (rbgMainFunx5.IsChecked.GetValueOrDefault())
             {
-                ForceUltraWindow v = new ForceUltraWindow();
-                this.NavigationService.Navigate(v, "This is forceUltra page.");
+                this.NavigationService.Navigate(new ForceUltraWindow(), "This is forceUltra page.");
             }
             else if (rbgMainFunx6.IsChecked.GetValueOrDefault())
             {
-                ForceProSWindow v = new ForceProSWindow();
-                this.NavigationService.Navigate(v, "This is ForceProSWindow page.");
+                this.NavigationService.Navigate(new ForceProSWindow(), "This is ForceProSWindow page.");
             }
         }
 
@@ -98,7 +92,6 @@ namespace DaltaRen
 
         private void ClearChartDataEvent(object sender, MouseButtonEventArgs e)
         {
-            Random r = new Random();
             // The flag must be set before Start, otherwise the thread sees false and exits at
             // once.
             m_open = true;
@@ -134,8 +127,8 @@ namespace DaltaRen
             // value for a failed open.
             for (uint i = 0; i < 16; i++)
             {
-                IntPtr h = CH375DLL.CH375OpenDevice(i);
-                if (h != new IntPtr(-1))
+                IntPtr handle = CH375DLL.CH375OpenDevice(i);
+                if (handle != new IntPtr(-1))
                 {
                     mIndex = i;
                     OnOpenCH375Device();
@@ -255,13 +248,13 @@ namespace DaltaRen
             // Each channel value is 4 bytes, big-endian, at offset index*4. Bytes 01 02 03 04 give
             // 0x01020304. The strict > test needs at least one byte past the value, or 0 is
             // returned.
-            int i = arrayIndex * 4 ;
-            if (data.Length > i + 4)
+            int offset = arrayIndex * 4 ;
+            if (data.Length > offset + 4)
             {
-                return ((UInt32)data[i] << 24) +
-                       ((UInt32)data[i + 1] << 16) +
-                       ((UInt32)data[i + 2] << 8) +
-                       data[i + 3];
+                return ((UInt32)data[offset] << 24) +
+                       ((UInt32)data[offset + 1] << 16) +
+                       ((UInt32)data[offset + 2] << 8) +
+                       data[offset + 3];
             }
             else
                 return 0;
