@@ -510,7 +510,7 @@ namespace DaltaRen
             checkedPassword.Visibility = Visibility.Hidden;
             // passwordState chooses the action after the password is accepted: 1 deletes the
             // sensor, 2 ends verification, and 3 opens the calibration table.
-            if (txtPassword.Password == "123456")
+            if (txtPassword.Password == System.Configuration.ConfigurationManager.AppSettings["UnlockPassword"])
             {
                 if (passwordState == 1)
                 {

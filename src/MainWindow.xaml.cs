@@ -2118,7 +2118,7 @@ namespace DaltaRen
 
             // passwordState picks the protected action: 1 delete sensor, 2 stop verification and
             // go to calibration, 3 open calibration for the selected sensor.
-            if (txtPassword.Password == "123456")
+            if (txtPassword.Password == ConfigurationManager.AppSettings["UnlockPassword"])
             {
                 if (passwordState == 1)
                 {

@@ -458,7 +458,7 @@ namespace DaltaRen
         private void PasswordOkEvent(object sender, MouseButtonEventArgs e)
         {
             checkedPassword.Visibility = Visibility.Hidden;
-            if (txtPassword.Password == "123456")
+            if (txtPassword.Password == System.Configuration.ConfigurationManager.AppSettings["UnlockPassword"])
             {//解锁密码
                 if (passwordState == CheckPasswordState.SenorDel)
                 {
