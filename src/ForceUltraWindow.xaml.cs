@@ -730,9 +730,9 @@ namespace DaltaRen
 
         private void freshBiaoFileList(int listFlag)
         {
-            // The folder is resolved against the current working directory, not the executable
-            // location.
-            System.IO.DirectoryInfo TheFolder = new System.IO.DirectoryInfo(Environment.CurrentDirectory + ExportXlsHelper.ForceUltraBiaoTemplateExportPath);
+            // The folder is resolved against the working directory at start, not the executable
+            // location; a file dialog may change the current one later.
+            System.IO.DirectoryInfo TheFolder = new System.IO.DirectoryInfo(ExportXlsHelper.BaseDir + ExportXlsHelper.ForceUltraBiaoTemplateExportPath);
             // biaoFiles is shared by all 12 lists. Every refresh reads the same folder, so an
             // index into any list maps to this array.
             biaoFiles = TheFolder.GetFiles();
@@ -1233,7 +1233,7 @@ namespace DaltaRen
 		}
 
         private void startSenorJianDing(){
-            Border b = biaoControls["bJian1_1"] as Border;
+            Border b = biaoControls["bBiao1_1"] as Border;
             setBorderSelect(b);
             isJian = true;
         }
@@ -1905,6 +1905,7 @@ namespace DaltaRen
             sendContent += (curBiaoChanel+1).ToString() + "+";
             double average = 0d;
             for (int i = 0; i < 10; i++){
+               average = 0d;
                Border b = UIHelper.FindChild<Border>(tableBiao, "bBiao"+ (i+1).ToString() + "_"+4.ToString()) as Border;
                 if (b != null){
                     TextBox tbOb = GetBiaoTextBox(b);
@@ -1920,8 +1921,9 @@ namespace DaltaRen
                  TextBox tb = UIHelper.FindChild<TextBox>(tableBiao, "tbMainBiaoBDD" + (i+1).ToString()) as TextBox;
                  if (tb != null){
                       // The standard force is sent as its ratio to this row's average. The
-                      // device's "33"/"53" reply multiplies back by the count to restore it.
-                      if (tb.Text.Length > 0 && StringHelper.IsNumeric(tb.Text)) sendContent += StringHelper.toStringByDouble(StringHelper.toDouble(tb.Text) / average, 6) + "+";
+                      // device's "33"/"53" reply multiplies back by the count to restore it. A row
+                      // without an average sends a zero ratio.
+                      if (tb.Text.Length > 0 && StringHelper.IsNumeric(tb.Text) && average != 0) sendContent += StringHelper.toStringByDouble(StringHelper.toDouble(tb.Text) / average, 6) + "+";
                       else sendContent +="0.000000+";
                  }
             }
