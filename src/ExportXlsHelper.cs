@@ -18,13 +18,13 @@ namespace DaltaRen
     /// Record templates, sheet 0: "{NAME}" is replaced by the header field NAME, "{NAME_n}" by field
     /// NAME of table row n (from 1). Sheet 1 holds "{KEY}value" cells that the pages import into
     /// their fields and that Get3CHJianMJ / Get3CHJianJCDList / Get3CHJianYJLList read (MJ, D1-D10, JDYJ).
-    /// The paths the pages join to Environment.CurrentDirectory start with a separator; the
+    /// The paths the pages join to BaseDir, the working directory at start, start with a separator; the
     /// template and list files are full paths, as they are kept in the settings.
     /// </summary>
     public static class ExportXlsHelper
     {
         private static readonly string Sep = Path.DirectorySeparatorChar.ToString();
-        private static readonly string BaseDir = Environment.CurrentDirectory;
+        public static readonly string BaseDir = Environment.CurrentDirectory;
         private static readonly string TemplateRoot = Sep + "Template" + Sep;
 
         public static readonly string JianTemplateRoot = TemplateRoot;

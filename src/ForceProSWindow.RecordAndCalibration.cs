@@ -129,7 +129,7 @@ namespace DaltaRen
                 // 实时曲线图保存
 
                 if (curRunMode == 1)
-                    plot.Plot.SaveFig(Environment.CurrentDirectory + ExportXlsHelper.ForceProSJianTemplateRoot + "xhl_test.png"); // 图片保存
+                    plot.Plot.SaveFig(ExportXlsHelper.BaseDir + ExportXlsHelper.ForceProSJianTemplateRoot + "xhl_test.png"); // 图片保存
             }
             exportJianData();
         }

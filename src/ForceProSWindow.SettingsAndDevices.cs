@@ -38,7 +38,7 @@ namespace DaltaRen
                         recordGridDatas(0);
                         isDataRecord[0] = true;
                         // 保存图像
-                        plot.Plot.SaveFig($"{Environment.CurrentDirectory}{ExportXlsHelper.ForceProSJianTemplateRoot}xhl_test.png");
+                        plot.Plot.SaveFig($"{ExportXlsHelper.BaseDir}{ExportXlsHelper.ForceProSJianTemplateRoot}xhl_test.png");
                     }
                 }
                 else if (preRunMode == 2)
@@ -420,7 +420,7 @@ namespace DaltaRen
         private void ImportFreqBDFile(object sender, MouseButtonEventArgs e)
         {
             OpenFileDialog dialog = new OpenFileDialog();
-            dialog.InitialDirectory = $"{Environment.CurrentDirectory}{ExportXlsHelper.ForceProSFreqBiaoPath}";
+            dialog.InitialDirectory = $"{ExportXlsHelper.BaseDir}{ExportXlsHelper.ForceProSFreqBiaoPath}";
             dialog.Title = "请选择频率标定文件";
             dialog.Filter = "Excel(*.xls)|*.xls|Excel(*.xlsx)|*.xlsx";
 

@@ -531,7 +531,7 @@ namespace DaltaRen
             // Lists every file in the template folder without filtering; the combo index is used
             // later to index biaoFiles, so the file list and the combo must stay in the same
             // order.
-            System.IO.DirectoryInfo root = new System.IO.DirectoryInfo(Environment.CurrentDirectory + ExportXlsHelper.ForceProSBiaoTemplateExportPath);
+            System.IO.DirectoryInfo root = new System.IO.DirectoryInfo(ExportXlsHelper.BaseDir + ExportXlsHelper.ForceProSBiaoTemplateExportPath);
             biaoFiles = root.GetFiles();
             biaoFileList[listFlag].Clear();
             foreach (System.IO.FileInfo f in biaoFiles)

@@ -888,7 +888,7 @@ namespace DaltaRen
 
         private void freshBiaoFileList(int listFlag)
         {
-            string path = Environment.CurrentDirectory + ExportXlsHelper.UsbBiaoTemplateExportPath;
+            string path = ExportXlsHelper.BaseDir + ExportXlsHelper.UsbBiaoTemplateExportPath;
             DirectoryInfo di = new DirectoryInfo(path);
             biaoFiles = di.GetFiles();
             biaoFileList[listFlag].Clear();

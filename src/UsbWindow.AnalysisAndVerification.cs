@@ -967,7 +967,7 @@ namespace DaltaRen
                 recordGridDatas(curRunMode - 1);
                 isDataRecord[curRunMode - 1] = true;
                 if(curRunMode == (int)TestType.AUTO_COLLECT)
-                    plot.Plot.SaveFig(Environment.CurrentDirectory + ExportXlsHelper.UsbJianTemplateRoot + "xhl_test.png");
+                    plot.Plot.SaveFig(ExportXlsHelper.BaseDir + ExportXlsHelper.UsbJianTemplateRoot + "xhl_test.png");
             }
             exportJianData();
 

@@ -630,7 +630,7 @@ namespace DaltaRen
                 {
                     recordGridDatas(0);
                     isDataRecord[0] = true;
-                    plot.Plot.SaveFig(Environment.CurrentDirectory + ExportXlsHelper.UsbJianTemplateRoot + "xhl_test.png");
+                    plot.Plot.SaveFig(ExportXlsHelper.BaseDir + ExportXlsHelper.UsbJianTemplateRoot + "xhl_test.png");
                 }
 
             }

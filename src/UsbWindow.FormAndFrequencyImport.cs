@@ -132,7 +132,7 @@ namespace DaltaRen
         private void ImportFreqBDFile(object sender, MouseButtonEventArgs e)
         {
             OpenFileDialog ofd = new OpenFileDialog();
-            ofd.InitialDirectory = System.Environment.CurrentDirectory + ExportXlsHelper.UsbFreqBiaoPath;
+            ofd.InitialDirectory = ExportXlsHelper.BaseDir + ExportXlsHelper.UsbFreqBiaoPath;
             ofd.Title = "请选择频率标定文件";
             ofd.Filter = "Excel(*.xls)|*.xls|Excel(*.xlsx)|*.xlsx";
             if (ofd.ShowDialog() == true)
