@@ -457,8 +457,8 @@ namespace DaltaRen
             return true;
         }
         /// <summary>
-        /// Checks a data packet: a 5-byte head, a 4-byte end marker that starts 5 bytes before
-        /// PackSize, and a checksum byte at PackSize-1. PackSize is the 16-bit big-endian value at
+        /// Checks a data packet: a 5-byte head, a size from 5 up to the buffer's length, a 4-byte
+        /// end marker that starts 5 bytes before PackSize, and a checksum byte at PackSize-1. PackSize is the 16-bit big-endian value at
         /// offsets 5 and 6, and it is stored into the field before the checks run.
         /// </summary>
         private bool isRecDataOK(byte[] buf)
@@ -467,6 +467,11 @@ namespace DaltaRen
             if (!isArrayEqual(buf, 0, DataHead, 5))
             {
                 StringHelper.TraceLine("Bad data head~");
+                return false;
+            }
+            else if (PackSize < 5 || PackSize > buf.Length)
+            {
+                StringHelper.TraceLine("Bad data size~");
                 return false;
             }
             else if (!isArrayEqual(buf, PackSize-5, DataEnd, 4))

@@ -586,8 +586,8 @@ namespace DaltaRen
             {
                 int format = (int)cbFormat.SelectedValue;
                 // Packet size is format value times data length plus 20 bytes of framing. Example:
-                // 4 * 100 + 20 = 420. Non-numeric text throws FormatException.
-                int dataLen = int.Parse(tbDataLen.Text);
+                // 4 * 100 + 20 = 420. An empty or non-numeric length counts as 0.
+                int dataLen = StringHelper.toInt(tbDataLen.Text);
                 lbpackSize.Content = format * dataLen + 20;
             }
         }
@@ -618,7 +618,7 @@ namespace DaltaRen
             if (cbFormat.SelectedValue != null && tbDataLen.Text != null)
             {
                 int format = (int)cbFormat.SelectedValue;
-                int dataLen = int.Parse(tbDataLen.Text);
+                int dataLen = StringHelper.toInt(tbDataLen.Text);
                 lbpackSize.Content = format * dataLen + 20;
             }
         }
