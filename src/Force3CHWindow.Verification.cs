@@ -102,7 +102,6 @@ namespace DaltaRen
             {
                 return;
             }
-            currPoint = point;
             tbBiaoJD1.Text = "";
             tbBiaoJD2.Text = "";
             tbBiaoJD3.Text = "";

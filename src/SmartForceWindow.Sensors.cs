@@ -107,8 +107,8 @@ namespace DaltaRen
 
         /// <summary>
         /// Builds the same load points as createBiaoTable but without the zero point, so this table
-        /// has ten boxes and the ratio at index i fills tbBiaoJD(i+1). This method also sets
-        /// currPoint.
+        /// has ten boxes and the ratio at index i fills tbBiaoJD(i+1). currPoint stays the
+        /// calibration table's count.
         /// </summary>
         void createJianTable(int lc, int point)
         {
@@ -117,7 +117,6 @@ namespace DaltaRen
                 return;
             }
 
-            currPoint = point;
             tbBiaoJD1.Text = "";
             tbBiaoJD2.Text = "";
             tbBiaoJD3.Text = "";

@@ -214,7 +214,6 @@ namespace DaltaRen
             {
                 return;
             }
-            currPoint = point;
             tbBiaoJD1.Text = ""; tbBiaoJD2.Text = ""; tbBiaoJD3.Text = ""; tbBiaoJD4.Text = ""; tbBiaoJD5.Text = "";
             tbBiaoJD6.Text = ""; tbBiaoJD7.Text = ""; tbBiaoJD8.Text = ""; tbBiaoJD9.Text = ""; tbBiaoJD10.Text = "";
             double[] ps = null;
