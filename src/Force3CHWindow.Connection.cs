@@ -363,8 +363,7 @@ namespace DaltaRen
         private async void getSenors() 
         {
             // The list is cleared before the find command goes out, because replies come back
-            // asynchronously as GET_SEN lines and get appended. The second clear after a
-            // successful send can drop replies that arrived during the await.
+            // asynchronously as GET_SEN lines and get appended, some maybe during the await.
             this.senors.Clear();
             bool status = await deviceControlHelper.SendFindSensorCmd();
             if (!status) 
@@ -374,7 +373,6 @@ namespace DaltaRen
             else 
             {
                 selectSenor = null;
-                senors.Clear();
             }
         }
 

@@ -377,7 +377,7 @@ namespace DaltaRen
                     if (totalPoint > pointLimit)
                     {
                         //海量数据时不能进行插值
-                        this.Chart.addData(j, this.allData[i].data[j], this.allData[i].dt, false);
+                        this.Chart.addData(j, this.calValByBDData(this.allData[i].data[j] - this.MutlZeroVals[j], j), this.allData[i].dt, false);
                     }
                     else
                     {
@@ -453,7 +453,6 @@ namespace DaltaRen
         private void createJianTable(int lc, int point)
         {
             if (point <= 0 || point > 10) return;
-            this.currPoint = point;
             this.tbBiaoJD1.Text = "";
             this.tbBiaoJD2.Text = "";
             this.tbBiaoJD3.Text = "";

@@ -313,13 +313,13 @@ namespace DaltaRen
             if (wk.NumberOfSheets > 1)
             {
                 ISheet sheet = wk.GetSheetAt(1);
-                for (int i = 0; i < sheet.PhysicalNumberOfRows; i++)
+                for (int i = 0; i <= sheet.LastRowNum; i++)
                 {
                     if (sheet.GetRow(i) == null) continue;
-                    for (int j = 0; j < sheet.GetRow(i).PhysicalNumberOfCells; j++)
+                    for (int j = 0; j < sheet.GetRow(i).LastCellNum; j++)
                     {
-                        // This reads every physical cell by index, and a null row or cell inside
-                        // that range is skipped.
+                        // This reads every cell up to the last one by index, and a null row or
+                        // cell inside that range is skipped.
                         if (sheet.GetRow(i).GetCell(j) != null && sheet.GetRow(i).GetCell(j).ToString().IndexOf('{') == 0)
                         {
                             string value = sheet.GetRow(i).GetCell(j).ToString();

@@ -1060,9 +1060,9 @@ namespace DaltaRen
                 showMsg("发送标定数据失败");
             }
 
-            // After a table was loaded from a file, the sensor base info is saved as well, with a
-            // 200 ms pause between commands.
-            if (isImport)
+            // After a table was loaded from a file, the selected sensor's base info is saved as
+            // well, with a 200 ms pause between commands.
+            if (isImport && selectSenor != null)
             {
                 isImport = false;
                 addSenorInfo(selectSenor.Id);
@@ -1288,7 +1288,6 @@ namespace DaltaRen
             {
                 return;
             }
-            currPoint = point;
 
             tbBiaoJD1.Text = "";
             tbBiaoJD2.Text = "";
@@ -2003,7 +2002,6 @@ namespace DaltaRen
             else
             {
                 selectSenor = null;
-                senors.Clear();
             }
         }
 
@@ -2023,6 +2021,7 @@ namespace DaltaRen
                 if (serialService.GetConnectStatus() == DeviceConnStatus.Connected)
                 {
                     CleanConnectStatus();
+                    serialService.DisConnect();
                 }
 
                 MainDeviceStatus.Content = "正在连接...";
@@ -2563,10 +2562,10 @@ namespace DaltaRen
             if (wk.NumberOfSheets > 1)
             {
                 ISheet sheet = wk.GetSheetAt(1);
-                for (int i = 0; i < sheet.PhysicalNumberOfRows; i++)
+                for (int i = 0; i <= sheet.LastRowNum; i++)
                 {
                     if (sheet.GetRow(i) == null) continue;
-                    for (int j = 0; j < sheet.GetRow(i).PhysicalNumberOfCells; j++)
+                    for (int j = 0; j < sheet.GetRow(i).LastCellNum; j++)
                     {
                         if (sheet.GetRow(i).GetCell(j) == null) continue;
                         string val = sheet.GetRow(i).GetCell(j).ToString();

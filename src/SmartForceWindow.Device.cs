@@ -332,7 +332,6 @@ namespace DaltaRen
             else
             {
                 selectSenor = null;
-                senors.Clear();
             }
         }
         //打开设备
@@ -351,6 +350,7 @@ namespace DaltaRen
                 if (serialService.GetConnectStatus() == DeviceConnStatus.Connected)
                 {
                     CleanConnectStatus();
+                    serialService.DisConnect();
                 }
 
                 MainDeviceStatus.Content = "正在连接...";

@@ -32,10 +32,10 @@ namespace DaltaRen
             if (workbook.NumberOfSheets > 1)
             {
                 ISheet sheet = workbook.GetSheetAt(1);
-                for (int i = 0; i < sheet.PhysicalNumberOfRows; i++)
+                for (int i = 0; i <= sheet.LastRowNum; i++)
                 {
                     if (sheet.GetRow(i) == null) continue;
-                    for (int j = 0; j < sheet.GetRow(i).PhysicalNumberOfCells; j++)
+                    for (int j = 0; j < sheet.GetRow(i).LastCellNum; j++)
                     {
                         // Cells are read as "{control name}value". For example "{X}5" sets control
                         // X to 5. Cells without a closing brace are skipped.
