@@ -1903,9 +1903,8 @@ namespace DaltaRen
             // uses 33 and 53 for the same directions.
             string sendContent = rbFixPositive.IsChecked.GetValueOrDefault() ? "32:" : "52:";
             sendContent += (curBiaoChanel+1).ToString() + "+";
-            double average = 0d;
             for (int i = 0; i < 10; i++){
-               average = 0d;
+               double average = 0d;
                Border b = UIHelper.FindChild<Border>(tableBiao, "bBiao"+ (i+1).ToString() + "_"+4.ToString()) as Border;
                 if (b != null){
                     TextBox tbOb = GetBiaoTextBox(b);

@@ -458,8 +458,9 @@ namespace DaltaRen
         }
         /// <summary>
         /// Checks a data packet: a 5-byte head, a size from 5 up to the buffer's length, a 4-byte
-        /// end marker that starts 5 bytes before PackSize, and a checksum byte at PackSize-1. PackSize is the 16-bit big-endian value at
-        /// offsets 5 and 6, and it is stored into the field before the checks run.
+        /// end marker that starts 5 bytes before PackSize, and a checksum byte at PackSize-1.
+        /// PackSize is the 16-bit big-endian value at offsets 5 and 6, and it is stored into the
+        /// field before the checks run.
         /// </summary>
         private bool isRecDataOK(byte[] buf)
         {
